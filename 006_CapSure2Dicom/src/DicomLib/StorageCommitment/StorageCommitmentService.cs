@@ -1,0 +1,63 @@
+using System;
+using System.ServiceProcess;
+using Dicom.Network;
+using Dicom.Network.Server;
+
+namespace CapSure2.Dicom.DicomLib.StorageCommitment
+{
+    public class StorageCommitmentService : ServiceBase
+    {
+        #region Private Attributes
+
+        private DcmServer<StorageCommitmentServer> server;
+
+        #endregion
+
+        public StorageCommitmentService()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Lets the service run from a console, outside the Service Control Manager.
+        /// </summary>
+        public void Start(string[] args)
+        {
+            Console.WriteLine("Storage Commitment started on console...");
+            OnStart(args);
+        }
+
+        public void Stop()
+        {
+            OnStop();
+        }
+
+        /// <summary>
+        /// Method is actually called by Windows Service Controller.
+        /// </summary>
+        /// <param name="args">Command line args.</param>
+        /// <remarks>Required by ServiceBase class.</remarks>
+        protected override void OnStart(string[] args)
+        {
+            server = new DcmServer<StorageCommitmentServer>();
+
+            // Despite the method's name, it opens only TCP port 104.
+            ConfigureServerToListenOnAllPorts();
+
+            server.Start();
+        }
+
+        private void ConfigureServerToListenOnAllPorts()
+        {
+
+            UInt16 port = 104;
+            server.AddPort(port, DcmSocketType.TCP);
+        }
+
+        private void InitializeComponent()
+        {
+            // Service name displayed in SC.
+            ServiceName = "Storage Commitment C2 Service";
+        }
+    }
+}

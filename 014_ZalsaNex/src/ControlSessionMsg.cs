@@ -1,0 +1,234 @@
+using System;
+using System.Xml.Linq;
+using System.Xml;
+
+namespace ZalsaNex
+{
+    /// <summary>
+    /// Session state sent between endpoints; converts to XML in both directions and to JSON;
+    /// _patient may be null when no patient is loaded.
+    /// </summary>
+    [Serializable()]
+    public class ControlSessionMsg : BaseMessage<ControlSessionMsg>
+    {
+        public bool _inSession;
+        public DMPatientResult _patient;
+        public string _startDate;
+
+        // empty constructor for deserialization
+        public ControlSessionMsg()
+        {
+            CommandId = CapSureRemoteCmd.ControlSessionMsgCmd;
+            SourceEndpoint = ApplicationEndpoint.Unknown;
+            DestinationEndpoint = ApplicationEndpoint.Unknown;
+            _inSession = false;
+            _patient = null;
+            _startDate = "";
+        }
+
+        public void Init(ApplicationEndpoint sourceEndpoint, ApplicationEndpoint destinationEndpoint,
+            bool inSession, DMPatientResult patient, string startDate)
+        {
+            SourceEndpoint = sourceEndpoint;
+            DestinationEndpoint = destinationEndpoint;
+            StatusResultId = CapSureRemoteCmdResult.NoStatus;
+            _inSession = inSession;
+            _patient = patient;
+            _startDate = startDate;
+        }
+        public override byte[] GetTransportByteStream()
+        {
+            return GetByteStream(this);
+        }
+        /// <summary>
+        /// Built by string concatenation with no escaping, so a quote or backslash inside any field
+        /// ends up in the output as is. The patient object is omitted entirely when _patient is
+        /// null, e.g. {"inSession":false,"startDate":""}.
+        /// </summary>
+        public string GetJSON()
+        {
+            string result = "{\"inSession\":" + _inSession.ToString().ToLower() +
+                            ",\"startDate\":\"" + _startDate + "\"";
+            if (_patient != null)
+            {
+                result += ",";
+                result += "\"patient\":{";
+                result += "\"PatientID\":\"" + _patient.PatientID + "\",";
+                result += "\"PatientName\":\"" + _patient.PatientName + "\",";
+                result += "\"PatientSex\":\"" + _patient.PatientSex + "\",";
+                result += "\"PatientDOB\":\"" + _patient.PatientDOB + "\",";
+                result += "\"PatientAddress\":\"" + _patient.PatientAddress + "\",";
+                result += "\"StudyUID\":\"" + _patient.StudyUID + "\",";
+                result += "\"PatientSSN\":\"" + _patient.PatientSSN + "\",";
+                result += "\"Modality\":\"" + _patient.Modality + "\",";
+                // The key spelling "AscessionNumber" matches the property name; InitFromJSON maps
+                // the patient back by these names, so renaming one side breaks the round trip.
+                result += "\"AscessionNumber\":\"" + _patient.AscessionNumber + "\",";
+                result += "\"ProcedureDescription\":\"" + _patient.ProcedureDescription + "\"";
+                result += "}";
+            }
+            result += "}";
+            return result;
+        }
+        /// <summary>
+        /// Returns false and leaves fields partly assigned if any step throws; fields set before
+        /// the failing step keep their new values.
+        /// </summary>
+        public override bool InitFromJSON(object json_o)
+        {
+            base.InitFromJSON(json_o);
+            bool ret = false;
+            try
+            {
+                dynamic json = json_o;
+                _inSession = (bool)json.inSession;
+                _startDate = (string)json.startDate;
+                // Throws when the JSON has no patient member, so a session without a patient
+                // yields false here even though inSession and startDate were already set.
+                _patient = (DMPatientResult)json.patient.ToObject<DMPatientResult>();
+                ret = true;
+            }
+            catch (Exception ex) { Console.WriteLine(ex.Message); }
+            return ret;
+        }
+        /// <summary>
+        /// Adds nothing when _patient is null; GetPatient then leaves _patient untouched on the
+        /// receiving side.
+        /// </summary>
+        private void AddPatient(ref XmlDocument doc,
+                                ref XmlNode commandNode)
+        {
+            if (_patient != null)
+            {
+                XmlNode osatient = doc.CreateElement(X_PATIENT);
+
+                XmlNode patientId = doc.CreateElement(X_PATIENTID);
+                patientId.AppendChild(doc.CreateTextNode(_patient.PatientID));
+                osatient.AppendChild(patientId);
+
+                XmlNode patientName = doc.CreateElement(X_PATIENTNAME);
+                patientName.AppendChild(doc.CreateTextNode(_patient.PatientName));
+                osatient.AppendChild(patientName);
+
+                XmlNode sex = doc.CreateElement(X_SEX);
+                sex.AppendChild(doc.CreateTextNode(_patient.PatientSex));
+                osatient.AppendChild(sex);
+
+                XmlNode dob = doc.CreateElement(X_DOB);
+                dob.AppendChild(doc.CreateTextNode(_patient.PatientDOB));
+                osatient.AppendChild(dob);
+
+                XmlNode partientAddress = doc.CreateElement(X_PATIENTADDRESS);
+                partientAddress.AppendChild(doc.CreateTextNode(_patient.PatientAddress));
+                osatient.AppendChild(partientAddress);
+
+                XmlNode ssn = doc.CreateElement(X_SSN);
+                ssn.AppendChild(doc.CreateTextNode(_patient.PatientSSN));
+                osatient.AppendChild(ssn);
+
+                XmlNode studyUID = doc.CreateElement(X_STUDYUID);
+                studyUID.AppendChild(doc.CreateTextNode(_patient.StudyUID));
+                osatient.AppendChild(studyUID);
+
+                XmlNode modality = doc.CreateElement(X_MODALITY);
+                modality.AppendChild(doc.CreateTextNode(_patient.Modality));
+                osatient.AppendChild(modality);
+
+                XmlNode ascessionNumber = doc.CreateElement(X_ASCESSIONNUMBER);
+                ascessionNumber.AppendChild(doc.CreateTextNode(_patient.AscessionNumber));
+                osatient.AppendChild(ascessionNumber);
+
+                XmlNode procedureDescription = doc.CreateElement(X_PROCEDUREDESCRIPTION);
+                procedureDescription.AppendChild(doc.CreateTextNode(_patient.ProcedureDescription));
+                osatient.AppendChild(procedureDescription);
+
+                commandNode.AppendChild(osatient);
+            }
+        }
+        /// <summary>
+        /// Only replaces _patient when a patient element exists; otherwise the previous value, null
+        /// after construction, is kept.
+        /// </summary>
+        private void GetPatient(ref XElement abstracts)
+        {
+            XElement osatient = abstracts.Element(X_PATIENT);
+            if (osatient != null)
+            {
+                _patient = new DMPatientResult();
+
+                _patient.PatientID = GetXmlValueString(osatient, X_PATIENTID);
+                _patient.PatientName = GetXmlValueString(osatient, X_PATIENTNAME);
+                _patient.PatientSex = GetXmlValueString(osatient, X_SEX);
+                _patient.PatientDOB = GetXmlValueString(osatient, X_DOB);
+                _patient.PatientAddress = GetXmlValueString(osatient, X_PATIENTADDRESS);
+                _patient.PatientSSN = GetXmlValueString(osatient, X_SSN);
+                _patient.StudyUID = GetXmlValueString(osatient, X_STUDYUID);
+                _patient.Modality = GetXmlValueString(osatient, X_MODALITY);
+                _patient.AscessionNumber = GetXmlValueString(osatient, X_ASCESSIONNUMBER);
+                _patient.ProcedureDescription = GetXmlValueString(osatient, X_PROCEDUREDESCRIPTION);
+            }
+        }
+        /// <summary>
+        /// Returns null instead of throwing if any element cannot be built or serialized; callers
+        /// must check for null.
+        /// </summary>
+        public override byte[] GetXml()
+        {
+            byte[] xml = null;
+            XmlDocument doc = null;
+            XmlNode commandNode = null;
+            try
+            {
+                CreateInitialXml(ref doc, ref commandNode);
+
+                AddXmlElementLevel2(ref doc, ref commandNode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref doc, ref commandNode, X_STATUS, StatusResultId2Str());
+                AddXmlElementLevel2(ref doc, ref commandNode, X_INSESSION, _inSession);
+                AddXmlElementLevel2(ref doc, ref commandNode, X_STARTDATE, _startDate);
+                AddPatient(ref doc, ref commandNode);
+
+                xml = XmlDocument2ByteArray(doc);
+            }
+            catch
+            {
+                xml = null;
+            }
+            return xml;
+        }
+
+        /// <summary>
+        /// A mismatched command id or any parse failure resets the message to Unknown endpoints
+        /// with a Fail status rather than throwing.
+        /// </summary>
+        protected override void InitfromXmlInternal(XElement abstracts, 
+                                                    CapSureRemoteCmd cmd)
+        {
+            
+            try
+            {
+                CommandId = cmd;
+
+                if (CommandId == CapSureRemoteCmd.ControlSessionMsgCmd)
+                {
+                    int resText = GetXmlValueInt(abstracts, X_STATUS);
+                    // The integer is cast straight to the enum, so an unknown number becomes an
+                    // undefined enum value instead of an error.
+                    StatusResultId = (CapSureRemoteCmdResult)resText;
+                    _inSession = GetXmlValueBool(abstracts, X_INSESSION);
+                    _startDate = GetXmlValueString(abstracts, X_STARTDATE);
+                    GetPatient(ref abstracts);
+                }
+                else
+                {
+                    Init(ApplicationEndpoint.Unknown, ApplicationEndpoint.Unknown,
+                         CapSureRemoteCmdResult.Fail);
+                }
+            }
+            catch 
+            {
+                Init(ApplicationEndpoint.Unknown, ApplicationEndpoint.Unknown,
+                     CapSureRemoteCmdResult.Fail);
+            }
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using ZalsaNex.Message;
+using ZalsaNex.Utilities;
+using System;
+
+namespace ZalsaNex
+{
+    public class PendingBuffer2
+    {
+        private Byte[] _buffer;
+        private int _bufferOffset;
+        private int _bufferLength;
+
+        public PendingBuffer2()
+        {
+            Reset();
+        }
+
+        public void Reset(Byte[] runOff = null)
+        {
+            if (runOff == null)
+            {
+                _buffer = new byte[6];
+                _bufferOffset = 0;
+                _bufferLength = 0;
+            }
+            else
+            {
+                _buffer = runOff;
+                _bufferOffset = runOff.Length;
+                _bufferLength = 0;
+                if(_bufferOffset >= 6)
+                {
+                    var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                    if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
+                    {
+                        throw new FormatException("Invalid Check Pattern");
+                    }
+                    _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
+                    if (_bufferLength < 6)
+                    {
+                        throw new FormatException("Invalid Message Length");
+                    }
+                }
+            }
+        }
+
+        private void Grow(int required)
+        {
+            var temp = new Byte[(int)Math.Max(required, Math.Min(_buffer.Length * 2L, _bufferLength))];
+            Buffer.BlockCopy(_buffer, 0, temp, 0, _bufferOffset);
+            _buffer = temp;
+        }
+
+        public void Append(byte[] data)
+        {
+            if (_buffer.Length < _bufferOffset + data.Length)
+            {
+                // _buffer is not big enough, need to extend it.
+                Grow(_bufferOffset + data.Length);
+            }
+
+            Buffer.BlockCopy(data, 0, _buffer, _bufferOffset, data.Length);
+            _bufferOffset += data.Length;
+
+            if(_bufferLength == 0 && _bufferOffset >= 6)
+            {
+                // we dont know what the length of the message is, we know a new header should contain it.
+                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
+                {
+                    throw new FormatException("Invalid Check Pattern");
+                }
+                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
+                if (_bufferLength < 6)
+                {
+                    throw new FormatException("Invalid Message Length");
+                }
+            }
+        }
+
+        public void Append(byte[] data, int offset, int length)
+        {
+            if (_buffer.Length < _bufferOffset + length)
+            {
+                // _buffer is not big enough, need to extend it.
+                Grow(_bufferOffset + length);
+            }
+
+            Buffer.BlockCopy(data, offset, _buffer, _bufferOffset, length);
+            _bufferOffset += length;
+
+            if (_bufferLength == 0 && _bufferOffset >= 6)
+            {
+                // we dont know what the length of the message is, we know a new header should contain it.
+                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
+                {
+                    throw new FormatException("Invalid Check Pattern");
+                }
+                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
+                if (_bufferLength < 6)
+                {
+                    throw new FormatException("Invalid Message Length");
+                }
+            }
+        }
+
+        public bool HasFullMessage()
+        {
+            var ret = false;
+            if(_bufferLength != 0 && _bufferOffset >= _bufferLength)
+            {
+                ret = true;
+            }
+            return ret;
+        }
+
+        public Byte[] GetMessage()
+        {
+            if (HasFullMessage())
+            {
+                if (_buffer.Length == _bufferLength)
+                {
+                    // exactly one message, no processing required
+                    var ret = new Byte[_bufferLength];
+                    Buffer.BlockCopy(_buffer, 0, ret, 0, _bufferLength);
+                    Reset(null);
+                    return ret;
+                }
+                else
+                {
+                    var ret = new Byte[_bufferLength];
+                    Buffer.BlockCopy(_buffer, 0, ret, 0, _bufferLength);
+                    var runOff = new Byte[_buffer.Length - _bufferLength];
+                    Buffer.BlockCopy(_buffer, _bufferLength, runOff, 0, runOff.Length);
+                    Reset(runOff);
+                    return ret;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZalsaNex
+{
+    public partial class VitalsRxGetDataForUserResp : BaseMessage<VitalsRxGetDataForUserResp>
+    {
+    }
+}

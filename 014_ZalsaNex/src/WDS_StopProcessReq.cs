@@ -1,0 +1,101 @@
+using System;
+using System.Xml.Linq;
+using System.Xml;
+
+
+namespace ZalsaNex
+{
+    /// <summary>
+    /// Request to stop a background process, identified by the GUID given when it was started.
+    /// </summary>
+    [Serializable()]
+    public class WDS_StopProcessReq : BaseMessage<WDS_StopProcessReq>
+    {
+        public Guid uid;
+
+        public WDS_StopProcessReq()
+        {
+            SourceEndpoint = ApplicationEndpoint.Unknown;
+            DestinationEndpoint = ApplicationEndpoint.Unknown;
+            CommandId = CapSureRemoteCmd.WDSStopProcessReqCmd;
+            uid = Guid.Empty;
+        }
+
+        public void Init(ApplicationEndpoint sourceEndpoint, ApplicationEndpoint destinationEndpoint,
+                           Guid _uid)
+        {
+            SourceEndpoint = sourceEndpoint;
+            DestinationEndpoint = destinationEndpoint;
+            this.uid = _uid;
+            // The status starts as NoStatus and is filled in by the receiver's reply.
+            StatusResultId = CapSureRemoteCmdResult.NoStatus;
+        }
+
+        public override byte[] GetTransportByteStream()
+        {
+            return GetByteStream(this);
+        }
+
+        public override byte[] GetXml()
+        {
+            byte[] DataReturn = null;
+            XmlDocument xmlDoc = null;
+            XmlNode nodeRoot = null;
+
+            try
+            {
+                CreateInitialXml(ref xmlDoc, ref nodeRoot);
+
+                AddXmlElementLevel2(ref xmlDoc, ref nodeRoot, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDoc, ref nodeRoot, X_STATUS, StatusResultId2Str());
+                // The identifier is always written, even when it is Guid.Empty, so the receiver
+                // must check that it is not empty.
+                AddXmlElementLevel2(ref xmlDoc, ref nodeRoot, X_IDENTIFIER, uid.ToString());
+                DataReturn = XmlDocument2ByteArray(xmlDoc);
+            }
+            catch
+            {
+                DataReturn = null;
+            }
+            return DataReturn;
+        }
+
+        /// <summary>
+        /// Reads the status and then the GUID; if the GUID read fails, the catch replaces
+        /// everything with Unknown endpoints and Fail.
+        /// </summary>
+        protected override void InitfromXmlInternal(XElement abstracts, CapSureRemoteCmd cmd)
+        {
+            try
+            {
+                this.CommandId = cmd;
+
+                if (this.CommandId == CapSureRemoteCmd.WDSStopProcessReqCmd)
+                {
+                    var result = GetXmlValueInt(abstracts, X_STATUS);
+                    StatusResultId = (CapSureRemoteCmdResult)result;
+                    uid = GetXmlValueGuid(abstracts, X_IDENTIFIER);
+                }
+                else
+                {
+                    // The fallback leaves uid untouched, so a rejected message may still hold an
+                    // identifier from an earlier parse.
+                    Init(
+                            ApplicationEndpoint.Unknown,
+                            ApplicationEndpoint.Unknown,
+                            CapSureRemoteCmdResult.Fail
+                        );
+                }
+            }
+            catch
+            {
+                Init(
+                        ApplicationEndpoint.Unknown,
+                        ApplicationEndpoint.Unknown,
+                        CapSureRemoteCmdResult.Fail
+                    );
+            }
+        }
+
+    }
+}

@@ -1,0 +1,32 @@
+namespace MelreFen
+{
+    using System;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Coclass wrapper for oxygen-saturation data, with the same five-member layout as the other
+    /// data classes.
+    /// </summary>
+    [Guid("AB12D65E-80B5-4C35-9FB2-A54D984B762D")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ComImport]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    public class WASpO2DataClass : ISpO2Data, WASpO2Data
+    {
+        [MethodImpl(MethodImplOptions.InternalCall), DispId(0x15)]
+        public virtual extern void Request([Optional, In, MarshalAs(UnmanagedType.Struct)] object pParamSet);
+        [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public virtual extern ISDKConfig Properties();
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [DispId(0x17), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern ISDKParams GetParams([In] WASDKParamSetID id);
+        [DispId(0x18), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
+        [DispId(0x19), MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public virtual extern WAErrorData GetErrorData([Optional, MarshalAs(UnmanagedType.Struct), In] object pParams);
+    }
+}

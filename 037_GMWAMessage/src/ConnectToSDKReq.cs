@@ -1,0 +1,34 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+using MelreFen;
+
+namespace GM_WAMessage
+{   
+    /// <summary>
+    /// Request with no payload. Only the command id and the NoStatus result travel.
+    /// </summary>
+    [Serializable]
+    public class ConnectToSDKReq:BaseMessage<ConnectToSDKReq>
+    {
+
+        public ConnectToSDKReq()
+        {        
+            CommandId = GM_WA_Command.ConnectToSDKReqCmd;
+        }
+
+        public void Init()
+        {
+            StatusResultId = GM_WAStatusResult.NoStatus;           
+        }      
+
+        public override byte[] GetTransportByteStream()
+        {
+
+            return GetByteStream(this);
+
+        }
+
+    
+
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+using MelreFen;
+
+namespace GM_WAMessage
+{   
+    /// <summary>
+    /// Request with no payload. Only the command id and the NoStatus result travel.
+    /// </summary>
+    [Serializable]
+    public class IsConnectedToSDKReq:BaseMessage<IsConnectedToSDKReq>
+    {
+
+        public IsConnectedToSDKReq()
+        {
+            CommandId = GM_WA_Command.IsConnectedToSDKReqCmd;
+        }
+
+        public void Init()
+        {
+            StatusResultId = GM_WAStatusResult.NoStatus;           
+        }
+
+        public override byte[] GetTransportByteStream()
+        {
+            return GetByteStream(this);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+using MelreFen;
+
+namespace GM_WAMessage
+{   
+    /// <summary>
+    /// Request with no payload. Only the command id and the NoStatus result travel.
+    /// </summary>
+    [Serializable]
+    public class PatientDataReq:BaseMessage<PatientDataReq>
+    {
+
+        public PatientDataReq()
+        {
+            CommandId = GM_WA_Command.PatientDataReqCmd;
+
+            
+        }
+
+        public void Init()
+        {          
+            StatusResultId = GM_WAStatusResult.NoStatus;
+
+        }
+
+        public override byte[] GetTransportByteStream()
+        {
+            return GetByteStream(this);
+
+        }
+
+
+    }
+
+
+   
+}
