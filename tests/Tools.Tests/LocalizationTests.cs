@@ -1,0 +1,22 @@
+using System.IO;
+using GMLocalizationLib;
+using Xunit;
+
+namespace Tools.Tests
+{
+    public class LocalizationTests
+    {
+        [Fact]
+        public void CsvTableGivesTranslationAndFallsBackToEnglish()
+        {
+            string csv = Path.GetTempFileName();
+            File.WriteAllLines(csv, new[] { "cs-Hello,Ola,Hola,Bonjour,Ciao,Hallo", "cs-bad,only,three" });
+            var loc = GMLocalization.Instance;
+            loc.ResetDictionary();
+            Assert.True(loc.PopulateFromCSVFile(csv));
+            Assert.Equal("Hola", loc.GetLocalizedString(GMLocalization.SPANISH_ID, " CS-HELLO ", "Hello"));
+            Assert.Equal("Hello", loc.GetLocalizedString(42, "cs-hello", "Hello"));
+            Assert.Equal("Bad", loc.GetLocalizedString(GMLocalization.FRENCH_ID, "cs-bad", "Bad"));
+        }
+    }
+}
