@@ -177,15 +177,15 @@ namespace CapSure2.WelchAllynControl
 				// discarded here.
 				switch (cmd)
 				{
-					case GM_WA_Command.RequestBPData:
+					case GM_WA_Command.BloodPressureDataReqCmd:
 						break;
-					case GM_WA_Command.RequestTempData:
+					case GM_WA_Command.TemperatureDataReqCmd:
 						break;
-					case GM_WA_Command.RequestDeviceData:
+					case GM_WA_Command.DeviceDataReqCmd:
 						break;
-					case GM_WA_Command.RequestSpO2Data:
+					case GM_WA_Command.SpO2DataReqCmd:
 						break;
-					case GM_WA_Command.RequestVitalsSignsData:
+					case GM_WA_Command.GetVitalSignsGroupDataReq:
 						SetVitalSignsGroupDataStr(response);
 						break;
 					default:
@@ -496,7 +496,7 @@ namespace CapSure2.WelchAllynControl
 					connResp = connResp.GetObjectInstance(inStream);
 					// IsConnected is trusted only when the response status is SUCCESS. Any
 					// exception also counts as not connected.
-					if (connResp.GetStatusResult() == GM_WAStatusResult.SUCCESS)
+					if (connResp.GetStatusResult() == GM_WAStatusResult.Success)
 					{
 						retVal = connResp.IsConnected;
 					}
@@ -524,7 +524,7 @@ namespace CapSure2.WelchAllynControl
 				{
 					GM_WAMessage.ConnectToSDKResp connResp = new GM_WAMessage.ConnectToSDKResp();
 					connResp = connResp.GetObjectInstance(inStream);
-					if (connResp.GetStatusResult() == GM_WAStatusResult.SUCCESS)
+					if (connResp.GetStatusResult() == GM_WAStatusResult.Success)
 					{
 						retVal = connResp.IsConnected;
 					}
@@ -554,7 +554,7 @@ namespace CapSure2.WelchAllynControl
 				retVal = string.Empty;
 				// Every status other than SUCCESS still returns a readable "Status:" line rather
 				// than an empty string.
-				if (resp.GetStatusResult() == GM_WAStatusResult.SUCCESS)
+				if (resp.GetStatusResult() == GM_WAStatusResult.Success)
 				{
 					retVal += "Date/Time: " + resp.DT.ToString() + "\n";
 
@@ -568,7 +568,7 @@ namespace CapSure2.WelchAllynControl
 				{
 					retVal += "Status: Failure - Restart Spot Vital Signs LXi Device\n";
 				}
-				else if (resp.GetStatusResult() == GM_WAStatusResult.FAILURE_DEVICE_BUSY)
+				else if (resp.GetStatusResult() == GM_WAStatusResult.FailDeviceBusy)
 				{
 					retVal += "Status: Failure - Device busy\n";
 				}
@@ -620,7 +620,7 @@ namespace CapSure2.WelchAllynControl
 					// The bridge sends a management reply right after the TCP connect, and it has
 					// to be read before any request is written.
 					GM_WAMessage.MgmtConnectResp connResp = GetConnectionResponse();
-					if (connResp.GetStatusResult() == GM_WAStatusResult.SUCCESS)
+					if (connResp.GetStatusResult() == GM_WAStatusResult.Success)
 					{
 						if (_logger != null)
 						{
@@ -692,18 +692,18 @@ namespace CapSure2.WelchAllynControl
 					{
 						switch (cmd)
 						{
-							case GM_WA_Command.RequestBPData:
+							case GM_WA_Command.BloodPressureDataReqCmd:
 								break;
-							case GM_WA_Command.RequestTempData:
+							case GM_WA_Command.TemperatureDataReqCmd:
 								break;
-							case GM_WA_Command.RequestDeviceData:
+							case GM_WA_Command.DeviceDataReqCmd:
 								retVal = GetDeviceData(ref inStream, ref serverStream);
 								break;
-							case GM_WA_Command.RequestSpO2Data:
+							case GM_WA_Command.SpO2DataReqCmd:
 								break;
-							case GM_WA_Command.RequestVitalsSignsData:
+							case GM_WA_Command.GetVitalSignsGroupDataReq:
 								break;
-							case GM_WA_Command.RequestMgmtDisconnect:
+							case GM_WA_Command.MgmtDisconnectReqCmd:
 								Disconnect(ref inStream, ref serverStream);
 								retVal = "Disconnected from server.";
 								break;

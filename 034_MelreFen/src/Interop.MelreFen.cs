@@ -38,6 +38,18 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        System.DateTime DateTime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        int RunTime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        string ModelName { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(4)]
+        string SerialNumber { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(5)]
+        string DeviceGUID { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(6)]
+        string ModelNumber { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
         /// <summary>
         /// Device-specific members start here at DispId 7, lower than the inherited ones above.
         /// Declaration order, not DispId order, sets the vtable slot, so these stay after the
@@ -106,6 +118,14 @@ namespace MelreFen
         void Read([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        bool Enabled { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        bool ManualHeight { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        HeightDisplayUnits DisplayUnits { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(4)]
+        int HeightDefault { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     /// <summary>
     /// Same five-member layout as every other ISDKData-derived interface here. Any change to the
@@ -127,6 +147,20 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        int HEIGHT { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(4)]
+        HeightExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(5)]
+        HeightMode Mode { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(6)]
+        HeightMethod Method { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(7)]
+        HeightSource Source { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     [ComImport, Guid("FE8FFC98-F055-45A1-8ACE-90E1585689ED"), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual)]
     public interface ILocation : ISDKData
@@ -144,6 +178,8 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        string id { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
     [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual), Guid("8DA21CE6-3589-4AC9-AD2B-C393F2352ABB")]
     public interface IModuleConfig : ISDKConfig
@@ -169,6 +205,10 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        string Version { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(2)]
+        string Description { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
     /// <summary>
     /// Set and Get follow the same DispId pair and VARIANT rules as IErrorDataParams.
@@ -204,6 +244,10 @@ namespace MelreFen
         void Read([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        NIBPDisplayUnits DisplayUnits { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        NIBPMAPDisplay MAPDisplay { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     /// <summary>
     /// The Guid must match the component's registered interface exactly, because a cast to this
@@ -225,6 +269,26 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        int Systolic { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(4)]
+        int Diastolic { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(5)]
+        int MAP { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(6)]
+        int HR { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(7)]
+        NIBPExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(8)]
+        NIBPSource Source { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(9)]
+        NIBPMode Mode { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(10)]
+        NIBPMethod Method { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual), Guid("AB33AF75-5065-4084-9343-A1E761CA713F")]
     public interface IPainConfig : ISDKConfig
@@ -233,6 +297,8 @@ namespace MelreFen
         void Read([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        bool Enabled { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual), Guid("FD38C42E-9655-42E2-A8F3-4726F990EF75")]
     public interface IPainData : ISDKData
@@ -250,6 +316,20 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        PainExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(4)]
+        PainSource Source { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(5)]
+        PainMode Mode { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(6)]
+        PainMethod Method { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(7)]
+        int PainIndex { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
     [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual), Guid("6B727540-4CBC-4CC0-B66A-654F4DCB2261")]
     public interface IPatientConfig : ISDKConfig
@@ -275,6 +355,20 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        [DispId(1)]
+        System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(2)]
+        DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(3)]
+        PatientExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(4)]
+        PatientSource Source { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(5)]
+        PatientMode Mode { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(6)]
+        PatientMethod Method { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+        [DispId(7)]
+        string Identifier { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
     /// <summary>
     /// The last config interface follows the same rule: members are redeclared in order with

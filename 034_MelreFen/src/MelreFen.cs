@@ -275,6 +275,9 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(0x16)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern bool Enabled { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern WeightDisplayUnits WeightDisplayUnits { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern HeightDisplayUnits HeightDisplayUnits { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
     }
 
     [ComImport,
@@ -310,6 +313,14 @@ namespace MelreFen
         [DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern int WEIGHT { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern int HEIGHT { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern BMIExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern BMISource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
+        public virtual extern BMIMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(8)] get; }
+        public virtual extern BMIMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(9)] get; }
     }
 
     [ComImport,
@@ -385,6 +396,13 @@ namespace MelreFen
         [DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern ClinicianExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern ClinicianSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern ClinicianMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern ClinicianMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern string Identifier { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
 
     [ComImport,
@@ -616,6 +634,12 @@ namespace MelreFen
         [DispId(12)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WADatum GetDatum();
+        public virtual extern System.DateTime DateTime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern int RunTime { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern string ModelName { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        public virtual extern string SerialNumber { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        public virtual extern string DeviceGUID { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        public virtual extern string ModelNumber { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
 
     /// <summary>
@@ -638,5 +662,7 @@ namespace MelreFen
         [DispId(2)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WADeviceData Item([In] int index);
+        public virtual extern event _IDevicesEvents_DeviceArrivalEventHandler DeviceArrival;
+        public virtual extern event _IDevicesEvents_DeviceRemovalEventHandler DeviceRemoval;
     }
 }

@@ -47,6 +47,10 @@ namespace MelreFen
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
+        public virtual extern bool Enabled { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern bool ManualHeight { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern HeightDisplayUnits DisplayUnits { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern int HeightDefault { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
     }
 
     /// <summary>
@@ -85,6 +89,13 @@ namespace MelreFen
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern int HEIGHT { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern HeightExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern HeightMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern HeightMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern HeightSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
     }
 
     /// <summary>
@@ -104,6 +115,7 @@ namespace MelreFen
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
         [DispId(0x19), MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern string id { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
 
     /// <summary>
@@ -136,6 +148,8 @@ namespace MelreFen
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern string Version { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        public virtual extern string Description { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
 
     /// <summary>
@@ -180,6 +194,8 @@ namespace MelreFen
         public virtual extern void Read([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
+        public virtual extern NIBPDisplayUnits DisplayUnits { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern NIBPMAPDisplay MAPDisplay { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
     }
 
     /// <summary>
@@ -198,6 +214,16 @@ namespace MelreFen
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
         [DispId(0x19), MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern int Systolic { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern int Diastolic { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern int MAP { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern int HR { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern NIBPExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
+        public virtual extern NIBPSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(8)] get; }
+        public virtual extern NIBPMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(9)] get; }
+        public virtual extern NIBPMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(10)] get; }
     }
 
     /// <summary>
@@ -210,6 +236,7 @@ namespace MelreFen
         public virtual extern void Read([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern bool Enabled { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
     }
 
     /// <summary>
@@ -228,6 +255,13 @@ namespace MelreFen
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, Optional, MarshalAs(UnmanagedType.Struct)] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern PainExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern PainSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern PainMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern PainMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern int PainIndex { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
     }
 
     /// <summary>
@@ -259,6 +293,13 @@ namespace MelreFen
         public virtual extern void Execute([In] WASDKCommandID commandID, [In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
         [DispId(0x19), MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern PatientExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern PatientSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern PatientMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern PatientMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern string Identifier { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     }
 
     /// <summary>

@@ -30,5 +30,6 @@ namespace MelreFen
         /// </summary>
         [DispId(13), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern int GetCount();
+        public virtual extern event _ISessionDataEvents_DataArrivalEventHandler DataArrival;
     }
 }

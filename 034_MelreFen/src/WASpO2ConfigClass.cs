@@ -19,5 +19,7 @@ namespace MelreFen
         [DispId(0x16)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [MarshalAs(UnmanagedType.Struct), Optional, In] object pParams);
+        public virtual extern bool Enabled { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern SpO2Module InstalledModule { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
     }
 }

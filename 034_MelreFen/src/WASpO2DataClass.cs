@@ -28,5 +28,13 @@ namespace MelreFen
         [DispId(0x19), MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([Optional, MarshalAs(UnmanagedType.Struct), In] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern int Sat { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern int HR { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern SpO2ExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern SpO2Module Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern SpO2Mode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
+        public virtual extern SpO2Method Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(8)] get; }
     }
 }

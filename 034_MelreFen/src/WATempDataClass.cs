@@ -25,5 +25,12 @@ namespace MelreFen
         [return: MarshalAs(UnmanagedType.Interface)]
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         public virtual extern WAErrorData GetErrorData([In, MarshalAs(UnmanagedType.Struct), Optional] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern TempExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern TempModule Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern TempMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern TempMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern float TEMPERATURE { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
     }
 }

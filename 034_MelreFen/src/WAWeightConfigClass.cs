@@ -16,5 +16,9 @@ namespace MelreFen
         public virtual extern void Read([In, MarshalAs(UnmanagedType.Struct), Optional] object pParamSet);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)]
         public virtual extern void Execute([In] WASDKCommandID commandID, [MarshalAs(UnmanagedType.Struct), Optional, In] object pParams);
+        public virtual extern bool Enabled { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern bool ManualWeight { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern WeightDisplayUnits DisplayUnits { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern int WeightDefault { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
     }
 }

@@ -27,5 +27,13 @@ namespace MelreFen
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x19)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WAErrorData GetErrorData([Optional, MarshalAs(UnmanagedType.Struct), In] object pParams);
+        public virtual extern System.DateTime STime { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
+        public virtual extern DataStatus Status { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
+        public virtual extern int WEIGHT { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
+        public virtual extern bool Stabilization { [MethodImpl(MethodImplOptions.InternalCall), DispId(4)] get; }
+        public virtual extern WeightExtStatus ExtStatus { [MethodImpl(MethodImplOptions.InternalCall), DispId(5)] get; }
+        public virtual extern WeightMode Mode { [MethodImpl(MethodImplOptions.InternalCall), DispId(6)] get; }
+        public virtual extern WeightMethod Method { [MethodImpl(MethodImplOptions.InternalCall), DispId(7)] get; }
+        public virtual extern WeightSource Source { [MethodImpl(MethodImplOptions.InternalCall), DispId(8)] get; }
     }
 }

@@ -14,7 +14,11 @@ namespace GM_WAMessage
         FailToConnectToSDK,
         FailNoDeviceConnectedToPC,
         FailDeviceBusy,
-        FailDeviceNotOpen
+        FailDeviceNotOpen,
+        ServiceNotRunning,
+        SDKNotInitialized,
+        FAILURE_RESTART_DEVICE,
+        FAILURE_DAQ_STALLED
     }
 
 

@@ -153,7 +153,7 @@ namespace GM_WAVitalsManager
             {
                 // Get the Welch Allyn device
                 WAComponents comp = m_oDeviceData.GetComponents();
-                ILocation objLocation = comp.Item(WASDKObjectID.WA_LocationID);
+                ILocation objLocation = (ILocation)comp.Item(WASDKObjectID.WA_LocationID);
                 
                 // Important NOTE: Unhandled exception occurs when calling
                 // location.Request() below with the initial Welch Allyn DLLs:

@@ -1,5 +1,7 @@
 using System;
 
+using CapSure2.Core;
+
 namespace CyteBex
 {
     public class EvaluationHandler

@@ -17,7 +17,23 @@ namespace RenviVex
         Fatal = 4,
         ClearStethTest = 5,
         MessageTest = 6,
-        None = 7
+        None = 7,
+        BOTH,
+        Fail,
+        MAIN_APP,
+        UDP_TURN,
+        NormalAggregate,
+        InternalMsg,
+        ERROR,
+        INFO,
+        Service,
+        CI_LOG_DEBUG,
+        CI_LOG_LOCAL,
+        CI_LOG_ERROR,
+        System,
+        Internal,
+        ThisAssembly,
+        GMAIrisServer
     }
 
     public class Logger

@@ -9,6 +9,7 @@ using System.Threading;
 
 using GM_WAMessage;
 using RenviVex;
+using CapSure2.Core;
 
 namespace GM_WAVitalsService
 {

@@ -71,6 +71,56 @@ namespace GM_WAVitalsService
         }
 
         /// <summary>
+        /// Creates the SDK connectivity object on first use and hooks its device events, then connects
+        /// with the given SDK configuration file. Any failure gives FailToConnectToSDK.
+        /// </summary>
+        public GM_WAStatusResult ConnectToSDK(string cfgFile, ref bool isConnected)
+        {
+            GM_WAStatusResult result = GM_WAStatusResult.FailToConnectToSDK;
+            try
+            {
+                if (m_oConnectivity == null)
+                {
+                    m_oConnectivity = CreateConnectivity();
+                    m_oDevices = m_oConnectivity.GetDevices();
+                    m_oArrival = new MelreFen._IDevicesEvents_DeviceArrivalEventHandler(m_oDevices_DeviceArrival);
+                    m_oRemoval = new MelreFen._IDevicesEvents_DeviceRemovalEventHandler(m_oDevices_DeviceRemoval);
+                    m_oDevices.DeviceArrival += m_oArrival;
+                    m_oDevices.DeviceRemoval += m_oRemoval;
+                }
+                if (!m_oConnectivity.IsConnected())
+                {
+                    m_oConnectivity.Connect(cfgFile);
+                }
+                isConnected = m_oConnectivity.IsConnected();
+                if (isConnected)
+                {
+                    result = GM_WAStatusResult.Success;
+                }
+            }
+            catch (Exception e)
+            {
+                isConnected = false;
+                Logger.Instance.log(LogMsgSource.CI_LOG_ERROR, "ConnectToSDK() - exception: " + e.Message);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The SDK's COM class, or the managed type named by the "WAConnectivityType" app setting
+        /// (the SDK stand-in where the SDK is not installed).
+        /// </summary>
+        private static MelreFen.WAConnectivityATL CreateConnectivity()
+        {
+            string typeName = System.Configuration.ConfigurationManager.AppSettings["WAConnectivityType"];
+            if (String.IsNullOrEmpty(typeName))
+            {
+                return new MelreFen.WAConnectivityATL();
+            }
+            return (MelreFen.WAConnectivityATL)Activator.CreateInstance(Type.GetType(typeName, true));
+        }
+
+        /// <summary>
         /// Returns false while no connectivity object exists, without calling into the SDK.
         /// </summary>
         public Boolean IsConnectedToSDK()
@@ -132,7 +182,7 @@ namespace GM_WAVitalsService
         private void GetLocationData(MelreFen.WADeviceData deviceData, ref LocationData locData)
         {
             MelreFen.WAComponents waComps = deviceData.GetComponents();
-            MelreFen.ILocation ourLocation = waComps.get_Item(MelreFen.WASDKObjectID.WA_LocationID);
+            MelreFen.ILocation ourLocation = (MelreFen.ILocation)waComps.Item(MelreFen.WASDKObjectID.WA_LocationID);
             // Request refreshes the component from the device before its id is read.
             ourLocation.Request(null);
             locData.Location = ourLocation.id;
@@ -140,7 +190,7 @@ namespace GM_WAVitalsService
         private void GetFirmwareData(MelreFen.WADeviceData deviceData, ref FirmwareData firmwareData)
         {
             MelreFen.WAModules waModules = deviceData.GetModules();
-            MelreFen.WAModuleData waModuleData = waModules.get_Item(MelreFen.WASDKObjectID.WA_ModuleDataID);
+            MelreFen.WAModuleData waModuleData = waModules.Item(MelreFen.WASDKObjectID.WA_ModuleDataID);
             MelreFen.ISDKParams sdkParams = waModuleData.GetParams(MelreFen.WASDKParamSetID.WA_ModuleIndexerParamsID);            
             // The indexer parameters pick the firmware module species. This must be set before
             // Request, or a different module would be fetched.
@@ -157,8 +207,8 @@ namespace GM_WAVitalsService
         /// </summary>
         private void GetTemperatureData(MelreFen.WADeviceData deviceData, ref TemperatureData tempData)
         {
-            MelreFen.WAData waData = deviceData.GetDatum();
-            Object obj = ((Object)waData.get_Item(MelreFen.WASDKObjectID.WA_TempDataID));
+            MelreFen.WADatum waData = deviceData.GetDatum();
+            Object obj = ((Object)waData.Item(MelreFen.WASDKObjectID.WA_TempDataID));
             MelreFen.WATempData tempDat = (MelreFen.WATempData)obj;
             tempDat.Request(null);
 
@@ -182,11 +232,11 @@ namespace GM_WAVitalsService
 
         private void GetSpO2Data(MelreFen.WADeviceData deviceData, ref SpO2Data spO2Data)
         {
-            MelreFen.WAData waData = deviceData.GetDatum();            
+            MelreFen.WADatum waData = deviceData.GetDatum();            
             // Casting the COM object to an SDK interface queries it for that interface. If it is
             // not supported, this throws InvalidCastException, which MakeWADeviceRequest reports
             // as UnknownError.
-            MelreFen.ISpO2Data spo2Dat = (MelreFen.ISpO2Data )(Object)waData.get_Item(MelreFen.WASDKObjectID.WA_SpO2DataID);
+            MelreFen.ISpO2Data spo2Dat = (MelreFen.ISpO2Data )(Object)waData.Item(MelreFen.WASDKObjectID.WA_SpO2DataID);
             spo2Dat.Request(null);
             spO2Data.ExtStatus = spo2Dat.ExtStatus;
             spO2Data.Method = spo2Dat.Method;
@@ -214,8 +264,8 @@ namespace GM_WAVitalsService
         }
         private void GetBloodPressureData(MelreFen.WADeviceData deviceData, ref BloodPressureData bpData)
         {
-            MelreFen.WAData waData = deviceData.GetDatum();
-            MelreFen.INIBPData nibpData = (MelreFen.INIBPData)(Object)waData.get_Item(MelreFen.WASDKObjectID.WA_NIBPDataID);
+            MelreFen.WADatum waData = deviceData.GetDatum();
+            MelreFen.INIBPData nibpData = (MelreFen.INIBPData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_NIBPDataID);
             nibpData.Request(null);
             bpData.Diastolic = nibpData.Diastolic;
             bpData.ExtStatus = nibpData.ExtStatus;
@@ -246,8 +296,8 @@ namespace GM_WAVitalsService
         /// </summary>
         private void GetHeightData(MelreFen.WADeviceData deviceData, ref HeightData hData)
         {
-            MelreFen.WAData waData = deviceData.GetDatum();
-            MelreFen.IHeightData heightData = (MelreFen.IHeightData)(Object)waData.get_Item(MelreFen.WASDKObjectID.WA_HeightDataID);
+            MelreFen.WADatum waData = deviceData.GetDatum();
+            MelreFen.IHeightData heightData = (MelreFen.IHeightData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_HeightDataID);
             heightData.Request(null);
             hData.ExtStatus = heightData.ExtStatus;
             hData.HEIGHT = heightData.HEIGHT;
@@ -266,8 +316,8 @@ namespace GM_WAVitalsService
         }
         private void GetWeightData(MelreFen.WADeviceData deviceData, ref WeightData wData)
         {
-            MelreFen.WAData waData = deviceData.GetDatum();
-            MelreFen.IWeightData weightData = (MelreFen.IWeightData)(Object)waData.get_Item(MelreFen.WASDKObjectID.WA_WeightDataID);
+            MelreFen.WADatum waData = deviceData.GetDatum();
+            MelreFen.IWeightData weightData = (MelreFen.IWeightData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_WeightDataID);
             weightData.Request(null);
             wData.WEIGHT = weightData.WEIGHT;
             wData.Stabilization = weightData.Stabilization;
@@ -324,12 +374,12 @@ namespace GM_WAVitalsService
         /// </summary>
         public GM_WAStatusResult MakeWADeviceRequest(GM_WA_Command cmd, ref Object obj)
         {
-            GM_WAStatusResult result = GM_WAStatusResult.UnknownError;
+            GM_WAStatusResult result = GM_WAStatusResult.Fail;
             // NotConnected depends only on whether a device has ever arrived, not on
             // m_bDeviceConnected.
             if (m_oDeviceData == null)
             {
-                return GM_WAStatusResult.NotConnected;
+                return GM_WAStatusResult.FailNoDeviceConnectedToPC;
             }
 
             Boolean isUnknownState = false;
@@ -353,45 +403,45 @@ namespace GM_WAVitalsService
 
                 switch (cmd)
                 {
-                    case GM_WA_Command.GetDeviceInformation:
+                    case GM_WA_Command.DeviceDataReqCmd:
                         // If obj does not hold the type this command expects, the cast throws, and
                         // the general catch below returns UnknownError.
                         deviceData = (DeviceData)obj;
                         GetDeviceData(waDeviceData, ref deviceData);
                         break;
-                    case GM_WA_Command.GetFirmware:
+                    case GM_WA_Command.FirmwareDataReqCmd:
                         firmwareData = (FirmwareData)obj;
                         GetFirmwareData(waDeviceData, ref firmwareData);
                         break;
-                    case GM_WA_Command.GetLocation:
+                    case GM_WA_Command.LocationDataReqCmd:
                         locData = (LocationData)obj;
                         GetLocationData(waDeviceData, ref locData);
                         break;
-                    case GM_WA_Command.GetTemp:
+                    case GM_WA_Command.TemperatureDataReqCmd:
                         tData = (TemperatureData)obj;
                         GetTemperatureData(waDeviceData, ref tData);
                         break;
-                    case GM_WA_Command.GetSpO2:
+                    case GM_WA_Command.SpO2DataReqCmd:
                         spO2Data = (SpO2Data)obj;
                         GetSpO2Data(waDeviceData, ref spO2Data);
                         break;
-                    case GM_WA_Command.GetBP:
+                    case GM_WA_Command.BloodPressureDataReqCmd:
                         bpData = (BloodPressureData)obj;
                         GetBloodPressureData(waDeviceData, ref bpData);
                         break;
-                    case GM_WA_Command.GetHeight:
+                    case GM_WA_Command.HeightDataReqCmd:
                         hData = (HeightData)obj;
                         GetHeightData(waDeviceData, ref hData);
                         break;
-                    case GM_WA_Command.GetWeight:
+                    case GM_WA_Command.WeightDataReqCmd:
                         wData = (WeightData)obj;
                         GetWeightData(waDeviceData, ref wData);
                         break;
-                    case GM_WA_Command.GetClinician:
+                    case GM_WA_Command.ClinicianDataReqCmd:
                         cData = (ClinicianData)obj;
                         GetClinicianData(waDeviceData, ref cData);
                         break;
-                    case GM_WA_Command.GetPatient:
+                    case GM_WA_Command.PatientDataReqCmd:
                         pData = (PatientData)obj;
                         GetPatientData(waDeviceData, ref pData);
                         break;
@@ -403,11 +453,11 @@ namespace GM_WAVitalsService
 
                 if (!isUnknownState)
                 {
-                    result = GM_WAStatusResult.Successful;
+                    result = GM_WAStatusResult.Success;
                 }
                 else
                 {
-                    result = GM_WAStatusResult.UnknownError;
+                    result = GM_WAStatusResult.Fail;
                 }
             }
             catch (System.Runtime.InteropServices.COMException e)
@@ -428,12 +478,12 @@ namespace GM_WAVitalsService
                 }
                 else
                 {
-                    result = GM_WAStatusResult.UnknownError;
+                    result = GM_WAStatusResult.Fail;
                 }
             }
             catch (Exception)
             {                
-                result = GM_WAStatusResult.UnknownError;
+                result = GM_WAStatusResult.Fail;
             }
 
             return result;
@@ -511,7 +561,7 @@ namespace GM_WAVitalsService
 
             try
             {                
-                Object obj = ((Object)waDeviceData.GetDatum().get_Item(MelreFen.WASDKObjectID.WA_TempDataID));
+                Object obj = ((Object)waDeviceData.GetDatum().Item(MelreFen.WASDKObjectID.WA_TempDataID));
                 MelreFen.WATempData tempData = (MelreFen.WATempData)obj;
                 
                 tempData.Request(null);

@@ -67,13 +67,16 @@ namespace GM_WAVitalsService
                     if (binaryDataFormat)
                     {
                         MgmtConnectResp resp = new MgmtConnectResp();
-                        resp.Init(GM_WAStatusResult.SUCCESS, true);
+                        resp.Init(GM_WAStatusResult.Success, true);
                         byte[] transportByteStream = resp.GetTransportByteStream();
                         s.Write(transportByteStream, 0, transportByteStream.Length);
                         s.Flush();
                         binaryDataFormat = false;
                     }
-                    s.Read(buffer2, 0, this.clientSocket.ReceiveBufferSize);
+                    if (s.Read(buffer2, 0, Math.Min(this.clientSocket.ReceiveBufferSize, buffer2.Length)) == 0)
+                    {
+                        break;
+                    }
                     byte version = buffer2[0];
                     Buffer.BlockCopy(buffer2, 1, buffer, 0, 69999);
                     if (version == 1)
@@ -92,11 +95,11 @@ namespace GM_WAVitalsService
                     {
                         switch (command)
                         {
-                            case GM_WA_Command.DEVICE_DATA:
+                            case GM_WA_Command.DeviceDataReqCmd:
                             {
                                 DeviceData data15 = new DeviceData();
                                 object obj11 = data15;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.DEVICE_DATA, ref obj11);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.DeviceDataReqCmd, ref obj11);
                                 if (version == 1)
                                 {
                                     DeviceDataResp resp15 = new DeviceDataResp();
@@ -112,11 +115,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.FIRMWARE_DATA:
+                            case GM_WA_Command.FirmwareDataReqCmd:
                             {
                                 FirmwareData data14 = new FirmwareData();
                                 object obj10 = data14;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.FIRMWARE_DATA, ref obj10);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.FirmwareDataReqCmd, ref obj10);
                                 if (version != 1)
                                 {
                                     string str12 = data14.BuildXML(result);
@@ -132,11 +135,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.LOCATION_DATA:
+                            case GM_WA_Command.LocationDataReqCmd:
                             {
                                 LocationData data13 = new LocationData();
                                 object obj9 = data13;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.LOCATION_DATA, ref obj9);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.LocationDataReqCmd, ref obj9);
                                 if (version != 1)
                                 {
                                     string str11 = data13.BuildXML(result);
@@ -152,11 +155,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.TEMPERATURE_DATA:
+                            case GM_WA_Command.TemperatureDataReqCmd:
                             {
                                 TemperatureData data12 = new TemperatureData();
                                 object obj8 = data12;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.TEMPERATURE_DATA, ref obj8);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.TemperatureDataReqCmd, ref obj8);
                                 if (version != 1)
                                 {
                                     string str10 = data12.BuildXML(result);
@@ -172,11 +175,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.SPO2_DATA:
+                            case GM_WA_Command.SpO2DataReqCmd:
                             {
                                 SpO2Data data11 = new SpO2Data();
                                 object obj7 = data11;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.SPO2_DATA, ref obj7);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.SpO2DataReqCmd, ref obj7);
                                 if (version != 1)
                                 {
                                     string str9 = data11.BuildXML(result);
@@ -192,11 +195,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.BLOOD_PRESSURE_DATA:
+                            case GM_WA_Command.BloodPressureDataReqCmd:
                             {
                                 BloodPressureData data10 = new BloodPressureData();
                                 object obj6 = data10;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.BLOOD_PRESSURE_DATA, ref obj6);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.BloodPressureDataReqCmd, ref obj6);
                                 if (version != 1)
                                 {
                                     string str8 = data10.BuildXML(result);
@@ -212,11 +215,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.HEIGHT_DATA:
+                            case GM_WA_Command.HeightDataReqCmd:
                             {
                                 HeightData data9 = new HeightData();
                                 object obj5 = data9;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.HEIGHT_DATA, ref obj5);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.HeightDataReqCmd, ref obj5);
                                 if (version != 1)
                                 {
                                     string str7 = data9.BuildXML(result);
@@ -232,11 +235,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.WEIGHT_DATA:
+                            case GM_WA_Command.WeightDataReqCmd:
                             {
                                 WeightData data8 = new WeightData();
                                 object obj4 = data8;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.WEIGHT_DATA, ref obj4);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.WeightDataReqCmd, ref obj4);
                                 if (version != 1)
                                 {
                                     string str6 = data8.BuildXML(result);
@@ -252,11 +255,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.CLINICIAN_DATA:
+                            case GM_WA_Command.ClinicianDataReqCmd:
                             {
                                 ClinicianData data7 = new ClinicianData();
                                 object obj3 = data7;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.CLINICIAN_DATA, ref obj3);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.ClinicianDataReqCmd, ref obj3);
                                 if (version != 1)
                                 {
                                     string str5 = data7.BuildXML(result);
@@ -272,11 +275,11 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.PATIENT_DATA:
+                            case GM_WA_Command.PatientDataReqCmd:
                             {
                                 PatientData vData = new PatientData();
                                 object o = vData;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.PATIENT_DATA, ref o);
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.PatientDataReqCmd, ref o);
                                 if (version != 1)
                                 {
                                     string str4 = vData.BuildXML(result);
@@ -292,27 +295,27 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.IS_CONNECTED_TO_SDK:
+                            case GM_WA_Command.IsConnectedToSDKReqCmd:
                             {
                                 bool flag5 = instance.IsConnectedToSDK();
                                 if (version != 1)
                                 {
                                     IsConnectedData data3 = new IsConnectedData();
                                     data3.IsConnected = flag5;
-                                    string str3 = data3.BuildXML(GM_WAStatusResult.SUCCESS);
+                                    string str3 = data3.BuildXML(GM_WAStatusResult.Success);
                                     vSendBuffer = Encoding.ASCII.GetBytes(str3);
                                 }
                                 else
                                 {
                                     IsConnectedToSDKResp resp3 = new IsConnectedToSDKResp();
-                                    resp3.Init(GM_WAStatusResult.SUCCESS, flag5);
+                                    resp3.Init(GM_WAStatusResult.Success, flag5);
                                     vSendBuffer = resp3.GetTransportByteStream();
                                 }
                                 str = "Sending IsConnectedToSDKResp to Client = " + flag5.ToString();
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.CONNECT_TO_SDK:
+                            case GM_WA_Command.ConnectToSDKReqCmd:
                             {
                                 bool vIsConnected = false;
                                 GM_WAStatusResult result = instance.ConnectToSDK("wasdkconfig.xml", ref vIsConnected);
@@ -320,7 +323,7 @@ namespace GM_WAVitalsService
                                 {
                                     ConnectToSDKData data2 = new ConnectToSDKData();
                                     data2.IsConnected = vIsConnected;
-                                    string str2 = data2.BuildXML(GM_WAStatusResult.SUCCESS);
+                                    string str2 = data2.BuildXML(GM_WAStatusResult.Success);
                                     vSendBuffer = Encoding.ASCII.GetBytes(str2);
                                 }
                                 else
@@ -333,7 +336,7 @@ namespace GM_WAVitalsService
                                 flag4 = true;
                                 break;
                             }
-                            case GM_WA_Command.DISCONNECT_FROM_SDK:
+                            case GM_WA_Command.DisconnectFromSDKReqCmd:
                                 flag = true;
                                 str = "Closing socket connection";
                                 Logger.Instance.log(LogMsgSource.CI_LOG_LOCAL, "doClientSession() - Closing socket connection");
