@@ -126,7 +126,7 @@ namespace ZalsaNex
         {
             // Base fields are read before the try, so a failure there is not caught by this
             // method.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool bGood = false;
             // Any missing key, non-string value or bad Base64 throws and returns false. Fields
             // assigned before the failing one keep their new values, so on false the object can be

@@ -30,7 +30,7 @@ namespace ZalsaNex
         /// <returns>Transport binary array</returns>
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<AddInstResp>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public string GetJSON()
@@ -42,7 +42,7 @@ namespace ZalsaNex
 
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool isSuccess = false;
 

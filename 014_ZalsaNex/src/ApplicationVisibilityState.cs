@@ -14,5 +14,6 @@ namespace ZalsaNex
         Minimized = 3,
         Unused4 = 4,
         Unused5 = 5,
+        AboveAllWindows = 6,
     }
 }

@@ -55,7 +55,7 @@ namespace ZalsaNex
         {
             // Base fields are read first; this method's return value reflects only the fields read
             // below.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool bValid = false;
 
             try

@@ -49,7 +49,7 @@ namespace ZalsaNex
         {
             // The shared fields are read first; the return value of the base call is ignored, so
             // only the reason decides the result.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool res = false;
 

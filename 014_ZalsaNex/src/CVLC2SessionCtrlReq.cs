@@ -56,7 +56,7 @@ namespace ZalsaNex
                 AddXmlElementLevel2(ref dom, ref commandNode, X_STATUS, this.StatusResultId2Str());
                 AddXmlElementLevel2(ref dom, ref commandNode, X_ACTIONCMD, C2SessionActionEnum2Str(_sessionAction));
 
-                retBytes = ZalsaNex.BaseMessage<CVLC2SessionCtrlReq>.XmlDocument2ByteArray(dom);
+                retBytes = XmlDocument2ByteArray(dom);
             }
             catch
             {

@@ -55,7 +55,7 @@ namespace ZalsaNex
         {
             // The base fields are read first, so they are updated even when this method then
             // returns false.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool success = false;
             try
             {

@@ -48,7 +48,7 @@ namespace ZalsaNex
         {
             // The base call's return value is ignored. Only the read of fileName decides the
             // result.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool retVal = false;
             try
@@ -166,7 +166,7 @@ namespace ZalsaNex
 
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool retVal = false;
             try
@@ -278,7 +278,7 @@ namespace ZalsaNex
         /// </summary>
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool retVal = false;
             try
@@ -388,7 +388,7 @@ namespace ZalsaNex
 
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool retVal = false;
             try

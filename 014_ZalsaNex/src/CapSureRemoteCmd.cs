@@ -626,6 +626,7 @@ namespace ZalsaNex
         Unused598,
         Unused599,
         Unused600,
+        E3ClearLicenseNotifCmd,
 
         /// <summary>
         /// This block restarts numbering at 4000, so BitmapMsg is 4001 and MercuryDisconnectCmd is

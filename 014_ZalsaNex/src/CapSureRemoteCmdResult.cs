@@ -23,6 +23,7 @@ namespace ZalsaNex
         NoEmail = 12,
         AccountLocked = 13,
         ServerNotLicensed = 14,
-        MaxNumParticipants = 15
+        MaxNumParticipants = 15,
+        NoLicenseFound = 16
     }
 }

@@ -65,7 +65,7 @@ namespace ZalsaNex
         {
             // Fields common to all messages are read first; a failure below leaves them set while
             // the result is false.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool rc = false;
             try
             {

@@ -54,7 +54,7 @@ namespace ZalsaNex
         {
             // Base fields are read first; a failure below leaves any fields already assigned in
             // place and only reports false.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool status = false;
             try

@@ -85,7 +85,7 @@ namespace ZalsaNex
     public override bool InitFromJSON(dynamic json_o)
     {
       // Runs outside the try, so exceptions from the base parse are not caught here.
-      base.InitFromJSON(json_o);
+      base.InitFromJSON((object)json_o);
       bool ret = false;
       try
       {

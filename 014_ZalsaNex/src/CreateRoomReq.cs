@@ -151,7 +151,7 @@ namespace ZalsaNex
 
                 AddEmails(ref dom, ref commandNode);
 
-                retBytes = ZalsaNex.BaseMessage<CreateRoomReq>.XmlDocument2ByteArray(dom);
+                retBytes = XmlDocument2ByteArray(dom);
             }
             catch
             {

@@ -87,7 +87,7 @@ namespace ZalsaNex
                 AddXmlElementLevel2(ref dom, ref commandNode, X_CONFERENCEID, conferenceId);
                 AddXmlElementLevel2(ref dom, ref commandNode, X_JOINID, joinId);
 
-                retBytes = ZalsaNex.BaseMessage<CreateRoomResp>.XmlDocument2ByteArray(dom);
+                retBytes = XmlDocument2ByteArray(dom);
             }
             catch
             {

@@ -46,7 +46,7 @@ namespace ZalsaNex
         {
             // The base fields are read before the result. The return value reports only whether
             // Result could be cast.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool ok = false;
             try
             {

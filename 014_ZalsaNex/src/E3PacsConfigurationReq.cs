@@ -107,7 +107,7 @@ namespace ZalsaNex
         /// </summary>
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool retVal = false;
             try
             {

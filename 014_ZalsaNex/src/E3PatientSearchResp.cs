@@ -104,7 +104,7 @@ namespace ZalsaNex
         {
             // The base part is applied before the patient list, so a false return can still leave
             // those base values changed.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool ret = false;
             try

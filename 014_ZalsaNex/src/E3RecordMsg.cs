@@ -72,7 +72,7 @@ namespace ZalsaNex
         public override bool InitFromJSON(dynamic json_o)
         {
             // The base part is applied first, so it may be changed even when this returns false.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool ret = false;
             try

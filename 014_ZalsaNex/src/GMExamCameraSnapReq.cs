@@ -55,7 +55,7 @@ namespace ZalsaNex
         }
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool bRet = false;
             try

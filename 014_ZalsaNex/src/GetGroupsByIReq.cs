@@ -62,7 +62,7 @@ namespace ZalsaNex
         {
             // The base fields are read first, and this method only adds the request's own two
             // values.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool ret = false;
             try
             {

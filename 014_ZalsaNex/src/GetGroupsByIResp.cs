@@ -114,7 +114,7 @@ namespace ZalsaNex
         #region ----------XML Methods ---------------------
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool ret = false;
             try
             {

@@ -47,7 +47,7 @@ namespace ZalsaNex
         public override bool InitFromJSON(dynamic json_o)
         {
             // Base fields are filled first; only the id is read here.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool ret = false;
 

@@ -117,7 +117,7 @@ namespace ZalsaNex
         {
             // The base values are read first, so the result of base.InitFromJSON is not checked
             // here and does not affect rc.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool rc = false;
             try
             {

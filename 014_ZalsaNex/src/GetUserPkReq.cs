@@ -56,7 +56,7 @@ namespace ZalsaNex
         public override bool InitFromJSON(dynamic json_o)
         {
             // Base fields are read first; the result reflects only the two name fields.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool ret_val = false;
             try
             {

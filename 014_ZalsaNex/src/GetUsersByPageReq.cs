@@ -58,7 +58,7 @@ namespace ZalsaNex
         {
             // The base fields are read first, and their outcome does not affect the result
             // returned here.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             var bRet = false;
 

@@ -121,10 +121,10 @@ namespace ZalsaNex
             byte[] xml = null;
             try
             {
-                XmlDocument xmlDoc;
-                XmlNode root;
+                XmlDocument xmlDoc = null;
+                XmlNode root = null;
 
-                CreateInitialXml(out xmlDoc, out root);
+                CreateInitialXml(ref xmlDoc, ref root);
 
                 AddXmlElementLevel2(ref xmlDoc, ref root, X_COMMAND_ID, CommandId2Str());
                 AddXmlElementLevel2(ref xmlDoc, ref root, X_STATUS, StatusResultId2Str());

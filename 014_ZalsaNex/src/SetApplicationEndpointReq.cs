@@ -77,7 +77,7 @@ namespace ZalsaNex
         /// <returns>false with exception handled if error, true otherwise.</returns>
         public override Boolean InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             Boolean retVal = false;
             try
             {

@@ -176,7 +176,7 @@ namespace ZalsaNex
         public override bool InitFromJSON(dynamic json_o) {
             // The base call runs first so that common header fields are filled before the settings
             // are read.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             // Any exception from a missing member or a failed dynamic conversion is caught, and
             // the method returns false. The fields assigned before the failure keep their new

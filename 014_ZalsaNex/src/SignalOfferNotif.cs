@@ -126,8 +126,8 @@ namespace ZalsaNex
                 CreateInitialXml(ref xmlDocument, ref commandNode);
 
                 //8. Add our parameters to the XML tree
-                BaseMessage<Signal_OfferNotif>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_OfferNotif>.X_COMMAND_ID, CommandId2Str());
-                BaseMessage<Signal_OfferNotif>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_OfferNotif>.X_SESSIONDESCRIPTION, this.sessionDescription);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_OfferNotif>.X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_OfferNotif>.X_SESSIONDESCRIPTION, this.sessionDescription);
                 AddStreamUpdates(ref xmlDocument, ref commandNode);
 
                 //9. Create and return the byte array (.Save may throw - so need to call within a try block)
@@ -148,7 +148,7 @@ namespace ZalsaNex
 
                 if (this.CommandId == CapSureRemoteCmd.Signal_OfferNotifCmd)
                 {
-                    this.sessionDescription = BaseMessage<Signal_OfferNotif>.GetXmlValueString(abstracts, BaseMessage<Signal_OfferNotif>.X_SESSIONDESCRIPTION);
+                    this.sessionDescription = GetXmlValueString(abstracts, BaseMessage<Signal_OfferNotif>.X_SESSIONDESCRIPTION);
 
                     // Several list elements are allowed in the XML, but only the first is read.
                     var innerElements = from el in abstracts.Elements(BaseMessage<Signal_OfferNotif>.X_LIST) select el;

@@ -65,18 +65,18 @@ namespace ZalsaNex
                 CreateInitialXml(ref xmlDocument, ref commandNode);
 
                 //8. Add our parameters to the XML tree
-                BaseMessage<Signal_LegacyJoinReq>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_COMMAND_ID, CommandId2Str());
 
                 // A null ID is written as an empty element, and the reader turns an empty value
                 // back into null, so the round trip keeps null.
                 string conferenceIdStr = (this.conferenceId != null ? this.conferenceId.Value.ToString() : "");
-                BaseMessage<Signal_LegacyJoinReq>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_CONFERENCEID, conferenceIdStr);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_CONFERENCEID, conferenceIdStr);
 
                 string farSideUserIdStr = (this.farSideUserId != null ? this.farSideUserId.Value.ToString() : "");
-                BaseMessage<Signal_LegacyJoinReq>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_FARSIDEUSERPK, farSideUserIdStr);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_FARSIDEUSERPK, farSideUserIdStr);
 
                 // The user ID has no null form, so an unset request writes -1.
-                BaseMessage<Signal_LegacyJoinReq>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_USERPK, this.userId);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinReq>.X_USERPK, this.userId);
 
                 //9. Create and return the byte array (.Save may throw - so need to call within a try block)
                 retByteArray = XmlDocument2ByteArray(xmlDocument);
@@ -98,7 +98,7 @@ namespace ZalsaNex
                 // failed state.
                 if (this.CommandId == CapSureRemoteCmd.Signal_LegacyJoinReqCmd)
                 {
-					string conferenceIdStr = BaseMessage<Signal_LegacyJoinReq>.GetXmlValueString(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_CONFERENCEID);
+					string conferenceIdStr = GetXmlValueString(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_CONFERENCEID);
 					if (string.IsNullOrEmpty(conferenceIdStr))
 					{
 						this.conferenceId = null;
@@ -110,7 +110,7 @@ namespace ZalsaNex
 						this.conferenceId = Int32.Parse(conferenceIdStr);
 					}
 
-					string farSideUserIdStr = BaseMessage<Signal_LegacyJoinReq>.GetXmlValueString(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_FARSIDEUSERPK);
+					string farSideUserIdStr = GetXmlValueString(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_FARSIDEUSERPK);
 					if (string.IsNullOrEmpty(farSideUserIdStr))
 					{
 						this.farSideUserId = null;
@@ -122,7 +122,7 @@ namespace ZalsaNex
 						this.farSideUserId = decimal.Parse(farSideUserIdStr);
 					}
 
-					this.userId = BaseMessage<Signal_LegacyJoinReq>.GetXmlValueDecimal(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_USERPK);
+					this.userId = GetXmlValueDecimal(abstracts, BaseMessage<Signal_LegacyJoinReq>.X_USERPK);
 				}
                 else
                 {

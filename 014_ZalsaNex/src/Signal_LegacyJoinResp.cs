@@ -56,12 +56,12 @@ namespace ZalsaNex
                 CreateInitialXml(ref xmlDocument, ref commandNode);
 
                 //8. Add our parameters to the XML tree
-                BaseMessage<Signal_LegacyJoinResp>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_COMMAND_ID, CommandId2Str());
                 // The status is written as its integer value, and the reader casts that integer
                 // back to the enum, so the numeric enum values must match on both ends.
-                BaseMessage<Signal_LegacyJoinResp>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_STATUS, (int)StatusResultId);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_STATUS, (int)StatusResultId);
                 // The conference ID is always written; a reply never sent with an ID carries -1.
-                BaseMessage<Signal_LegacyJoinResp>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_CONFERENCEID, conferenceId);
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_LegacyJoinResp>.X_CONFERENCEID, conferenceId);
 
                 //9. Create and return the byte array (.Save may throw - so need to call within a try block)
                 retByteArray = XmlDocument2ByteArray(xmlDocument);
@@ -83,9 +83,9 @@ namespace ZalsaNex
                 {
                     // Any integer casts to the enum without a check, so an unknown status code
                     // arrives as an undefined enum value rather than an error.
-                    this.StatusResultId = (CapSureRemoteCmdResult)BaseMessage<Signal_LegacyJoinResp>.GetXmlValueInt(abstracts, BaseMessage<Signal_LegacyJoinResp>.X_STATUS);
+                    this.StatusResultId = (CapSureRemoteCmdResult)GetXmlValueInt(abstracts, BaseMessage<Signal_LegacyJoinResp>.X_STATUS);
 
-					this.conferenceId = BaseMessage<Signal_LegacyJoinResp>.GetXmlValueInt(abstracts, BaseMessage<Signal_LegacyJoinResp>.X_CONFERENCEID);
+					this.conferenceId = GetXmlValueInt(abstracts, BaseMessage<Signal_LegacyJoinResp>.X_CONFERENCEID);
 				}
                 else
                 {

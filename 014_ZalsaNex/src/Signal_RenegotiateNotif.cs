@@ -47,7 +47,7 @@ namespace ZalsaNex
                 CreateInitialXml(ref xmlDocument, ref commandNode);
 
                 //8. Add our parameters to the XML tree
-                BaseMessage<Signal_RenegotiateNotif>.AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_RenegotiateNotif>.X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref commandNode, BaseMessage<Signal_RenegotiateNotif>.X_COMMAND_ID, CommandId2Str());
 
                 //9. Create and return the byte array (.Save may throw - so need to call within a try block)
                 retByteArray = XmlDocument2ByteArray(xmlDocument);

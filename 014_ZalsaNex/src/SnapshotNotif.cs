@@ -73,7 +73,7 @@ namespace ZalsaNex
 		public override bool InitFromJSON(dynamic json_o)
 		{
 			// The base class reads the common fields first; its result is not checked here.
-			base.InitFromJSON(json_o);
+			base.InitFromJSON((object)json_o);
 
 			bool retFlag = false;
 			try
@@ -144,15 +144,15 @@ namespace ZalsaNex
 				if (this.CommandId == CapSureRemoteCmd.SnapshotNotifCmd)
 				{
 					// The status integer is cast without a range check.
-					int statusInt = BaseMessage<SnapshotNotif>.GetXmlValueInt(abstracts, BaseMessage<SnapshotNotif>.X_STATUS);
+					int statusInt = GetXmlValueInt(abstracts, BaseMessage<SnapshotNotif>.X_STATUS);
 					this.StatusResultId = (CapSureRemoteCmdResult)statusInt;
 
-					this.uid = BaseMessage<SnapshotNotif>.GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_IDENTIFIER);
-					this.data = BaseMessage<SnapshotNotif>.GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_BYTES);
-					this.hd = BaseMessage<SnapshotNotif>.GetXmlValueBool(abstracts, BaseMessage<SnapshotNotif>.X_TAG1);
-					this.fileName = BaseMessage<SnapshotNotif>.GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG2);
-					this.distance = BaseMessage<SnapshotNotif>.GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG3);
-					this.type = BaseMessage<SnapshotNotif>.GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG4);
+					this.uid = GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_IDENTIFIER);
+					this.data = GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_BYTES);
+					this.hd = GetXmlValueBool(abstracts, BaseMessage<SnapshotNotif>.X_TAG1);
+					this.fileName = GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG2);
+					this.distance = GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG3);
+					this.type = GetXmlValueString(abstracts, BaseMessage<SnapshotNotif>.X_TAG4);
 				}
 				else
 				{

@@ -66,7 +66,7 @@ namespace ZalsaNex
         {
             // The base fields are read first; a failure in the base call is not caught here and
             // propagates.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             var success = false;
             try
             {

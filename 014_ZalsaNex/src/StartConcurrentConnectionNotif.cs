@@ -33,7 +33,7 @@ namespace ZalsaNex
         {
             // Only the base fields are read, so after this call the method always returns true
             // unless the base call throws.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             var success = false;
             try
             {

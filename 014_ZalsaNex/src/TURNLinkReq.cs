@@ -34,7 +34,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TURNLinkReq>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()
@@ -44,12 +44,12 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TURNLinkReq>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TURNLinkReq>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
                 // Only the command id and the conference id are written. The status is omitted,
                 // and the reader does not parse it.
-                BaseMessage<TURNLinkReq>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_CONFERENCEID, this.id);
-                result = BaseMessage<TURNLinkReq>.XmlDocument2ByteArray(xmldoc);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_CONFERENCEID, this.id);
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -69,7 +69,7 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TURNLinkReqCmd)
                 {
-                    this.id = BaseMessage<TURNLinkReq>.GetXmlValueDecimal(abstracts, X_CONFERENCEID);
+                    this.id = GetXmlValueDecimal(abstracts, X_CONFERENCEID);
                 }
                 else
                 {

@@ -29,7 +29,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TURNLinkResp>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -42,10 +42,10 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TURNLinkResp>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TURNLinkResp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TURNLinkResp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
-                result = BaseMessage<TURNLinkResp>.XmlDocument2ByteArray(xmldoc);
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -63,7 +63,7 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TURNLinkRespCmd)
                 {
-                    int value = BaseMessage<TURNLinkResp>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
                 }
                 else

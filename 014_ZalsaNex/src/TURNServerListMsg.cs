@@ -31,7 +31,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TURNServerListMsg>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -72,15 +72,15 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TURNServerListMsg>.CreateInitialXml(ref xmldoc, ref xmlnode);
+                CreateInitialXml(ref xmldoc, ref xmlnode);
 
-                BaseMessage<TURNServerListMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TURNServerListMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
                 // In XML the list is stored as element text, so any JSON inside it survives as a
                 // plain string.
-                BaseMessage<TURNServerListMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_SERVERLIST, this._serverList);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_SERVERLIST, this._serverList);
 
-                result = BaseMessage<TURNServerListMsg>.XmlDocument2ByteArray(xmldoc);
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -98,8 +98,8 @@ namespace ZalsaNex
                 {
                     // The server list is read before the status, so a bad status still leaves the
                     // list set, although the catch then resets the endpoints and the status.
-                    this._serverList = BaseMessage<TURNServerListMsg>.GetXmlValueString(abstracts, X_SERVERLIST);
-                    int value = BaseMessage<TURNServerListMsg>.GetXmlValueInt(abstracts, X_STATUS);
+                    this._serverList = GetXmlValueString(abstracts, X_SERVERLIST);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
                 }
                 else

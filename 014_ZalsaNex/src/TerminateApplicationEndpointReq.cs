@@ -39,7 +39,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TerminateApplicationEndpointReq>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -53,13 +53,13 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TerminateApplicationEndpointReq>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TerminateApplicationEndpointReq>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TerminateApplicationEndpointReq>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
                 // The value is written as an int rather than a name, so renaming enum members does
                 // not change the wire format.
-                BaseMessage<TerminateApplicationEndpointReq>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_ENDPOINT, (int)_appEndpoint);
-                result = BaseMessage<TerminateApplicationEndpointReq>.XmlDocument2ByteArray(xmldoc);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_ENDPOINT, (int)_appEndpoint);
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -80,9 +80,9 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TerminateApplicationEndpointReqCmd)
                 {
-                    int value = BaseMessage<TerminateApplicationEndpointReq>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
-                    _appEndpoint = (ApplicationEndpoint)BaseMessage<TerminateApplicationEndpointReq>.GetXmlValueInt(abstracts, X_ENDPOINT);
+                    _appEndpoint = (ApplicationEndpoint)GetXmlValueInt(abstracts, X_ENDPOINT);
                 }
                 else
                 {

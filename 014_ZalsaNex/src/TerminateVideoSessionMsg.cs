@@ -31,7 +31,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TerminateVideoSessionMsg>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -44,10 +44,10 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TerminateVideoSessionMsg>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TerminateVideoSessionMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TerminateVideoSessionMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
-                result = BaseMessage<TerminateVideoSessionMsg>.XmlDocument2ByteArray(xmldoc);
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -68,7 +68,7 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TerminateVideoSessionMsgCmd)
                 {
-                    int value = BaseMessage<TerminateVideoSessionMsg>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
                 }
                 else

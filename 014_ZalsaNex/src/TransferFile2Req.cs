@@ -66,7 +66,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TransferFile2Req>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetByteArrayEncapsulation()

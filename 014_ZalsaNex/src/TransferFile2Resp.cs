@@ -44,7 +44,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TransferFile2Resp>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()
@@ -54,15 +54,15 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TransferFile2Resp>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TransferFile2Resp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TransferFile2Resp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
                 // The GUID goes out in its default string form and is read back with
                 // GetXmlValueGuid.
-                BaseMessage<TransferFile2Resp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_GUID, _id.ToString());
-                BaseMessage<TransferFile2Resp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_NAME, _fileName);
-                BaseMessage<TransferFile2Resp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_PATH, _relativePath);
-                result = BaseMessage<TransferFile2Resp>.XmlDocument2ByteArray(xmldoc);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_GUID, _id.ToString());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_NAME, _fileName);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_PATH, _relativePath);
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -83,11 +83,11 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TransferFile2RespCmd)
                 {
-                    int value = BaseMessage<TransferFile2Resp>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
-                    _id = BaseMessage<TransferFile2Resp>.GetXmlValueGuid(abstracts, X_GUID);
-                    _fileName = BaseMessage<TransferFile2Resp>.GetXmlValueString(abstracts, X_NAME);
-                    _relativePath = BaseMessage<TransferFile2Resp>.GetXmlValueString(abstracts, X_PATH);
+                    _id = GetXmlValueGuid(abstracts, X_GUID);
+                    _fileName = GetXmlValueString(abstracts, X_NAME);
+                    _relativePath = GetXmlValueString(abstracts, X_PATH);
                 }
                 else
                 {

@@ -48,7 +48,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TransferFileReq>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetByteArrayEncapsulation()

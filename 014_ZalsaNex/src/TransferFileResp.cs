@@ -27,7 +27,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<TransferFileResp>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -40,10 +40,10 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<TransferFileResp>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<TransferFileResp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<TransferFileResp>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
-                result = BaseMessage<TransferFileResp>.XmlDocument2ByteArray(xmldoc);
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -64,7 +64,7 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.TransferFileRespCmd)
                 {
-                    int value = BaseMessage<TransferFileResp>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
                 }
                 else

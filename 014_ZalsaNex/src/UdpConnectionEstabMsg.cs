@@ -43,7 +43,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<UdpConnectionEstabMsg>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -56,12 +56,12 @@ namespace ZalsaNex
             {
                 XmlDocument xmldoc = null;
                 XmlNode xmlnode = null;
-                BaseMessage<UdpConnectionEstabMsg>.CreateInitialXml(ref xmldoc, ref xmlnode);
-                BaseMessage<UdpConnectionEstabMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
-                BaseMessage<UdpConnectionEstabMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
-                BaseMessage<UdpConnectionEstabMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_AUDIO_CONNECTION_ESTAB, _connectionEstablished);
-                BaseMessage<UdpConnectionEstabMsg>.AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_AUDIO_CHAN_TYPE, _udpChannelType);
-                result = BaseMessage<UdpConnectionEstabMsg>.XmlDocument2ByteArray(xmldoc);
+                CreateInitialXml(ref xmldoc, ref xmlnode);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_STATUS, StatusResultId2Str());
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_AUDIO_CONNECTION_ESTAB, _connectionEstablished);
+                AddXmlElementLevel2(ref xmldoc, ref xmlnode, X_AUDIO_CHAN_TYPE, _udpChannelType);
+                result = XmlDocument2ByteArray(xmldoc);
             }
             catch
             {
@@ -82,10 +82,10 @@ namespace ZalsaNex
                 base.CommandId = cmd;
                 if (base.CommandId == DraneRenRemoteCmd.UdpConnectionEstabMsgCmd)
                 {
-                    int value = BaseMessage<UdpConnectionEstabMsg>.GetXmlValueInt(abstracts, X_STATUS);
+                    int value = GetXmlValueInt(abstracts, X_STATUS);
                     base.StatusResultId = (DraneRenRemoteCmdResult)value;
-                    this._connectionEstablished = BaseMessage<UdpConnectionEstabMsg>.GetXmlValueBool(abstracts, X_AUDIO_CONNECTION_ESTAB);
-                    this._udpChannelType = BaseMessage<UdpConnectionEstabMsg>.GetXmlValueInt(abstracts, X_AUDIO_CHAN_TYPE);
+                    this._connectionEstablished = GetXmlValueBool(abstracts, X_AUDIO_CONNECTION_ESTAB);
+                    this._udpChannelType = GetXmlValueInt(abstracts, X_AUDIO_CHAN_TYPE);
                 }
                 else
                 {

@@ -64,11 +64,11 @@ namespace ZalsaNex
 			{
 				CreateInitialXml(ref xdoc, ref root);
 
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_COMMAND_ID, CommandId2Str());
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_STATUS, StatusResultId2Str());
+				AddXmlElementLevel2(ref xdoc, ref root, X_COMMAND_ID, CommandId2Str());
+				AddXmlElementLevel2(ref xdoc, ref root, X_STATUS, StatusResultId2Str());
 
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_DEVICESTATUS, DeviceStatus2Str(_deviceStatus));
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_DEVICE, _device);
+				AddXmlElementLevel2(ref xdoc, ref root, X_DEVICESTATUS, DeviceStatus2Str(_deviceStatus));
+				AddXmlElementLevel2(ref xdoc, ref root, X_DEVICE, _device);
 
 				// convert to byte[]
 				ret = XmlDocument2ByteArray(xdoc);
@@ -90,12 +90,12 @@ namespace ZalsaNex
 				if (CommandId == CapSureRemoteCmd.UpdateDeviceStatusNotifCmd)
 				{
 					// CommandResult
-					int tmp = this.GetXmlValueInt(abstracts, this.X_STATUS);
+					int tmp = this.GetXmlValueInt(abstracts, X_STATUS);
 					StatusResultId = (CapSureRemoteCmdResult)tmp;
 
 					// The cast does not validate, so a number outside the enum is kept as it is.
-					_deviceStatus = (DeviceStatusEnum)this.GetXmlValueInt(abstracts, this.X_DEVICESTATUS);
-					_device = this.GetXmlValueString(abstracts, this.X_DEVICE);
+					_deviceStatus = (DeviceStatusEnum)this.GetXmlValueInt(abstracts, X_DEVICESTATUS);
+					_device = this.GetXmlValueString(abstracts, X_DEVICE);
 				}
 				else
 				{

@@ -82,7 +82,7 @@ namespace ZalsaNex
         public override Boolean InitFromJSON(dynamic json_o)
         {
             
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             Boolean res = false;
 

@@ -51,7 +51,7 @@ namespace ZalsaNex
 		{
 			// The base call runs outside the try, so its exceptions reach the caller rather than
 			// turning into a false result.
-			base.InitFromJSON(json_o);
+			base.InitFromJSON((object)json_o);
 
 			bool ret = false;
 
@@ -82,8 +82,8 @@ namespace ZalsaNex
 			{
 				CreateInitialXml(ref xdoc, ref root);
 
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_COMMAND_ID, CommandId2Str());
-				AddXmlElementLevel2(ref xdoc, ref root, this.X_STATUS, StatusResultId2Str());
+				AddXmlElementLevel2(ref xdoc, ref root, X_COMMAND_ID, CommandId2Str());
+				AddXmlElementLevel2(ref xdoc, ref root, X_STATUS, StatusResultId2Str());
 
 				// convert to byte[]
 				ret = XmlDocument2ByteArray(xdoc);
@@ -109,7 +109,7 @@ namespace ZalsaNex
 				if (CommandId == CapSureRemoteCmd.UpdateDevicesRespCmd)
 				{
 					// CommandResult
-					int tmp = this.GetXmlValueInt(abstracts, this.X_STATUS);
+					int tmp = this.GetXmlValueInt(abstracts, X_STATUS);
 					StatusResultId = (CapSureRemoteCmdResult)tmp;
 				}
 				else

@@ -73,7 +73,7 @@ namespace ZalsaNex
 
 		public override bool InitFromJSON(dynamic json_o)
 		{
-			base.InitFromJSON(json_o);
+			base.InitFromJSON((object)json_o);
 			bool success = false;
 
 			try
@@ -110,7 +110,7 @@ namespace ZalsaNex
 				{
 					// Entries whose command is NoGroup are left out of the XML, so the XML can
 					// hold fewer entries than GroupViews.
-					if (go.command != GroupView_Command.GroupViewCmd_NoGroup)
+					if (go.command != GroupView_Command.None)
 					{
 						XmlNode groupNode = doc.CreateElement(X_GROUP);
 

@@ -172,7 +172,7 @@ namespace ZalsaNex
         {
             // Base fields are read first; a failure after this point leaves the fields assigned so
             // far changed while the method returns false.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool bRetCode = false;
             try

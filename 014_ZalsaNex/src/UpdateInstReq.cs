@@ -83,7 +83,7 @@ namespace ZalsaNex
         {
             // The base class reads its own common fields first; its result is ignored, and only
             // this class's fields decide the return value.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
 
             bool res = false;
 

@@ -204,7 +204,7 @@ namespace ZalsaNex
         public override bool InitFromJSON(dynamic json_o)
         {
             // The base call reads the shared header fields before the user-specific ones.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool result = false;
             try
             {

@@ -117,7 +117,7 @@ namespace ZalsaNex
                 {
                     // Entries whose command is Unknown are left out. Names are never written to
                     // XML, only the two keys and the command.
-                    if (ug.command != UserGroup_Command.Unknown)
+                    if (ug.command != UserGroup_Command.None)
                     {
                         // user Node(singular)
                         XmlNode user = doc.CreateElement(X_USER);

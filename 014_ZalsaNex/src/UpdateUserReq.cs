@@ -240,7 +240,7 @@ namespace ZalsaNex {
                     // Groups with NoCommand are not written at all, so a round trip through XML
                     // drops them. The XML also carries only the group pk and command, never the
                     // user or group names.
-                    if(ug.command != UserGroup_Command.NoCommand) {
+                    if(ug.command != UserGroup_Command.None) {
                         XmlNode x_xx_group = doc.CreateElement(X_GROUP);
 
                         XmlNode x_xx_pk = doc.CreateElement(X_PK);

@@ -37,7 +37,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<UpdateUserResp>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         private string UpdateUserFailureStatus2Str(UpdateUserFailureEnum updateUserFailure)

@@ -35,7 +35,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<UserAttrChangedMsg>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()

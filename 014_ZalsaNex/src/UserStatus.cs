@@ -35,13 +35,13 @@ namespace ZalsaNex
         public int CompareTo(UserStatus obj)
         {
             String you = "";
-            if (status != OnlineStatus.OffLine)
+            if (status != OnlineStatus.Offline)
                 you= "a" + UserName;
             else
                 you = "b" + UserName;
 
             String me = "";
-            if (obj.status != OnlineStatus.OffLine)
+            if (obj.status != OnlineStatus.Offline)
                 me = "a" + obj.UserName;
             else
                 me = "b" + obj.UserName;

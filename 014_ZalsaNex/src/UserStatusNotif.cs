@@ -20,7 +20,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<UserStatusNotif>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()

@@ -106,7 +106,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            return BaseMessage<UserUpdate2Notif>.GetByteStream(this);
+            return GetByteStream(this);
         }
 
         /// <summary>

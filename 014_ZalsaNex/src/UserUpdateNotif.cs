@@ -153,7 +153,7 @@ namespace ZalsaNex
         {
             // Base fields are read first. Any missing or unconvertible member makes the method
             // return false, and the fields assigned before the failure keep their new values.
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool isSuccess = false;
             try
             {

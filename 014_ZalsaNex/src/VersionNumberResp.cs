@@ -47,7 +47,7 @@ namespace ZalsaNex
 
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             bool retValue = false;
 
             try

@@ -60,7 +60,7 @@ namespace ZalsaNex
         /// </summary>
         public override bool InitFromJSON(dynamic json_o)
         {
-            base.InitFromJSON(json_o);
+            base.InitFromJSON((object)json_o);
             Boolean ret_val = false;
 
             try

@@ -7,10 +7,8 @@ using System.Xml.Linq;
 namespace ZalsaNex
 {
     //This reply class shall be assembled by CAPSure Gateway Service Machine, and sent to CAPSure Remote.
-    [Serializable]
     public partial class VitalsRxGetDataForUserResp : BaseMessage<VitalsRxGetDataForUserResp>
     {
-        public List<VitalsRx_UserSleepRec> SleepCollection;
         private void GetSleepCollection(XElement listNode)
         {
             // Each call replaces the collection, so records from an earlier read never carry over.

@@ -1,7 +1,6 @@
 using System;
 
 namespace ZalsaNex {
-  [Serializable]
   public partial class VitalsRxGetDataForUserResp : BaseMessage<VitalsRxGetDataForUserResp> {
 
     #region Vitalsグラフデータ

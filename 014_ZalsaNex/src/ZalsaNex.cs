@@ -5,7 +5,6 @@ using System.Xml.XPath;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 using Microsoft.CSharp.RuntimeBinder;
-using RemoteClientPlugInCommon;
 
 namespace ZalsaNex
 {

@@ -1,0 +1,7 @@
+namespace ZalsaNex
+{
+    public static class Const
+    {
+        public const string EMPTY_STR = "";
+    }
+}

@@ -1,0 +1,169 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Runtime.Serialization;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using ZalsaNex;
+
+namespace ZalsaNex.Tests
+{
+    public class MessageTests
+    {
+        static MessageHeaderData Header(byte[] msg)
+        {
+            var mhd = MessageHeaderData.Factory.Create(msg);
+            Assert.NotNull(mhd);
+            return mhd;
+        }
+
+        [Fact]
+        public void XmlRoundTripOfRequestAndFailedResponse()
+        {
+            var req = new StartStopEndpointReq();
+            req.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Stop, "-x");
+            byte[] bytes = req.GetXml();
+            var mhd = Header(bytes);
+            Assert.True(mhd.IsXml);
+            Assert.Equal(bytes.Length, mhd.MessageLength);
+            Assert.Equal(CapSureRemoteCmd.StartStopEndpointReqCmd, mhd.CommandId);
+            var got = new StartStopEndpointReq();
+            got.InitfromXml(bytes, mhd);
+            Assert.Equal(ApplicationEndpoint.CVLConnect, got.SourceEndpoint);
+            Assert.Equal(ApplicationEndpoint.ECServer, got.DestinationEndpoint);
+            Assert.Equal(ApplicationEndpoint.Kiosk, got._appEndpoint);
+            Assert.Equal(EndpointStartStopAction.Stop, got._action);
+            Assert.Equal("-x", got._args);
+
+            var resp = new ChangePasswordResp();
+            resp.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.CVLConnect, CapSureRemoteCmdResult.Fail, UpdateUserFailureEnum.PasswordAlreadyUsed);
+            bytes = resp.GetXml();
+            var back = new ChangePasswordResp();
+            back.InitfromXml(bytes, Header(bytes));
+            Assert.Equal(CapSureRemoteCmd.ChangePasswordRespCmd, back.CommandId);
+            Assert.Equal(CapSureRemoteCmdResult.Fail, back.GetStatusResult());
+            Assert.Equal(UpdateUserFailureEnum.PasswordAlreadyUsed, back._failureStatus);
+            Assert.Equal(ApplicationEndpoint.CVLConnect, back.DestinationEndpoint);
+        }
+
+        [Fact]
+        public void XmlBodyHoldsStatusAndCommandOnceAndRejectsOtherCommand()
+        {
+            // ClearStethAudioStatusNotif writes no status but reads one; ClearStethNotif writes its
+            // own sub-command under the command element.
+            var n = new ClearStethAudioStatusNotif();
+            n.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethAudioStatusNotif.DeviceType.Output, 3);
+            byte[] bytes = n.GetXml();
+            var back = new ClearStethAudioStatusNotif();
+            back.InitfromXml(bytes, Header(bytes));
+            Assert.Equal(3, back._deviceStatus);
+            Assert.Equal(ApplicationEndpoint.ClearSteth, back.SourceEndpoint);
+
+            var cs = new ClearStethNotif();
+            cs.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethNotif.ClearStethCommand.AddCylaroTab, "a", "b");
+            bytes = cs.GetXml();
+            var cs2 = new ClearStethNotif();
+            cs2.InitfromXml(bytes, Header(bytes));
+            Assert.Equal(bytes, cs2.GetXml());
+
+            var wrong = new ChangePasswordResp();
+            wrong.InitfromXml(bytes, Header(bytes));
+            Assert.Equal(CapSureRemoteCmdResult.Fail, wrong.GetStatusResult());
+            Assert.Equal(ApplicationEndpoint.Unknown, wrong.SourceEndpoint);
+        }
+
+        [Fact]
+        public void BinaryRoundTripAndBinderRefusesForeignType()
+        {
+            var req = new StartStopEndpointReq();
+            req.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Start, "y");
+            byte[] bytes = req.GetTransportByteStream();
+            var mhd = Header(bytes);
+            Assert.False(mhd.IsXml);
+            Assert.Equal(CapSureRemoteCmd.StartStopEndpointReqCmd, mhd.CommandId);
+            var got = new StartStopEndpointReq().GetObjectInstance(bytes, mhd);
+            Assert.Equal("y", got._args);
+            Assert.Equal(ApplicationEndpoint.ECServer, got.DestinationEndpoint);
+
+            byte[] foreign = SerializeMessage<object>.Object2ByteArray(new ArrayList { 1 });
+            Assert.Throws<SerializationException>(() => SerializeMessage<object>.ByteArray2Object(foreign));
+        }
+
+        [Fact]
+        public void ByteArrayEncapsulationCarriesInnerXmlHeaderAndMessage()
+        {
+            var r = new RoutableServerMsg();
+            r.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, new byte[] { 9, 8, 7 }, 42);
+            byte[] bytes = r.GetByteArrayEncapsulation();
+            var back = new RoutableServerMsg();
+            back.InitfromByteArrayEncapsulation(bytes, Header(bytes));
+            Assert.Equal(42, back.destinationConferenceId);
+            Assert.Equal(new byte[] { 9, 8, 7 }, back.message);
+            Assert.Equal(ApplicationEndpoint.Kiosk, back.SourceEndpoint);
+        }
+
+        [Fact]
+        public void JsonRoundTrip()
+        {
+            var resp = new ChangePasswordResp();
+            resp.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.CVLConnect, CapSureRemoteCmdResult.AccountLocked, UpdateUserFailureEnum.UserDoesNotExist);
+            var back = new ChangePasswordResp();
+            Assert.True(back.InitFromJSON(JObject.Parse(resp.GetJSON())));
+            Assert.Equal(CapSureRemoteCmdResult.AccountLocked, back.GetStatusResult());
+            Assert.Equal(UpdateUserFailureEnum.UserDoesNotExist, back._failureStatus);
+            Assert.False(new ChangePasswordResp().InitFromJSON(JObject.Parse("{\"Result\":1}")));
+        }
+
+        [Fact]
+        public void HeadersConvertBetweenVersions()
+        {
+            var req = new StartStopEndpointReq();
+            req.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Stop);
+            byte[] v2 = req.GetXml();
+            var h2 = Header(v2);
+            Assert.IsType<MessageHeaderData_V2>(h2);
+            byte[] v1 = h2.ConvertTo(MessageHeaderData.Factory.Create(MessageHeaderData.MHDVersions.One).MessageCheckPattern, v2);
+            var h1 = Header(v1);
+            Assert.IsType<MessageHeaderData_V1>(h1);
+            Assert.Equal(13, h1.HeaderLength);
+            Assert.Equal(v1.Length, h1.MessageLength);
+            Assert.True(h1.IsXml);
+            Assert.Equal(ApplicationEndpoint.ECServer, h1.DestinationEndpoint);
+            var got = new StartStopEndpointReq();
+            got.InitfromXml(v1, h1);
+            Assert.Equal(EndpointStartStopAction.Stop, got._action);
+            Assert.Equal(v2, h1.ConvertTo(h2.MessageCheckPattern, v1));
+        }
+
+        [Fact]
+        public void PendingBuffer2RebuildsSplitAndJoinedMessages()
+        {
+            var a = new ClearStethNotif();
+            a.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethNotif.ClearStethCommand.SetCheckBoxesChecked, "1", "2");
+            var b = new StartStopEndpointReq();
+            b.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Start);
+            byte[] ma = a.GetXml(), mb = b.GetXml();
+            byte[] stream = ma.Concat(mb).Concat(ma).ToArray();
+
+            var pb = new PendingBuffer2();
+            var got = new System.Collections.Generic.List<byte[]>();
+            // split into 3-byte chunks, then the whole stream at once
+            for (int i = 0; i < stream.Length; i += 3)
+            {
+                pb.Append(stream, i, Math.Min(3, stream.Length - i));
+                while (pb.HasFullMessage()) got.Add(pb.GetMessage());
+            }
+            pb.Append(stream);
+            while (pb.HasFullMessage()) got.Add(pb.GetMessage());
+            Assert.Equal(6, got.Count);
+            Assert.Equal(ma, got[0]);
+            Assert.Equal(mb, got[1]);
+            Assert.Equal(ma, got[5]);
+
+            var bad = (byte[])ma.Clone();
+            bad[0] ^= 0xFF;
+            Assert.Throws<FormatException>(() => new PendingBuffer2().Append(bad));
+            Assert.Null(MessageHeaderData.Factory.Create(bad));
+        }
+    }
+}
