@@ -256,6 +256,7 @@ namespace CapSure2
             if (!LoadServicesAndModules())
             {
                 Shutdown();
+                return;
             }
             // ----------- End -----------
 
@@ -866,7 +867,7 @@ namespace CapSure2
                                     (_licHandler._licenseType == CyteBex.LicenseType.OneTimeUse))
                                 {
                                     // At 5 days left or fewer, the reminder window decides, and
-                                    // start-up continues only if it reports Success. Example:
+                                    // start-up continues only if it reports GrantAccess. Example:
                                     // _daysLeft 5 shows it, 6 does not.
                                     if (_licHandler._daysLeft <= DAYS_LEFT_NOTIFICATION)
                                     {
@@ -874,7 +875,7 @@ namespace CapSure2
                                         AlnoDex.ExpirationReminderWnd wndExpirationReminder = new AlnoDex.ExpirationReminderWnd(_licHandler._daysLeft, _licHandler, licFilePath, productId, "", licenseServiceUrl);
                                         wndExpirationReminder.ShowDialog();
 
-                                        if (wndExpirationReminder.GetExpirationReminderStatus() == AlnoDex.ExpirationReminderStatus.Success)
+                                        if (wndExpirationReminder.GetExpirationReminderStatus() == AlnoDex.ExpirationReminderStatus.GrantAccess)
                                         {
                                             licStatus = LicenseStatus.Success;
                                         }
@@ -946,7 +947,7 @@ namespace CapSure2
                                                     AlnoDex.NoServerConnWnd wndNoServerConn = new AlnoDex.NoServerConnWnd(daysLeftBeforeLockout, _licHandler, licFilePath, productId, "", licenseServiceUrl);
                                                     wndNoServerConn.ShowDialog();
 
-                                                    if (wndNoServerConn.GetNoServerConnStatus() == AlnoDex.NoServerConnStatus.Success)
+                                                    if (wndNoServerConn.GetNoServerConnStatus() == AlnoDex.NoServerConnStatus.GrantAccess)
                                                     {
                                                         licStatus = LicenseStatus.Success;
                                                     }
@@ -977,7 +978,7 @@ namespace CapSure2
                                                         AlnoDex.ExpirationReminderWnd wndExpirationReminder = new AlnoDex.ExpirationReminderWnd(daysUntilLicExpiration, _licHandler, licFilePath, productId, "", licenseServiceUrl);
                                                         wndExpirationReminder.ShowDialog();
 
-                                                        if (wndExpirationReminder.GetExpirationReminderStatus() == AlnoDex.ExpirationReminderStatus.Success)
+                                                        if (wndExpirationReminder.GetExpirationReminderStatus() == AlnoDex.ExpirationReminderStatus.GrantAccess)
                                                         {
                                                             licStatus = LicenseStatus.Success;
                                                         }
@@ -997,7 +998,7 @@ namespace CapSure2
                                                         AlnoDex.NoServerConnWnd wndNoServerConn = new AlnoDex.NoServerConnWnd(daysLeftBeforeLockout, _licHandler, licFilePath, productId, "", licenseServiceUrl);
                                                         wndNoServerConn.ShowDialog();
 
-                                                        if (wndNoServerConn.GetNoServerConnStatus() == AlnoDex.NoServerConnStatus.Success)
+                                                        if (wndNoServerConn.GetNoServerConnStatus() == AlnoDex.NoServerConnStatus.GrantAccess)
                                                         {
                                                             licStatus = LicenseStatus.Success;
                                                         }
@@ -1082,7 +1083,7 @@ namespace CapSure2
                         }
 
                         // Without a dialog the evaluation passes; with one, only an
-                        // ActivationReminderStatus of Success passes.
+                        // ActivationReminderStatus of GrantAccess passes.
                         if (skipLicenseActivation)
                         {
                             licStatus = LicenseStatus.Success;
@@ -1096,7 +1097,7 @@ namespace CapSure2
                             else
                             {
                                 AlnoDex.ActivationReminderStatus actRemStatus = wndActivationReminder.GetActivationReminderStatus();
-                                if (actRemStatus == AlnoDex.ActivationReminderStatus.Success)
+                                if (actRemStatus == AlnoDex.ActivationReminderStatus.GrantAccess)
                                 {
                                     licStatus = LicenseStatus.Success;
                                 }

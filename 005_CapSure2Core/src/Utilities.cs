@@ -307,7 +307,7 @@ namespace CapSure2.Core {
 
             bool keysOpened = false;
             // CapSure2.0
-            if (qr.OpenKey("HKEY_LOCAL_MACHINE", @"Software\LANLEDEX GROUP LLC\CapSure®2.0", true) == true) {
+            if (qr.OpenKey("HKEY_LOCAL_MACHINE", "Software", true) == true) {
                 if (qr.OpenKeyFromCurrentKey("LANLEDEX GROUP LLC", false)) {
                     if (qr.OpenKeyFromCurrentKey("CapSure®2.0", true)) {
                         keysOpened = true;
@@ -316,7 +316,7 @@ namespace CapSure2.Core {
             }
 
             if (!keysOpened) {
-                if (qr.OpenKey("HKEY_LOCAL_MACHINE", @"Software\Wow6432Node\LANLEDEX GROUP LLC\CapSure®2.0", true) == true) {
+                if (qr.OpenKey("HKEY_LOCAL_MACHINE", "Software", true) == true) {
                     if (qr.OpenKeyFromCurrentKey("Wow6432Node", false) == true) {
                         if (qr.OpenKeyFromCurrentKey("LANLEDEX GROUP LLC", false)) {
                             if (qr.OpenKeyFromCurrentKey("CapSure®2.0", true)) {
@@ -328,7 +328,7 @@ namespace CapSure2.Core {
             }
 
             if (!keysOpened) {
-                if (qr.OpenKey("HKEY_LOCAL_MACHINE", @"Software\LANLEDEX GROUP LLC\CapSure®2", true) == true) {
+                if (qr.OpenKey("HKEY_LOCAL_MACHINE", "Software", true) == true) {
                     if (qr.OpenKeyFromCurrentKey("LANLEDEX GROUP LLC", false)) {
                         if (qr.OpenKeyFromCurrentKey("CapSure®2", true)) {
                             keysOpened = true;
@@ -338,7 +338,7 @@ namespace CapSure2.Core {
             }
 
             if (!keysOpened) {
-                if (qr.OpenKey("HKEY_LOCAL_MACHINE", @"Software\Wow6432Node\LANLEDEX GROUP LLC\CapSure®2", true) == true) {
+                if (qr.OpenKey("HKEY_LOCAL_MACHINE", "Software", true) == true) {
                     if (qr.OpenKeyFromCurrentKey("Wow6432Node", false) == true) {
                         if (qr.OpenKeyFromCurrentKey("LANLEDEX GROUP LLC", false)) {
                             if (qr.OpenKeyFromCurrentKey("CapSure®2", true)) {

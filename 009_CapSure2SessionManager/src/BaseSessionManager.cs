@@ -348,9 +348,9 @@ namespace CapSure2.SessionManager
        void BaseSessionManager_DeletedSession(IBaseSession session)
        {
                 //Assuming the session was saved we must delete it if deleted.
-           if (!string.IsNullOrEmpty(session.PatientName) && !string.IsNullOrEmpty(session.PatientID) && this.StoreForward != null)
+           if (!string.IsNullOrEmpty(session.PatientName) && !string.IsNullOrEmpty(session.PatientID) && StoreForward != null)
            {
-               this.StoreForward.DeleteFolder(session.FolderName);
+               StoreForward.DeleteFolder(session.FolderName);
            }
        }//BaseSessionManager_DeletedSession
 
@@ -639,9 +639,9 @@ namespace CapSure2.SessionManager
 
        public List<string> GetAnySessionFiles(string sessionName)
        {
-           if (this.StoreForward != null)
+           if (StoreForward != null)
            {           
-               return this.StoreForward.GetSessionFiles(sessionName);
+               return StoreForward.GetSessionFiles(sessionName);
            }
            // With no store-and-forward service, an empty list is returned rather than null.
            return new List<string>();
@@ -650,9 +650,9 @@ namespace CapSure2.SessionManager
        public void DeleteSessionFile(IBaseSession session, string fileName)
        {
            //Assuming the session was saved we must delete it if deleted.
-           if (!string.IsNullOrEmpty(session.PatientName) && !string.IsNullOrEmpty(session.PatientID) &&  this.StoreForward != null)
+           if (!string.IsNullOrEmpty(session.PatientName) && !string.IsNullOrEmpty(session.PatientID) &&  StoreForward != null)
            {
-               this.StoreForward.DeleteFile(session.FolderName, fileName);
+               StoreForward.DeleteFile(session.FolderName, fileName);
            }
        }//DeleteSessionFile
               

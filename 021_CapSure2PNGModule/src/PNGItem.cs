@@ -71,6 +71,15 @@ namespace CapSure2.PNGModule
 
         }
 
+        /// <summary>
+        /// An item already stored in a session folder: its bitmap is read back from the file,
+        /// which is not written again.
+        /// </summary>
+        public PNGItem(Uri storedFile)
+        {
+            _bitmap = BitmapFrame.Create(storedFile, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+        }
+
         public override void Save(string folderName, bool useMirror)
         {
             // "new.png" is relative, so it resolves against the process working directory, not the

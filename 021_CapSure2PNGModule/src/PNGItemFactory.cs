@@ -35,12 +35,11 @@ namespace CapSure2.PNGModule
         }
 
         /// <summary>
-        /// fileName is ignored, so the item snaps a new camera frame instead of loading the
-        /// existing file.
+        /// The item reads its bitmap back from the stored file.
         /// </summary>
         public CapSure2.Core.Session.Modules.ModuleItem CreateExistingItem(string fileName)
         {
-            return new PNGItem();
+            return new PNGItem(new System.Uri(System.IO.Path.GetFullPath(fileName)));
         }
 
         #endregion

@@ -15,7 +15,6 @@ using CapSure2.Core.UserInterface;
 using CapSure2.Core.UserInterface.Panel;
 using CapSure2.Core.Log;
 using CapSure2.Core.SettingsPersistence;
-using CapSure2.Core.Utilities;
 using CapSure2.Core.StoreForward;
 using System.Security.Permissions;
 using Microsoft.Win32;

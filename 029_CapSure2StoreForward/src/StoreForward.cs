@@ -8,7 +8,6 @@ using CapSure2.Core.UserInterface;
 using CapSure2.Core.UserInterface.Panel;
 using CapSure2.Core.SettingsPersistence;
 using CapSure2.Core.Log;
-using CapSure2.Core.Session.Module;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Permissions;

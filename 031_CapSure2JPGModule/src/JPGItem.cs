@@ -76,6 +76,15 @@ namespace CapSure2.JPGModule
         }
 
 
+        /// <summary>
+        /// An item already stored in a session folder: its bitmap is read back from the file,
+        /// which is not written again.
+        /// </summary>
+        public JPGItem(Uri storedFile)
+        {
+            _bitmap = BitmapFrame.Create(storedFile, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+        }
+
         public override void Save(string folderName, bool useMirror)
         {
             // Relative name, so new.jpg is resolved against the current working directory, as in

@@ -40,12 +40,11 @@ namespace CapSure2.JPGModule
         }
 
         /// <summary>
-        /// fileName is not read; the result is the same as CreateItem and snaps a new frame if
-        /// acquisition is available.
+        /// The item reads its bitmap back from the stored file.
         /// </summary>
         public ModuleItem CreateExistingItem(string fileName)
         {
-            return new JPGItem();
+            return new JPGItem(new System.Uri(System.IO.Path.GetFullPath(fileName)));
         }
         #endregion
     }

@@ -3,7 +3,6 @@ using CapSure2.Core.Session.Modules;
 using System.Windows.Media.Imaging;
 
 using System.IO;
-using CapSure2.Core.Session.Modules.Image;
 
 namespace CapSure2.BMPModule
 {
@@ -81,6 +80,15 @@ namespace CapSure2.BMPModule
             {
                 return ".bmp";
             }
+        }
+
+        /// <summary>
+        /// An item already stored in a session folder: its bitmap is read back from the file,
+        /// which is not written again.
+        /// </summary>
+        public BMPItem(Uri storedFile)
+        {
+            _bitmap = BitmapFrame.Create(storedFile, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
         }
 
         public override void Save(string folderName, bool useMirror)

@@ -34,12 +34,11 @@ namespace CapSure2.BMPModule
 
 
         /// <summary>
-        /// The file name is ignored, so an existing item is built like a new capture from the live
-        /// frame.
+        /// The item reads its bitmap back from the stored file.
         /// </summary>
         public ModuleItem CreateExistingItem(string fileName)
         {
-            return new BMPItem();
+            return new BMPItem(new System.Uri(System.IO.Path.GetFullPath(fileName)));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using CapSure2.Core;
 using System.ComponentModel.Composition;
 using CapSure2.Core.Session.Service;
-using CapSure2.Core.Events;
 
 using CapSure2.Core.Acqusition;
 

@@ -16,7 +16,6 @@ using System.Globalization;
 using CapSure2.Core.UserInterface.Skin;
 using CapSure2.Core.VideoService.Interfaces;
 using CapSure2.Core.Session.Service;
-using BaseSessionManager.Core;
 
 namespace CapSure2.SessionManager.ModuleService
 {
@@ -280,7 +279,7 @@ namespace CapSure2.SessionManager.ModuleService
 
                     // Video sources are reset after the change so the new resolution setting takes
                     // effect. A missing service skips the reset but keeps the registry write.
-                    IVideoService videoService = ServiceManager.GetService("CapSure2.VideoSources") as IVideoService;
+                    IVideoService videoService = BaseSessionManager.Core.ServiceManager.GetService("CapSure2.VideoSources") as IVideoService;
                     if (videoService != null)
                     {
                         videoService.ResetVideoSources();
@@ -300,7 +299,7 @@ namespace CapSure2.SessionManager.ModuleService
                 {
                     qrRegistry.SetValue("UseHiRes", 1);
 
-                    IVideoService videoService = ServiceManager.GetService("CapSure2.VideoSources") as IVideoService;
+                    IVideoService videoService = BaseSessionManager.Core.ServiceManager.GetService("CapSure2.VideoSources") as IVideoService;
                     if (videoService != null)
                     {
                         videoService.ResetVideoSources();
@@ -409,7 +408,7 @@ namespace CapSure2.SessionManager.ModuleService
 
         private void checkboxOneImageSerie_Unchecked(object sender, RoutedEventArgs e)
         {
-            ISessionManager sessionManager = ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
+            ISessionManager sessionManager = BaseSessionManager.Core.ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
             if (sessionManager != null)
             {
                 sessionManager.SingleImagePerSeries = false;
@@ -417,7 +416,7 @@ namespace CapSure2.SessionManager.ModuleService
         }
         private void checkboxOneImageSerie_Checked(object sender, RoutedEventArgs e)
         {
-            ISessionManager sessionManager = ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
+            ISessionManager sessionManager = BaseSessionManager.Core.ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
             if (sessionManager != null)
             {
                 sessionManager.SingleImagePerSeries = true;
@@ -550,7 +549,7 @@ namespace CapSure2.SessionManager.ModuleService
         /// </summary>
         private void btnSaveSettings_Click(object sender, RoutedEventArgs e)
         {
-            ISessionManager sessionManager = ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
+            ISessionManager sessionManager = BaseSessionManager.Core.ServiceManager.GetService("CapSure2.SessionManager") as ISessionManager;
 
             if (sessionManager != null)
             {

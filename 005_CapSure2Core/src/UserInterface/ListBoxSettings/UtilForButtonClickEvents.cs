@@ -3,8 +3,6 @@ using CapSure2.Core.SettingsPersistence;
 using CapSure2.Core.Log;
 using CapSure2.Core.Session;
 using System.Windows.Controls;
-using MessageBox = CapSure2.Core.UserInterface.MessageBox;
-using ImageMessageBox = CapSure2.Core.UserInterface.ImageMessageBox;
 
 
 

@@ -18,7 +18,15 @@ namespace CapSure2.Core.UserInterface.WorkSpace
         Main,
 
         /// <summary>Secondary State the workspace = 'second view'</summary>
-        Secondary
+        Secondary,
+
+        Activated,
+        Deactivated,
+        Occupied,
+        DrawingMode,
+        DrawingAndCalibrating,
+        Maximized,
+        Minimized
     }
 
     /// <summary>

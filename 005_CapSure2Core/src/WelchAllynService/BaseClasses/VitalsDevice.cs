@@ -19,6 +19,14 @@ namespace CapSure2.Core.WelchAllynService.BaseClasses
         /// <summary>
         /// Welch Allyn Meridian - MVP revplat revision supported device
         /// </summary>
-        WelchAllyn = 2
+        WelchAllyn = 2,
+
+        /// <summary>
+        /// Names the callers use for the values above
+        /// </summary>
+        NONE = NoDevice,
+        ManualEntry = NoDevice,
+        WELCH_WIRELESS_SPOT_PAM = WelchAllyn,
+        WAVitalsSDK = WelchAllyn
     }
 }

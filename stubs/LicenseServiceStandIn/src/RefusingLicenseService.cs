@@ -1,0 +1,150 @@
+// Stand-in for the licence web service (SOAP 1.1, LicenseService.asmx, method AuthenticateLicense3) of the
+// CapSure2 licence client (041 CyteBex.LicensingService). The real service can't be had; this one refuses
+// every request with the refusal it was started with, and never authenticates. It holds no keys.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Xml;
+
+namespace LicenseServiceStandIn
+{
+    /// <summary>The refusals the licence client handles (LicenseServiceStatus), and NoAnswer for a service that never answers.</summary>
+    public enum Refusal
+    {
+        InvalidKey,
+        ProductIdMismatch,
+        MachineIdMismatch,
+        LicenseExpired,
+        LicenseNotActive,
+        InvalidRequest,
+        NoAnswer
+    }
+
+    public class RefusingLicenseService : IDisposable
+    {
+        private const string NAMESPACE = "http://tempuri.org/";
+
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Refusal _refusal;
+        private readonly List<HttpListenerContext> _unanswered = new List<HttpListenerContext>();
+        private Thread _thread;
+
+        /// <summary>Listens on http://127.0.0.1:port/ (any path).</summary>
+        public RefusingLicenseService(int port, Refusal refusal)
+        {
+            _refusal = refusal;
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public void Start()
+        {
+            _listener.Start();
+            _thread = new Thread(Serve) { IsBackground = true };
+            _thread.Start();
+        }
+
+        public void Dispose()
+        {
+            lock (_unanswered)
+            {
+                foreach (HttpListenerContext ctx in _unanswered)
+                    ctx.Response.Abort();
+                _unanswered.Clear();
+            }
+            _listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (true)
+            {
+                HttpListenerContext ctx;
+                try
+                {
+                    ctx = _listener.GetContext();
+                }
+                catch
+                {
+                    return;
+                }
+                try
+                {
+                    Answer(ctx);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Request failed: " + ex.Message);
+                }
+            }
+        }
+
+        private void Answer(HttpListenerContext ctx)
+        {
+            XmlDocument request = new XmlDocument();
+            using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                request.LoadXml(reader.ReadToEnd());
+            XmlElement call = request.GetElementsByTagName("AuthenticateLicense3", NAMESPACE)[0] as XmlElement;
+            if (call == null)
+            {
+                Respond(ctx, 500, "<soap:Fault><faultcode>soap:Client</faultcode><faultstring>Unknown request.</faultstring></soap:Fault>");
+                return;
+            }
+            if (_refusal == Refusal.NoAnswer)
+            {
+                lock (_unanswered)
+                    _unanswered.Add(ctx);
+                return;
+            }
+
+            string key = Text(call, "licenseKey");
+            Guid guid;
+            bool wellFormed = Guid.TryParse(key, out guid);
+            Refusal refusal = wellFormed ? _refusal : Refusal.InvalidKey;
+            string message = wellFormed ? Messages[(int)refusal] : "The license key is not valid.";
+            Console.WriteLine("AuthenticateLicense3 key=" + key + " product=" + Text(call, "productId") + ": " + refusal);
+
+            Respond(ctx, 200,
+                "<AuthenticateLicense3Response xmlns=\"" + NAMESPACE + "\"><AuthenticateLicense3Result>" +
+                "<Status>" + refusal + "</Status><ErrorMessage>" + Escape(message) + "</ErrorMessage>" +
+                "<LicenseKey>" + Escape(key) + "</LicenseKey><MachineId>" + Escape(Text(call, "machineId")) + "</MachineId>" +
+                "<IsActive>false</IsActive><PollServer>false</PollServer>" +
+                "</AuthenticateLicense3Result></AuthenticateLicense3Response>");
+        }
+
+        private static readonly string[] Messages =
+        {
+            "The license key is not known.",
+            "The license key is for another product.",
+            "The license key is activated on another machine.",
+            "The license has expired.",
+            "The license is not active.",
+            "The license request could not be verified."
+        };
+
+        private static string Text(XmlElement call, string name)
+        {
+            XmlNode node = call[name, NAMESPACE];
+            return node == null ? "" : node.InnerText;
+        }
+
+        private static string Escape(string s)
+        {
+            return System.Security.SecurityElement.Escape(s ?? "");
+        }
+
+        private static void Respond(HttpListenerContext ctx, int status, string body)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                body + "</soap:Body></soap:Envelope>");
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "text/xml; charset=utf-8";
+            ctx.Response.ContentLength64 = bytes.Length;
+            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            ctx.Response.Close();
+        }
+    }
+}

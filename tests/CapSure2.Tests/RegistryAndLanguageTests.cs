@@ -1,0 +1,49 @@
+using System.Globalization;
+using CapSure2.Core;
+using Microsoft.Win32;
+using WPFLocalizeExtension.Engine;
+using Xunit;
+
+namespace CapSure2.Tests
+{
+    public class RegistryAndLanguageTests
+    {
+        [Fact]
+        public void HardKillDateAndProductIdAreReadFromTheInstallKey()
+        {
+            const string install = @"Software\LANLEDEX GROUP LLC\CapSure®2.0";
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
+                {
+                    key.SetValue("aa123", "001152"); // 15/01/2020
+                    key.SetValue("ProductId", "CapSure2Vista");
+                }
+                Assert.True(Utilities.Instance.CheckHardKillDate());
+                Assert.Equal("15/01/2020", Utilities.Instance.GetExpireDate());
+                Assert.Equal(Utilities.CAPSURE2_VISTA_PRODUCT_ID, Utilities.Instance.GetCapSureProductId());
+
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
+                {
+                    key.SetValue("aa123", "912319"); // 31/12/2099
+                    key.SetValue("ProductId", "CapSure3");
+                }
+                Assert.False(Utilities.Instance.CheckHardKillDate());
+                Assert.Equal(-1, Utilities.Instance.GetCapSureProductId());
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(install, false);
+            }
+        }
+
+        [Fact]
+        public void TranslationsResolveInTheCultureSetOnLocalizeDictionary()
+        {
+            // OnStartup sets the culture of the settings language ("French" -> fr-FR); the texts are English.
+            LocalizeDictionary.Instance.Culture = CultureInfo.GetCultureInfo("fr-FR");
+            Assert.Equal("License has expired", Utilities.Instance.Localize("License_has_expired"));
+            Assert.Null(Utilities.Instance.Localize("No_such_key"));
+        }
+    }
+}
