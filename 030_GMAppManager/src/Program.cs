@@ -24,7 +24,15 @@ namespace GMAppManager
 
             if (IsSingleInstance())
             {
-                _appConnection = new EvmeVik.AppConnection(LogMessage,PROJECT_NAME);
+                try
+                {
+                    _appConnection = new EvmeVik.AppConnection(LogMessage,PROJECT_NAME);
+                }
+                catch (System.Exception ex)
+                {
+                    // e.g. the PRIVATE_KEY placeholder is not a key: the agent does not start
+                    LogMessage(RenviVex.LogMsgSource.Error, "Main2() - AppConnection failed: " + ex.Message);
+                }
             }
             // Keeps every copy alive indefinitely, including copies that are not single-instance
             // and never open a connection.

@@ -15,7 +15,7 @@ namespace EvmeVik
         public const int DAYS_LEFT_NOTIFICATION = 5;
         public const int WARN_DAYS_SINCE_LAST_SERVER_ACCESS = 20;
         public const int ALLOWED_DAYS_SINCE_LAST_SERVER_ACCESS = 30;
-        private const int INTERNAL_PRODUCT_ID = 1001;
+        internal const int INTERNAL_PRODUCT_ID = 1001;
         private const string LICENSE_SERVICE_URL = "http://license-test.example/LicenseService.asmx";
         private const int CHECK_LICENSE_TO = 2400;
 
@@ -363,49 +363,49 @@ namespace EvmeVik
                 switch (mhd.CommandId)
                 {
 
-                    case CapSureRemoteCmd.QueryForLicensedApps:
+                    case CapSureRemoteCmd.QueryForLicensedAppsReqCmd:
 
                         QueryForLicensedAppsReq queryForLicAppsReq = new QueryForLicensedAppsReq();
                         queryForLicAppsReq.InitfromXml(msg, mhd);
                         ProcessQueryForLicensedAppsReq(queryForLicAppsReq);
                         break;
  
-                    case CapSureRemoteCmd.QueryForLicenseStatus:
+                    case CapSureRemoteCmd.QueryForLicenseStatusReqCmd:
 
                         QueryForLicenseStatusReq queryForLicStatusReq = new QueryForLicenseStatusReq();
                         queryForLicStatusReq.InitfromXml(msg, mhd);
                         ProcessQueryForLicenseStatusReq(queryForLicStatusReq);
                         break;
 
-                    case CapSureRemoteCmd.GetLicensePropertiesReq:
+                    case CapSureRemoteCmd.GetLicensePropertiesReqCmd:
 
                         GetLicensePropertiesReq getLicPropertiesReq = new GetLicensePropertiesReq();
                         getLicPropertiesReq.InitfromXml(msg, mhd);
                         ProcessGetLicensePropertiesReq(getLicPropertiesReq);
                         break;
 
-                    case CapSureRemoteCmd.GetConfigDataLicenseKeyReq:
+                    case CapSureRemoteCmd.GetConfigDataLicenseKeyReqCmd:
 
                         GetConfigDataLicenseKeyReq getConfigDataLicKeyReq = new GetConfigDataLicenseKeyReq();
                         getConfigDataLicKeyReq.InitfromXml(msg, mhd);
                         ProcessGetConfigDataLicenseKeyReq(getConfigDataLicKeyReq);
                         break;
 
-                    case CapSureRemoteCmd.AuthenticateLicenseKeyReq:
+                    case CapSureRemoteCmd.AuthenticateLicenseKeyReqCmd:
 
                         AuthenticateLicenseKeyReq authLicKeyReq = new AuthenticateLicenseKeyReq();
                         authLicKeyReq.InitfromXml(msg, mhd);
                         ProcessAuthenticateLicenseKeyReq(authLicKeyReq);
                         break;
 
-                    case CapSureRemoteCmd.CheckLicenseReq:
+                    case CapSureRemoteCmd.CheckLicenseReqCmd:
 
                         CheckLicenseReq checkLicenseReq = new CheckLicenseReq();
                         checkLicenseReq.InitfromXml(msg, mhd);
                         ProcessCheckLicenseReq(checkLicenseReq);
                         break;
 
-                    case CapSureRemoteCmd.GetEncryptedMachineIdStrReq:
+                    case CapSureRemoteCmd.GetEncryptedMachineIdStrReqCmd:
                     {
                             GetEncryptedMachineIdStrReq getEncMachineIdStrReq = new GetEncryptedMachineIdStrReq();
                             getEncMachineIdStrReq.InitfromXml(msg, mhd);
@@ -414,7 +414,7 @@ namespace EvmeVik
 
                     }
 
-                    case CapSureRemoteCmd.E3LicenseNotif:
+                    case CapSureRemoteCmd.E3LicenseNotifCmd:
                         {
                             // E3 has acquired an encrypted license guid from RPMS
                             // decrypt it and host it.
@@ -424,14 +424,14 @@ namespace EvmeVik
                             break;
                         }
 
-                    case CapSureRemoteCmd.E3ClearLicenseNotif:
+                    case CapSureRemoteCmd.E3ClearLicenseNotifCmd:
                         {
                             // User logged out of E3, E4 license is no longer valid
                             _licenseHandler.ClearE4LicenseData();
                             break;
                         }
 
-                    case CapSureRemoteCmd.E3GetWindowsUserReq:
+                    case CapSureRemoteCmd.E3GetWindowsUserReqCmd:
                         {
                             // E4 is asking what user is running
                             LogMessage(RenviVex.LogMsgSource.Internal, "E3GetWindowsUserReq() - Returning username = " + Environment.UserName);

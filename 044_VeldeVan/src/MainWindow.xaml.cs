@@ -145,31 +145,31 @@ namespace VeldeVan
             {
                 switch (mhd.CommandId)
                 {
-                    case CapSureRemoteCmd.eGetLicensePropertiesResp:
+                    case CapSureRemoteCmd.GetLicensePropertiesRespCmd:
                         GetLicensePropertiesResp glpr = new GetLicensePropertiesResp();
                         glpr.InitfromXml(msg, mhd);
                         ProcessGetLicensePropertiesResp(glpr);
                         break;
 
-                    case CapSureRemoteCmd.eGetConfigDataLicenseKeyResp:
+                    case CapSureRemoteCmd.GetConfigDataLicenseKeyRespCmd:
                         GetConfigDataLicenseKeyResp gcdr = new GetConfigDataLicenseKeyResp();
                         gcdr.InitfromXml(msg, mhd);
                         ProcessGetConfigDataLicenseKeyResp(gcdr);
                         break;
 
-                    case CapSureRemoteCmd.eAuthenticateLicenseKeyResp:
+                    case CapSureRemoteCmd.AuthenticateLicenseKeyRespCmd:
                         AuthenticateLicenseKeyResp alkr = new AuthenticateLicenseKeyResp();
                         alkr.InitfromXml(msg, mhd);
                         ProcessAuthenticateLicenseKeyResp(alkr);
                         break;
 
-                    case CapSureRemoteCmd.eGetEncryptedMachineIdStrResp:
+                    case CapSureRemoteCmd.GetEncryptedMachineIdStrRespCmd:
                         GetEncryptedMachineIdStrResp gemisr = new GetEncryptedMachineIdStrResp();
                         gemisr.InitfromXml(msg, mhd);
                         ProcessGetEncryptedMachineIdStrResp(gemisr);
                         break;
 
-                    case CapSureRemoteCmd.eSetApplicationVisibilityReq:
+                    case CapSureRemoteCmd.SetApplicationVisibilityReqCmd:
                         SetApplicationVisibilityReq savr = new SetApplicationVisibilityReq();
                         savr.InitfromXml(msg, mhd);
                         ProcessSetApplicationVisibilityReq(savr);
@@ -177,11 +177,11 @@ namespace VeldeVan
 
                     // Request ids are outgoing messages from this window; if one comes back it is
                     // dropped.
-                    case CapSureRemoteCmd.eGetLicensePropertiesReq:
+                    case CapSureRemoteCmd.GetLicensePropertiesReqCmd:
                         // not supposed to receive this, ignore
                         break;
 
-                    case CapSureRemoteCmd.eGetConfigDataLicenseKeyReq:
+                    case CapSureRemoteCmd.GetConfigDataLicenseKeyReqCmd:
                         // not supposed to receive this, ignore
                         break;
                 }

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Diagnostics;
 using System.Text;
 using System.IO;
+using CapSure2.Core;
 
 namespace sydeNia.Aggregates
 {
@@ -26,6 +27,7 @@ namespace sydeNia.Aggregates
 
         protected string CRM_AssemblyQualifiedName;
 
+        protected const string MSG_PING = "{\"type\":\"Ping\"}";
         protected const string MSG_PONG = "{\"type\":\"Pong\"}";
         protected static byte[] PONG;
 

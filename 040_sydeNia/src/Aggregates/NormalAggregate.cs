@@ -8,6 +8,8 @@ using sydeNia.Network.Tokens;
 using RenviVex;
 using ZalsaNex;
 using System.Dynamic;
+using System.Text;
+using sydeNia.Network;
 
 namespace sydeNia.Aggregates
 {
@@ -74,8 +76,8 @@ namespace sydeNia.Aggregates
         // New byte array handlers
         protected override void HandleWSMessage_Binary(byte[] msg, ILocalClient lClient)
         {
-            // Binary websocket messages are ignored by this aggregate.
-            ;
+            // Binary websocket messages carry framed messages and are routed as local ones.
+            HandleLocalMessage(msg, lClient);
         }
 
         protected override void HandleLocalMessage(byte[] msg, ILocalClient lClient)
@@ -117,7 +119,7 @@ namespace sydeNia.Aggregates
                     if (HeaderData.IsXml)
                     { 
                         //Check only if it is an application register message and save info in local client object
-                        if (HeaderData.CommandId == CapSureRemoteCmd.SetApplicationEndpointReq)
+                        if (HeaderData.CommandId == CapSureRemoteCmd.SetApplicationEndpointeReqCmd)
                         {
                             // Registration requests are consumed here and never forwarded,
                             // whatever their destination.
@@ -159,23 +161,27 @@ namespace sydeNia.Aggregates
         // Webskcet connection event handlers
         protected override void _websocketserver_ClientConnected(object sender, ILocalClient wsClient)
         {
-            // Websocket clients are not tracked here.
-            ;
+            // Websocket clients are tracked as local ones, behind the JSON bridge that converts
+            // what is routed to them; both share one token.
+            ILocalClient crmClient = new LocalClient_WS_SSL_CRM(wsClient, CRM_AssemblyQualifiedName, _logMethod);
+            _localServer_ClientConnected(sender, crmClient);
+            wsClient.Token = crmClient.Token;
         }
 
 
         protected override void _websocketserver_ClientDisconnected(object sender, ILocalClient wsClient)
         {
-            ;
+            _localServer_ClientDisconnected(sender, wsClient);
         }
 
 
         /// <summary>
-        /// Websocket text messages are ignored; only local socket clients are routed.
+        /// Websocket text messages: a ping is answered with the hub's pong; others are ignored.
         /// </summary>
         protected override void HandleWSMessage(byte[] msg, ILocalClient wsClient)
         {
-            ;
+            if (Encoding.UTF8.GetString(msg).Replace(" ", "") == MSG_PING)
+                wsClient.SendMessage(PONG);
         }
 
 

@@ -1,4 +1,4 @@
-using sydeNia.Configuration.Base;
+using SellaLin.Configuration.Base;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +16,7 @@ namespace sydeNia.Configuration
     class ConfigData_CapSure3 : ConfigData
     {
         #region Properties
+        public string checksum { get; set; }
         public string RemoteIP { get; set; }
         public int RemotePort { get; set; }
         public int LanguageID { get; set; }
@@ -54,6 +55,7 @@ namespace sydeNia.Configuration
     class ConfigData_Main : ConfigData
     {
         #region Properties
+        public string checksum { get; set; }
         public Aggregates.AggregateType AggType { get; set; }
         public string ListeningIP { get; set; }
         public int ListeningPort { get; set; }
@@ -110,6 +112,7 @@ namespace sydeNia.Configuration
     class ConfigData_Cloud : ConfigData
     {
         #region Properties
+        public string checksum { get; set; }
         public string RemoteIP { get; set; }
         public int RemotePort { get; set; }
         public bool EnableVideo { get; set; }
@@ -169,6 +172,7 @@ namespace sydeNia.Configuration
     class ConfigData_CVL : ConfigData
     {
         #region Properties
+        public string checksum { get; set; }
         public string RemoteIP { get; set; }
         public int RemotePort { get; set; }
         public bool UseHTTPS_Local { get; set; }

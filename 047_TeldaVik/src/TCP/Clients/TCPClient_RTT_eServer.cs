@@ -65,7 +65,7 @@ namespace TeldaVik.TCP.Clients
         {
             switch (mhd.CommandId)
             {
-                case CapSureRemoteCmd.CAPSURE_CMD_SERVER_AVAILABILITY_REQ:
+                case CapSureRemoteCmd.ServerAvailabilityRespCmd:
                     {
                         ServerAvailabilityResp pingResp = new ServerAvailabilityResp();
                         pingResp.InitfromXml(msg, mhd);

@@ -323,7 +323,7 @@ namespace TeldaVik.TCP.Clients
                 {
                     switch (msgHeader.CommandId)
                     {
-                        case CapSureRemoteCmd.ImAlive:
+                        case CapSureRemoteCmd.ImAliveNotifCmd:
                             // The first ImAlive from the far side marks it ready, raises
                             // FarSideClientConnected once and replies with an ImAlive.
                             if (!isFarSideReady)
@@ -340,7 +340,7 @@ namespace TeldaVik.TCP.Clients
                                 _lastHeartBeat = DateTime.Now;
                             }
                             break;
-                        case CapSureRemoteCmd.TURNLinkResp:
+                        case CapSureRemoteCmd.TURNLinkRespCmd:
                             processed = true;
                             TURNLinkResp turnlinkresp = new TURNLinkResp();
                             turnlinkresp.InitfromXml(msg, msgHeader);

@@ -161,7 +161,7 @@ namespace TeldaVik.TCP.Clients
             {
                 switch (msgHeader.CommandId)
                 {
-                    case CapSureRemoteCmd.ImAlive:
+                    case CapSureRemoteCmd.ImAliveNotifCmd:
                         lock (_heartBeatLock)
                         {
                             _lastHeartBeat = DateTime.Now;

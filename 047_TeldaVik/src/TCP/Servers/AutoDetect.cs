@@ -5,6 +5,6 @@ using System.Security.Cryptography;
 namespace TeldaVik.TCP.Servers
 {
     public enum AutoDetectedType { Unknown, CRM, WebSocket}
-    public enum WSDataType : int { Text = 0, Binary = 1 }   
+    public enum WSDataType : int { Text = 0, Binary = 1, Raw = 2 }   
 
 }

@@ -11,35 +11,6 @@ using System.Collections.Concurrent;
 
 namespace TeldaVik.TCP.Servers
 {
-    internal interface ILocalClient
-    {
-        Socket socket { get; set; }
-        SslStream stream { get; set; }
-        NegotiateStream negStream { get; set; }
-
-        string remoteEndPoint { get; set; }
-        IIdentity Identity { get; set; }
-        object Token { get; set; }
-        short MessageCheckPattern { get; set; }
-
-        PendingBuffer2 MessageBuilder_PB { get; set; }
-        WSMessageBuilder MessageBuilder_WS { get; set; }
-
-        Int32 SendTimeout { get; set; }
-
-        void Dispose();
-        void Clone(out ILocalClient clone);
-        bool SendMessage(byte[] message);
-        void Disconnect();
-
-        void EnqueueMessageTask(Task todo);
-    }
-
-    internal interface IWSLocalClient
-    {
-        void Clone(out ILocalClient clone);
-    }
-
     internal class LocalClient : ILocalClient, IDisposable
     {
         public Socket socket { get; set; }

@@ -1,6 +1,5 @@
 using ZalsaNex;
 using RenviVex;
-using RenviVex.Utilities;
 using TeldaVik.Utilities;
 using System;
 using System.Collections.Concurrent;

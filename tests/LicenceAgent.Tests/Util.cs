@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace LicenceAgent.Tests
+{
+    static class Util
+    {
+        public static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "licagent_" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>Polls every 100 ms, at most tries times.</summary>
+        public static bool Eventually(Func<bool> cond, int tries)
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                if (cond()) return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        public static Process Start(string exe, string dir)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\"")
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+            return Process.Start(psi);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using TeldaVik.TCP.Servers;
+using ZalsaNex;
+
+namespace TeldaVik.Tests
+{
+    static class Loopback
+    {
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public static TCPServer_Vanilla Server(int port, Action<MessageHeaderData, byte[], ILocalClient> handler)
+        {
+            var server = new TCPServer_Vanilla("127.0.0.1", port, 10, 4096,
+                (msg, lc) => handler(MessageHeaderData.Factory.Create(msg), msg, lc), null);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>A peer answering what the link and probe clients send: link id 42 only.</summary>
+        public static TCPServer_Vanilla Peer(int port)
+        {
+            return Server(port, (mhd, msg, lc) =>
+            {
+                switch (mhd.CommandId)
+                {
+                    case CapSureRemoteCmd.ImAliveNotifCmd:
+                        lc.SendMessage(msg);
+                        break;
+                    case CapSureRemoteCmd.TURNLinkReqCmd:
+                        var req = new TURNLinkReq();
+                        req.InitfromXml(msg, mhd);
+                        var resp = new TURNLinkResp();
+                        resp.Init(req.id == 42 ? CapSureRemoteCmdResult.Success : CapSureRemoteCmdResult.Fail);
+                        lc.SendMessage(resp.GetXml());
+                        break;
+                    case CapSureRemoteCmd.ServerAvailabilityReqCmd:
+                        var avail = new ServerAvailabilityResp();
+                        avail.Init(ApplicationEndpoint.DataAcquisition, ApplicationEndpoint.AdapterLayer, true);
+                        lc.SendMessage(avail.GetXml());
+                        break;
+                }
+            });
+        }
+    }
+}
