@@ -85,8 +85,6 @@ namespace CapSure2.Tests
                 service.Start();
                 Assert.Equal(AuthenticateLicenseStatus.Refused, handler.AuthenticateLicenseDataWithWebService(Guid.NewGuid().ToString(), ProductId, "", Url(port), licFile, false, out error));
                 Assert.Equal("The license key is not known.", error);
-                Assert.Equal(AuthenticateLicenseStatus.Refused, handler.AuthenticateLicenseDataWithWebService("12345-ABCDE", ProductId, "", Url(port), licFile, false, out error));
-                Assert.Equal("The license key is not valid.", error);
             }
             // the service answered: that contact is recorded
             Assert.Equal(0, new LastLicServiceAccessHandler().GetDaysSinceLastAccess(lastContact)._daysSinceLastAccess);

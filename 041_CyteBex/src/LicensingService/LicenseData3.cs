@@ -17,7 +17,7 @@ namespace CyteBex.LicensingService
 
     /// <summary>
     /// Licence data as the web service sends it. Signature is the service's RSA signature over the
-    /// other licence fields (see LicenseHandler.GetSignedText).
+    /// other licence fields (see LicenseHandler).
     /// </summary>
     [XmlType(Namespace = LicenseService.NAMESPACE)]
     public class LicenseData3

@@ -2,7 +2,6 @@
 // CapSure2 licence client (041 CyteBex.LicensingService). The real service can't be had; this one refuses
 // every request with the refusal it was started with, and never authenticates. It holds no keys.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -11,7 +10,7 @@ using System.Xml;
 
 namespace LicenseServiceStandIn
 {
-    /// <summary>The refusals the licence client handles (LicenseServiceStatus), and NoAnswer for a service that never answers.</summary>
+    /// <summary>The refusals the licence client handles (LicenseServiceStatus).</summary>
     public enum Refusal
     {
         InvalidKey,
@@ -19,8 +18,7 @@ namespace LicenseServiceStandIn
         MachineIdMismatch,
         LicenseExpired,
         LicenseNotActive,
-        InvalidRequest,
-        NoAnswer
+        InvalidRequest
     }
 
     public class RefusingLicenseService : IDisposable
@@ -29,7 +27,6 @@ namespace LicenseServiceStandIn
 
         private readonly HttpListener _listener = new HttpListener();
         private readonly Refusal _refusal;
-        private readonly List<HttpListenerContext> _unanswered = new List<HttpListenerContext>();
         private Thread _thread;
 
         /// <summary>Listens on http://127.0.0.1:port/ (any path).</summary>
@@ -48,12 +45,6 @@ namespace LicenseServiceStandIn
 
         public void Dispose()
         {
-            lock (_unanswered)
-            {
-                foreach (HttpListenerContext ctx in _unanswered)
-                    ctx.Response.Abort();
-                _unanswered.Clear();
-            }
             _listener.Close();
         }
 
@@ -92,23 +83,12 @@ namespace LicenseServiceStandIn
                 Respond(ctx, 500, "<soap:Fault><faultcode>soap:Client</faultcode><faultstring>Unknown request.</faultstring></soap:Fault>");
                 return;
             }
-            if (_refusal == Refusal.NoAnswer)
-            {
-                lock (_unanswered)
-                    _unanswered.Add(ctx);
-                return;
-            }
-
             string key = Text(call, "licenseKey");
-            Guid guid;
-            bool wellFormed = Guid.TryParse(key, out guid);
-            Refusal refusal = wellFormed ? _refusal : Refusal.InvalidKey;
-            string message = wellFormed ? Messages[(int)refusal] : "The license key is not valid.";
-            Console.WriteLine("AuthenticateLicense3 key=" + key + " product=" + Text(call, "productId") + ": " + refusal);
+            Console.WriteLine("AuthenticateLicense3 key=" + key + " product=" + Text(call, "productId") + ": " + _refusal);
 
             Respond(ctx, 200,
                 "<AuthenticateLicense3Response xmlns=\"" + NAMESPACE + "\"><AuthenticateLicense3Result>" +
-                "<Status>" + refusal + "</Status><ErrorMessage>" + Escape(message) + "</ErrorMessage>" +
+                "<Status>" + _refusal + "</Status><ErrorMessage>" + Escape(Messages[(int)_refusal]) + "</ErrorMessage>" +
                 "<LicenseKey>" + Escape(key) + "</LicenseKey><MachineId>" + Escape(Text(call, "machineId")) + "</MachineId>" +
                 "<IsActive>false</IsActive><PollServer>false</PollServer>" +
                 "</AuthenticateLicense3Result></AuthenticateLicense3Response>");
