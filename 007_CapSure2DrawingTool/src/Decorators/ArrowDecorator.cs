@@ -25,7 +25,7 @@ namespace CapSure2.DrawingTool.Decorators
         }
 
         /// <summary>
-        /// Puts the decoration for the pt2 end into geoP2, and for BothArrowHeads puts the pt1 end
+        /// Puts the decoration for the pt2 end into geoP2, and for StartPoint puts the pt1 end
         /// into geoP1. Each handled flag is removed from the working copy `current` so later checks
         /// see only what is left.
         /// </summary>
@@ -33,8 +33,8 @@ namespace CapSure2.DrawingTool.Decorators
         {
             geoP1 = new GeometryGroup();
             geoP2 = new GeometryGroup();
-            // The angle comes from the points before the Opposite swap. Opposite only changes
-            // which point gets the decoration; Opposite2 turns it by 180 degrees.
+            // The angle comes from the points before the SwapStartWithEnd swap, which only changes
+            // which point gets the decoration; GapDirection turns it by 180 degrees.
             double rot = Math.Atan2(pt1.Y - pt2.Y, pt1.X - pt2.X);
 
 
@@ -43,41 +43,41 @@ namespace CapSure2.DrawingTool.Decorators
 
             ArrowDecoratorSettings current = settings;
 
-            if ((current & ArrowDecoratorSettings.Opposite) == ArrowDecoratorSettings.Opposite)
+            if ((current & ArrowDecoratorSettings.SwapStartWithEnd) == ArrowDecoratorSettings.SwapStartWithEnd)
             {
                 Point temp = pt1;
                 pt1 = pt2;
                 pt2 = temp;
-                current &= ~ArrowDecoratorSettings.Opposite;
+                current &= ~ArrowDecoratorSettings.SwapStartWithEnd;
             }
 
-            if ((current & ArrowDecoratorSettings.Opposite2) == ArrowDecoratorSettings.Opposite2)
+            if ((current & ArrowDecoratorSettings.GapDirection) == ArrowDecoratorSettings.GapDirection)
             {
                 sinRot = -sinRot;
                 cosRot = -cosRot;
             }
 
             // A bar 2 × lineWidth long, centred on pt2.
-            if ((current & (ArrowDecoratorSettings.Perpendicular | ArrowDecoratorSettings.ArrowEnd)) == (ArrowDecoratorSettings.Perpendicular | ArrowDecoratorSettings.ArrowEnd))
+            if ((current & (ArrowDecoratorSettings.AddDelimitationLines | ArrowDecoratorSettings.EndPoint)) == (ArrowDecoratorSettings.AddDelimitationLines | ArrowDecoratorSettings.EndPoint))
             {
                 Point pl1 = new Point(pt2.X + (lineWidth) * sinRot, pt2.Y + (lineWidth) * cosRot);
                 Point pl2 = new Point(pt2.X - (lineWidth) * sinRot, pt2.Y - (lineWidth) * cosRot);
                 LineGeometry line = new LineGeometry(pl1, pl2);
                 geoP2.Children.Add(line);
-                current &= ~ArrowDecoratorSettings.Perpendicular;
+                current &= ~ArrowDecoratorSettings.AddDelimitationLines;
             }
 
 
-            if ((current & (ArrowDecoratorSettings.Line | ArrowDecoratorSettings.ArrowEnd)) == (ArrowDecoratorSettings.Line | ArrowDecoratorSettings.ArrowEnd))
+            if ((current & (ArrowDecoratorSettings.AddGapLines | ArrowDecoratorSettings.EndPoint)) == (ArrowDecoratorSettings.AddGapLines | ArrowDecoratorSettings.EndPoint))
             {
                 // Cos(0) = 1 and Sin(0) = 0, so pl2 is always 40 units to the left of pt2 whatever
                 // rot is. Any turning comes from the transform the caller applies.
                 Point pl2 = new Point(pt2.X - 40 * Math.Cos(0), pt2.Y - 40 * Math.Sin(0));
                 geoP2.Children.Add(new LineGeometry(pt2, pl2));
-                current &= ~ArrowDecoratorSettings.Line;
+                current &= ~ArrowDecoratorSettings.AddGapLines;
             }
 
-            if ((current & ArrowDecoratorSettings.ArrowEnd) == ArrowDecoratorSettings.ArrowEnd)
+            if ((current & ArrowDecoratorSettings.EndPoint) == ArrowDecoratorSettings.EndPoint)
             {
                 // Example with rot = 0, headWidth 20, headHeight 10: pl1 = pt2 + (20, 10) and pl2
                 // = pt2 + (20, -10). Both are joined to pt2.
@@ -89,15 +89,15 @@ namespace CapSure2.DrawingTool.Decorators
                 gg.Children.Add(line3);
                 gg.Children.Add(line4);
                 geoP2.Children.Add(gg);
-                current &= ~ArrowDecoratorSettings.ArrowEnd;
+                current &= ~ArrowDecoratorSettings.EndPoint;
             }
 
 
-            if ((current & ArrowDecoratorSettings.BothArrowHeads) == ArrowDecoratorSettings.BothArrowHeads)
+            if ((current & ArrowDecoratorSettings.StartPoint) == ArrowDecoratorSettings.StartPoint)
             {
                 // Built from the caller's settings, not from `current`, so the flags used up above
-                // apply again at the far end. BothArrowHeads is removed and ArrowEnd is set.
-                ArrowDecoratorSettings nextSett = (settings & ~ArrowDecoratorSettings.BothArrowHeads) | ArrowDecoratorSettings.ArrowEnd;
+                // apply again at the far end. StartPoint is removed and EndPoint is set.
+                ArrowDecoratorSettings nextSett = (settings & ~ArrowDecoratorSettings.StartPoint) | ArrowDecoratorSettings.EndPoint;
                 GeometryGroup nextP1, nextP2;
                 // The points are passed swapped so the far end is drawn at pt1. The outputs are
                 // swapped back so that end lands in geoP1.
@@ -109,7 +109,7 @@ namespace CapSure2.DrawingTool.Decorators
                 foreach (var geo in nextP2.Children)
                     geoP2.Children.Add(geo);
 
-                current &= ~ArrowDecoratorSettings.BothArrowHeads;
+                current &= ~ArrowDecoratorSettings.StartPoint;
             }
         }
 

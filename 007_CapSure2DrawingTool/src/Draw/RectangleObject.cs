@@ -19,7 +19,7 @@ namespace CapSure2.DrawingTool.Draw
         {
             this.startPointIsCenter = startPointIsCenter;
             this.perfectShape = perfectShape;
-            this.OnPointSetEvent += new Core.Abstract.ObjectDraw.OnPointSet(RectangleObject_OnPointSetEvent);
+            this.OnPointSetEvent += new OnPointSet(RectangleObject_OnPointSetEvent);
             rect = new RectangleGeometry();
             // Stays Empty until the first point gives it a zero-size rectangle.
             rect.Rect = Rect.Empty;

@@ -3,7 +3,6 @@ using CapSure2.Core.Annotation.Abstract;
 using CapSure2.DrawingTool.Abstract;
 using CapSure2.DrawingTool.Decorators;
 using CapSure2.DrawingTool.Draw;
-using CapSure2.DrawingTool.Enumerates;
 
 namespace CapSure2.DrawingTool.Logic
 {
