@@ -3,12 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using CapSure2.Core;
 using CapSure2.Core.Session.Service;
-using CapSure2.Core.Authentication;
 using System.ComponentModel.Composition;
 using CapSure2.Core.UserInterface;
-using CapSure2.Core.Data;
 using CapSure2.Core.Dicom.Interfaces;
-using CapSure2.Core.ReportedItems;
 
 namespace CapSure2.UserInterface
 {

@@ -44,7 +44,7 @@ namespace CapSure2.UserInterface
     /// It's an export of CapSure2.Core.IService and implements IUserInterface.
     /// </summary>
     [Export(typeof(IService))]
-    public partial class MainWindow : Window, IUserInterface
+    public partial class MainWindow : Window, IUserInterface, IService
     {
         public static RoutedCommand DemoResetCommand = new RoutedCommand();
         private const string _name = "CapSure2.UserInterface";
@@ -1851,8 +1851,7 @@ namespace CapSure2.UserInterface
 
             if (loggerService != null)
             {
-                // Name here is the element name from XAML ("Window"), not _name.
-                this._logger = loggerService.GetLogger(Name);
+                this._logger = loggerService.GetLogger(_name);
             }
 
             try

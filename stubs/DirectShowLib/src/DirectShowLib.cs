@@ -11,12 +11,12 @@ namespace DirectShowLib
     }
 
     /// <summary>A DirectShow filter.</summary>
-    public interface IBaseFilter
+    public partial interface IBaseFilter
     {
     }
 
     /// <summary>A DirectShow filter graph.</summary>
-    public interface IFilterGraph
+    public partial interface IFilterGraph
     {
     }
 }

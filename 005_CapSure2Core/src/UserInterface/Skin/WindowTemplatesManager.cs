@@ -69,7 +69,7 @@ namespace CapSure2.Core.UserInterface.Skin
         }
 
         public static readonly DependencyProperty TitleBarVisibilityProperty =
-            DependencyProperty.Register("TitleBarVisibility", typeof(Visibility), typeof(WindowTemplatesManager), new UIPropertyMetadata(null));
+            DependencyProperty.Register("TitleBarVisibility", typeof(Visibility), typeof(WindowTemplatesManager), new UIPropertyMetadata(Visibility.Visible));
 
         public Visibility TitleBarVisibility
         {
