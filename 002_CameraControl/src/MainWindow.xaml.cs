@@ -1,5 +1,6 @@
 using ZalsaNex;
 using ObleBex;
+using CapSure2.Core;
 using RenviVex;
 using System;
 using System.Collections.Generic;
@@ -280,7 +281,7 @@ namespace CameraControl
                 }
                 catch (Exception e)
                 {
-                    Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "MainWindow.eNcounterConnectThreadHandler() - Exception: " + e.Message);
+                    Logger.Instance.log(LogMsgSource.MW, "MainWindow.eNcounterConnectThreadHandler() - Exception: " + e.Message);
                 }
 
                 //Wait before doing the check again
@@ -364,12 +365,12 @@ namespace CameraControl
             }
             else
             {
-                Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "PopulateValuesFromConfigFile()- config file was not created.");
+                Logger.Instance.log(LogMsgSource.MW, "PopulateValuesFromConfigFile()- config file was not created.");
             }
 
             // Both SSH variants select the SSH radio button. Saving writes back plain CiscoSSH, so
             // a stored CiscoSSH_WebSocket becomes CiscoSSH on the next save.
-            if (this.configData.Cisco_Protocol == CameraControlProtocol.CiscoSSH ||
+            if (this.configData.Cisco_Protocol == CameraControlProtocol.SSH ||
                 this.configData.Cisco_Protocol == CameraControlProtocol.CiscoSSH_WebSocket)
             {
                 // These assignments run before the window is loaded. The IsLoaded guard in
@@ -414,11 +415,11 @@ namespace CameraControl
 
             if (this.rbCiscoSSH.IsChecked.Value)
             {
-                this.configData.Cisco_Protocol = CameraControlProtocol.CiscoSSH;
+                this.configData.Cisco_Protocol = CameraControlProtocol.SSH;
             }
             else
             {
-                this.configData.Cisco_Protocol = CameraControlProtocol.CiscoTelnet;
+                this.configData.Cisco_Protocol = CameraControlProtocol.Telnet;
             }
 
             this.configData.Cisco_IP = this.tbCiscoIP.Text;
@@ -485,7 +486,7 @@ namespace CameraControl
                         catch (Exception e)
                         {
                             comPt = "";
-                            Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "MainWindow.GetComPortsfromRegistry() - Exception getting comPt: " + e.Message);
+                            Logger.Instance.log(LogMsgSource.MW, "MainWindow.GetComPortsfromRegistry() - Exception getting comPt: " + e.Message);
                         }
 
                         // Skips values that failed to read or came back empty.
@@ -501,7 +502,7 @@ namespace CameraControl
                     }
                     catch(Exception e)
                     {
-                        Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "MainWindow.GetComPortsfromRegistry() - Exception ordering list: " + e.Message);
+                        Logger.Instance.log(LogMsgSource.MW, "MainWindow.GetComPortsfromRegistry() - Exception ordering list: " + e.Message);
                     }
                 }
             }
@@ -562,7 +563,7 @@ namespace CameraControl
             {
                 _remoteFarSideCtrlEnabled = false;
                 SetImgToggleState(this._remoteFarSideCtrlEnabled);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
@@ -599,7 +600,7 @@ namespace CameraControl
             Logger.Instance.log(LogMsgSource.MW, strLog);
 
             PelcoReq pReq = new PelcoReq();
-            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.PelcoControl, cmd, PelcoSpeedEnm.None, comPort);
+            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.PelcoControl, cmd, PelcoSpeedEnm.Unknown, comPort);
             Byte[] data = pReq.GetXml();
 
             _clientConnection.SendToRemote(data);
@@ -759,7 +760,7 @@ namespace CameraControl
         private void path_ZoomIn_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgZoomIn, ZOOM_IN_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         /// <summary>
@@ -773,7 +774,7 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgZoomIn, ZOOM_IN_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
@@ -786,7 +787,7 @@ namespace CameraControl
         private void path_ZoomOut_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgZoomOut, ZOOM_OUT_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         private void path_ZoomOut_MouseLeave(object sender, MouseEventArgs e)
@@ -795,20 +796,20 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgZoomOut, ZOOM_OUT_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
         private void path_MoveUp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             SetImage(this.imgUp, UP_DOWN);
-            SendPelcoRequest(PelcoCommandEnm.Up, GetSpeed());
+            SendPelcoRequest(PelcoCommandEnm.MoveUp, GetSpeed());
         }
 
         private void path_MoveUp_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(this.imgUp, UP_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         private void path_MoveUp_MouseLeave(object sender, MouseEventArgs e)
@@ -817,20 +818,20 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgUp, UP_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
         private void path_MoveDown_MouseDown(object sender, MouseButtonEventArgs e)
         {
             SetImage(this.imgDown, DOWN_DOWN);
-            SendPelcoRequest(PelcoCommandEnm.Down, GetSpeed());
+            SendPelcoRequest(PelcoCommandEnm.MoveDown, GetSpeed());
         }
 
         private void path_MoveDown_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgDown, DOWN_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         private void path_MoveDown_MouseLeave(object sender, MouseEventArgs e)
@@ -839,20 +840,20 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgDown, DOWN_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
         private void path_MoveLeft_MouseDown(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgLeft, LEFT_DOWN);
-            SendPelcoRequest(PelcoCommandEnm.Left, GetSpeed());
+            SendPelcoRequest(PelcoCommandEnm.MoveLeft, GetSpeed());
         }
 
         private void path_MoveLeft_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgLeft, LEFT_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         private void path_MoveLeft_MouseLeave(object sender, MouseEventArgs e)
@@ -861,20 +862,20 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgLeft, LEFT_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
         private void path_MoveRight_MouseDown(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgRight, RIGHT_DOWN);
-            SendPelcoRequest(PelcoCommandEnm.Right, GetSpeed());
+            SendPelcoRequest(PelcoCommandEnm.MoveRight, GetSpeed());
         }
 
         private void path_MoveRight_MouseUp(object sender, MouseButtonEventArgs e)
         {
             SetImage(imgRight, RIGHT_UP);
-            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
         }
 
         private void path_MoveRight_MouseLeave(object sender, MouseEventArgs e)
@@ -883,7 +884,7 @@ namespace CameraControl
                 e.RightButton == MouseButtonState.Pressed)
             {
                 SetImage(imgRight, RIGHT_UP);
-                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.None);
+                SendPelcoRequest(PelcoCommandEnm.Stop, PelcoSpeedEnm.Unknown);
             }
         }
 
@@ -1021,7 +1022,7 @@ namespace CameraControl
             else
             {
                 _remoteFarSideCtrlEnabled = false;
-                Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "MainWindow.ProcessPelcoFarSideStatusNotif() - farSideNotif == null");
+                Logger.Instance.log(LogMsgSource.MW, "MainWindow.ProcessPelcoFarSideStatusNotif() - farSideNotif == null");
             }
 
             if(_onCall)
@@ -1060,11 +1061,11 @@ namespace CameraControl
             else if (resp._mode == CameraControlMode.Cisco)
             {
                 if (resp._protocol == CameraControlProtocol.CiscoSSH_WebSocket ||
-                    resp._protocol == CameraControlProtocol.CiscoSSH)
+                    resp._protocol == CameraControlProtocol.SSH)
                 {
                     RadioButtonIsChecked(this.rbCiscoSSH, true);
                 }
-                else if (resp._protocol == CameraControlProtocol.CiscoTelnet)
+                else if (resp._protocol == CameraControlProtocol.Telnet)
                 {
                     RadioButtonIsChecked(this.rbCiscoTelnet, true);
                 }
@@ -1181,7 +1182,7 @@ namespace CameraControl
             if (this.IsInitialized && this.IsLoaded && this.cbComPort.SelectedIndex > -1)
             {
                 String comPort = (string)this.cbComPort.SelectedValue;
-                this.SendPelcoRequest(PelcoCommandEnm.COMPort, comPort);
+                this.SendPelcoRequest(PelcoCommandEnm.SetPelcoCOMPort_0xD, comPort);
             }
         }
 
@@ -1381,7 +1382,7 @@ namespace CameraControl
                     }
                     catch (Exception e1)
                     {
-                        Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "Failed to convert Cisco Port Value");
+                        Logger.Instance.log(LogMsgSource.MW, "Failed to convert Cisco Port Value");
                     }
 
                     if (this.rbCiscoSSH.IsChecked.Value)
@@ -1403,7 +1404,7 @@ namespace CameraControl
                     }
                     catch (Exception e1)
                     {
-                        Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "Failed to convert Polycom Port Value");
+                        Logger.Instance.log(LogMsgSource.MW, "Failed to convert Polycom Port Value");
                     }
 
                     _clientConnection.SendSetCameraControlModeReq_PolycomTelnet(tbPolycomIP.Text, intPort, tbPolycomUsername.Text, tbPolycomPassword.Password);
@@ -1454,7 +1455,7 @@ namespace CameraControl
             }
             catch (Exception e1)
             {
-                Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "Failed to convert Cisco Port Value");
+                Logger.Instance.log(LogMsgSource.MW, "Failed to convert Cisco Port Value");
             }
 
             if (this.rbCiscoSSH.IsChecked.Value)
@@ -1479,7 +1480,7 @@ namespace CameraControl
             }
             catch (Exception e1)
             {
-                Logger.Instance.log(LogMsgSource.MW, LogType.ERROR, "Failed to convert Polycom Port Value");
+                Logger.Instance.log(LogMsgSource.MW, "Failed to convert Polycom Port Value");
             }
             _clientConnection.SendSetCameraControlModeReq_PolycomTelnet(tbPolycomIP.Text, intPort, tbPolycomUsername.Text, tbPolycomPassword.Password);
             btnPolycomConnect.Visibility = Visibility.Hidden;
@@ -1508,7 +1509,7 @@ namespace CameraControl
             }
             IsScreenSharing = !IsScreenSharing;
 
-            SendPelcoRequest(PelcoCommandEnm.ScreenShare, PelcoSpeedEnm.None);
+            SendPelcoRequest(PelcoCommandEnm.ToggleScreenShare, PelcoSpeedEnm.Unknown);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using GMCC;
 using System.Windows;
 using System.Timers;
 using Microsoft.Win32;

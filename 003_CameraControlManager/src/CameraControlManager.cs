@@ -4,6 +4,7 @@ using System.Linq;
 
 using ZalsaNex;
 using ObleBex;
+using CapSure2.Core;
 
 using System.Threading;
 
@@ -33,6 +34,19 @@ namespace CameraControlManager
 			CapSureRemoteCmd.EncounterConnectAck
 		};
 
+
+		public CameraControlManager ()
+		{
+			controller = new ICameraControl[(int)CameraControlMode.TotalNumber];
+			controller [(int)CameraControlMode.Pelco] = new PelcoCameraControl ();
+			controller [(int)CameraControlMode.Cisco] = new CiscoSSHCameraControl ();
+			controller [(int)CameraControlMode.Polycom] = new PolycomCameraControl ();
+
+			_EC_Connection = new EC_Connection ();
+			_EC_Connection.SetMessageHandler (EC_MessageHandler);
+
+			PopulateValuesFromConfigFile ();
+		}
 
 		public void AlwaysConnectedToEncounterConnection ()
 		{
@@ -133,7 +147,7 @@ namespace CameraControlManager
 			{
 				switch (mhd.CommandId)
 				{						
-					case CapSureRemoteCmd.PelcoCommandReq:
+					case CapSureRemoteCmd.PelcoReqCmd:
 					{						
 						if (_mode == CameraControlMode.Pelco)
 						{
@@ -168,7 +182,7 @@ namespace CameraControlManager
 					}
 					break;
 					
-					case CapSureRemoteCmd.SetCameraControlModeReq:
+					case CapSureRemoteCmd.SetCameraControlModeReqCmd:
 					{
 						SetCameraControlModeReq scm = new SetCameraControlModeReq();
 						scm.InitfromXml(msg, mhd);
@@ -194,7 +208,7 @@ namespace CameraControlManager
 					break;
 
 
-					case CapSureRemoteCmd.GetCameraControlModeReq:
+					case CapSureRemoteCmd.GetCameraControlModeReqCmd:
 					{
 						if (HasController())
 						{
@@ -223,40 +237,40 @@ namespace CameraControlManager
 
 				switch (req.PelcoCommand)
 				{
-					case PelcoCommandEnm.TiltUp_0x1:
+					case PelcoCommandEnm.MoveUp:
 						controller[(int)_mode].TiltUp();
 						break;
 
-					case PelcoCommandEnm.TiltDown_0x2:
+					case PelcoCommandEnm.MoveDown:
 						controller[(int)_mode].TiltDown();
 						break;
 
-					case PelcoCommandEnm.PanLeft_0x4:
+					case PelcoCommandEnm.MoveLeft:
 						controller[(int)_mode].PanLeft();
 					break;
 
-					case PelcoCommandEnm.PanRight_0x3:
+					case PelcoCommandEnm.MoveRight:
 						controller[(int)_mode].PanRight();
 						break;
 
-					case PelcoCommandEnm.ZoomIn_0x6:
+					case PelcoCommandEnm.ZoomIn:
 						controller[(int)_mode].ZoomIn();
 						break;
 
-					case PelcoCommandEnm.ZoomOut_0x7:
+					case PelcoCommandEnm.ZoomOut:
 						controller[(int)_mode].ZoomOut();
 						break;
 
-					case PelcoCommandEnm.Stop_0x5:
+					case PelcoCommandEnm.Stop:
 						controller[(int)_mode].Stop();
 						break;
 
-					case PelcoCommandEnm.SetCOMPort_0x9:
+					case PelcoCommandEnm.Connect:
 					case PelcoCommandEnm.SetPelcoCOMPort_0xD:
 						//NO ACTION BECAUSE ONLY USED IN PELCO MODE.						
 					break;
 
-					case PelcoCommandEnm.ToggleScreenShare_0xA:
+					case PelcoCommandEnm.ToggleScreenShare:
 						controller[(int)_mode].ToggleScreenShare ();
 						break;
 				}

@@ -80,7 +80,7 @@ namespace CameraControlManager
 		//----------------------------------------------------------------
 		public CiscoSSHCameraControl()            
         {
-			_protoType = CameraControlProtocol.None;
+			_protoType = CameraControlProtocol.Unknown;
 			_ipaddress = "";
 			_port = -1;
 			_username = "";
@@ -163,7 +163,7 @@ namespace CameraControlManager
 				
 			if (protocol == null) 
 			{
-				if (pt == CameraControlProtocol.Cisco_SSH2_1 || pt == CameraControlProtocol.None) {
+				if (pt == CameraControlProtocol.SSH || pt == CameraControlProtocol.Unknown) {
 					protocol = new SSHProtocol ();
 				} 
 				else {

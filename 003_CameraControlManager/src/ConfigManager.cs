@@ -22,7 +22,7 @@ namespace CameraControlManager
 		public ConfigData()
 		{
 			Mode = CameraControlMode.Pelco;
-			Protocol = CameraControlProtocol.None;		
+			Protocol = CameraControlProtocol.Unknown;		
 			CameraName = "";
 			IP = "";
 			Port = -1;

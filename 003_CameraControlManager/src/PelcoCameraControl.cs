@@ -1,5 +1,6 @@
 using ZalsaNex;
 using RenviVex;
+using CapSure2.Core;
 using System;
 using System.Net.Sockets;
 using System.Threading;
@@ -151,7 +152,7 @@ namespace CameraControlManager
         {
             PelcoReq cm = new PelcoReq();
             cm.Init(ApplicationEndpoint.PELCO_HANDLER, ApplicationEndpoint.CAMERACONTROLMANAGER,
-                PelcoCommandEnm.PELCO_D_COM_PORT, PelcoSpeedEnm.PELCO_SLOW, ps_COMPort);
+                PelcoCommandEnm.Connect, PelcoSpeedEnm.Slow, ps_COMPort);
             byte[] msg = cm.GetXml();
             _PS_Connection.SendToRemote(msg);
         }
@@ -265,7 +266,7 @@ namespace CameraControlManager
                 PelcoReq cm = new PelcoReq();
 
                  cm.Init(ApplicationEndpoint.CAMERAMANAGER_MSG_ROUTER, ApplicationEndpoint.CAMERAMANAGER_MSG_ROUTER,
-                     PelcoCommandEnm.PELCO_D_STOP, PelcoSpeedEnm.PELCO_SLOW, ""); 
+                     PelcoCommandEnm.Stop, PelcoSpeedEnm.Slow, ""); 
                 byte[] msg = cm.GetXml();
                 _PS_Connection.SendToRemote(msg);
             }

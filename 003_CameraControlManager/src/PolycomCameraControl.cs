@@ -88,7 +88,7 @@ namespace CameraControlManager
             LogWrapper.Instance.Log(LogMsgSource.DEBUG, "Polycom - Creating GetCameraControlModeResp");
 
             GetCameraControlModeResp res = new GetCameraControlModeResp();
-            res.Init(source, destination, CameraControlMode.Polycom, CameraControlProtocol.TELNET,
+            res.Init(source, destination, CameraControlMode.Polycom, CameraControlProtocol.Telnet,
                      "", _ipaddress, _port, _username, _password, "", null);
 
             return res;

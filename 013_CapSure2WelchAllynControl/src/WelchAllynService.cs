@@ -322,6 +322,7 @@ namespace CapSure2.WelchAllynControl
 				// collapsed, so something else has to make it visible.
 				if (dicomService != null)
 				{
+					_vitalsPanel = dicomService;
 					Image vCamera = new Image();
 					vCamera.Source = new ImageSourceConverter().ConvertFromString("pack://application:,,,/CapSure2.WelchAllynControl;component/Images/ShowHideVitals.png") as ImageSource;
 					vitalSigns.Content = vCamera;
@@ -459,10 +460,10 @@ namespace CapSure2.WelchAllynControl
 			// A read that gets no data within 1500 ms throws an IOException. SendRequest catches
 			// it and resets the socket.
 			serverStream.ReadTimeout = 1500;
-			// The read takes at most ReceiveBufferSize bytes into a 70000-byte buffer. One call
+			// The read takes at most the 70000-byte buffer's length. One call
 			// may not return a whole message. The result is always true, so callers' false
 			// branches never run.
-			serverStream.Read(inStream, 0, (int)clientSocket.ReceiveBufferSize);
+			serverStream.Read(inStream, 0, inStream.Length);
 			retVal = true;
 			return retVal;
 		}
@@ -604,7 +605,7 @@ namespace CapSure2.WelchAllynControl
 		{
 			NetworkStream serverStream = clientSocket.GetStream();
 			Byte[] inStream = new Byte[7 * 1000 * 10];
-			serverStream.Read(inStream, 0, (int)clientSocket.ReceiveBufferSize);
+			serverStream.Read(inStream, 0, inStream.Length);
 			GM_WAMessage.MgmtConnectResp connResp = new GM_WAMessage.MgmtConnectResp();
 			connResp = connResp.GetObjectInstance(inStream);
 			return connResp;
@@ -702,6 +703,7 @@ namespace CapSure2.WelchAllynControl
 							case GM_WA_Command.SpO2DataReqCmd:
 								break;
 							case GM_WA_Command.GetVitalSignsGroupDataReq:
+								retVal = GetVitalSignsGroupData(ref inStream, ref serverStream);
 								break;
 							case GM_WA_Command.MgmtDisconnectReqCmd:
 								Disconnect(ref inStream, ref serverStream);

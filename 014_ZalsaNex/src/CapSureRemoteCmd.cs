@@ -644,6 +644,10 @@ namespace ZalsaNex
         /// This block restarts at 5000, so MgmtDisconnectReqCmd is 5001.
         /// </summary>
         MgmtConnectRespCmd                 = 5000,
-        MgmtDisconnectReqCmd
+        MgmtDisconnectReqCmd,
+        EncounterConnectEstablish,
+        EncounterConnectHeartbeat,
+        EncounterConnectAck,
+        GenericPushMessageToClientCmd
     }
 }

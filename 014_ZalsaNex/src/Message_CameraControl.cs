@@ -28,5 +28,7 @@ namespace ZalsaNex
         Unknown = 0,
         SSH,
         Telnet,
+        PELCO,
+        CiscoSSH_WebSocket,
     }
 }

@@ -16,7 +16,8 @@ namespace ZalsaNex
         ZoomOut,
         Disconnect,
         Connect,
-        ToggleScreenShare
+        ToggleScreenShare,
+        SetPelcoCOMPort_0xD = 0xD
     };
 
     public enum PelcoSpeedEnm

@@ -17,6 +17,7 @@ namespace ZalsaNex
         P2P_NOSTUN,// Peer to Peer but without stun support.  Only valid for clients with public IPs.
         NotSelected,
         Unused5,  //reserved to keep counting of int correct for conversion to ints
+        GMTurn,
     }
 
     public delegate void AsyncConnectedEventHandler(object sender, AsyncConnectionResult cr);

@@ -135,7 +135,7 @@ namespace TURNServer
 
             // Resolved once against the working directory at construction, so changing the
             // directory later does not move the watched file.
-            FILE = Directory.GetCurrentDirectory() + "\\links.txt";
+            FILE = Path.Combine(Directory.GetCurrentDirectory(), "links.txt");
 
             // populate links based on the available links in the file
             UpdateFromFile();

@@ -60,7 +60,8 @@ namespace TURNServer
                     }
 
 
-                    TCPServer_Pool2 serverPool = new TCPServer_Pool2(ip, port, TCPLinkOption.SIMPLETCPLINK2);
+                    TCPServer_Pool_LinkChecker serverPool = new TCPServer_Pool_LinkChecker(ip, port, TCPLinkOption.SIMPLETCPLINK2, LinkCheckerOption.CHECKLINKBYFILE, Log);
+                    UDPServer_Pool udpServerPool = new UDPServer_Pool(ip, port, UDPLinkOption.SIMPLEUDPLINK);
                     // Keeps Main, and with it the mutex, alive indefinitely after the pool is
                     // created.
                     while (true)

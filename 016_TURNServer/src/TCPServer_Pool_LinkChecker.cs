@@ -7,6 +7,7 @@ using System.Threading;
 
 
 using ZalsaNex;
+using TeldaVik.Utilities;
 
 namespace TURNServer
 {
@@ -590,7 +591,7 @@ namespace TURNServer
                 {
                     switch (mhd.CommandId)
                     {
-                        case CapSureRemoteCmd.CsrTURNLinkReq:
+                        case CapSureRemoteCmd.TURNLinkReqCmd:
                             TURNLinkReq req = new TURNLinkReq();
                             req.InitfromXml(msg, mhd);
                             TURNLinkResp resp = ProcessLinkReq(req, ref args);
@@ -629,7 +630,7 @@ namespace TURNServer
             //dont think we have to lock anything here but it's good to make sure
             TURNLinkResp resp = new TURNLinkResp();
             // The response defaults to failure. Only a successful AddClient turns it into success.
-            resp.Init(CapSureRemoteCmdResult.CsrFail);
+            resp.Init(CapSureRemoteCmdResult.Fail);
 
             bool lockTaken = false;
             try
@@ -686,7 +687,7 @@ namespace TURNServer
                             // linkid is set only after AddClient succeeds. If the add fails, the
                             // client stays unlinked and later data is still parsed as messages.
                             token.linkid = linkid;
-                            resp.Init(CapSureRemoteCmdResult.CsrSuccess);
+                            resp.Init(CapSureRemoteCmdResult.Success);
                             Log("LINKED: " + linkid + "   ;   " + token.endpoint);
                         }
                         else
@@ -697,7 +698,7 @@ namespace TURNServer
             catch (Exception ex)
             {
                 Log("TCPServer_Pool_LinkChecker.ProcessLinkReq() threw exception:" + ex.Message + ";" + ex.StackTrace);
-                resp.Init(CapSureRemoteCmdResult.CsrFail);
+                resp.Init(CapSureRemoteCmdResult.Fail);
             }
             finally
             {

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Runtime.Remoting;
+using TeldaVik.Utilities;
 
 namespace TURNServer
 {

@@ -124,7 +124,7 @@ namespace CVLConnect
                     case CapSureRemoteCmd.EnterpriseConnectRespCmd:
                         EnterpriseConnectResp ecresp = new EnterpriseConnectResp();
                         ecresp.InitfromXml(msg, mhd);
-                        if ((ecresp.GetStatusResult() == CapSureRemoteCmdResult.Successful) && (ecresp._userId == _userID))
+                        if ((ecresp.GetStatusResult() == CapSureRemoteCmdResult.Success) && (ecresp._userId == _userID))
                         {
                             SetLabelContent(lblStatus, "Waiting for clients...");
                             SetGridVisibility(gEmail, Visibility.Visible);
@@ -142,8 +142,8 @@ namespace CVLConnect
                             // The session ends when the whole conference ends or when this user
                             // disconnects. Events about other users only change the list, and
                             // events about this user of any other kind are ignored.
-                            if ((csc._changeAction == ChangeActionEnum.endconference) ||
-                                ((csc._userId == _userID) && (csc._changeAction == ChangeActionEnum.disconnect)))
+                            if ((csc._changeAction == ChangeActionEnum.ConfClosing) ||
+                                ((csc._userId == _userID) && (csc._changeAction == ChangeActionEnum.UserLeaving)))
                             {
                                 _userID = 0;
                                 _conferenceID = 0;
@@ -156,7 +156,7 @@ namespace CVLConnect
                             }
                             else if (csc._userId != _userID)
                             {
-                                if (csc._changeAction == ChangeActionEnum.connect)
+                                if (csc._changeAction == ChangeActionEnum.UserAdded)
                                 {
                                     // The count is read before any earlier add has run on the UI
                                     // thread. Two joins arriving close together can therefore both
@@ -181,7 +181,7 @@ namespace CVLConnect
                                     l = new Listener(name, csc._userId);
                                     AddListener(l);
                                 }
-                                else if (csc._changeAction == ChangeActionEnum.disconnect)
+                                else if (csc._changeAction == ChangeActionEnum.UserLeaving)
                                 {
                                     Listener l = _listenerCol.FirstOrDefault(o => o.UserID == csc._userId);
                                     if (l != null)

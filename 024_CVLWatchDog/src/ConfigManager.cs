@@ -1,4 +1,4 @@
-using CapSure.App.Common;
+using CapSure2.Core;
 using ZalsaNex;
 using RenviVex;
 using Microsoft.Win32;

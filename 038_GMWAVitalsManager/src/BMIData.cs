@@ -1,5 +1,5 @@
 using System;
-using SpotCheckHelper;
+using static GM_WAVitalsManager.SpotCheckHelper;
 
 namespace GM_WAVitalsManager
 {    

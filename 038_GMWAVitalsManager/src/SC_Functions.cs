@@ -337,7 +337,7 @@ namespace GM_WAVitalsManager
                             // The connect response reports the fields of the selected device as
                             // they are at this moment. SetSelectedDevice... calls that run later
                             // are not included.
-                            conn.Init(ApplicationEndpoint.VITALSMGR_REMOTE, scCallingEndpoint, CapSureRemoteCmdResult.OK, true, GetDeviceInfo.devAddr, GetDeviceInfo.devID, GetDeviceInfo.hwRev, GetDeviceInfo.swRev, GetDeviceInfo.batteryLevel);
+                            conn.Init(ApplicationEndpoint.VITALSMGR_REMOTE, scCallingEndpoint, CapSureRemoteCmdResult.Success, true, GetDeviceInfo.devAddr, GetDeviceInfo.devID, GetDeviceInfo.hwRev, GetDeviceInfo.swRev, GetDeviceInfo.batteryLevel);
                             byte[] reqConn = conn.GetXml();
                             _EC_Connection.SendToRemote(reqConn);
                             break;
@@ -347,7 +347,7 @@ namespace GM_WAVitalsManager
                             ConnectToBTVitalsDeviceResp conn2 = new ConnectToBTVitalsDeviceResp();
                             // The disconnect is reported with the same response type as the
                             // connect, with the connected flag false and empty device fields.
-                            conn2.Init(ApplicationEndpoint.VITALSMGR_REMOTE, scCallingEndpoint, CapSureRemoteCmdResult.OK, false, "", "", "", "", 0);
+                            conn2.Init(ApplicationEndpoint.VITALSMGR_REMOTE, scCallingEndpoint, CapSureRemoteCmdResult.Success, false, "", "", "", "", 0);
                             byte[] reqConn2 = conn2.GetXml();
                             _EC_Connection.SendToRemote(reqConn2);
                             break;

@@ -422,7 +422,7 @@ namespace GM_WAVitalsManager
                         // added, so an empty type list gets a Failure reply.
                         subResp.Init(subReq.DestinationEndpoint,
                             subReq.SourceEndpoint,
-                            CapSureRemoteCmdResult.Failure);
+                            CapSureRemoteCmdResult.Fail);
                         if (subReq.vdTypes != null &&
                             subReq.vdTypes.Count > 0)
                         {
@@ -448,7 +448,7 @@ namespace GM_WAVitalsManager
                     unSubReq.InitfromXml(msg, mhd);
                     VitalsUnsubscribeResp unSubResp = new VitalsUnsubscribeResp();
                     unSubResp.Init(unSubReq.DestinationEndpoint,
-                        unSubReq.SourceEndpoint, CapSureRemoteCmdResult.Failure);
+                        unSubReq.SourceEndpoint, CapSureRemoteCmdResult.Fail);
                     if (RemoveSubscriber(unSubReq.SourceEndpoint))
                     {
                         unSubResp.Init(unSubReq.DestinationEndpoint,
@@ -597,7 +597,7 @@ namespace GM_WAVitalsManager
                         _scFunctions.ResetValues();
                     }
                 }
-                else if (mhd.CommandId == CapSureRemoteCmd.BTDisconnectFromDeviceCmd)
+                else if (mhd.CommandId == CapSureRemoteCmd.BTVitalsDeviceDisconnectReqCmd)
                 {
                     Log("VitalsManager.EC_MessageHandler() - Bluetooth device disconnect requested from " + mhd.SourceEndpoint);
                     if (m_selectedVitalsDevice == VitalsDevices.SpotCheckBT)
@@ -611,13 +611,13 @@ namespace GM_WAVitalsManager
                         _rxFunctions.BTDisconnect();
                     }
                 }
-                else if (mhd.CommandId == CapSureRemoteCmd.QueryForLicensedApps)
+                else if (mhd.CommandId == CapSureRemoteCmd.QueryForLicensedAppsRespCmd)
                 {
                     QueryForLicensedAppsResp resp = new QueryForLicensedAppsResp();
                     resp.InitfromXml(msg, mhd);
                     LicensingHelper.Instance.ProcessQueryForLicensedAppsResp(resp);
                 }
-                else if (mhd.CommandId == CapSureRemoteCmd.VitalsRx_GetDataForUserReq)
+                else if (mhd.CommandId == CapSureRemoteCmd.VitalsRxGetDataForUserReqCmd)
                 {
                     Log("VitalsManager.EC_MessageHandler() - Request to get VitalsRx data from " + mhd.SourceEndpoint);
 
@@ -632,7 +632,7 @@ namespace GM_WAVitalsManager
                 {
                     // Reading notifications are ones this service sends out, so getting one back
                     // is expected and not logged.
-                    if (mhd.CommandId != CapSureRemoteCmd.VitalsReadingNotifCmd) // ignore the reading notif -- we respond with it.
+                    if (mhd.CommandId != CapSureRemoteCmd.VitalsDataNotifCmd) // ignore the reading notif -- we respond with it.
                     Log("VitalsManager.EC_MessageHandler() - Unhandled message type: " + mhd.CommandId);
                 }
             }
@@ -966,7 +966,7 @@ namespace GM_WAVitalsManager
                         vd = td;
                     }
                     break;
-                case VitalsDataType.SpO2:
+                case VitalsDataType.SPO2:
                     if (_scFunctions != null)
                     {
                         SpO2Data _sd;
@@ -1069,7 +1069,7 @@ namespace GM_WAVitalsManager
                         vd = _gd = new GlucoseData();
                     }
                     break;
-                case VitalsDataType.Ecg:
+                case VitalsDataType.ECG:
                     if (_scFunctions != null)
                     {
                         if (_scFunctions.IsSerialPortConnected())
@@ -1122,7 +1122,7 @@ namespace GM_WAVitalsManager
                         dataNotif.Init_Temperature(td.Temperature_K, td.Temperature_F, td.Temperature_C);
                     }
                     break;
-                case VitalsDataType.SpO2:
+                case VitalsDataType.SPO2:
                     SpO2Data sd = (SpO2Data)vd;
                     dataNotif.Init_SPO2(sd.HR, sd.Sat, sd.Enabled);
                     break;
@@ -1150,7 +1150,7 @@ namespace GM_WAVitalsManager
                         dataNotif.Init_Glucose((float)gd.GlucoseLevel, gd.GlucoseUnits, gd.GlucoseResults, gd.Enabled);
                     }
                     break;
-                case VitalsDataType.Ecg:
+                case VitalsDataType.ECG:
                     // Not currently used...
                     break;
             }

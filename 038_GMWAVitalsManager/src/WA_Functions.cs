@@ -40,6 +40,21 @@ namespace GM_WAVitalsManager
             }
         }
 
+        /// <summary>
+        /// Creates the SDK connectivity object (the SDK's COM class, or the managed type named by
+        /// the "WAConnectivityType" app setting where the SDK is not installed) and follows its
+        /// device arrivals and removals. Throws when the SDK cannot be created.
+        /// </summary>
+        public WA_Functions(Action<string> logMethod)
+        {
+            _logMethod = logMethod;
+            string typeName = System.Configuration.ConfigurationManager.AppSettings["WAConnectivityType"];
+            m_oConnectivity = String.IsNullOrEmpty(typeName) ? new WAConnectivityATL() : (WAConnectivityATL)Activator.CreateInstance(Type.GetType(typeName, true));
+            m_oDevices = m_oConnectivity.GetDevices();
+            m_oDevices.DeviceArrival += m_oDevices_DeviceArrival;
+            m_oDevices.DeviceRemoval += m_oDevices_DeviceRemoval;
+        }
+
         #region Welch Allyn event handling
         /// <summary>
         /// Keeps the arriving device as the target for all Get methods; a later arrival replaces an

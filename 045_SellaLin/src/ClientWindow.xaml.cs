@@ -1,5 +1,4 @@
 using SellaLin.Configuration;
-using SellaLin.Configuration.Controller;
 using SellaLin.ServerTests;
 using System;
 using System.IO;
@@ -16,16 +15,9 @@ using System.Windows.Shapes;
 using Microsoft.Win32;
 using System.Diagnostics;
 using SellaLin.Configuration.Base;
-using ZalsaNex.Messages.Request.CaC;
-using ZalsaNex.Settings.Controller;
-using ZalsaNex.TCP.Clients;
-using ZalsaNex.Messages.Response;
-using ZalsaNex.UDP;
-using ZalsaNex.TCP.Servers;
-using ZalsaNex.Messages.Response.Intro;
-using ZalsaNex.Util;
-using ZalsaNex.Messages.Response.CaC;
-using ZalsaNex.Messages.Migration;
+using TeldaVik.TCP.Clients;
+using TeldaVik.UDP;
+using TeldaVik.TCP.Servers;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 

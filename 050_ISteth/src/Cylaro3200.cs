@@ -38,7 +38,7 @@ namespace ISteth
         public string CurrentPin = "";
 
 
-        private System.Threading.ManualResetEvent _NewBufferEvent = null;
+        private System.Threading.ManualResetEvent _NewBufferEvent { get { return m_eventNewBuffer; } }
 
         private Cylaro3200()
         {
@@ -710,7 +710,7 @@ namespace ISteth
 
         public override StethOutputType GetStethOutputType(IOType Type)
         {
-            return ISteth.StethOutputType.CylaroSteth;
+            return StethOutputType.CylaroSteth;
         }
         public static bool IsDongleAvailable()
         {
@@ -942,7 +942,7 @@ namespace ISteth
         }
         public override void SetEventObject(System.Threading.ManualResetEvent NewBufferEvent)
         {
-            a = NewBufferEvent;
+            AggregatedSteth.SetEventObject(NewBufferEvent);
             base.SetEventObject(NewBufferEvent);
         }
 
@@ -952,8 +952,8 @@ namespace ISteth
         public override StethOutputType GetStethOutputType(IOType Type)
         {
             if (Type == IOType.Input)
-                return ISteth.StethOutputType.CylaroSteth;
-            return ISteth.StethOutputType.RNKSteth;
+                return StethOutputType.CylaroSteth;
+            return StethOutputType.RNKSteth;
         }
         /// <summary>
         /// Stored here and forwarded so both objects raise the same event.

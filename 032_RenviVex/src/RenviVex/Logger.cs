@@ -33,7 +33,19 @@ namespace RenviVex
         System,
         Internal,
         ThisAssembly,
-        GMAIrisServer
+        GMAIrisServer,
+        ConsoleApp,
+        EventLog,
+        ErrorLog,
+        eUserLog,
+        eErrLog,
+        ISTETH,
+        Control,
+        DEBUG,
+        MW,
+        RenviVex,
+        CTI,
+        AudioModule
     }
 
     public class Logger

@@ -1,4 +1,4 @@
-using ZalsaNex.TCP.Clients;
+using TeldaVik.TCP.Clients;
 using System;
 using System.Net.Sockets;
 

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Threading;
-using ZalsaNex.UDP.Clients;
-using ZalsaNex.TCP.Clients;
-using ZalsaNex.TCP.Clients.Base;
-using ZalsaNex;
+using TeldaVik.UDP.Clients;
+using TeldaVik.TCP.Clients;
+using TeldaVik.TCP.Clients.Base;
 using Newtonsoft.Json;
 
 namespace SellaLin.ServerTests
@@ -73,7 +72,7 @@ namespace SellaLin.ServerTests
             // reads the local file instead.
             if (!String.IsNullOrEmpty(URL))
             {
-                var client = new HTTPClient_Vanilla(Log);
+                var client = new HTTPClient_Vanilla((src, m) => Log(m));
                 client.Proxy = proxy;
                 var connectionResultEvent = new ManualResetEvent(false);
                 CancellationTokenSource cancellationTokenSource = null;

@@ -1,8 +1,7 @@
 using System;
 using System.Threading;
-using ZalsaNex.UDP.Clients;
-using ZalsaNex.TCP.Clients;
-using ZalsaNex;
+using TeldaVik.UDP.Clients;
+using TeldaVik.TCP.Clients;
 
 namespace SellaLin.ServerTests
 {

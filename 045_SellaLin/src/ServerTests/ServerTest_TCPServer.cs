@@ -5,8 +5,7 @@ using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
 using System.Threading;
-using ZalsaNex.TCP.Clients;
-using ZalsaNex;
+using TeldaVik.TCP.Clients;
 
 namespace SellaLin.ServerTests
 {
@@ -26,7 +25,7 @@ namespace SellaLin.ServerTests
         public AsyncConnectionResult Test(HTTPProxy proxy, int timeout)
         {
             // The meaning of the -1 arguments belongs to TCPClient_Vanilla and is not shown here.
-            TCPClient_Vanilla client = new TCPClient_Vanilla(-1, -1, null, Log);
+            TCPClient_Vanilla client = new TCPClient_Vanilla(-1, -1, null, (src, m) => Log(m));
             ManualResetEvent connectionResultEvent = new ManualResetEvent(false);
             AsyncConnectionResult result = AsyncConnectionResult.Pending;
 

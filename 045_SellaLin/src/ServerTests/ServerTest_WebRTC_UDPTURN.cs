@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Threading;
 
-using ZalsaNex.TCP.Clients;
+using TeldaVik.TCP.Clients;
 
 using SellaLin.Utilities;
 
@@ -107,7 +107,7 @@ namespace SellaLin.ServerTests
                         connectionResultEvent.WaitOne();
 
                         // Overrides whatever the worker reported once the outer wait has expired.
-                        result = AsyncConnectionResult.Failure;
+                        result = AsyncConnectionResult.Fail;
                     }
                 }
                 catch (Exception ex)
@@ -272,7 +272,7 @@ namespace SellaLin.ServerTests
             }
             else
             {
-                return AsyncConnectionResult.Failure;
+                return AsyncConnectionResult.Fail;
             }
 
             return AsyncConnectionResult.Inconclusive;

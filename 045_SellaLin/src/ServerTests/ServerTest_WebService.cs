@@ -3,9 +3,8 @@ using System.Xml.Serialization;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 
-using ZalsaNex.TCP.Clients;
+using TeldaVik.TCP.Clients;
 
-using GMLogging;
 
 namespace SellaLin.ServerTests
 {

@@ -32,7 +32,7 @@ namespace MercuryAudio
                 switch (data.CommandId)
                 {
 
-                    case CapSureRemoteCmd.ClearCastLinkResp:
+                    case CapSureRemoteCmd.ClearCastLinkRespCmd:
                         var clinkResp = new ClearCastLinkResp();
                         clinkResp.InitfromXml(msg, data);
                         _isLinked = clinkResp.GetStatusResult() == CapSureRemoteCmdResult.Success;

@@ -227,7 +227,7 @@ namespace MercuryAudio
                         ZalsaNex.AudioConnectionResp ucResp = new ZalsaNex.AudioConnectionResp();
                         ucResp.Init(ucReq.DestinationEndpoint, 
                                     ucReq.SourceEndpoint, 
-                                    CapSureRemoteCmdResult.SUCCESS, 
+                                    CapSureRemoteCmdResult.Success, 
                                     _localIP, 
                                     _localPort, 
                                     _localIP, 
@@ -353,7 +353,7 @@ namespace MercuryAudio
         private void CallerHandleMessage(ZalsaNex.MessageHeaderData mhd, byte[] msg)
         {
             // Heartbeats only keep the relay connection alive and are never queued as data.
-            if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.HEARTBEAT)
+            if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.ImAliveNotifCmd)
                 return;
 
             IncomingQueue.Enqueue(msg);
@@ -362,7 +362,7 @@ namespace MercuryAudio
 
         private void CalleeHandleMessage(ZalsaNex.MessageHeaderData mhd, byte[] msg)
         {
-            if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.HEARTBEAT)
+            if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.ImAliveNotifCmd)
                 return;
 
             IncomingQueue.Enqueue(msg);
@@ -535,7 +535,7 @@ namespace MercuryAudio
             Buffer.BlockCopy(buffer, 0, NewBuf, 0, size);
 
             BinaryMsg2 binmsg = new BinaryMsg2();
-            binmsg.Init(ApplicationEndpoint.CAPSURE_ENDPOINT, ApplicationEndpoint.MERCURY_ENDPOINT, NewBuf, ProprietaryMessageCode.MERCURY_AUDIO, ProprietaryMessageCode.MERCURY_AUDIO, CapSureRemoteCmd.AUDIO_INFO);
+            binmsg.Init(ApplicationEndpoint.CAPSURE_ENDPOINT, ApplicationEndpoint.MERCURY_ENDPOINT, NewBuf, ProprietaryMessageCode.MERCURY_AUDIO, ProprietaryMessageCode.MERCURY_AUDIO, CapSureRemoteCmd.MercuryAudioMsg);
             byte[] Encapsulation = binmsg.GetByteArrayEncapsulation();
 
             bool client_result = _TCPTURNClient.SendMessage(Encapsulation);

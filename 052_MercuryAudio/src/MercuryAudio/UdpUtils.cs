@@ -121,8 +121,8 @@ namespace MercuryAudio
                 string localIP = _localIP;
                 // TURN, and STUN that actually queries the server, bind to all interfaces so
                 // replies from outside arrive whatever interface the route uses.
-                if ((connectionType == AudioConnectionType.TURN) ||
-                     ((connectionType == AudioConnectionType.STUN) && (!bypassSTUNServer)))
+                if ((connectionType == AudioConnectionType.UDP) ||
+                     ((connectionType == AudioConnectionType.P2P) && (!bypassSTUNServer)))
                 {
                     // get any port available - use all interfaces to get a hole we can poke through         
                     localIP = "0.0.0.0";
@@ -153,7 +153,7 @@ namespace MercuryAudio
                 bool success = false;
                 // Only STUN without bypass asks a server; every other type goes on as if discovery
                 // worked.
-                if ((connectionType == AudioConnectionType.STUN) && (!bypassSTUNServer))
+                if ((connectionType == AudioConnectionType.P2P) && (!bypassSTUNServer))
                 {
                     // Try getting public ip and port from STUN server
                     success = GetPublicIpAndPort(ref _Socket, _TURNIP, _TURNPort);
@@ -180,7 +180,7 @@ namespace MercuryAudio
                     // and then no request is sent and false is returned.
                     if (_publicIP != "")
                     {
-                        if (connectionType == AudioConnectionType.TURN)
+                        if (connectionType == AudioConnectionType.UDP)
                         {
                             // this needs to be unique
                             _conferenceId = GetUniqueConferenceId();
@@ -296,8 +296,8 @@ namespace MercuryAudio
             string localIP = _localIP;
             // This reads ucReq before the null check below, so a null request throws here, outside
             // the try, to the caller.
-            if ((ucReq._connectionType == AudioConnectionType.TURN) ||
-                 ((ucReq._connectionType == AudioConnectionType.STUN) && (!bypassSTUNServer)))
+            if ((ucReq._connectionType == AudioConnectionType.UDP) ||
+                 ((ucReq._connectionType == AudioConnectionType.P2P) && (!bypassSTUNServer)))
             {
                 // get any port available - use all interfaces to get a hole we can poke through         
                 localIP = "0.0.0.0";
@@ -323,7 +323,7 @@ namespace MercuryAudio
                     bool bypassSvr = ((ucReq._serverUrl != null) && (ucReq._serverUrl != "")) ? ucReq._bypassSTUNServer : bypassSTUNServer;
                     SendToLog("UdpUtils.Respond2UdpConnReq() - bypass: " + bypassSvr.ToString());
                     
-                    if ((ucReq._connectionType == AudioConnectionType.STUN) &&
+                    if ((ucReq._connectionType == AudioConnectionType.P2P) &&
                         (!bypassSvr))
                     {
                         string stunServer = stunSvr;
@@ -367,7 +367,7 @@ namespace MercuryAudio
                         {
                             // Respond with success
                             AudioConnectionResp mmer = new AudioConnectionResp();
-                            mmer.Init(ucReq.DestinationEndpoint, ucReq.SourceEndpoint, CapSureRemoteCmdResult.SUCCESS, _publicIP, _publicPort, _localIP, _localPort, 1, ucReq._connectionType);
+                            mmer.Init(ucReq.DestinationEndpoint, ucReq.SourceEndpoint, CapSureRemoteCmdResult.Success, _publicIP, _publicPort, _localIP, _localPort, 1, ucReq._connectionType);
 
                             byte[] mmrxml = mmer.GetXml();
                             // Success is reported to the caller before the UDP handshake, so the
@@ -401,12 +401,12 @@ namespace MercuryAudio
                             bool success2 = false;
 
                             // Make connection based on TURN or STUN
-                            if (ucReq._connectionType == AudioConnectionType.STUN)
+                            if (ucReq._connectionType == AudioConnectionType.P2P)
                             {
                                 SendToLog("Respond2AudioConnReq - calling CalleeEstablishAudioConnection P2P");
                                 success2 = CalleeEstablishAudioConnection(ucReq, puncture, sendRemoteMethod, localEndPoint, ConnectTimeoutSeconds, out errorString);
                             }
-                            else if (ucReq._connectionType == AudioConnectionType.TURN)
+                            else if (ucReq._connectionType == AudioConnectionType.UDP)
                             {
                                 IPAddress TurnIP;
                                 // The request's server field is taken as the TURN server; a failed
@@ -653,7 +653,7 @@ namespace MercuryAudio
                         string comparestring = "";
                         comparestring = "GM Udp connected";
                         // GMTurn requests never match here and always time out.
-                        if (ucReq._connectionType == AudioConnectionType.STUN || ucReq._connectionType == AudioConnectionType.TURN)
+                        if (ucReq._connectionType == AudioConnectionType.P2P || ucReq._connectionType == AudioConnectionType.UDP)
                         {
 
                             // Only an exact match of the caller's text confirms the link; punch
@@ -727,11 +727,11 @@ namespace MercuryAudio
                     }
 
                     // Make connection based on TURN or STUN
-                    if (ucResp._connectionType == AudioConnectionType.STUN)
+                    if (ucResp._connectionType == AudioConnectionType.P2P)
                     {
                         CallerEstablishAudioConnection();
                     }
-                    else if (ucResp._connectionType == AudioConnectionType.TURN)
+                    else if (ucResp._connectionType == AudioConnectionType.UDP)
                     {
                         // TURN skips the relay step if already registered, and then nothing is
                         // sent and failure is reported below.
