@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace CameraControl
+{
+    /// <summary>
+    /// Starts the camera pad window (StartupUri); switches are read by MainWindow itself.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

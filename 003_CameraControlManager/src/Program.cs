@@ -1,0 +1,12 @@
+namespace CameraControlManager
+{
+	internal class Program
+	{
+		static void Main (string[] args)
+		{
+			RenviVex.Logger.Instance.SetProjectName ("CameraControlManager");
+
+			new CameraControlManager ().AlwaysConnectedToEncounterConnection ();
+		}
+	}
+}
