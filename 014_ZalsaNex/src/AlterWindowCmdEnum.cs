@@ -9,6 +9,7 @@ namespace ZalsaNex
         /// Contract is 0 and Expand is 1, because no values are given.
         /// </summary>
         Contract,
-        Expand
+        Expand,
+        AlterWindowClose
     }
 }

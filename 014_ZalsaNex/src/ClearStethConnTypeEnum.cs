@@ -14,6 +14,7 @@ namespace ZalsaNex
         placeholder5    = 5,
         placeholder6    = 6,
         placeholder7    = 7,
-        placeholder8    = 8
+        placeholder8    = 8,
+        CylaroFN        = 9
     };
 }

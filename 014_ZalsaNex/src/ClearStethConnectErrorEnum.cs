@@ -21,6 +21,7 @@ namespace ZalsaNex
         Unused12            = 12,
         Unused13            = 13,
         Unused14            = 14,
-        Unused15            = 15
+        Unused15            = 15,
+        ServerNotResponding = 16
     };
 }

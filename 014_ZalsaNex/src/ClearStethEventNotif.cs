@@ -21,6 +21,14 @@ namespace ZalsaNex
             ConnectButtonStateChange = 1,
             InputDeviceListChange = 2,
             OutputDeviceListChange = 3,
+            STARTED_LOCAL_CSS_PLAYBACK,
+            STARTED_LOCAL_CSS_RECORD,
+            STARTED_FARSIDE_CSS_PLAYBACK,
+            STARTED_FARSIDE_CSS_RECORD,
+            STOPPED_LOCAL_CSS_PLAYBACK,
+            STOPPED_LOCAL_CSS_RECORD,
+            STOPPED_FARSIDE_CSS_PLAYBACK,
+            STOPPED_FARSIDE_CSS_RECORD,
         };
 
 

@@ -6,5 +6,9 @@ namespace ZalsaNex
     public enum LanguageEnum
     {
         English = 0,
+        Portuguese = 1,
+        Spanish = 2,
+        French = 3,
+        German = 4,
     }
 }

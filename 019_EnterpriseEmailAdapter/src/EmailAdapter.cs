@@ -29,6 +29,7 @@ namespace EnterpriseEmailAdapter
                 {
                     Log(LogMsgSource.eUserLog, "constructor() - Connected to EC");
 
+                    _cvlConnectStartupEvent = new ManualResetEvent(false);
                     var ecECC = new EnterpriseConnectToeNcounterServerReq();
                     ecECC.Init(ApplicationEndpoint.EncounterConnection, ApplicationEndpoint.CaseCenter, _emailAttachment.IP, _emailAttachment.Port, _emailAttachment.ConferenceId);
                     var buffer = ecECC.GetXml();
@@ -36,14 +37,11 @@ namespace EnterpriseEmailAdapter
 
                     var ecStartCVLConnect = new StartStopEndpointReq();
                     ecStartCVLConnect.Init(ApplicationEndpoint.EncounterConnection, ApplicationEndpoint.CaseCenter,
-                    ApplicationEndpoint.CVLConnect, EndpointStartStopAction.StartEndpoint, "");
+                    ApplicationEndpoint.CVLConnect, EndpointStartStopAction.Start, "");
 
                     var buffer2 = ecStartCVLConnect.GetXml();
                     _ecConnection.SendToRemote(buffer2);
 
-                    // Created after both requests are sent, so an EP_STARTED reply arriving before
-                    // this line would hit a null event in the handler.
-                    _cvlConnectStartupEvent = new ManualResetEvent(false);
                     Log(LogMsgSource.eUserLog, "constructor() - Waiting for EC to start CVL Connect...");
 
                     //Wait for CVL connect the start ...
@@ -109,7 +107,7 @@ namespace EnterpriseEmailAdapter
         {
             switch (mhd.CommandId)
             {
-                case CapSureRemoteCmd.EP_STARTED:
+                case CapSureRemoteCmd.StartStopEndpointRespCmd:
                     _cvlConnectStartupEvent.Set();
                     break;
                 default:

@@ -45,7 +45,28 @@ namespace RenviVex
         MW,
         RenviVex,
         CTI,
-        AudioModule
+        AudioModule,
+        ThisApp,
+        LOCAL,
+        MercuryUI,
+        CAPSURE_REMOTE,
+        EXTERNAL,
+        External,
+        MERCURY_CONTROL,
+        CLIENT_CONNECTION,
+        HEARINGS,
+        UI_COMMAND,
+        Mercury,
+        ISE_BASE,
+        General,
+        MercuryControl,
+        MercuryAudio,
+        MERCURY_AUDIO,
+        TelnetLog,
+        DebugLog,
+        ClearSteth,
+        IssueLog,
+        UnhandledExceptions
     }
 
     public class Logger

@@ -1,0 +1,116 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using CVLWatchDog;
+using Microsoft.Win32;
+using Xunit;
+using ZalsaNex;
+
+namespace HubClients.Tests
+{
+    public class CVLWatchDogTests
+    {
+        const string Company = @"Software\LANLEDEX GROUP,LLC\";
+        static TcpListener quietAgg;
+        static Process quiet;
+
+        static void WriteConfig(string xml)
+        {
+            string path = new ConfigManager("CVLWatchDog").GetConfigFilePath();
+            Directory.CreateDirectory(path.Substring(0, path.Length - @"\config.dat".Length));
+            File.WriteAllText(path, xml);
+        }
+
+        static string Proc(string ep, string key, string extra) =>
+            "<Process><EpName>" + ep + "</EpName><RegKey>" + key + "</RegKey>" + extra + "</Process>";
+
+        [Fact]
+        public void ConfigListsProcessesFoundInRegistryAndRejectsIncompleteEntries()
+        {
+            string key = "WDTest" + Guid.NewGuid().ToString("N");
+            using (var rk = Registry.LocalMachine.CreateSubKey(Company + key))
+            {
+                rk.SetValue("Path", "/opt/app");
+                rk.SetValue("ExeName", "App.exe");
+            }
+            try
+            {
+                Loopback.InTempDir(dir =>
+                {
+                    WriteConfig("<Command><MonitorInterval>500</MonitorInterval><StartDelay>7</StartDelay><AggStartupTimeout>9</AggStartupTimeout><AggConnectionTimeout>11</AggConnectionTimeout>" +
+                        Proc(((int)ApplicationEndpoint.CVLConnect).ToString(), key, "<IsHidden> TRUE </IsHidden><Arguments>-a</Arguments><CheckAggConnection>true</CheckAggConnection>") +
+                        Proc("12", "NoSuchKey" + key, "<Arguments/>") + Proc("x", key, "<Arguments/>") + "</Command>");
+                    Assert.True(new ConfigManager("CVLWatchDog").ReadConfigFile(out ConfigData cd));
+                    var p = Assert.Single(cd.WDProcessCol);
+                    Assert.Equal(new object[] { 500, 7, 9, 11, ApplicationEndpoint.CVLConnect, "App.exe", "/opt/app", true, "-a", true },
+                        new object[] { cd.MonitorInterval, cd.StartDelay, cd.AggStartupTimeout, cd.AggConnectionTimeout, p.Endpoint, p.File, p.Path, p.IsHidden, p.Arguments, p.CheckAggConnection });
+
+                    WriteConfig("<Command><MonitorInterval>500</MonitorInterval>" + Proc("1", key, "") + "</Command>");
+                    Assert.False(new ConfigManager("CVLWatchDog").ReadConfigFile(out cd));
+                    Assert.Empty(cd.WDProcessCol);
+                });
+            }
+            finally { Registry.LocalMachine.DeleteSubKey(Company + key); }
+        }
+
+        [Fact]
+        public void WatchDogRestartsProgramAndEndsItWhenTheAggregateIsUnreachable()
+        {
+            string key = "WDTest" + Guid.NewGuid().ToString("N");
+            string exe = "wd" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string bin = Path.Combine(Path.GetTempPath(), key);
+            Directory.CreateDirectory(bin);
+            File.Copy("/bin/sleep", Path.Combine(bin, exe + ".exe"));
+            using (var rk = Registry.LocalMachine.CreateSubKey(Company + key))
+            {
+                rk.SetValue("Path", bin);
+                rk.SetValue("ExeName", exe);
+            }
+            var agg = new TcpListener(IPAddress.Loopback, 0);
+            agg.Start();
+            typeof(WatchDog).GetField("_aggPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(WatchDog.Instance, ((IPEndPoint)agg.LocalEndpoint).Port);
+            Func<int> pid = () => Process.GetProcessesByName(exe).Select(p => p.Id).FirstOrDefault();
+            Func<Func<bool>, bool> waitFor = cond => { for (int i = 0; i < 100; i++) { if (cond()) return true; Thread.Sleep(100); } return false; };
+            try
+            {
+                Loopback.InTempDir(dir =>
+                {
+                    WriteConfig("<Command><MonitorInterval>100</MonitorInterval><StartDelay>0</StartDelay><AggStartupTimeout>0</AggStartupTimeout><AggConnectionTimeout>300</AggConnectionTimeout>" +
+                        Proc("1", key, "<Arguments>20</Arguments><CheckAggConnection>true</CheckAggConnection>") + "</Command>");
+                    WatchDog.Instance.StartProcess();
+                });
+                Assert.True(waitFor(() => pid() != 0));
+                int first = pid();
+                Process.GetProcessById(first).Kill();
+                Assert.True(waitFor(() => { int n = pid(); return n != 0 && n != first; }));
+                int second = pid();
+                Thread.Sleep(500);
+                Assert.Equal(second, pid());
+
+                agg.Stop();
+                Assert.True(waitFor(() => { int n = pid(); return n != 0 && n != second; }));
+            }
+            finally
+            {
+                // The watchdog runs on to the end of the run: leave it a reachable aggregate and a
+                // same-named program that ends with this process (cat reading our stdin pipe).
+                quietAgg = new TcpListener(IPAddress.Loopback, 0);
+                quietAgg.Start();
+                typeof(WatchDog).GetField("_aggPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(WatchDog.Instance, ((IPEndPoint)quietAgg.LocalEndpoint).Port);
+                string quietExe = Path.Combine(Directory.CreateDirectory(Path.Combine(bin, "quiet")).FullName, exe + ".exe");
+                File.Copy("/bin/cat", quietExe);
+                quiet = Process.Start(new ProcessStartInfo(quietExe) { UseShellExecute = false, RedirectStandardInput = true });
+                waitFor(() => Process.GetProcessesByName(exe).Any(p => p.Id == quiet.Id));
+                for (int i = 0; i < 3; i++, Thread.Sleep(300))
+                    foreach (var p in Process.GetProcessesByName(exe)) if (p.Id != quiet.Id) p.Kill();
+                agg.Stop();
+                Registry.LocalMachine.DeleteSubKey(Company + key);
+            }
+        }
+    }
+}
