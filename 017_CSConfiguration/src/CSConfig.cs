@@ -101,7 +101,8 @@ namespace CSConfiguration
 			{
 			SSOIP_BELL = 1,
 			SSOIP_DIAPHRAGM,
-			SSOIP_EXTENDED_RANGE
+			SSOIP_EXTENDED_RANGE,
+			eEQTypePrivateLabel
 			}
 
 		public enum AudioOutputType
@@ -132,7 +133,8 @@ namespace CSConfiguration
 			Unused3,
 			Unused4,
 			Unused5,
-			Unused6
+			Unused6,
+			Enhanced
 			}
 		}
 	}

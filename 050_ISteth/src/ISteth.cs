@@ -50,6 +50,19 @@ namespace ISteth
         {
         }
 
+        public enum StethType { RNK, Cylaro3200 }
+
+        /// <summary>
+        /// Creates the driver of the given scope type: RNK is the USB scope (PCPUSB), Cylaro3200 the Bluetooth scope.
+        /// </summary>
+        public static ISteth CreateSteth(StethType Type, Action<string, string> showAlertWindowMethod, ErrorNotifRemoteDelegate ErrorNotifRemoteDel,
+            ShowAlertYesNoWindowDelegate ShowAlertYesNoWindowDel, SendClearStethErrorClearDelegate SendClearStethErrorClearDel, IOType InputOrOutput = IOType.Input)
+        {
+            if (Type == StethType.Cylaro3200)
+                return new Cylaro3200(showAlertWindowMethod, ErrorNotifRemoteDel, ShowAlertYesNoWindowDel, SendClearStethErrorClearDel, InputOrOutput);
+            return new PCPUSB(showAlertWindowMethod, ErrorNotifRemoteDel, ShowAlertYesNoWindowDel, SendClearStethErrorClearDel, InputOrOutput);
+        }
+
         #region Virtual Functions
         public abstract string GetDeviceNames();
         public abstract bool Start(string strAudioDevice, ReceiveAudioDelegate_ByteArray Callback, IOType Type, bool LastAudioTransmissionTypeSelected, int Index = 0);

@@ -45,7 +45,7 @@ namespace MercuryControl
 					// log entry.
 					switch (hdrData.CommandId)
 					{
-						case ZalsaNex.CapSureRemoteCmd.ISE_NCOUNTER_CONN_ON_CALL_RESP:
+						case ZalsaNex.CapSureRemoteCmd.IseNcounterConnectionOnCallRespCmd:
 							ZalsaNex.IseNcounterConnectionOnCallResp iseNcounterConnectionOnCallResp =
 								new ZalsaNex.IseNcounterConnectionOnCallResp();
 							iseNcounterConnectionOnCallResp.InitfromXml(msg, hdrData);
@@ -54,7 +54,7 @@ namespace MercuryControl
 							// state path whether or not it asked.
 							this.ProcessIseNcounterConnectionOnCallUpdate(iseNcounterConnectionOnCallResp._isOnCall);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.CONN_CALL_STAT_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.eNCounterConnectionCallStatusNotifCmd:
 							ZalsaNex.eNCounterConnectionCallStatusNotif connCallStatusNotif =
 								new ZalsaNex.eNCounterConnectionCallStatusNotif();
 							connCallStatusNotif.InitfromXml(msg, hdrData);
@@ -62,37 +62,37 @@ namespace MercuryControl
 							// used from this message.
 							this.ProcessIseNcounterConnectionOnCallUpdate(connCallStatusNotif._isOnCall);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_IS_ENDPOINT_RUNNING_RESP:
+						case ZalsaNex.CapSureRemoteCmd.IsEndpointRunningRespCmd:
 							ZalsaNex.IsEndpointRunningResp isEndpointRunningResp =
 								new ZalsaNex.IsEndpointRunningResp();
 							isEndpointRunningResp.InitfromXml(msg, hdrData);
 							this.ProcessIsEndpointRunningResp(isEndpointRunningResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_STARTSTOP_ENDPOINT_RESP:
+						case ZalsaNex.CapSureRemoteCmd.StartStopEndpointRespCmd:
 							ZalsaNex.StartStopEndpointResp startStopEndpointResp =
 								new ZalsaNex.StartStopEndpointResp();
 							startStopEndpointResp.InitfromXml(msg, hdrData);
 							this.ProcessStartStopEndpointResp(startStopEndpointResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.AUDIO_CONN_REQ:
+						case ZalsaNex.CapSureRemoteCmd.AudioConnectionReqCmd:
 							ZalsaNex.AudioConnectionReq audioConnectionReq =
 								new ZalsaNex.AudioConnectionReq();
 							audioConnectionReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessAudioConnectionReq(audioConnectionReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.AUDIO_CONN_RESP:
+						case ZalsaNex.CapSureRemoteCmd.AudioConnectionRespCmd:
 							ZalsaNex.AudioConnectionResp audioConnectionResp =
 								new ZalsaNex.AudioConnectionResp();
 							audioConnectionResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessAudioConnectionResp(audioConnectionResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.AUDIO_CONNESTAB_MSG:
+						case ZalsaNex.CapSureRemoteCmd.AudioConnectionEstabMsgCmd:
 							ZalsaNex.AudioConnectionEstabMsg aconnestMsg =
 								new ZalsaNex.AudioConnectionEstabMsg();
 							aconnestMsg.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessAudioConnectionEstabMsg(aconnestMsg);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.AUDIO_TERMINATECONN_MSG:
+						case ZalsaNex.CapSureRemoteCmd.AudioTerminateConnMsgCmd:
 							ZalsaNex.AudioTerminateConnMsg atcMsg =
 								new ZalsaNex.AudioTerminateConnMsg();
 							atcMsg.InitfromXml(msg, hdrData);
@@ -100,110 +100,110 @@ namespace MercuryControl
 							break;
 						// The ping request and the ping response are both handed to the window.
 						// The same holds for the audio-ready request and response below.
-						case ZalsaNex.CapSureRemoteCmd.ISE_PING_ENDPOINT_REQ:
+						case ZalsaNex.CapSureRemoteCmd.PingEndpointReqCmd:
 							ZalsaNex.PingEndpointReq pingEndpointReq =
 								new ZalsaNex.PingEndpointReq();
 							pingEndpointReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessPingEndpointReq(pingEndpointReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_PING_ENDPOINT_RESP:
+						case ZalsaNex.CapSureRemoteCmd.PingEndpointRespCmd:
 							ZalsaNex.PingEndpointResp pingEndpointResp =
 								new ZalsaNex.PingEndpointResp();
 							pingEndpointResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessPingEndpointResp(pingEndpointResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_IS_MERCURY_AUDIO_RECEIVE_READY_REQ:
+						case ZalsaNex.CapSureRemoteCmd.IsMercuryAudioReceiveReadyReqCmd:
 							ZalsaNex.IsMercuryAudioReceiveReadyReq isMercuryRdyReq =
 								new ZalsaNex.IsMercuryAudioReceiveReadyReq();
 							isMercuryRdyReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessIsMercuryAudioReceiveReadyReq(isMercuryRdyReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_IS_MERCURY_AUDIO_RECEIVE_READY_RESP:
+						case ZalsaNex.CapSureRemoteCmd.IsMercuryAudioReceiveReadyRespCmd:
 							ZalsaNex.IsMercuryAudioReceiveReadyResp isMercuryRdyResp =
 								new ZalsaNex.IsMercuryAudioReceiveReadyResp();
 							isMercuryRdyResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessIsMercuryAudioReceiveReadyResp(isMercuryRdyResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_CHANGE_MERCURY_FREQ_REQ:
+						case ZalsaNex.CapSureRemoteCmd.ChangeMercuryFreqReqCmd:
 							ZalsaNex.ChangeMercuryFreqReq chgMercFreqReq =
 								new ZalsaNex.ChangeMercuryFreqReq();
 							chgMercFreqReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessChangeMercuryFreqReq(chgMercFreqReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_MERCURY_STATE_CHANGE_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.MercuryStateChangeNotifCmd:
 							ZalsaNex.MercuryStateChangeNotif mercuryStateChangeNotif =
 								new ZalsaNex.MercuryStateChangeNotif();
 							mercuryStateChangeNotif.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessMercuryStateChangeNotif(mercuryStateChangeNotif);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_IS_ENCOUNTERCONNECT_CLOUD_BASED_RESP:
+						case ZalsaNex.CapSureRemoteCmd.IsEncounterConnectCloudBasedRespCmd:
 							ZalsaNex.IsEncounterConnectCloudBasedResp isEnctCloudBasedResp =
 								new ZalsaNex.IsEncounterConnectCloudBasedResp();
 							isEnctCloudBasedResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessIsEncounterConnectCloudBasedResp(isEnctCloudBasedResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_GET_VERSION_RESP:
+						case ZalsaNex.CapSureRemoteCmd.GetVersionRespCmd:
 							ZalsaNex.GetVersionResp getVersionResp =
 								new ZalsaNex.GetVersionResp();
 							getVersionResp.InitfromXml(msg, hdrData);
 							_mainWin.ProcessGetVersionResp(getVersionResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_ENCOUNTERCONNECT_CONNECTION_REQ:
+						case ZalsaNex.CapSureRemoteCmd.EnterpriseConnectionRespCmd:
 							ZalsaNex.IsEncounterConnectCloudBasedResp createEnterpriseConnection =
 								new ZalsaNex.IsEncounterConnectCloudBasedResp();
 							createEnterpriseConnection.InitfromXml(msg, hdrData);
 							_mainWin.ProcessEnterpriseConnectionRespCmd(createEnterpriseConnection);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_DISCONNECT_ENCOUNTERCONNECT_ENDPOINT:
+						case ZalsaNex.CapSureRemoteCmd.MercuryDisconnectCmd:
 							ZalsaNex.IsEncounterConnectCloudBasedResp mercDisconnect =
 								new ZalsaNex.IsEncounterConnectCloudBasedResp();
 							mercDisconnect.InitfromXml(msg, hdrData);
 							_mainWin.ProcessMercuryDisconnectCmd(mercDisconnect);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_IS_MANAGED_BY_ENCOUNTER_RESP:
+						case ZalsaNex.CapSureRemoteCmd.IsManagedByeNcounterRespCmd:
 							ZalsaNex.IsManagedByeNcounterResp isManaged =
 								new ZalsaNex.IsManagedByeNcounterResp();
 							isManaged.InitfromXml(msg, hdrData);
 							_mainWin.ProcessIsManagedByeNcounterResp(isManaged);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_CS_ECOUNTER_CONNECTION_MSG:
+						case ZalsaNex.CapSureRemoteCmd.ClearStethConnectionMsgCmd:
 							ZalsaNex.ClearStethConnectionMsg csEncounterConn =
 								new ZalsaNex.ClearStethConnectionMsg();
 							csEncounterConn.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessClearStethConnectionMsg(csEncounterConn);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_QUERY_CS_RCVR_RESP:
+						case ZalsaNex.CapSureRemoteCmd.QueryClearStethRcvrRespCmd:
 							ZalsaNex.QueryClearStethRcvrResp qryCsRcvrResp =
 								new ZalsaNex.QueryClearStethRcvrResp();
 							qryCsRcvrResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessQueryClearStethRcvrResp(qryCsRcvrResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_GET_CS_EQ_SETTINGS_REQ:
+						case ZalsaNex.CapSureRemoteCmd.GetClearStethEqSettingsReqCmd:
 							ZalsaNex.GetClearStethEqSettingsReq getEqSettingsReq =
 								new ZalsaNex.GetClearStethEqSettingsReq();
 							getEqSettingsReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessGetClearStethEqSettingsReq(getEqSettingsReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_SET_CS_EQ_SETTINGS_REQ:
+						case ZalsaNex.CapSureRemoteCmd.SetClearStethSettingsReqCmd:
 							ZalsaNex.SetClearStethSettingsReq setClearStethSettingsReq =
 								new ZalsaNex.SetClearStethSettingsReq();
 							setClearStethSettingsReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessSetClearStethSettingsReq(setClearStethSettingsReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_CLEARSTETH_CONN_ERROR_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.ClearStethConnectErrorNotifCmd:
 							ZalsaNex.ClearStethConnectErrorNotif csConnErrNotif =
 								new ZalsaNex.ClearStethConnectErrorNotif();
 							csConnErrNotif.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessClearStethConnectErrorNotif(csConnErrNotif);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_SET_TURN_CONFERENCE_ID_REQ:
+						case ZalsaNex.CapSureRemoteCmd.SetTurnConferenceIdReqCmd:
 							ZalsaNex.SetTurnConferenceIdReq setTurnConfId = new ZalsaNex.SetTurnConferenceIdReq();
 							setTurnConfId.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessSetTurnConferenceId(setTurnConfId);
 							break;
 						// The log line is written before the destination check, so requests for
 						// other endpoints still leave a trace even though they are dropped.
-						case ZalsaNex.CapSureRemoteCmd.ISE_SET_APPLICATION_VISIBILITY_REQ:
+						case ZalsaNex.CapSureRemoteCmd.SetApplicationVisibilityReqCmd:
 							RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.ISE_BASE,
 								"SET VISIBILITY. dest:" + hdrData.DestinationEndpoint);
 							// Visibility is applied only when the request is addressed to the
@@ -219,7 +219,7 @@ namespace MercuryControl
 								this._mainWin.ProcessSetApplicationVisibility(setViz);
 							}
 							break;
-						case ZalsaNex.CapSureRemoteCmd.QUERY_FOR_LIC_APPS_RESP:
+						case ZalsaNex.CapSureRemoteCmd.QueryForLicensedAppsRespCmd:
 							ZalsaNex.QueryForLicensedAppsResp queryForLicensedAppsResp = 
 								new ZalsaNex.QueryForLicensedAppsResp();
 							queryForLicensedAppsResp.InitfromXml(msg, hdrData);
@@ -228,37 +228,37 @@ namespace MercuryControl
 							// _mainWin.
 							LicensingHelper.Instance.ProcessQueryForLicensedAppsResp(queryForLicensedAppsResp);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.LOC_LANG_UPDATE_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.LocalizedLangUpdateNotifCmd:
 							ZalsaNex.LocalizedLangUpdateNotif langNotif =
 								new ZalsaNex.LocalizedLangUpdateNotif();
 							langNotif.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessLocalizedLangUpdateNotif(langNotif);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_SET_MERCURY_SESSION_REQ:
+						case ZalsaNex.CapSureRemoteCmd.StartMercurySessionReqCmd:
 							ZalsaNex.StartMercurySessionReq startMercurySessionReq = 
 								new ZalsaNex.StartMercurySessionReq();
 							startMercurySessionReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessStartMercurySessionReq(startMercurySessionReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_GETCLEARSTETH_AUDIO_DEVICES_REQ:
+						case ZalsaNex.CapSureRemoteCmd.GetClearStethAudioDeviceListReqCmd:
 							ZalsaNex.GetClearStethAudioDeviceListReq getDeviceListReq =
 								new ZalsaNex.GetClearStethAudioDeviceListReq();
 							getDeviceListReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessGetClearStethAudioDeviceListReq(getDeviceListReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_GETCLEARSTETH_CONFIG_REQ:
+						case ZalsaNex.CapSureRemoteCmd.GetClearStethConfigReqCmd:
 							ZalsaNex.GetClearStethConfigReq getConfigReq =
 								new ZalsaNex.GetClearStethConfigReq();
 							getConfigReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessGetClearStethConfigReq(getConfigReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_CLEARSTETH_EVENT_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.ClearStethEventNotifCmd:
 							ZalsaNex.ClearStethEventNotif csEventNotif =
 								new ZalsaNex.ClearStethEventNotif();
 							csEventNotif.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessClearStethEventNotif(csEventNotif);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_SETEQ_STATE_NOTIF:
+						case ZalsaNex.CapSureRemoteCmd.SetEqStateNotifCmd:
 							ZalsaNex.SetEqStateNotif setEqState =
 								new ZalsaNex.SetEqStateNotif();
 							setEqState.InitfromXml(msg, hdrData);
@@ -266,12 +266,12 @@ namespace MercuryControl
 							break;
 						// The stethoscope version request and its response are both handled, so
 						// this side can answer the query as well as ask it.
-						case ZalsaNex.CapSureRemoteCmd.ISE_GETCLEARSTETH_VERSION_REQ:
+						case ZalsaNex.CapSureRemoteCmd.GetClearStethVersionReqCmd:
 							ZalsaNex.GetClearStethVersionReq getClearStethVersionReq = new ZalsaNex.GetClearStethVersionReq();
 							getClearStethVersionReq.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessGetClearStethVersionReq(getClearStethVersionReq);
 							break;
-						case ZalsaNex.CapSureRemoteCmd.ISE_GETCLEARSTETH_VERSION_RESP:
+						case ZalsaNex.CapSureRemoteCmd.GetClearStethVersionRespCmd:
 							ZalsaNex.GetClearStethVersionResp getClearStethVersionResp = new ZalsaNex.GetClearStethVersionResp();
 							getClearStethVersionResp.InitfromXml(msg, hdrData);
 							this._mainWin.ProcessGetClearStethVersionResp(getClearStethVersionResp);

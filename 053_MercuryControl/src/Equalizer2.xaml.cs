@@ -35,16 +35,16 @@ namespace MercuryControl
         public void LoadSetup()
         {
             //eq2 ---> this setup is for equalizer-v2
-            radioButton1.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.EQ_TYPE_CHEST) ? true : false;
-            radioButton2.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.EQ_TYPE_LUNG) ? true : false;
-            radioButton3.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.EQ_TYPE_BOWEL) ? true : false;
+            radioButton1.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_BELL) ? true : false;
+            radioButton2.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM) ? true : false;
+            radioButton3.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE) ? true : false;
             // Checked and Unchecked fire only when the value changes, so the explicit SetEqState
             // below sends the state even when the box already matched.
             checkBox1.IsChecked = CSConfig.StateFlags.EQActive;
             if (checkBox1.IsChecked == true)
-                MainWnd.SetEqState(EQState.EQ_ON);
+                MainWnd.SetEqState(EQState.On);
             else
-                MainWnd.SetEqState(EQState.EQ_OFF);
+                MainWnd.SetEqState(EQState.Off);
             // If this changes the value, ValueChanged sets _limiterChanged, so the next lost mouse
             // capture on the slider stores and sends it.
             LimiterSlider.Value = CSConfig.StateFlags.LimiterValue;
@@ -65,13 +65,13 @@ namespace MercuryControl
         public CSConfig.sSOIP_TYPES EQType()
         {
             if (radioButton1.IsChecked == true)
-                return CSConfig.sSOIP_TYPES.EQ_TYPE_CHEST;
+                return CSConfig.sSOIP_TYPES.SSOIP_BELL;
             if (radioButton2.IsChecked == true)
-                return CSConfig.sSOIP_TYPES.EQ_TYPE_LUNG;
+                return CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
             if (radioButton3.IsChecked == true)
-                return CSConfig.sSOIP_TYPES.EQ_TYPE_BOWEL;
+                return CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
 
-            return CSConfig.sSOIP_TYPES.EQ_TYPE_NOT_SET;
+            return (CSConfig.sSOIP_TYPES)0;
         }
 
 
@@ -110,11 +110,11 @@ namespace MercuryControl
             if (this.IsInitialized && (MainWnd != null))
             {
                 if (radioButton1.IsChecked == true)
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.EQ_TYPE_CHEST;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_BELL;
                 else if (radioButton2.IsChecked == true)
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.EQ_TYPE_LUNG;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
                 else if (radioButton3.IsChecked == true)
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.EQ_TYPE_BOWEL;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
                 MainWnd.SendEQSetting();
             }
             
@@ -129,19 +129,19 @@ namespace MercuryControl
             checkBox1.IsChecked = CSConfig.StateFlags.EQActive;
             switch (CSConfig.StateFlags.EQType)
             {
-                case CSConfig.sSOIP_TYPES.EQ_TYPE_CHEST:
+                case CSConfig.sSOIP_TYPES.SSOIP_BELL:
                     radioButton1.IsChecked = true;
                     radioButton2.IsChecked = false;
                     radioButton3.IsChecked = false;
                     break;
 
-                case CSConfig.sSOIP_TYPES.EQ_TYPE_LUNG:
+                case CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM:
                     radioButton1.IsChecked = false;
                     radioButton2.IsChecked = true;
                     radioButton3.IsChecked = false;
                     break;
 
-                case CSConfig.sSOIP_TYPES.EQ_TYPE_BOWEL:
+                case CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE:
                     radioButton1.IsChecked = false;
                     radioButton2.IsChecked = false;
                     radioButton3.IsChecked = true;
@@ -154,7 +154,7 @@ namespace MercuryControl
             if (MainWnd != null)
             {
                 CSConfig.StateFlags.EQActive = (bool)checkBox1.IsChecked;
-                MainWnd.SetEqState(EQState.EQ_ON);
+                MainWnd.SetEqState(EQState.On);
             }
         }
 
@@ -163,7 +163,7 @@ namespace MercuryControl
             if (MainWnd != null)
             {
                 CSConfig.StateFlags.EQActive = (bool)checkBox1.IsChecked;
-                MainWnd.SetEqState(EQState.EQ_OFF);
+                MainWnd.SetEqState(EQState.Off);
             }
         }
 

@@ -37,7 +37,7 @@ namespace MercuryControl
                 List<string> steths = new List<string>();
                 // Audio.Steth must be a Cylaro3200 here, or the cast throws
                 // InvalidCastException.
-                bool rv = ((Cylaro3200.Cylaro3200)Audio.Steth).PairedSteths(ref steths);
+                bool rv = ISteth.Cylaro3200.PairedSteths(ref steths);
                 if (!rv)
                 {
                     /// Not paired - return
@@ -134,7 +134,7 @@ namespace MercuryControl
             }
             
             // BW #2098
-            if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ECLCONNECT)
+            if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ClearCast)
             {
                 // This stays false on every path except a successful link. So the state sent at
                 // 296 is false after a stop, a failed link or a missing licence.
@@ -209,16 +209,16 @@ namespace MercuryControl
                         {
                             // set the stetoscope type in the config
                             if (dev_desc == "Cylaro")
-                                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.CYLARO;
+                                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
                             else
-                                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.INTERNAL_SOUND_CARD;
+                                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
 
                             Audio.Mute96K = false;
 
                             string sItem = GetCbAudioInput_SelectedItem();
                             if (sItem.Contains("Cylaro"))
                             {
-                                int pin = ((Cylaro3200.Cylaro3200)Audio.Steth).FindSteth(CurrentCylaroSteth);
+                                int pin = ISteth.Cylaro3200.FindSteth(CurrentCylaroSteth);
                                 // -1 means the selected Cylaro stethoscope is not found among
                                 // the paired ones.
                                 if (pin == -1)
@@ -250,7 +250,7 @@ namespace MercuryControl
                             SetComboBoxIsEnabled(cbAudioInput, false);
                             MainWin.SetComboBoxIsEnabled(cbAudioOutput, false);
                             RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.MercuryUI, "btnRemote_Click() 5");
-                            CSConfig.StateFlags.Role = CSConfig.MercuryRole.UPLOADER;
+                            CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleSender;
 
                             // local playback
                             if(!sItem.Contains("Cylaro"))
@@ -259,12 +259,12 @@ namespace MercuryControl
                                 // A missing output device only blocks start when the source is the
                                 // internal sound card.
                                 if ((out_dev == -1) &&
-                                    (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.INTERNAL_SOUND_CARD))
+                                    (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB))
                                 {
                                     MainWin.ShowAlertWindow(true, true, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected."), "");
                                     return;
                                 }
-                                Audio.StartAudioOut(CSConfig.SourceStethoscopeType.CYLARO, out_dev);
+                                Audio.StartAudioOut(CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO, out_dev);
                                 Thread.Sleep(1000);
                             }
                             // Kick off the noise shape initialization
@@ -328,7 +328,7 @@ namespace MercuryControl
                     Audio._audioInEnabled = false;
                     // Returning to IDLE lets the UPLOADER check at 389 see a stopped state on the
                     // next click.
-                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.IDLE;
+                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
                     SetImage(imgEQ, EQ_DISABLED);
 
 
@@ -353,7 +353,7 @@ namespace MercuryControl
                 RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.MercuryUI, "btnRemote_Click() - _clearStethRcvrType -s " + CSConfig.StateFlags._clearStethRcvrType);
 
                 // BW #2098
-                if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ECLCONNECT)
+                if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ClearCast)
                 {
                 }
                 else
@@ -363,11 +363,11 @@ namespace MercuryControl
 
                     /// On Leave a Call, we need to avoid double clicking from messing up the
                     /// transition back to the default state.
-                    if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.HEARER)
+                    if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                     {
                         Audio.Mute96K = true;
                         _clientConnection.SendMercuryDisconnectMsg();
-                        CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NO_CONN;
+                        CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
                         btnRemote_UpdateAudioConnectionStatus();
                         return;
                     }
@@ -409,7 +409,7 @@ namespace MercuryControl
                                 }
 
                                 // If audio input is set, but not initialized, get the stethoscope type and initialize                                 
-                                if ((idx != -1) || (CSConfig.StateFlags.Role == CSConfig.MercuryRole.UPLOADER))
+                                if ((idx != -1) || (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender))
                                 {
                                     // After a restart, we may be coming into this function without the Cylaro
                                     // stethoscope being configured.                                
@@ -433,24 +433,24 @@ namespace MercuryControl
 
                                         // account for stethoscope type
                                         if (devName == "Cylaro")
-                                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.CYLARO;
+                                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
                                         else
-                                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.INTERNAL_SOUND_CARD;
+                                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
                                     }
                                 }
-                                    if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.UPLOADER)
+                                    if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                                     {
                                         _clientConnection.SendQueryClearStethRcvrReq();
                                     }
 
                                     if ((idx != -1) ||
-                                        (CSConfig.StateFlags.Role == CSConfig.MercuryRole.HEARER))
+                                        (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver))
                                     {
                                         /// BW #2037: Disconnect or unlink based on role
-                                        if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.HEARER)
+                                        if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                                         {
                                             _clientConnection.SendMercuryDisconnectMsg();
-                                            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NO_CONN;
+                                            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
                                             btnRemote_UpdateAudioConnectionStatus();
                                         }
                                         else
@@ -487,7 +487,7 @@ namespace MercuryControl
                                 // The envelope is addressed from MERCURY to GMHDM, with the
                                 // close-window command.
                                 ZalsaNex.AlterWindowReq envelope = new ZalsaNex.AlterWindowReq();
-                                envelope.Init(ZalsaNex.ApplicationEndpoint.GMHDM, ZalsaNex.ApplicationEndpoint.MERCURY, ZalsaNex.AlterWindowCmdEnum.CLOSE_MERCURY_WINDOW);
+                                envelope.Init(ZalsaNex.ApplicationEndpoint.GMHDM, ZalsaNex.ApplicationEndpoint.MERCURY, ZalsaNex.AlterWindowCmdEnum.AlterWindowClose);
                                 byte[] xmlString = envelope.GetXml();
                                 _clientConnection.SendToRemote(xmlString);
                             }

@@ -12,8 +12,6 @@ using System.IO;
 using System.Windows.Threading;
 
 // local
-using Steth_Interface;
-using Steth_ClientConnect;
 
 
 using ZalsaNex;
@@ -65,7 +63,7 @@ namespace MercuryControl
                         bool EnableTCPChecked = false;
                         Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
                         {
-                            EnableTCPChecked = this.EnableUDP.IsChecked == true;
+                            EnableTCPChecked = this.EnableTCPTurn_CheckBox.IsChecked == true;
                         }));
 
                         // TCP uses a message header per TCP segment but only one header per buffer through UDP
@@ -223,7 +221,7 @@ namespace MercuryControl
                                 DebugWin.SetIncomingAudioQueueCount(Audio.IncomingAudioQueue.Count);
 
                             //  An event for an OutputDevice shoves audio from queue to sound device, so need queue at RequestData callback level.
-                            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.OutputDevice)
+                            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.RNKSteth)
                                 Audio.AudioDevEvent.Set();
                         }
                         else if ((int)incMsg.CommandId == 4002)
@@ -394,7 +392,7 @@ namespace MercuryControl
                             Logger.Instance.log(LogMsgSource.EXTERNAL, "Toss Buffer - Waiting for Seq 1 - SENDING RE-INIT SEQUENCE MESSAGE");
                             ClearStethConnectErrorNotif reInitSeqMsg = new ClearStethConnectErrorNotif();
                             reInitSeqMsg.Init(ApplicationEndpoint.GMS_HOUSECALL_APP, ApplicationEndpoint.CLEARSTETH_APP,
-                                ClearStethConnectErrorEnum.INIT_SEQUENCE_NUMBER_REQ);
+                                ClearStethConnectErrorEnum.Seq1NotFound);
                             byte[] xmlMessage = reInitSeqMsg.GetXml();
                             _clientConnection.SendToRemote(xmlMessage);
                             StartWaitForSequence1Tick = UtilityTimerCounter;
@@ -425,7 +423,7 @@ namespace MercuryControl
 
                 if (LastSequenceNumberReceived == -1)
                 {
-                    AddError(DebugWindow.ErrorType.BUFFER_TIME_NOT_MET,
+                    AddError(DebugWindow.ErrorType.BufferIntervalError,
                         string.Format("LastSequenceNumberReceived is being intialized to incoming sequence number {0}", newMsg._sequenceNumber));
                     LastSequenceNumberReceived = newMsg._sequenceNumber - 1;
                 }
@@ -434,7 +432,7 @@ namespace MercuryControl
                 {
                     RedundantBuffersReceived = 1;
                     LastSequenceNumberReceived = newMsg._sequenceNumber;
-                    AddError(DebugWindow.ErrorType.BUFFER_LOST, "Re-Initialized Sequence");
+                    AddError(DebugWindow.ErrorType.BufferLossError, "Re-Initialized Sequence");
                     Logger.Instance.log(LogMsgSource.EXTERNAL, "Toss Buffer - Re-Initialized Sequence - Out-of-sequence number is " + newMsg._sequenceNumber);
                     return;
                 }
@@ -442,7 +440,7 @@ namespace MercuryControl
                 {
 
                     String Msg = "Sequence Number - " + newMsg._sequenceNumber + " : Last - " + LastSequenceNumberReceived;
-                    AddError(DebugWindow.ErrorType.BUFFER_LOST_OUT_OF_ORDER, Msg);
+                    AddError(DebugWindow.ErrorType.BufferSequenceError, Msg);
 
                     Logger.Instance.log(LogMsgSource.EXTERNAL, "Toss Buffer - SequenceNumber is less than last sequence number. Seq: " + LastSequenceNumberReceived
                         + "  Last: " + newMsg._sequenceNumber);
@@ -497,7 +495,7 @@ namespace MercuryControl
                     Double delta = HighPerfTimer.Duration(LastBufferTimeIn, now);
 
                     // Lets set the error threshold according to the source
-                    if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.PeggedDeviceOrReliableEndpoint)
+                    if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                     {
                         if (delta > 1.25)
                         {
@@ -506,10 +504,10 @@ namespace MercuryControl
 
                         if (delta > 0.14)
                         {
-                            AddError(DebugWindow.ErrorType.BUFFER_TIME_NOT_MET, "Interval - " + delta);
+                            AddError(DebugWindow.ErrorType.BufferIntervalError, "Interval - " + delta);
                         }
                     }
-                    else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.Cylaro)
+                    else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO)
                     {
                         if (delta > 1.25)
                         {
@@ -518,7 +516,7 @@ namespace MercuryControl
 
                         if (delta > 0.35)
                         {
-                            AddError(DebugWindow.ErrorType.BUFFER_TIME_NOT_MET, "Interval - " + delta);
+                            AddError(DebugWindow.ErrorType.BufferIntervalError, "Interval - " + delta);
                         }
                     }
                 }
@@ -538,7 +536,7 @@ namespace MercuryControl
                 {
                     lock (DebugWin.ErrorList)
                     {
-                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.NONE;
+                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.ErrorLevel_OK;
 
                         foreach (DebugWindow.ErrorListEntry entry in DebugWin.ErrorList.ToList())
                         {
@@ -552,24 +550,24 @@ namespace MercuryControl
 
                             switch (entry.Error)
                             {
-                                case DebugWindow.ErrorType.BUFFER_TIME_NOT_MET:
+                                case DebugWindow.ErrorType.BufferIntervalError:
                                     // Complete green seemed unrealistic in 5 seconds and lower greens seems useless - get red later
                                     // so go to moderate and poor quickly
-                                    if (DebugWin.CurErrLevel != DebugWindow.ErrorLevels.POOR)
-                                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.MODERATE;
+                                    if (DebugWin.CurErrLevel != DebugWindow.ErrorLevels.ErrorLevel_BigTrouble)
+                                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.ErrorLevel_Trouble;
                                     break;
 
-                                case DebugWindow.ErrorType.BUFFER_LOST:
+                                case DebugWindow.ErrorType.BufferLossError:
                                     // too significant for green so back down from 5 secs with poor
-                                    DebugWin.CurErrLevel = DebugWindow.ErrorLevels.POOR;
+                                    DebugWin.CurErrLevel = DebugWindow.ErrorLevels.ErrorLevel_BigTrouble;
                                     break;
 
                                 case DebugWindow.ErrorType.BUFFER_GRT_THN_128_USEC:
-                                    DebugWin.CurErrLevel = DebugWindow.ErrorLevels.POOR;
+                                    DebugWin.CurErrLevel = DebugWindow.ErrorLevels.ErrorLevel_BigTrouble;
                                     break;
-                                case DebugWindow.ErrorType.BUFFER_LOST_OUT_OF_ORDER:
-                                    if (DebugWin.CurErrLevel != DebugWindow.ErrorLevels.POOR)
-                                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.MODERATE;
+                                case DebugWindow.ErrorType.BufferSequenceError:
+                                    if (DebugWin.CurErrLevel != DebugWindow.ErrorLevels.ErrorLevel_BigTrouble)
+                                        DebugWin.CurErrLevel = DebugWindow.ErrorLevels.ErrorLevel_Trouble;
                                     break;
                             }
                         }
@@ -581,20 +579,20 @@ namespace MercuryControl
                     {
                         switch (DebugWin.CurErrLevel)
                         {
-                            case DebugWindow.ErrorLevels.NONE:
+                            case DebugWindow.ErrorLevels.ErrorLevel_OK:
                                 QualityImage.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
                                 {
                                     QualityImage.Source = new BitmapImage(new Uri("/Images/newage_signal_good.png", UriKind.Relative));
                                 }));
 
                                 break;
-                            case DebugWindow.ErrorLevels.MODERATE:
+                            case DebugWindow.ErrorLevels.ErrorLevel_Trouble:
                                 QualityImage.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
                                 {
                                     QualityImage.Source = new BitmapImage(new Uri("/Images/newage_signal_moderate.png", UriKind.Relative));
                                 }));
                                 break;
-                            case DebugWindow.ErrorLevels.POOR:
+                            case DebugWindow.ErrorLevels.ErrorLevel_BigTrouble:
 
                                 QualityImage.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
                                 {
@@ -724,13 +722,13 @@ namespace MercuryControl
             if (strStethType == "Cylaro") // this is what is printed on the stethoscope, a bluetooth name can be changed.
             {
                 Audio.Steth = Audio.CreateCylaroSteth();
-                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.Cylaro;
+                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
                 SetImgToolTip(imgEQ, "Cylaro");
                 if (!_isCylaroSelected)
                 {
                     AddCylaroTab();
                 }
-                if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.Remote)
+                if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                 {
                     string outAudio = cbAudioOutput.SelectedItem.ToString();
                     if (!(outAudio.Contains("Littman")))
@@ -755,7 +753,7 @@ namespace MercuryControl
                 Audio.Steth = Audio.CreateRNKSteth();
                 SetImgToolTip(imgEQ, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Equalizer-TT",
                     "Equalizer"));
-                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.PeggedDeviceOrReliableEndpoint;
+                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
             }
             else if (strStethType == "")
             {
@@ -813,14 +811,14 @@ namespace MercuryControl
 
         private void imgEQ_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.OutputDevice && CSConfig.StateFlags.SendingAudioToRemote)
+            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.RNKSteth && CSConfig.StateFlags.SendingAudioToRemote)
                 return;
 
             String source = imgEQ.Source.ToString();
             if (source.Contains("Clear-Steth Levels NA.png"))
                 return;
 
-            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.PeggedDeviceOrReliableEndpoint)
+            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
             {
                 if (gEqualizer.Visibility == Visibility.Collapsed)
                 {
@@ -838,7 +836,7 @@ namespace MercuryControl
                     gCylaro.Visibility = Visibility.Collapsed;
                 }
             }
-            else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.Cylaro)
+            else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO)
             {
                 if (gCylaro.Visibility == Visibility.Collapsed)
                 {

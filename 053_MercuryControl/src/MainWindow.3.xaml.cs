@@ -1,4 +1,3 @@
-using iNEMO_Mandolin_Data;
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -26,33 +25,21 @@ using System.Security.Cryptography.X509Certificates;
 
 
 using ObleBex;
-using GMSerializeObj;
-using MercuryAlgoDataClass;
-using MercuryFileUtility;
-using MercurySQLiteDatabase;
-using MercuryXmlnsTypes;
-using MercuryCalculations;
 using MercuryAudio;
 using ZalsaNex;
-using MercuryNetworking;
 using MercuryDebugWindow;
 using System.Collections.Concurrent;
-using CSXmlns;
 
-using stun_configurations;
 
 using DispatcherPriority = System.Windows.Threading.DispatcherPriority;
 using System.Runtime.Remoting;
 using ISteth;
 using RenviVex;
 using GMLocalizationLib;
-using Stun;
 using System.Windows.Markup;
 using System.Windows.Media.TextFormatting;
-using MercuryAudioDevices;
 using CSConfiguration;
 using static CSConfiguration.CSConfig;
-using static CSConfiguration.CSConfig.Security;
 using System.Diagnostics.Eventing.Reader;
 
 namespace MercuryControl
@@ -71,7 +58,7 @@ namespace MercuryControl
             if (this.IsInitialized)
             {
                 CSConfig.StateFlags.EQActive = cbEqualizer.IsChecked.Value;
-                SetEqState(EQState.SET_ON);
+                SetEqState(EQState.On);
                 SetIcons();
                 HandlePersistentUIItems(sender, e);
             }
@@ -82,7 +69,7 @@ namespace MercuryControl
             if (this.IsInitialized)
             {
                 CSConfig.StateFlags.EQActive = cbEqualizer.IsChecked.Value;
-                SetEqState(EQState.SET_OFF);
+                SetEqState(EQState.Off);
                 SetIcons();
                 HandlePersistentUIItems(sender, e);
             }
@@ -124,9 +111,9 @@ namespace MercuryControl
         private void btnPairCylaro_Click(object sender, RoutedEventArgs e)
         {
             this.Cursor = Cursors.Wait;
-            ((Cylaro3200.Cylaro3200)Audio.Steth).Pair();
+            ((ISteth.Cylaro3200)Audio.Steth).Pair();
 
-            int index = ((Cylaro3200.Cylaro3200)Audio.Steth).FindSteth(tbPin.Text);
+            int index = ISteth.Cylaro3200.FindSteth(tbPin.Text);
             if (index == -1)
             {
                 ShowAlertWindow(true, true, tbPin.Text + " " + GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-CylaroNotPaired", "was not paired."), "");
@@ -155,38 +142,38 @@ namespace MercuryControl
                 return;
             // For an external (beamed) source, only the stethoscope and mute icons change. The EQ
             // icon and the EQ controls keep their previous state.
-            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.EXTERNAL)//beaming audio
+            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_CONNECTION_SHUT_DOWN)//beaming audio
             {
                 SetImage(imgStethEnabled, STETH_DISABLED);
                 SetImage(imgMute, MUTE_DISABLED);
             }
-            else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.INTERNAL)//local audio
+            else if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)//local audio
             {
-                if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.NEMO)
+                if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleStandalone)
                 {
                     SetImage(imgStethEnabled, STETH_ON);
                 }
-                else if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.NEMO)
+                else if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleStandalone)
                 {
                     SetImage(imgStethEnabled, STETH_OFF);
                 }
-                else if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY)
+                else if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                 {
                     SetImage(imgStethEnabled, STETH_DISABLED);
                 }
-                else if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY)
+                else if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                 {
                     SetImage(imgStethEnabled, STETH_DISABLED);
                 }
 
                 //RepeaterService
-                if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.REPEATER)
+                if (Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleStandalone)
                 {
                     SetImage(imgStethEnabled, STETH_ON);
                 }
                 // The OFF role updates the icon only while audio input is disabled. With input
                 // enabled, the icon keeps its previous image.
-                if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.OFF)
+                if (!Audio._audioInEnabled && CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleNone)
                 {
                     SetImage(imgStethEnabled, STETH_OFF);
                 }
@@ -357,7 +344,7 @@ namespace MercuryControl
             BinaryMsg bmsg = new BinaryMsg();
             try
             {
-                if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.RemoteRecord_Start_Msg, msgID,
+                if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.InitAudioFileReceiveCmd, msgID,
                     Audio.AudioBufferSequenceNumber, 0))
                 {
                     Audio.AudioSendQueue.Enqueue(bmsg._bMsg);
@@ -383,7 +370,7 @@ namespace MercuryControl
 
                     // Only data messages advance AudioBufferSequenceNumber, by post-increment. The
                     // start and stop messages carry the current number without consuming it.
-                    if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.RemoteRecord_Data_Msg, Audio.CleanArray, //THIS IS BMSG
+                    if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.ReceiveAudioFileDataMsg, Audio.CleanArray, //THIS IS BMSG
                         Audio.AudioBufferSequenceNumber++, 0))
                     {
                         Audio.AudioSendQueue.Enqueue(bmsg._bMsg);
@@ -402,7 +389,7 @@ namespace MercuryControl
 
             //send end of recording
             bmsg= new BinaryMsg();
-            if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.RemoteRecord_Stop_Msg, msgID,
+            if (bmsg.InitOutgoingMsg(CapSureRemoteCmd.EndAudioFileReceiveCmd, msgID,
                 Audio.AudioBufferSequenceNumber, 0))
             {
                 Audio.AudioSendQueue.Enqueue(bmsg._bMsg);
@@ -529,16 +516,16 @@ namespace MercuryControl
             else
             {
                 //do a stop if there is an active cylaro session
-                if ((Audio.Steth != null) && (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY))
+                if ((Audio.Steth != null) && (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender))
                 {
                     // The stethoscope is restarted only when the selection differs from the PIN it
                     // is currently using. Reselecting the active PIN does nothing.
-                    if (((Cylaro3200.Cylaro3200)Audio.Steth).CurrentPin != (string)cbCylaroPin.SelectedValue)
+                    if (((ISteth.Cylaro3200)Audio.Steth).CurrentPin != (string)cbCylaroPin.SelectedValue)
                     {
                         Audio.Steth.Stop();
                         string LastCylaroSteth = (string)cbCylaroPin.SelectedValue;
                         // Find the index of the target steth
-                        int index = ((Cylaro3200.Cylaro3200)Audio.Steth).FindSteth(CurrentCylaroSteth);
+                        int index = ISteth.Cylaro3200.FindSteth(CurrentCylaroSteth);
                         if (index == -1)
                         {
                             if (LastCylaroSteth == "Cylaro")
@@ -556,8 +543,8 @@ namespace MercuryControl
                         }
 
                         //do a start if there is a Cylaro selected
-                        ReceiveAudioDelegate_IntPtr CallbackPointer = new ReceiveAudioDelegate_IntPtr(Audio.DecodedAudioCallback);
-                        Audio.Steth.Start("", CallbackPointer, IOType.OUTPUT, CSConfig.StateFlags.AudioTransmission_selection, 0);
+                        ReceiveAudioDelegate_ByteArray CallbackPointer = new ReceiveAudioDelegate_ByteArray(Audio.DecodedAudioCallback);
+                        Audio.Steth.Start(LastCylaroSteth, CallbackPointer, IOType.Output, Audio.LastAudioTransmissionTypeSelected, 0);
                     }
                 }
 
@@ -600,7 +587,7 @@ namespace MercuryControl
         {
             // With an external source, the lock level is neither stored nor applied to the
             // microphone.
-            if (CSConfig.StateFlags.StethType != CSConfig.SourceStethoscopeType.EXTERNAL)
+            if (CSConfig.StateFlags.StethType != CSConfig.SourceStethoscopeType.STETHTYPE_CONNECTION_SHUT_DOWN)
             {
                 // This is the inverse of SetLockLevelSlider, truncated by the cast. For example,
                 // 50 gives 32767, so one round trip can lose one step.

@@ -11,18 +11,15 @@ using System.Windows.Interop;
 
 
 using MercuryControl;
-using DebugWindow;
+using MercuryDebugWindow;
 using MercuryAudio;
 using ZalsaNex;
 using ISteth;
-using Steth1224;
-using StethEnums;
 using RenviVex;
 using GMLocalizationLib;
 using ObleBex;
 
 using CSConfiguration; // put the Steth in this namespace
-using MercuryControl.Properties;  // Need this to access the Setting file
 
 
 
@@ -52,7 +49,7 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             configData.LanguageId = _languageId;
             configData.WriteConfigFile();
-            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.LE_Eng_US);
+            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.English);
         }
         private void miPortuguese_Click(object sender, RoutedEventArgs e)
         {
@@ -61,7 +58,7 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             configData.LanguageId = _languageId;
             configData.WriteConfigFile();
-            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.LE_PT);
+            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.Portuguese);
         }
         private void miEspanol_Click(object sender, RoutedEventArgs e)
         {
@@ -70,7 +67,7 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             configData.LanguageId = _languageId;
             configData.WriteConfigFile();
-            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.LE_ES);
+            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.Spanish);
         }
         private void miFrancais_Click(object sender, RoutedEventArgs e)
         {
@@ -79,7 +76,7 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             configData.LanguageId = _languageId;
             configData.WriteConfigFile();
-            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.LE_FR);
+            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.French);
         }
         private void miGerman_Click(object sender, RoutedEventArgs e)
         {
@@ -90,7 +87,7 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             configData.LanguageId = _languageId;
             configData.WriteConfigFile();
-            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.LE_DE);
+            _clientConnection.SendSetLocalizedLangReq(LanguageEnum.German);
         }
         #endregion
         //--------------------------------------------------------------------------------
@@ -160,8 +157,8 @@ namespace MercuryControl
         {
             string sType = "";
 
-            if (Type == AudioConnectionType.UDP_RELAY_SERVER) sType = "UDP";
-            else if (Type == AudioConnectionType.TCP_RELAY_SERVER) sType = "TCP";
+            if (Type == AudioConnectionType.UDP) sType = "UDP";
+            else if (Type == AudioConnectionType.TCP) sType = "TCP";
             else return null;
 
             for (int i = 0; i < _sortedServerList.Count(); i++)
@@ -182,8 +179,8 @@ namespace MercuryControl
             Port = -1;
             string sType = "";
 
-            if (Type == AudioConnectionType.UDP_RELAY_SERVER) sType = "UDP";
-            else if (Type == AudioConnectionType.TCP_RELAY_SERVER) sType = "TCP";
+            if (Type == AudioConnectionType.UDP) sType = "UDP";
+            else if (Type == AudioConnectionType.TCP) sType = "TCP";
             else return false;
 
             for (int i = 0; i < _sortedServerList.Count(); i++)
@@ -767,7 +764,7 @@ namespace MercuryControl
 
                 // This is set only after the socket layer's handling returns, replacing the
                 // send2steth role set on a successful request.
-                CSConfiguration.CSConfig.StateFlags.Role = CSConfig.MercuryRole.send_recv;
+                CSConfiguration.CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleSender;
             }
             catch
             {
@@ -810,20 +807,20 @@ namespace MercuryControl
                     ShowAlertWindow(false, false, "", "");
 
                     MercuryAudio.MercuryAudio._socketUtils.AudioIsConnected = true;
-                    CSConfiguration.CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.active;
+                    CSConfiguration.CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.Connected;
                     btnRemote_UpdateAudioConnectionStatus();
 
                     // The tooltip is read after the status update, so the connection-type line is
                     // appended to whatever text the button now has.
                     string imgToolTip = GetImgToolTip(btnRemote);
 
-                    if (_activeAudioTransmission == AudioConnectionType.UDP_PEER_TO_PEER)
+                    if (_activeAudioTransmission == AudioConnectionType.P2P)
                         imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnUDPP2P-TT", "Connected over UDP point to point.");
-                    else if (_activeAudioTransmission == AudioConnectionType.UDP_RELAY_SERVER)
+                    else if (_activeAudioTransmission == AudioConnectionType.UDP)
                         imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnUDPTURN-TT", "Connected over UDP TURN Server.");
-                    else if (_activeAudioTransmission == AudioConnectionType.TCP_PEER_TO_PEER)
+                    else if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN)
                         imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnTCPP2P-TT", "Connected over TCP point to point, bypass STUN.");
-                    else if (_activeAudioTransmission == AudioConnectionType.TCP_RELAY_SERVER)
+                    else if (_activeAudioTransmission == AudioConnectionType.TCP)
                         imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "ccs-Image-ConnTCPTURN-TTs", "Connected over TCP TURN Server.");
 
                     SetImgToolTip(btnRemote, imgToolTip);
@@ -876,7 +873,7 @@ namespace MercuryControl
 
                 // Update options
                 //---------------------------
-                CSConfiguration.CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.active;
+                CSConfiguration.CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.Connected;
                 // The connection status is set to active before the button is updated, so the
                 // update reflects it.
                 btnRemote_UpdateAudioConnectionStatus();
@@ -885,17 +882,17 @@ namespace MercuryControl
 
                 // Unlike ProcessAudioConnectionEstabMsg, there is no TCP peer-to-peer branch here.
                 // That type adds no line to the tooltip.
-                if (connectionType == AudioConnectionType.UDP_PEER_TO_PEER)
+                if (connectionType == AudioConnectionType.P2P)
                     imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnUDPP2P-TT", "Connected over UDP point to point.");
-                else if (connectionType == AudioConnectionType.UDP_RELAY_SERVER)
+                else if (connectionType == AudioConnectionType.UDP)
                     imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnUDPTURN-TT", "Connected over UDP TURN Server.");
-                else if (connectionType == AudioConnectionType.TCP_RELAY_SERVER)
+                else if (connectionType == AudioConnectionType.TCP)
                     imgToolTip += "\n" + GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "ccs-Image-ConnTCPTURN-TTs", "Connected over TCP TURN Server.");
 
                 SetImgToolTip(btnRemote, imgToolTip);
 
                 // Update current role
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.send2steth;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleSender;
 
                 //Add localListening functionality
                 bool ff = false;
@@ -947,7 +944,7 @@ namespace MercuryControl
                 }
                 // This runs outside the try, so the role is disabled even when showing the alert
                 // throws.
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.disabled;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
             }
         }
     }

@@ -17,7 +17,6 @@ using Microsoft.Win32;
 using GMLocalizationLib;
 using Newtonsoft.Json.Linq;
 using MercuryAudio;
-using Littman3200;
 using Newtonsoft.Json;
 using ISteth;
 using ZalsaNex;
@@ -64,11 +63,11 @@ namespace MercuryControl
                     string alertDetails1 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn1", "Connecting to far-side");
                     string alertDetails2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideCSApp", "ClearSteth application");
 
-                    if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.ConnectionPointToPoint)
+                    if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.P2P)
                         alertDetails2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn2", "over UDP point-to-point");
-                    else if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.ConnectionUDPTurn)
+                    else if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.UDP)
                         alertDetails2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn3", "over UDP TURN Server");
-                    else if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.ConnectionTCPTurn)
+                    else if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.TCP)
                         alertDetails2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn4", "over TCP TURN Server");
 
                     ShowAlertWindow(true, false, alertDetails1, alertDetails2);
@@ -80,7 +79,7 @@ namespace MercuryControl
                     LastSequenceNumberReceived = -1;
                     WaitingForSequence1 = true;
                     StartWaitForSequence1Tick = UtilityTimerCounter;
-                    AudioConnectionUtils.SendToRemoteDelegate SendToRemoteDel = new AudioConnectionUtils.SendToRemoteDelegate(_clientConnection.SendToRemote);
+                    AudioConnectionUtils.SendToRemoteDelegate SendToRemoteDel = new AudioConnectionUtils.SendToRemoteDelegate(b => _clientConnection.SendToRemote(b));
                     AudioConnectionUtils.OnSuccessDelegate OnSuccessDel = new AudioConnectionUtils.OnSuccessDelegate(Respond2AudioConnReq_Success);
                     AudioConnectionUtils.OnFailureDelegate OnFailureDel = new AudioConnectionUtils.OnFailureDelegate(Respond2AudioConnReq_Failure);
                     string AppSymmetricKeyAsBase64 = "";
@@ -88,7 +87,7 @@ namespace MercuryControl
 
                     // This side takes the listening role as soon as it answers a request, before
                     // any socket is built.
-                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.Listen_F2F;
+                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleReceiver;
 
                     try
                     {
@@ -99,16 +98,16 @@ namespace MercuryControl
 
                         // Every type except TCP TURN gets a UdpUtils: point-to-point,
                         // point-to-point without STUN, and UDP TURN.
-                        if (udpConnReq._connectionType != ZalsaNex.AudioConnectionType.ConnectionTCPTurn)
+                        if (udpConnReq._connectionType != ZalsaNex.AudioConnectionType.TCP)
                         {
                             RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.CAPSURE_REMOTE, "MainWindow() - creating new UdpUtils");
 
-                            if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.ConnectionUDPTurn)
+                            if (udpConnReq._connectionType == ZalsaNex.AudioConnectionType.UDP)
                                 MercuryAudio.MercuryAudio._socketUtils = new MercuryAudio.UdpUtils(this.CRMLogMsg, "0.0.0.0", RenviVex.Logger.Instance.log,
-                                    udpConnReq._serverUrl, udpConnReq._serverPort, udpConnReq._serverUrl, udpConnReq._serverPort, port);
+                                    udpConnReq._serverUrl, udpConnReq._serverPort, udpConnReq._serverUrl, udpConnReq._serverPort, ConfigData.Instance.DefeatRollover, port);
                             else
                                 MercuryAudio.MercuryAudio._socketUtils = new MercuryAudio.UdpUtils(this.CRMLogMsg, _localIP, RenviVex.Logger.Instance.log,
-                                    udpConnReq._serverUrl, udpConnReq._serverPort, udpConnReq._serverUrl, udpConnReq._serverPort, port);
+                                    udpConnReq._serverUrl, udpConnReq._serverPort, udpConnReq._serverUrl, udpConnReq._serverPort, ConfigData.Instance.DefeatRollover, port);
 
                             SendAudioDelegate = (byte[] SendBuffer) => SendToRemoteUdp(SendBuffer);
                             Audio.SetSendAudioDelegate(SendAudioDelegate);
@@ -127,7 +126,7 @@ namespace MercuryControl
                             RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.CAPSURE_REMOTE, "MainWindow() - creating new TcpUtils");
                             MercuryAudio.MercuryAudio._socketUtils = new MercuryAudio.TcpUtils(this.CRMLogMsg, _localIP, RenviVex.Logger.Instance.log,
                                 udpConnReq._serverUrl, udpConnReq._serverPort, udpConnReq._serverUrl, udpConnReq._serverPort,
-                                UseProxy, proxyIP, intPort, port);
+                                UseProxy, proxyIP, intPort, ConfigData.Instance.DefeatRollover, port);
 
                             SendAudioDelegate = (byte[] SendBuffer) => SendToRemoteUdp(SendBuffer);
                             Audio.SetSendAudioDelegate(SendAudioDelegate);
@@ -154,8 +153,8 @@ namespace MercuryControl
                     MercuryAudio.MercuryAudio._socketUtils.Respond2AudioConnReq(udpConnReq,
                         udpConnReq._serverUrl, udpConnReq._serverPort,
                         SendToRemoteDel, OnSuccessDel, OnFailureDel,
-                        udpConnReq._bypassSTUNServer,
-                        ref AppSymmetricKeyAsBase64, ref port);
+                        udpConnReq._bypassSTUNServer, config.AudioConnectTimeoutSeconds,
+                        out AppSymmetricKeyAsBase64, out port);
                 }
             }
             catch
@@ -199,7 +198,7 @@ namespace MercuryControl
 
                 // This sits outside the try, so the role is reset to Undefined even when one of
                 // the steps above throws.
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.Undefined;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
             }
         }
 
@@ -239,7 +238,7 @@ namespace MercuryControl
                     // Cylaro source continues with -1. When the check fails, the return leaves
                     // the state at NOT_LISTENING even if a local session was just stopped.
                     int indevno = GetSelectedOutputDevice();
-                    if (indevno == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.AmericanDiagnostic)
+                    if (indevno == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                     {
                         string errStr = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected.");
                         MainWin.ShowAlertWindow(true, true, errStr, "");
@@ -309,7 +308,7 @@ namespace MercuryControl
                 SetImgToolTip(this.btnRemote, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-ConnectionTerm-TT", "Connection terminated"));
                     CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
                     btnRemote_UpdateAudioConnectionStatus();
-                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.Undefined;
+                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
                 SetIcons();
             }
         }
@@ -361,7 +360,7 @@ namespace MercuryControl
             {
                 // NoData restarts the outgoing audio sequence numbering at 1. ServerNotResponding
                 // and any other reason change nothing.
-                if (ucNotif._reason == ClearStethConnectErrorEnum.NoData)
+                if (ucNotif._reason == ClearStethConnectErrorEnum.Seq1NotFound)
                 {
                     RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.CAPSURE_REMOTE, "Re-Initializing AudioBufferSequenceNumber to 1.");
                     Audio.AudioBufferSequenceNumber = 1;
@@ -392,11 +391,11 @@ namespace MercuryControl
 
                 // This is set for every notification, including crypto and shutdown. The DSP data
                 // case overwrites it.
-                CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.CapsuleBridge;
+                CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.NotConfigured;
 
                 switch (stateChangeID)
                 {
-                    case MercuryStateChangeNotif.MessageSendImageCrypto:
+                    case (int)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageSendImageCrypto:
                         //param1 contains key (string), param2 contains IV (initiailization vector) - pass themto the decrypter, base64 encoded
                         RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.CAPSURE_REMOTE, "    ProcessMercuryStateChangeNotif() - MessageSendImageCrypto");
 
@@ -407,7 +406,7 @@ namespace MercuryControl
                         Audio.Crypt.IV = Convert.FromBase64String(param2);
                         break;
 
-                    case MercuryStateChangeNotif.MessageConnectionType: //Connection type (P2P or UDP Turn
+                    case (int)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageConnectionType: //Connection type (P2P or UDP Turn
                         RenviVex.Logger.Instance.log("ProcessMercuryStateChangeNotif, MessageConnectionType - Connection type is " + param1);
 
                         // The match is exact and case-sensitive. An unknown string leaves
@@ -415,21 +414,21 @@ namespace MercuryControl
                         switch (param1)
                         {
                             case "P2P":
-                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.ConnectionPointToPoint;
+                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.P2P;
                                 break;
                             case "UDP":
-                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.ConnectionUDPTurn;
+                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.UDP;
                                 break;
                             case "P2P_NOSTUN":
-                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.ConnectionPointToPointNoStun;
+                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.P2P_NOSTUN;
                                 break;
                             case "TCP":
-                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.ConnectionTCPTurn;
+                                _activeAudioTransmission = ZalsaNex.AudioConnectionType.TCP;
                                 break;
                         }
 
                         break;
-                    case MercuryStateChangeNotif.MessageDspDataUpdate: //Stethoscope type and DSP data bytes
+                    case (int)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageSendStethType: //Stethoscope type and DSP data bytes
                         {
 
                             System.Action newResetTab = null;
@@ -461,7 +460,7 @@ namespace MercuryControl
                                 newResetTab = () =>
                                 {
                                         ResetCylaroTabs();
-                                        selectedAudioOut = GetSelectedAudioOut();
+                                        GetSelectedOutputDevice(ref selectedAudioOut);
                                 };
 
                                 Dispatcher.Invoke(DispatcherPriority.Normal, newResetTab);
@@ -478,7 +477,7 @@ namespace MercuryControl
                             {
                                 case "Cylaro 3200":
 
-                                    CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.Cylaro;
+                                    CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
 
                                     SetBackgroundToResource(gNoiseShape, "redRadial");
                                     SetGridVisibility(gNoiseGridLines, Visibility.Visible);
@@ -490,7 +489,7 @@ namespace MercuryControl
                                     // takes the PC line branch.
                                     if (!selectedAudioOut.Contains("Littman"))
                                     {
-                                        CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.PC_Line;
+                                        CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.RNKSteth;
                                         // Notify audio subsystem if source is an ECG stethoscope or not
                                         Audio.Steth = Audio.CreateRNKSteth();
                                         // On the PC line path, 4000 Hz is set on both the
@@ -500,14 +499,14 @@ namespace MercuryControl
                                         Audio.Steth.SampleRate = 4000;
                                         Audio.SYSTEM_SAMPLE_RATE = 4000;
                                         if (CSConfig.StateFlags.EQActive)
-                                            SetEqState(EQState.EQEnglish);
+                                            SetEqState(EQState.On);
                                         else
-                                            SetEqState(EQState.BandPassAmerican);
+                                            SetEqState(EQState.Off);
                                     }
 
                                     else
                                     {
-                                        CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.CylaroUSB;
+                                        CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.CylaroSteth;
 
                                         Audio.Steth = Audio.CreateCylaroSteth();
 
@@ -518,8 +517,8 @@ namespace MercuryControl
 
                                     break;
                                 default:
-                                    CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.AmericanDiagnostic;
-                                    CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.PC_Line;
+                                    CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
+                                    CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.RNKSteth;
 
                                     SetBackgroundToResource(gNoiseShape, "redRadial");
                                     SetGridVisibility(gNoiseGridLines, Visibility.Visible);
@@ -533,10 +532,10 @@ namespace MercuryControl
                                     // whatever rate the new RNK stethoscope reports.
                                     if (CSConfig.StateFlags.EQActive)
                                     {
-                                        SetEqState(EQState.EQEnglish);
+                                        SetEqState(EQState.On);
                                     }
                                     else
-                                        SetEqState(EQState.BandPassAmerican);
+                                        SetEqState(EQState.Off);
 
                                     SetIcons();
 
@@ -552,7 +551,7 @@ namespace MercuryControl
                             // Cylaro USB output passes the selected Cylaro stethoscope
                             // together with the output name. Other output types pass the output
                             // name twice.
-                            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.CylaroUSB)
+                            if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.CylaroSteth)
                             {
                                 audioStarted = Audio.StartRemoteAudioOut((int)Audio.SYSTEM_SAMPLE_RATE,
                                      CSConfig.StateFlags.OutputType, GetSelectedCylaroSteth(), selectedAudioOut);
@@ -598,7 +597,7 @@ namespace MercuryControl
                             break;
                         }
 
-                    case MercuryStateChangeNotif.MessageShutdown:
+                    case (int)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageShutdown:
                         // This is ignored while a connection is being established. Otherwise it
                         // follows the same teardown as ProcessUdpTerminateConnMsg, except that the
                         // sequence number and role are not reset here.
@@ -657,7 +656,7 @@ namespace MercuryControl
         public void ProcessGetVersionResp(GetVersionResp resp)
         {
             ConfigData config = ConfigData.Instance;
-            if (resp._version == VersionEnum.Voxind)
+            if (resp._version == VersionEnum.Cloud)
             {
                 config.BypassSTUNServer = false;
             }
@@ -679,7 +678,7 @@ namespace MercuryControl
         {
             RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.CAPSURE_REMOTE, "Entering ProcessMercuryDisconnectCmd()");
 
-            if (CSConfig.StateFlags.Role != CSConfig.MercuryRole.Controller)
+            if (CSConfig.StateFlags.Role != CSConfig.MercuryRole.RoleSender)
             {
                 MercuryAudio.MercuryAudio._socketUtils.CloseSocket();
 
@@ -765,7 +764,7 @@ namespace MercuryControl
 
         public void ProcessClearStethConnectionMsg(ClearStethConnectionMsg cscMsg)
         {
-            ClearStethConnTypeEnum connType = ClearStethConnTypeEnum.PointToPoint;
+            ClearStethConnTypeEnum connType = ClearStethConnTypeEnum.ClearSteth;
 
             if (cscMsg != null)
             {
@@ -777,7 +776,7 @@ namespace MercuryControl
                 // Cylaro, and other values fall through.
                 switch (connType)
                 {
-                    case ClearStethConnTypeEnum.PointToPoint:
+                    case ClearStethConnTypeEnum.ClearSteth:
 
                         break;
                     case ClearStethConnTypeEnum.CylaroFN:
@@ -804,7 +803,7 @@ namespace MercuryControl
         {
             string deviceList = null;
 
-            if (req._audioType == ClearStethAudioType.AudioIn)
+            if (req._audioType == ClearStethAudioType.Input)
                 deviceList = MercuryAudio.MercuryAudio.GetAudioInDevs();
             else
                 deviceList = MercuryAudio.MercuryAudio.GetAudioOutDevs();
@@ -852,20 +851,20 @@ namespace MercuryControl
             {
                 switch (resp._csRcvr)
                 {
-                    case ClearStethRcvrEnum.CSGlobal:
-                        appSettingEnum = CSConfig.ClearStethRcvrEnum.CSGlobal;
+                    case ClearStethRcvrEnum.ClearSteth:
+                        appSettingEnum = CSConfig.ClearStethRcvrEnum.ClearSteth;
 
                         break;
                     case ClearStethRcvrEnum.Cylaro:
                         appSettingEnum = CSConfig.ClearStethRcvrEnum.Cylaro;
 
                         break;
-                    case ClearStethRcvrEnum.NotConnected:
-                        appSettingEnum = CSConfig.ClearStethRcvrEnum.NotConnected;
+                    case ClearStethRcvrEnum.None:
+                        appSettingEnum = CSConfig.ClearStethRcvrEnum.None;
 
                         break;
-                    case ClearStethRcvrEnum.NotListening:
-                        appSettingEnum = CSConfig.ClearStethRcvrEnum.NotListening;
+                    case ClearStethRcvrEnum.Unknown:
+                        appSettingEnum = CSConfig.ClearStethRcvrEnum.Unknown;
 
                         break;
                 }
@@ -883,7 +882,7 @@ namespace MercuryControl
         }
 
         /// <summary>
-        /// Maps RemoteEQType to the value sent over the wire and also stores it in config.Eq2Type.
+        /// Maps RemoteEQType to the value sent over the wire and also stores it in config.sSOIPEqType.
         /// An unmapped type sends the default enum value and leaves Eq2Type unchanged.
         /// </summary>
         public void SendEQSetting()
@@ -897,19 +896,19 @@ namespace MercuryControl
             switch (CSConfig.StateFlags.RemoteEQType)
             {
 
-                case CSConfig.sSOIP_TYPES.EqualizationEnglish:
-                    appSettingEnum = ClearStethEqEnum.EQEnglish;
-                    config.Eq2Type = (Byte)CSConfig.sSOIP_TYPES.EqualizationEnglish;
+                case CSConfig.sSOIP_TYPES.SSOIP_BELL:
+                    appSettingEnum = ClearStethEqEnum.Bell;
+                    config.sSOIPEqType = (Byte)CSConfig.sSOIP_TYPES.SSOIP_BELL;
                     break;
 
-                case CSConfig.sSOIP_TYPES.BandPassAmerican:
-                    appSettingEnum = ClearStethEqEnum.BandPassAmerican;
-                    config.Eq2Type = (Byte)CSConfig.sSOIP_TYPES.BandPassAmerican;
+                case CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM:
+                    appSettingEnum = ClearStethEqEnum.Diaphragm;
+                    config.sSOIPEqType = (Byte)CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
                     break;
 
-                case CSConfig.sSOIP_TYPES.BandPassEnglish:
-                    appSettingEnum = ClearStethEqEnum.BandPassEnglish;
-                    config.Eq2Type = (Byte)CSConfig.sSOIP_TYPES.BandPassEnglish;
+                case CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE:
+                    appSettingEnum = ClearStethEqEnum.Extended;
+                    config.sSOIPEqType = (Byte)CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
                     break;
 
                 default:

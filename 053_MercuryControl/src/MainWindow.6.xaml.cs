@@ -25,7 +25,6 @@ using ObleBex;
 using CSConfiguration;
 using MercuryAudio;
 using ISteth;
-using Littman3200;
 using ZalsaNex;
 using RenviVex;
 using GMLocalizationLib;
@@ -48,14 +47,14 @@ namespace MercuryControl
                 // enable flag below are still applied and sent.
                 switch (notif._eqSetting)
                 {
-                    case ClearStethEqEnum.BELL:
-                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.BELL;
+                    case ClearStethEqEnum.Bell:
+                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.SSOIP_BELL;
                         break;
-                    case ClearStethEqEnum.DIAPHRAGM:
-                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.DIAPHRAGM;
+                    case ClearStethEqEnum.Diaphragm:
+                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
                         break;
-                    case ClearStethEqEnum.EXTENDED:
-                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.EXTENDED;
+                    case ClearStethEqEnum.Extended:
+                        CSConfig.StateFlags.RemoteEQType = CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
                         break;
                     default:
                         break;
@@ -69,7 +68,7 @@ namespace MercuryControl
 
         public void ProcessSetApplicationVisibility(SetApplicationVisibilityReq req)
         {
-            if (req._visibilityState == ApplicationVisibilityState.ACTIVE)
+            if (req._visibilityState == ApplicationVisibilityState.Visible)
             {
                 // Setting Topmost true then false brings the window to the front without leaving
                 // it pinned above others. Requests other than ACTIVE are ignored.
@@ -105,7 +104,7 @@ namespace MercuryControl
             GetClearStethConfigResp resp = new GetClearStethConfigResp();
             // The argument order must match the response's Init signature exactly, since every
             // setting is passed by position.
-            resp.Init(req.DestinationEndpoint, req.SourceEndpoint, configData._ECIpAddr, configData._ECPort, configData.AudioInDev, configData.AudioOutDev, configData.RecordingEnabled, configData.BypassSTUNServer, configData.EnableP2P, configData.EnableUDPTurn, configData.EnableTCPTurn, configData._useSSOIP, configData.OverrideLocalIP, configData.CustomLocalIP, configData.StartEC, configData.StethType, configData.AudioUDPPort, configData.Eq2Enabled, configData.Eq2Type, configData.Eq2Limiter, configData.IsCVL, configData.IsLevelLocked, configData.LockLevel, configData.CurrentCylaroSteth, configData.UseProxy, configData.ProxyIP, configData.ProxyPort, configData.LanguageId, configData.SystemBufferSize, configData.OutputBufferSize);
+            resp.Init(req.DestinationEndpoint, req.SourceEndpoint, configData._ECIpAddr, configData._ECPort, configData.AudioInDev, configData.AudioOutDev, configData.RecordingEnabled, configData.BypassSTUNServer, configData.EnableP2P, configData.EnableUDPTurn, configData.EnableTCPTurn, configData._useSSOIP, configData.OverrideLocalIP, configData.CustomLocalIP, configData.StartEC, configData.StethType, configData.AudioUDPPort, configData.Eq2Enabled, configData.sSOIPEqType, configData.Eq2Limiter, configData.IsCVL, configData.IsLevelLocked, configData.LockLevel, configData.CurrentCylaroSteth, configData.UseProxy, configData.ProxyIP, configData.ProxyPort, configData.LanguageId, configData.SystemBufferSize, configData.OutputBufferSize);
 
             byte[] xmlPacket = resp.GetXml();
             _clientConnection.SendToRemote(xmlPacket);
@@ -116,21 +115,21 @@ namespace MercuryControl
             // Every event is accepted and no action is taken for any of them.
             switch (notif._Event)
             {
-                case ClearStethEventCommand.STARTED_LOCAL_CSS_PLAYBACK:
+                case ClearStethEventNotif.ClearStethEventCommand.STARTED_LOCAL_CSS_PLAYBACK:
                     break;
-                case ClearStethEventCommand.STOPPED_LOCAL_CSS_PLAYBACK:
+                case ClearStethEventNotif.ClearStethEventCommand.STOPPED_LOCAL_CSS_PLAYBACK:
                     break;
-                case ClearStethEventCommand.STARTED_LOCAL_CSS_RECORD:
+                case ClearStethEventNotif.ClearStethEventCommand.STARTED_LOCAL_CSS_RECORD:
                     break;
-                case ClearStethEventCommand.STOPPED_LOCAL_CSS_RECORD:
+                case ClearStethEventNotif.ClearStethEventCommand.STOPPED_LOCAL_CSS_RECORD:
                     break;
-                case ClearStethEventCommand.STARTED_FARSIDE_CSS_PLAYBACK:
+                case ClearStethEventNotif.ClearStethEventCommand.STARTED_FARSIDE_CSS_PLAYBACK:
                     break;
-                case ClearStethEventCommand.STOPPED_FARSIDE_CSS_PLAYBACK:
+                case ClearStethEventNotif.ClearStethEventCommand.STOPPED_FARSIDE_CSS_PLAYBACK:
                     break;
-                case ClearStethEventCommand.STARTED_FARSIDE_CSS_RECORD:
+                case ClearStethEventNotif.ClearStethEventCommand.STARTED_FARSIDE_CSS_RECORD:
                     break;
-                case ClearStethEventCommand.STOPPED_FARSIDE_CSS_RECORD:
+                case ClearStethEventNotif.ClearStethEventCommand.STOPPED_FARSIDE_CSS_RECORD:
                     break;
                 default:
                     break;
@@ -146,26 +145,26 @@ namespace MercuryControl
             ConfigData configData = ConfigData.Instance;
             switch (notif._eqType)
             {
-                case EQType.EXT:
+                case EQType.Extended:
                     rbBell.IsChecked = false;
                     rbDiaphragm.IsChecked = false;
                     rbExtended.IsChecked = true;
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.EXTENDED;
-                    configData.Eq2Type = (int)CSConfig.sSOIP_TYPES.EXTENDED;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
+                    configData.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
                     break;
-                case EQType.DIAPH:
+                case EQType.Diaphragm:
                     rbBell.IsChecked = false;
                     rbDiaphragm.IsChecked = true;
                     rbExtended.IsChecked = false;
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.DIAPHRAGM;
-                    configData.Eq2Type = (int)CSConfig.sSOIP_TYPES.DIAPHRAGM;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
+                    configData.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
                     break;
-                case EQType.BELL:
+                case EQType.Bell:
                     rbBell.IsChecked = true;
                     rbDiaphragm.IsChecked = false;
                     rbExtended.IsChecked = false;
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.BELL;
-                    configData.Eq2Type = (int)CSConfig.sSOIP_TYPES.BELL;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_BELL;
+                    configData.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_BELL;
                     break;
             }
             configData.WriteConfigFile();
@@ -186,7 +185,7 @@ namespace MercuryControl
                 for (int retryCount = 0; retryCount < 40; retryCount++)
                 {
                     resp = new GetClearStethVersionResp();
-                    resp.Init(req.DestinationEndpoint, req.SourceEndpoint, CapSureRemoteCmdResult.SUCCESS, "", "", true);
+                    resp.Init(req.DestinationEndpoint, req.SourceEndpoint, CapSureRemoteCmdResult.Success, "", "", true, false);
                     // Send the Waitning flag to PCConnect.
                     sendBuffer = resp.GetXml();
                     _clientConnection.SendToRemote(sendBuffer);
@@ -207,7 +206,7 @@ namespace MercuryControl
                     localServerList = _sortedServerList.ToString();
                 }
                 GetClearStethVersionResp newResp = new GetClearStethVersionResp();
-                newResp.Init(req.DestinationEndpoint, req.SourceEndpoint, CapSureRemoteCmdResult.SUCCESS, mercuryVersion, localServerList, false);
+                newResp.Init(req.DestinationEndpoint, req.SourceEndpoint, CapSureRemoteCmdResult.Success, mercuryVersion, localServerList, false, false);
                 Byte[] newSendBuffer = newResp.GetXml();
                 String sendBufferStr = System.Text.Encoding.UTF8.GetString(newSendBuffer);
                 Logger.Instance.log(LogMsgSource.LOCAL, sendBufferStr);
@@ -249,10 +248,10 @@ namespace MercuryControl
         {
             // This wraps the hub connection's send so the socket layer can pass its messages
             // through the hub.
-            AudioConnectionUtils.SendToRemoteDelegate SendToRemoteDelegateInstance = new AudioConnectionUtils.SendToRemoteDelegate(_clientConnection.SendToRemote);
+            AudioConnectionUtils.SendToRemoteDelegate SendToRemoteDelegateInstance = new AudioConnectionUtils.SendToRemoteDelegate(b => _clientConnection.SendToRemote(b));
             string stethIPAddr;
             Int32 stethPort = 0;
-            AudioConnectionType connectionType = AudioConnectionType.PTP;
+            AudioConnectionType connectionType = AudioConnectionType.P2P;
             Logger.Instance.log(LogMsgSource.LOCAL, "Entering EstablishAudioConnection(), _activeAudioTransmission: " + _activeAudioTransmission);
 
 
@@ -277,24 +276,24 @@ namespace MercuryControl
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate() { TCPTurnChecked = false; }));
             if (PTPChecked == true)
             {
-                connectionType = AudioConnectionType.PTP;
-                if (_activeAudioTransmission == AudioConnectionType.PTP) connectionType = AudioConnectionType.PTP;
+                connectionType = AudioConnectionType.P2P;
+                if (_activeAudioTransmission == AudioConnectionType.P2P) connectionType = AudioConnectionType.P2P;
             }
             else if (UDPTurnChecked == true)
             {
-                connectionType = AudioConnectionType.UDP_TURN_SERVER;
-                if (_activeAudioTransmission == AudioConnectionType.UDP_TURN_SERVER) connectionType = AudioConnectionType.UDP_TURN_SERVER;
+                connectionType = AudioConnectionType.UDP;
+                if (_activeAudioTransmission == AudioConnectionType.UDP) connectionType = AudioConnectionType.UDP;
             }
             else if (TCPTurnChecked == true)
             {
-                connectionType = AudioConnectionType.TCP_TURN_SERVER;
-                if (_activeAudioTransmission == AudioConnectionType.TCP_TURN_SERVER) connectionType = AudioConnectionType.TCP_TURN_SERVER;
+                connectionType = AudioConnectionType.TCP;
+                if (_activeAudioTransmission == AudioConnectionType.TCP) connectionType = AudioConnectionType.TCP;
             }
 
             Action<String> ErrorLogDelegate = new Action<String>(Logger.Instance.log);
 
             // The hub is told the current transport type before any socket is built.
-            SendMercuryStateChangeNotif((Int32)MercuryStateChangeType.SOCKET_STATE, Convert.ToString(_activeAudioTransmission), "", "");
+            SendMercuryStateChangeNotif((Int32)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageConnectionType, Convert.ToString(_activeAudioTransmission), "", "");
 
             String preferredTurnIP = "";
             Int32 preferredTurnPort = 0;
@@ -318,18 +317,18 @@ namespace MercuryControl
                         MercuryAudio.MercuryAudio._socketUtils = null;
                     }
 
-                    if (connectionType != AudioConnectionType.TCP_TURN_SERVER)
+                    if (connectionType != AudioConnectionType.TCP)
                     {
                         // A remote list lets the best common server be picked. Without one, the
                         // local preference is used.
                         if (_otherSideServerList != null && _otherSideServerList.Count() > 0)
                         {
-                            BestUDPTURNServer = _sortedServerList.GetBestMatch(_otherSideServerList, AudioConnectionType.UDP_TURN_SERVER);
+                            BestUDPTURNServer = _sortedServerList.GetBestMatch(_otherSideServerList, AudioConnectionType.UDP);
                             Logger.Instance.log(LogMsgSource.LOCAL, "Got best UDP server from list match.");
                         }
                         else
                         {
-                            BestUDPTURNServer = GetPreferredTURNServer(AudioConnectionType.UDP_TURN_SERVER);
+                            BestUDPTURNServer = GetPreferredTURNServer(AudioConnectionType.UDP);
                             Logger.Instance.log(LogMsgSource.LOCAL, "Got best UDP server from local list.");
                         }
 
@@ -343,7 +342,7 @@ namespace MercuryControl
                         // For UDP paths, having no TURN server stops this attempt. The only
                         // exception is PTP with BypassSTUNServer set, where the socket is still
                         // built with empty relay values.
-                        if ((connectionType != AudioConnectionType.PTP || configData.BypassSTUNServer == false) && havePreferredTurnList == false)
+                        if ((connectionType != AudioConnectionType.P2P || configData.BypassSTUNServer == false) && havePreferredTurnList == false)
                         {
                             Logger.Instance.log(LogMsgSource.ERROR, "ERROR - No preferred UDP TURN server.");
                             Connected = false;
@@ -352,7 +351,7 @@ namespace MercuryControl
                         {
                             Logger.Instance.log(LogMsgSource.LOCAL, "Preferred Server: UDP: " + preferredTurnIP + ":" + preferredTurnPort);
                             MercuryAudio.MercuryAudio._socketUtils = new UdpUtils(CRMLogMsg,
-                                _localIP, ErrorLogDelegate, preferredTurnIP, preferredTurnPort, remoteTurnIP, remoteTurnPort, stethPort);
+                                _localIP, ErrorLogDelegate, preferredTurnIP, preferredTurnPort, remoteTurnIP, remoteTurnPort, configData.DefeatRollover, stethPort);
 
                             SendAudioDelegate = (SendBuffer) => SendToRemoteUdp(SendBuffer);
                             Audio.SetSendAudioDelegate(SendAudioDelegate);
@@ -369,9 +368,9 @@ namespace MercuryControl
                         Int32.TryParse(proxyPortStr, out proxyPort);
                         if (_otherSideServerList != null && _otherSideServerList.Count() > 0)
                         {
-                            BestTCPTURNServer = _sortedServerList.GetBestMatch(_otherSideServerList, AudioConnectionType.TCP_TURN_SERVER);
+                            BestTCPTURNServer = _sortedServerList.GetBestMatch(_otherSideServerList, AudioConnectionType.TCP);
                         }
-                        else BestTCPTURNServer = GetPreferredTURNServer(AudioConnectionType.TCP_TURN_SERVER);
+                        else BestTCPTURNServer = GetPreferredTURNServer(AudioConnectionType.TCP);
 
                         if (BestTCPTURNServer != null)
                         {
@@ -390,7 +389,7 @@ namespace MercuryControl
                             Logger.Instance.log(LogMsgSource.LOCAL, "Preferred Server: TCP: " + remoteTurnIP + ":" + remoteTurnPort);
                             MercuryAudio.MercuryAudio._socketUtils = new TcpUtils(CRMLogMsg,
                                 _localIP, ErrorLogDelegate, preferredTurnIP, preferredTurnPort, remoteTurnIP, remoteTurnPort,
-                                useProxy, proxyIPStr, proxyPort, stethPort);
+                                useProxy, proxyIPStr, proxyPort, configData.DefeatRollover, stethPort);
 
                             SendAudioDelegate = (SendBuffer) => SendToRemoteUdp(SendBuffer);
                             Audio.SetSendAudioDelegate(SendAudioDelegate);                            
@@ -400,7 +399,7 @@ namespace MercuryControl
 
                     // The audio handshake runs under the same condition that built a socket above.
                     // The else branch covers the case where no socket object was created.
-                    if (havePreferredTurnList == true || (connectionType == AudioConnectionType.PTP && (configData.BypassSTUNServer == true)))
+                    if (havePreferredTurnList == true || (connectionType == AudioConnectionType.P2P && (configData.BypassSTUNServer == true)))
                     {
                         Connected = MercuryAudio.MercuryAudio._socketUtils.EstablishAudioConnection(
                                     ApplicationEndpoint.MercuryControl2,
@@ -408,8 +407,8 @@ namespace MercuryControl
                                     SendToRemoteDelegateInstance,
                                     connectionType,
                                     configData.BypassSTUNServer,
-                                    ref stethIPAddr,
-                                    ref stethPort);
+                                    out stethIPAddr,
+                                    out stethPort, MercuryAudio.MercuryAudio.SYSTEM_BUFFER_SIZE_IN_SAMPLES, configData.AudioConnectTimeoutSeconds);
                     }
                     else
                     {
@@ -439,10 +438,10 @@ namespace MercuryControl
                     // hub always receives the crypto in use for this connection.
                     String connectKeyStr = Convert.ToBase64String(Audio.Crypt.Key);
                     String connectIVStr = Convert.ToBase64String(Audio.Crypt.IV);
-                    SendMercuryStateChangeNotif((Int32)MercuryStateChangeType.AUDIO_CRYPTO, connectKeyStr, connectIVStr, "");
+                    SendMercuryStateChangeNotif((Int32)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageSendImageCrypto, connectKeyStr, connectIVStr, "");
                     String audioDeviceNames = Audio.Steth.GetDeviceNames();
-                    SendMercuryStateChangeNotif((Int32)MercuryStateChangeType.AUDIO_DEVICE, audioDeviceNames, "", "");
-                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.CONNECTED;
+                    SendMercuryStateChangeNotif((Int32)MercuryStateChangeNotif.MercuryStateChangeMessages.MessageSendStethType, audioDeviceNames, "", "");
+                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleSender;
                     Listening = ListenType.LISTENING_TO_LOCAL;
                     SetLabel(ListenLabel, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-ListeningToLocal-Label", "Listening to Local."));
                     SetBackgroundToResource(gNoiseBackground, "redRadial");
@@ -459,35 +458,35 @@ namespace MercuryControl
 
                     // For UDP types the alert names the transport the next pass will try, and the
                     // loop continues.
-                    if (_activeAudioTransmission == AudioConnectionType.PTP
-                        || _activeAudioTransmission == AudioConnectionType.UDP_TURN_SERVER)
+                    if (_activeAudioTransmission == AudioConnectionType.P2P
+                        || _activeAudioTransmission == AudioConnectionType.UDP)
                     {
                         String mess1 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn1", "Connecting to far-side");
                         String mess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideCSApp", "ClearSteth application");
-                        if (_activeAudioTransmission == AudioConnectionType.PTP)
+                        if (_activeAudioTransmission == AudioConnectionType.P2P)
                         {
-                            connectionType = AudioConnectionType.PTP;
+                            connectionType = AudioConnectionType.P2P;
                             mess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn2", "over UDP point-to-point");
                         }
-                        else if (_activeAudioTransmission == AudioConnectionType.UDP_TURN_SERVER)
+                        else if (_activeAudioTransmission == AudioConnectionType.UDP)
                         {
-                            connectionType = AudioConnectionType.UDP_TURN_SERVER;
+                            connectionType = AudioConnectionType.UDP;
                             mess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn3", "over UDP TURN Server");
                         }
-                        ShowAlertWindow(true, false, mess1, mess2, "");
+                        ShowAlertWindow(true, false, mess1, mess2);
                         retryFailed = false;
 
                     }
-                    else if (_activeAudioTransmission == AudioConnectionType.TCP_TURN_SERVER)
+                    else if (_activeAudioTransmission == AudioConnectionType.TCP)
                     {
                         String mess1 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn1", "Connecting to far-side");
                         String mess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideCSApp", "ClearSteth application");
-                        connectionType = AudioConnectionType.TCP_TURN_SERVER;
+                        connectionType = AudioConnectionType.TCP;
                         mess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn4", "over TCP TURN Server");
-                        ShowAlertWindow(true, false, mess1, mess2, "");
+                        ShowAlertWindow(true, false, mess1, mess2);
                         retryFailed = false;
                     }
-                    else if (_activeAudioTransmission == AudioConnectionType.NONE)
+                    else if (_activeAudioTransmission == AudioConnectionType.NotSelected)
                     {
                         // NONE means every transport has been tried, so the attempt is treated as
                         // failed.
@@ -524,10 +523,10 @@ namespace MercuryControl
 
                         String alertMess1 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioConnError", "Error initiating Audio connection");
                         String alertMess2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideCSApp", "ClearSteth application");
-                        ShowAlertWindow(true, true, alertMess1, alertMess2, "");
+                        ShowAlertWindow(true, true, alertMess1, alertMess2);
                         // On final failure the role drops to UI_ONLY, the session is torn down and
                         // 96K audio is muted, in that order.
-                        CSConfig.StateFlags.Role = CSConfig.MercuryRole.UI_ONLY;
+                        CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
                         MercuryDisconnect(false);
                         Audio.Mute96K = true;
                     }
@@ -598,7 +597,7 @@ namespace MercuryControl
                 SetApplicationVisibilityReq setApplicationVisibilityReq = new SetApplicationVisibilityReq();
                 // The visibility request goes out before the EQ settings, and both are sent only
                 // once the hub connection succeeded.
-                setApplicationVisibilityReq.Init(ApplicationEndpoint.MercuryControl2, ApplicationEndpoint.PCConnect, ApplicationVisibilityState.ACTIVE);
+                setApplicationVisibilityReq.Init(ApplicationEndpoint.MercuryControl2, ApplicationEndpoint.PCConnect, ApplicationVisibilityState.Visible);
                 Byte[] sendBuffer = setApplicationVisibilityReq.GetXml();
                 _clientConnection.SendToRemote(sendBuffer);
 
@@ -613,7 +612,7 @@ namespace MercuryControl
                     // Localize
                     String alertMessage1 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-ECConnError1", "Unable to connect to");
                     String alertMessage2 = GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-ECConnError2", "Encounter Connect.");
-                    ShowAlertWindow(true, true, alertMessage1, alertMessage2, "");
+                    ShowAlertWindow(true, true, alertMessage1, alertMessage2);
                 }
             }
         }

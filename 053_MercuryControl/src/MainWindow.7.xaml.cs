@@ -62,7 +62,7 @@ namespace MercuryControl
                     }));
                 Listening = ListenType.NOT_LISTENING;
                 SetLabel(ListenLabel, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-NotListening-Label", "Not Listening."));
-                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NOT_CONNECTED;
+                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
                 btnRemote_UpdateAudioConnectionStatus();
 
                 SetBackgroundToResource(gNoiseBackground, "grayFlat");
@@ -80,7 +80,7 @@ namespace MercuryControl
 
                 int port = 0;
 
-                UdpUtils udp;
+                MercuryAudio.UdpUtils udp;
 
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                     {
@@ -95,7 +95,7 @@ namespace MercuryControl
                     // failure here is only logged and the teardown still finishes.
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                     {
-                        udp = new UdpUtils(this, port, (bool)EnableTCPTurn);
+                        udp = new MercuryAudio.UdpUtils(CRMLogMsg, _localIP, RenviVex.Logger.Instance.log, "", 0, "", 0, ConfigData.Instance.DefeatRollover, port);
                     }));
                 }
                 catch (Exception e)
@@ -103,7 +103,7 @@ namespace MercuryControl
                     RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.UI_COMMAND, "UdpUtils create failed - " + e.Message);
                 }
             }
-            CSConfig.StateFlags.Role = CSConfig.MercuryRole.UNDEFINED;
+            CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
         }
         int GetRemotePort(System.Windows.Controls.TextBox tb)
         {
@@ -162,7 +162,7 @@ namespace MercuryControl
 
             // Role is reset after the terminate message goes out, whatever udpChannelType was
             // sent.
-            CSConfig.StateFlags.Role = CSConfig.MercuryRole.UNDEFINED;
+            CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
         }
 
         string GetRecommendedIp()
@@ -205,7 +205,7 @@ namespace MercuryControl
             msg._calleeTCPPort = CalleeTCPPort;
             msg._calleeUDPPort = CalleeUDPPort;
             msg._callConnectionId = ConnectionId;
-            msg.Init(ApplicationEndpoint.STETHOCONTROL, ApplicationEndpoint.STETHOCONTROL, CapSureRemoteCmdResult.REQ);
+            msg.Init(ApplicationEndpoint.STETHOCONTROL, ApplicationEndpoint.STETHOCONTROL, CapSureRemoteCmdResult.NoStatus);
             byte[] msgData = msg.GetXml();
 
             _clientConnection.SendToRemote(msgData);
@@ -219,7 +219,7 @@ namespace MercuryControl
             msg._param1 = str1;
             msg._param2 = str2;
             msg._param3 = str3;
-            msg.Init(ApplicationEndpoint.STETHOCONTROL, ApplicationEndpoint.STETHOCONTROL, CapSureRemoteCmdResult.REQ);
+            msg.Init(ApplicationEndpoint.STETHOCONTROL, ApplicationEndpoint.STETHOCONTROL, CapSureRemoteCmdResult.NoStatus);
             byte[] msgData = msg.GetXml();
 
             _clientConnection.SendToRemote(msgData);
@@ -369,22 +369,23 @@ namespace MercuryControl
                         s.completedEvent = new ManualResetEvent(false);
                         if (s.type.ToLower().Equals("udp"))
                         {
-                            TURNPrioritization.RTTClient_UDP client1 =
-                                new TURNPrioritization.RTTClient_UDP(s.ip, s.port, s);
+                            TeldaVik.UDP.Clients.UDPClient_RTT_TURN client1 =
+                                new TeldaVik.UDP.Clients.UDPClient_RTT_TURN(s.ip, s.port, s);
                             // One sample with a 1000 ms limit. The same 1000 is used as maxRTT in
                             // CreatePriority.
                             client1.BeginGetAverage(1, 1000, action);
                         }
                         else
                         {
-                            TURNPrioritization.RTTClient_TCP client2 = null;
+                            TeldaVik.TCP.Clients.TCPClient_RTT_TURN client2 = null;
                             if (config.UseProxy)
                             {
-                                client2 = new TURNPrioritization.RTTClient_TCP(s.ip, s.port, config.ProxyIP, config.ProxyPort, s);
+                                client2 = new TeldaVik.TCP.Clients.TCPClient_RTT_TURN(s.ip, s.port, s);
+                                client2.Proxy = new TeldaVik.TCP.Clients.HTTPProxy(config.ProxyIP, config.ProxyPort);
                             }
                             else
                             {
-                                client2 = new TURNPrioritization.RTTClient_TCP(s.ip, s.port, s);
+                                client2 = new TeldaVik.TCP.Clients.TCPClient_RTT_TURN(s.ip, s.port, s);
                             }
                             client2.BeginGetAverage(1, 1000, action);
                         }

@@ -19,7 +19,6 @@ using System.Management;
 using System.Xml.Schema;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using MercuryControl.Navigate;
 using Newtonsoft.Json;
 using System.Numerics;
 
@@ -550,7 +549,6 @@ namespace MercuryControl
 			public Int32 HighPart;
 		}
 
-		private enum ListenType { NOT_LISTENING, LISTENING_TO_LOCAL, LISTENING_TO_REMOTE };
 
 		#endregion
 

@@ -19,11 +19,8 @@ using System.Windows.Threading;
 
 using System.Diagnostics;
 
-using com.sylelio;
-using com.sylelio.utility;
 
 using Newtonsoft.Json;
-using GMCommunication;
 using System.Configuration;
 using CSConfiguration;
 using MercuryAudio;
@@ -44,7 +41,7 @@ namespace MercuryControl
         public long LastBufferTimeOut = 0;
 
         bool ReceivingAudioData = false;
-        private ISteth.ReceiveAudioDelegate_IntPtr AudioInCallback = null;
+        private ISteth.ReceiveAudioDelegate_ByteArray AudioInCallback = null;
         System.Threading.Timer UtilityTimer = null;
         public HighPerformanceTimer HighPerfTimer = null;
         public bool AudioInInitialized = false;
@@ -146,7 +143,7 @@ namespace MercuryControl
         /// This is a bit mapped value indicating the scope of the "remote" stethoscope activity.
         /// </summary>
 
-        public ZalsaNex.EndpointStartStopStatus _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.NOT_SET;
+        public ZalsaNex.EndpointStartStopStatus _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.Unknown;
         public bool _farSideMercuryIsRunning = false;
 
         private object ProcessIncomingAudioLock = new object();
@@ -199,7 +196,7 @@ namespace MercuryControl
         uint LastConnectButtonClick = 0;
         bool WindowIsClosing = false;
         long LastIncomingBufferTick = 0;
-        ZalsaNex.AudioConnectionType _activeAudioTransmission = ZalsaNex.AudioConnectionType.NONE;
+        ZalsaNex.AudioConnectionType _activeAudioTransmission = ZalsaNex.AudioConnectionType.NotSelected;
         bool SomebodyPulledTheSteth = false;
 
         private System.Windows.Interop.HwndSource SourceWindow = null;
@@ -331,7 +328,7 @@ namespace MercuryControl
             Audio.SetAlertWindowDelegate( AlertWindowDelegate );
             Audio.SetSetLockLevelDelegate( SetLockLevelDelegate );
             Audio.SetSendAudioDelegate( null );
-            _activeAudioTransmission = ZalsaNex.AudioConnectionType.NONE;
+            _activeAudioTransmission = ZalsaNex.AudioConnectionType.NotSelected;
 
             // This writes SYSTEM_BUFFER_SIZE_IN_SAMPLES * 2 entries, so EmptyBuffer must be at
             // least that long.
@@ -352,7 +349,7 @@ namespace MercuryControl
             InitializeComponent();
             // Normal is the default receiver type. It is switched to Enhanced below only when the
             // config file sets IsCVL, so this assignment must come before the config read.
-            CSConfiguration.CSConfig.StateFlags._clearStethRcvrType = CSConfiguration.CSConfig.ClearStethRcvrEnum.Normal;
+            CSConfiguration.CSConfig.StateFlags._clearStethRcvrType = CSConfiguration.CSConfig.ClearStethRcvrEnum.ClearSteth;
             RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.ThisApp, "Completed ImitializeComponent()");
 
             System.Threading.Thread.Sleep(250);
@@ -360,7 +357,7 @@ namespace MercuryControl
 
             #region Who am I
             // This instance always runs in the AtHost role.
-            CSConfiguration.CSConfig.StateFlags.Role = CSConfiguration.CSConfig.MercuryRole.AtHost;
+            CSConfiguration.CSConfig.StateFlags.Role = CSConfiguration.CSConfig.MercuryRole.RoleNone;
             #endregion Who am I
 
             for (int i = 0; i < DisplayBuffer.Length; i++) DisplayBuffer[i] = 0;
@@ -430,14 +427,14 @@ namespace MercuryControl
 
                 // Set escription values
                 CSConfiguration.CSConfig.StateFlags.EQActive = configData.Eq2Enabled;
-                // Eq2Type 1 maps to Extended and 2 to Bell. Every other value, including 0,
-                // negatives or anything above 2, falls back to Diaphragm.
-                if (configData.Eq2Type == 1)
-                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.Extended;
-                else if (configData.Eq2Type == 2)
-                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.Bell;
+                // The stored type is (int)sSOIP_TYPES: 3 maps to Extended and 1 to Bell. Every other
+                // value, including 0, falls back to Diaphragm (2).
+                if (configData.sSOIPEqType == 3)
+                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
+                else if (configData.sSOIPEqType == 1)
+                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.SSOIP_BELL;
                 else
-                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.Diaphragm;
+                    CSConfiguration.CSConfig.StateFlags.EQType = CSConfiguration.CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
 
                 CSConfiguration.CSConfig.StateFlags.LimiterValue = configData.Eq2Limiter;
                 // Stored limiter values below 120 are replaced with 240, so a saved 100 becomes
@@ -546,12 +543,12 @@ namespace MercuryControl
             string cur_dir = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             // The check looks next to the running executable, independent of the working
             // directory.
-            cur_dir += @"\Littman3200.dll";
+            cur_dir += @"\ISteth.dll";
             if (File.Exists(cur_dir))
                 CylaroDllFound = true;
 
             cur_dir = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-            cur_dir += @"\PCPUSB.dll";
+            cur_dir += @"\ISteth.dll";
 
             if (File.Exists(cur_dir))
                 PcpUSBDllFound = true;
@@ -612,7 +609,7 @@ namespace MercuryControl
 
             // The delegate is kept in a field so it lives as long as the window rather than this
             // constructor.
-            AudioInCallback = new ISteth.ReceiveAudioDelegate_IntPtr( Audio.DecodedAudioCallback );
+            AudioInCallback = new ISteth.ReceiveAudioDelegate_ByteArray( Audio.DecodedAudioCallback );
 
             QualityImage.Visibility = Visibility.Hidden;
 
@@ -674,7 +671,7 @@ namespace MercuryControl
                 if (CSConfiguration.CSConfig.StateFlags._clearStethRcvrType == CSConfiguration.CSConfig.ClearStethRcvrEnum.Enhanced)
                 CSConfiguration.CSConfig.StateFlags.RemoteEQActive = true;
 
-            CSConfiguration.CSConfig.StateFlags.RemoteEQType = CSConfiguration.CSConfig.sSOIP_TYPES.Diaphragm;
+            CSConfiguration.CSConfig.StateFlags.RemoteEQType = CSConfiguration.CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
 
          SetIcons();
 

@@ -15,7 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using RenviVex;
 using ISteth;
-using Cylaro3200;
 using MercuryAudio;
 using CSConfiguration;
 using ObleBex;
@@ -57,7 +56,7 @@ namespace MercuryControl
                     }
                 }));
 
-                CSConfiguration.CSConfig.StateFlags.Role = CSConfiguration.CSConfig.MercuryRole.CLIENT;
+                CSConfiguration.CSConfig.StateFlags.Role = CSConfiguration.CSConfig.MercuryRole.RoleSender;
 
 
                 // true restarts the fallback chain at the first checked type in the order P2P, UDP
@@ -65,22 +64,22 @@ namespace MercuryControl
                 SetNextAudioTransmissionType(true);
 
                 // These blocks contain the code to send audio to the far side
-                if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_BYPASS_STUN ||
-                    _activeAudioTransmission == AudioConnectionType.TO_REMOTE_UDP_TURN ||
-                    _activeAudioTransmission == AudioConnectionType.TO_REMOTE_TCP_TURN)
+                if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN ||
+                    _activeAudioTransmission == AudioConnectionType.UDP ||
+                    _activeAudioTransmission == AudioConnectionType.TCP)
                 {
 
                     string string1 = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn1", "Connecting to far-side");
                     string string2 = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideCSApp", "ClearSteth application");
-                    if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_BYPASS_STUN)
+                    if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN)
                     {
                         string2 = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn2", "over UDP point-to-point");
                     }
-                    else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_UDP_TURN)
+                    else if (_activeAudioTransmission == AudioConnectionType.UDP)
                     {
                         string2 = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn3", "over UDP TURN Server");
                     }
-                    else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_TCP_TURN)
+                    else if (_activeAudioTransmission == AudioConnectionType.TCP)
                     {
                         string2 = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertFarSideConn4", "over TCP TURN Server");
                     }
@@ -89,8 +88,8 @@ namespace MercuryControl
                     Boolean done = false;
 
                     // Force the Far Side back to the Welcome screen if required (it might be on the Start_End/Exit screen)
-                    _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.UNINITIALIZED;
-                    _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.STOP);
+                    _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.Unknown;
+                    _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.Stop);
 
                     //Wait for the Far Side operation to terminate
                     int xx;
@@ -99,8 +98,8 @@ namespace MercuryControl
                     // report stopped.
                     for (xx = 0; xx < 25; xx++)
                     {
-                        if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_ALREADY_STOPPED) ||
-                            (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_STOPPED))
+                        if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.NotRunning) ||
+                            (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.Stopped))
                         {
                             DoneWaitingForFarSide = true;
                             break;
@@ -121,8 +120,8 @@ namespace MercuryControl
                     else
                     {
                         // Now tell the Far Side to Ping, so we can determine its status (streaming, recording, viewing)
-                        _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.UNINITIALIZED;
-                        _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.START);
+                        _farSideMercuryState = ZalsaNex.EndpointStartStopStatus.Unknown;
+                        _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.Start);
 
                         // Give the Far Side some time to start
                         Boolean DoneWaitingForFarSide2 = false;
@@ -130,8 +129,8 @@ namespace MercuryControl
                         // started state.
                         for (xx = 0; xx < 25; xx++)
                         {
-                            if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_ALREADY_STARTED) ||
-                                (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_STARTED))
+                            if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.AlreadyRunning) ||
+                                (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.Started))
                             {
                                 DoneWaitingForFarSide2 = true;
                                 break;
@@ -195,7 +194,7 @@ namespace MercuryControl
                             // Audio.Steth must be null or a Cylaro3200 here, otherwise the cast
                             // throws. FindSteth returning -1 means the selected stethoscope was
                             // not found.
-                            int littResult = ((Cylaro3200.Cylaro3200)Audio.Steth).FindSteth(CurrentCylaroSteth);
+                            int littResult = ISteth.Cylaro3200.FindSteth(CurrentCylaroSteth);
                             if (littResult == -1)
                             {
                                 MainWin.ShowAlertWindow(true, true,
@@ -228,10 +227,10 @@ namespace MercuryControl
                         // Either way the session is abandoned.
                         if (success == false)
                         {
-                            if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_ALREADY_STARTED) ||
-                                (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.ENDPOINT_STARTED))
+                            if ((_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.AlreadyRunning) ||
+                                (_farSideMercuryState == ZalsaNex.EndpointStartStopStatus.Started))
                             {
-                                _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.STOP);
+                                _clientConnection.SendStartStopEndpointReq(ApplicationEndpoint.MERCURY_MAIN_CONTROL, EndpointStartStopAction.Stop);
                             }
                             return;
                         }
@@ -250,13 +249,13 @@ namespace MercuryControl
                             int selectResult = GetSelectedOutputDevice();
                             // -1 means no output device is selected. This aborts only for VISTEON
                             // stethoscopes.
-                            if (selectResult == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.VISTEON)
+                            if (selectResult == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                             {
                                 MainWin.ShowAlertWindow(true, true,
                                 GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected."), "");
                                 return;
                             }
-                            Audio.StartAudioOut(CSConfig.SourceStethoscopeType.VISTEON, GetSelectedOutputDevice());
+                            Audio.StartAudioOut(CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB, GetSelectedOutputDevice());
                         }
                         
 
@@ -313,9 +312,9 @@ namespace MercuryControl
                         Audio.AudioBufferSequenceNumber = 0;
 
                         // Make the Send Cast Connection to the audio to the remote server
-                        if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_BYPASS_STUN ||
-                            _activeAudioTransmission == AudioConnectionType.TO_REMOTE_UDP_TURN ||
-                            _activeAudioTransmission == AudioConnectionType.TO_REMOTE_TCP_TURN)
+                        if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN ||
+                            _activeAudioTransmission == AudioConnectionType.UDP ||
+                            _activeAudioTransmission == AudioConnectionType.TCP)
                         {
                             SetImgToolTip(btnRemote, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-InitConn-TT", "Initiating Connection"));
                             _establishConnThread = new System.Threading.Thread(new System.Threading.ThreadStart(MainEstablishAudioConnection));
@@ -372,40 +371,40 @@ namespace MercuryControl
             string msg = string.Format("Entering SetNextAudioTransmissionType() - getInitialType = {0}, _activeAudioTransmission = {1}", getInitialType.ToString(), _activeAudioTransmission.ToString());
             RenviVex.Logger.Instance.log(LogMsgSource.MERCURY_CONTROL, msg);
 
-            AudioConnectionType newType = AudioConnectionType.NOT_TO_BE_USED;
+            AudioConnectionType newType = AudioConnectionType.NotSelected;
             
             if (getInitialType)
             {
-                _activeAudioTransmission = AudioConnectionType.NOT_TO_BE_USED;
+                _activeAudioTransmission = AudioConnectionType.NotSelected;
             }
 
             // Determine new _activeAudioTransmission
-            if (_activeAudioTransmission == AudioConnectionType.NOT_TO_BE_USED)
+            if (_activeAudioTransmission == AudioConnectionType.NotSelected)
             {
                 if (GetCheckBoxIsChecked(EnableP2P_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_BYPASS_STUN;
+                    newType = AudioConnectionType.P2P_NOSTUN;
                 else if (GetCheckBoxIsChecked(EnableUDPTurn_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_UDP_TURN;
+                    newType = AudioConnectionType.UDP;
                 else if (GetCheckBoxIsChecked(EnableTCPTurn_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_TCP_TURN;
+                    newType = AudioConnectionType.TCP;
                 else
-                    newType = AudioConnectionType.NOT_TO_BE_USED;
+                    newType = AudioConnectionType.NotSelected;
             }
-            else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_BYPASS_STUN)
+            else if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN)
             {
                 if (GetCheckBoxIsChecked(EnableUDPTurn_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_UDP_TURN;
+                    newType = AudioConnectionType.UDP;
                 else if (GetCheckBoxIsChecked(EnableTCPTurn_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_TCP_TURN;
+                    newType = AudioConnectionType.TCP;
                 else
-                    newType = AudioConnectionType.NOT_TO_BE_USED;
+                    newType = AudioConnectionType.NotSelected;
             }
-            else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_UDP_TURN)
+            else if (_activeAudioTransmission == AudioConnectionType.UDP)
             {
                 if (GetCheckBoxIsChecked(EnableTCPTurn_CheckBox))
-                    newType = AudioConnectionType.TO_REMOTE_TCP_TURN;
+                    newType = AudioConnectionType.TCP;
                 else
-                    newType = AudioConnectionType.NOT_TO_BE_USED;
+                    newType = AudioConnectionType.NotSelected;
             }
             _activeAudioTransmission = newType;
 
@@ -413,18 +412,18 @@ namespace MercuryControl
             // TCP TURN.
             Audio.LastAudioTransmissionTypeSelected = false;
             // Set that this is the last audio transmission type selected
-            if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_BYPASS_STUN)
+            if (_activeAudioTransmission == AudioConnectionType.P2P_NOSTUN)
             {
                 if (!GetCheckBoxIsChecked(EnableUDPTurn_CheckBox))
                     Audio.LastAudioTransmissionTypeSelected = true;
             }
-            else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_UDP_TURN)
+            else if (_activeAudioTransmission == AudioConnectionType.UDP)
             {
                 Audio.LastAudioTransmissionTypeSelected = true;
             }
-            else if (_activeAudioTransmission == AudioConnectionType.TO_REMOTE_TCP_TURN)
+            else if (_activeAudioTransmission == AudioConnectionType.TCP)
             {
-                newType = AudioConnectionType.NOT_TO_BE_USED;
+                newType = AudioConnectionType.NotSelected;
             }
 
             msg = string.Format("SetNextAudioTransmissionType() - leaving. _activeAudioTransmission = {0}", _activeAudioTransmission.ToString());
@@ -481,7 +480,7 @@ namespace MercuryControl
             mercuryStateChange._param1 = "";
             mercuryStateChange._param2 = "";
             mercuryStateChange._param3 = "";
-            mercuryStateChange.Init(ApplicationEndpoint.MERCURY_MAIN_CONTROL, ApplicationEndpoint.FAR_SIDE_MERCURY_MAIN_CONTROL, CapSureRemoteCmdResult.SUCCEED);
+            mercuryStateChange.Init(ApplicationEndpoint.MERCURY_MAIN_CONTROL, ApplicationEndpoint.FAR_SIDE_MERCURY_MAIN_CONTROL, CapSureRemoteCmdResult.Success);
             byte[] writeData = mercuryStateChange.GetXml();
 
             _clientConnection.SendToRemote(writeData);
@@ -716,7 +715,7 @@ namespace MercuryControl
         }
         private void SearchForPcbUsb()
         {
-            if (CSConfig.StateFlags.StethType == CSConfiguration.CSConfig.SourceStethoscopeType.VISTEON)
+            if (CSConfig.StateFlags.StethType == CSConfiguration.CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
             {
                 // The match is on the exact PnP Caption "PCP-USB". A WMI failure also returns
                 // false, so it is treated the same as a pulled stethoscope and closes the

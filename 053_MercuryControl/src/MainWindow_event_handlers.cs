@@ -4,7 +4,6 @@ using System.Net;
 using CSConfiguration;
 using RenviVex;
 using ZalsaNex;
-using Cylaro3200;
 using MercuryAudio;
 using System.Windows;
 using System.Windows.Input;
@@ -51,7 +50,7 @@ namespace MercuryControl
 
         private void imgMute_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETH_TYPE_CYLARO)
+            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO)
                 return;
 
             // The tooltip shows the state just set, and SetIcons is called afterwards.
@@ -89,13 +88,13 @@ namespace MercuryControl
             {
                 switch (CSConfig.StateFlags.StethType)
                 {
-                    case CSConfig.SourceStethoscopeType.STETH_TYPE_CYLARO:
+                    case CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO:
                         type = "STETHTYPE_CYLARO";
                         break;
-                    case CSConfig.SourceStethoscopeType.STETH_TYPE_TYPE1:
+                    case CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB:
                         type = "STETHTYPE_TYPE1";
                         break;
-                    case CSConfig.SourceStethoscopeType.STETH_TYPE_TYPE2:
+                    case CSConfig.SourceStethoscopeType.STETHTYPE_TYPE2:
                         type = "STETHTYPE_TYPE2";
                         break;
                 }
@@ -116,13 +115,13 @@ namespace MercuryControl
         public void SetEqState(ISteth.EQState State)
         {
             // With no stethoscope the EQ icon is always shown disabled, whatever State says.
-            if (Audio.Steth == null || State == ISteth.EQState.EQ_NOT_SUPPORTED)
+            if (Audio.Steth == null || State == ISteth.EQState.NotEnabled)
             {
                 SetImage(imgEQ, EQ_DISABLED);
             }
             else
             {
-                if (State == ISteth.EQState.EQ_ON)
+                if (State == ISteth.EQState.On)
                     SetImage(imgEQ, EQ_ON);
                 else
                     SetImage(imgEQ, EQ_OFF);
@@ -151,7 +150,7 @@ namespace MercuryControl
                 TerminateAudioConnection();
                 // AudioIsConnected must be cleared before the update, or the update would redraw
                 // the connected layout.
-                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.AUDIO_NOT_CONNECTED;
+                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
                 btnRemote_UpdateAudioConnectionStatus();
             }
         }
@@ -164,11 +163,11 @@ namespace MercuryControl
         private void imgStethEnabled_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Cylaro stethoscopes are not handled here.
-            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETH_TYPE_CYLARO)
+            if (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO)
                 return;
 
             // Cannot reconfigure when currently streaming to remote
-            if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY_ROLE_CLIENT)
+            if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                 return;
 
             string inputDeviceSelected = "";
@@ -188,9 +187,9 @@ namespace MercuryControl
             // Only an exact "Cylaro" entry selects the Cylaro type. Every other input device
             // is treated as TYPE1.
             if (inputDeviceSelected == "Cylaro")
-                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETH_TYPE_CYLARO;
+                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
             else
-                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETH_TYPE_TYPE1;
+                CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
 
             if (Audio._audioOutEnabled != true )
             {
@@ -203,7 +202,7 @@ namespace MercuryControl
                 {
                     // The cast requires Audio.Steth to hold a Cylaro3200. FindSteth returns -1
                     // when the chosen stethoscope is not found.
-                    int index2 = ((Cylaro3200.Cylaro3200)Audio.Steth).FindSteth(CurrentCylaroSteth);
+                    int index2 = ISteth.Cylaro3200.FindSteth(CurrentCylaroSteth);
                     if (index2 == -1)
                     {
                         MainWin.ShowAlertWindow(true, true, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-CylaroNotAvail", "The selected Cylaro stethoscope is unavailable."));
@@ -221,7 +220,7 @@ namespace MercuryControl
 
                     int speakerDeviceNumber = cbAudioOutput.SelectedIndex;
 
-                    Audio.StartAudioOut( CSConfig.SourceStethoscopeType.STETH_TYPE_TYPE1, speakerDeviceNumber);
+                    Audio.StartAudioOut( CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB, speakerDeviceNumber);
                     connectionStatus = Audio.StartAudioIn(micSelected, "");
 
                     CSConfig.StateFlags.EQActive = MainWin.GetEQChecked();
@@ -248,7 +247,7 @@ namespace MercuryControl
 
                 int speakerNumSelected = GetSelectedOutputDevice(); ;
                 // An output device is required only for TYPE1. -1 means none is selected.
-                if (speakerNumSelected == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETH_TYPE_TYPE1)
+                if (speakerNumSelected == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                 {
                     MainWin.ShowAlertWindow(true, true, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected."));
                     return;
@@ -268,7 +267,7 @@ namespace MercuryControl
                 // Setting this flag is what makes the next click take the stop branch.
                 Audio._audioOutEnabled = true;
 
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.MERCURY_ROLE_LOCAL;  // local listening sends nothing to remote audio
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleStandalone;  // local listening sends nothing to remote audio
 
                 imgRecord.Visibility = System.Windows.Visibility.Visible;
                 SetIcons();
@@ -300,7 +299,7 @@ namespace MercuryControl
                 Audio._audioInEnabled = false;
                 Audio._audioOutEnabled = false;
 
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.MERCURY_ROLE_NONE;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
 
                 imgRecord.Visibility = System.Windows.Visibility.Hidden;
                 _RecordingAudio = false;
@@ -367,7 +366,7 @@ namespace MercuryControl
             SetLabel(ListenLabel, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-NotListening-Label", "Not Listening."));
             // Cleared before the status update so that it takes the not-connected branch and
             // re-enables the settings controls.
-            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.AUDIO_NOT_CONNECTED;
+            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
             btnRemote_UpdateAudioConnectionStatus();
             SetBackgroundToResource(gNoiseBackground, "grayFlat");
             SetGridVisibility(gNoiseGridLines, Visibility.Hidden);
@@ -480,14 +479,14 @@ namespace MercuryControl
 
             // We disable the prefs UI while a call is connected
 
-            if (CSConfig.StateFlags.AudioIsConnected == CSConfig.AudioConnectionStatus.AUDIO_CONNECTED)
+            if (CSConfig.StateFlags.AudioIsConnected == CSConfig.AudioConnectionStatus.Connected)
             {
                 // Control changes go through Dispatcher.Invoke so this method can also be called
                 // from a non-UI thread.
                 this.Dispatcher.Invoke(DispatcherPriority.Normal,
                                         (Action)(() =>
                                         {
-                                            if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY_ROLE_CLIENT)
+                                            if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                                             {
                                                 checkboxLevelLocked.IsEnabled = false;
                                                 sliderLockLevel.IsEnabled = false;
@@ -517,7 +516,7 @@ namespace MercuryControl
 
                 // If stethscope type is stethscope, and we are the server, don't display the
                 // show quality icon.
-                if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY_ROLE_SERVER)
+                if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                 {
                     SetImageVisibility(QualityImage, Visibility.Hidden);
                 }
@@ -535,7 +534,7 @@ namespace MercuryControl
                     this.Dispatcher.Invoke(DispatcherPriority.Normal,
                                            (Action)(() =>
                                            {
-                                               if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY_ROLE_CLIENT)
+                                               if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                                                {
                                                    checkboxLevelLocked.IsEnabled = true;
                                                    sliderLockLevel.IsEnabled = true;
@@ -568,7 +567,7 @@ namespace MercuryControl
                     this.Dispatcher.Invoke(DispatcherPriority.Normal,
                                            (Action)(() =>
                                            {
-                                               if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.MERCURY_ROLE_CLIENT)
+                                               if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleSender)
                                                {
                                                    checkboxLevelLocked.IsEnabled = true;
                                                    sliderLockLevel.IsEnabled = true;
@@ -979,17 +978,17 @@ namespace MercuryControl
         {
             // Setting IsChecked to true raises Checked on the matching radio button. That runs
             // SetEQType, which stores the same type in config.
-            rbBell.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_BELL)? true : false ;
-            rbDiaphragm.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_DIAPHRAGM) ? true : false;
-            rbExtended.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_EXTENDED) ? true : false;
+            rbBell.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_BELL)? true : false ;
+            rbDiaphragm.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM) ? true : false;
+            rbExtended.IsChecked = (CSConfig.StateFlags.EQType == CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE) ? true : false;
 
             cbEqualizer.IsChecked = CSConfig.StateFlags.EQActive;
             // IsChecked was just set from a bool, so HasValue is always true here.
             if (cbEqualizer.IsChecked.HasValue)
              if( (bool)cbEqualizer.IsChecked && cbEqualizer.IsChecked.HasValue )
-                SetEqState(ISteth.EQState.EQ_ON);
+                SetEqState(ISteth.EQState.On);
              else
-                 SetEqState(ISteth.EQState.EQ_OFF);
+                 SetEqState(ISteth.EQState.Off);
 
             LimiterSlider.Value = CSConfig.StateFlags.LimiterValue;
         }
@@ -1022,20 +1021,20 @@ namespace MercuryControl
                 // The first checked button wins. If none is checked, nothing changes.
                 if (rbBell.IsChecked.HasValue && (bool)rbBell.IsChecked)
                 {
-                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_BELL;
-                    config.Eq2Type = (int)CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_BELL;
+                    CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_BELL;
+                    config.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_BELL;
                 }
                 else
                     if (rbDiaphragm.IsChecked.HasValue && (bool)rbDiaphragm.IsChecked)
                     {
-                        CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_DIAPHRAGM;
-                        config.Eq2Type = (int)CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_DIAPHRAGM;
+                        CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
+                        config.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_DIAPHRAGM;
                     }
                     else
                         if (rbExtended.IsChecked.HasValue && (bool)rbExtended.IsChecked)
                         {
-                            CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_EXTENDED;
-                            config.Eq2Type = (int)CSConfig.sSOIP_TYPES.H3200_SSOIP_TYPES_EXTENDED;
+                            CSConfig.StateFlags.EQType = CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
+                            config.sSOIPEqType = (int)CSConfig.sSOIP_TYPES.SSOIP_EXTENDED_RANGE;
                         }
 
             }

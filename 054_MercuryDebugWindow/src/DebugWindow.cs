@@ -27,7 +27,10 @@ namespace MercuryDebugWindow
             BufferNoBuffersError = 4,
             BufferIncomplete = 5,
             BufferSendError = 6,
-            BufferReceiveError = 7
+            BufferReceiveError = 7,
+            BUFFER_GRT_THN_128_USEC = 8,
+            NoClientConnection,
+            NoHeartBeat
         }
 
         public struct ErrorListEntry
