@@ -171,6 +171,14 @@ namespace GMLocalizationLib
             return localizedStr;
         }
 
+        /// <summary>
+        /// For callers that give no English text: the translation code stands in for it.
+        /// </summary>
+        public string GetLocalizedString(int langId, string translationCode)
+        {
+            return GetLocalizedString(langId, translationCode, translationCode);
+        }
+
         public bool PopulateFromCSVFile(string csvFilePath)
         {
             bool popoulatedOkay = false;

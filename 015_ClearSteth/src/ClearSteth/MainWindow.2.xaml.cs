@@ -16,6 +16,7 @@ using MercuryDebugWindow;
 using ZalsaNex;
 using GMLocalizationLib;
 using System.Windows.Threading;
+using CapSure2.Core;
 
 namespace ClearSteth
 {
@@ -126,10 +127,10 @@ namespace ClearSteth
                 // say connected.
                 TerminateAudioConnection();
 
-                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.Disconnected;
+                CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
 
 
-                _activeAudioTransmission = AudioConnectionType.NONE;
+                _activeAudioTransmission = AudioConnectionType.NotSelected;
             }
             UpdateAudioConnectionStatus();
 
@@ -153,7 +154,7 @@ namespace ClearSteth
             else
                 ActiveCall = "Disabled";
 
-            _clientConnection.SendClearStethEventNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, ClearStethEventNotif.ClearStethEventCommand.EventType, LocalSteth, ActiveCall);
+            _clientConnection.SendClearStethEventNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, ClearStethEventNotif.ClearStethEventCommand.ConnectButtonStateChange, LocalSteth, ActiveCall);
         }
 
         #region Idle monitoring
@@ -185,7 +186,7 @@ namespace ClearSteth
             Thread.Sleep(1000);
             Listening = ListenType.NOT_LISTENING;
 
-            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.Disconnected;
+            CSConfig.StateFlags.AudioIsConnected = CSConfig.AudioConnectionStatus.NotConnected;
             UpdateAudioConnectionStatus();
         }
 
@@ -196,7 +197,7 @@ namespace ClearSteth
 
             if (showAlert)
             {
-                _clientConnection.SendClearStethErrorNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, line1, "NoTrans", line2, "NoTrans", ZalsaNex.ErrorSource.ErrorMsg);
+                _clientConnection.SendClearStethErrorNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, line1, "NoTrans", line2, "NoTrans", ZalsaNex.ErrorSource.Unknown);
             }
         }
 
@@ -416,7 +417,7 @@ namespace ClearSteth
                 return false;
             }
 
-            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.Cylaro3200;
+            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
             return true;
         }
 
@@ -426,7 +427,7 @@ namespace ClearSteth
             // The stethoscope object is created before the type flag is set, and this method
             // always reports success.
             Audio.Steth = ISteth.ISteth.CreateSteth(ISteth.ISteth.StethType.RNK, AlertWindowDelegate, ErrorNotifRemoteDel, AlertWindowYesNoDel, SendClearStethErrorClearDel, IOType);
-            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.RNK;
+            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
             return true;
         }
 
@@ -474,10 +475,10 @@ namespace ClearSteth
                 // Create Cylaro SDK immediately
                 Audio.Steth = ISteth.ISteth.CreateSteth(ISteth.ISteth.StethType.Cylaro3200, AlertWindowDelegate, ErrorNotifRemoteDel, AlertWindowYesNoDel, SendClearStethErrorClearDel);
 
-                List<string> names;
+                List<string> names = new List<string>();
                 // Pairing is checked after the stethoscope object is created. On failure both
                 // selection flags are cleared so a later call retries from the start.
-                bool DongleIsReady = ISteth.Cylaro3200.PairedSteths(out names);
+                bool DongleIsReady = ISteth.Cylaro3200.PairedSteths(ref names);
                 if (DongleIsReady == false)
                 {
                     if(ErrorNotifRemoteDel != null)
@@ -518,21 +519,21 @@ namespace ClearSteth
             {
                 _clientConnection.SendAudioConnectionEstabMsg(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, true, (int)_activeAudioTransmission);
                 _clientConnection.SendClearStethEventNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, 
-                    ClearStethEventNotif.ClearStethEventCommand.EventType, "RemoteAudioConnected", "Enabled");
+                    ClearStethEventNotif.ClearStethEventCommand.ConnectButtonStateChange, "RemoteAudioConnected", "Enabled");
                 Logger.Instance.log(LogMsgSource.ClearSteth, "UpdateAudioConnectionStatus() - RemoteAudioConnected, Enabled");
             }
             else if (this._EncounterConnectStatus == EncounterConnectConnectionStatus.NotConnected)
             {
                 _clientConnection.SendAudioConnectionEstabMsg(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, false, (int)_activeAudioTransmission);
                 _clientConnection.SendClearStethEventNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect,
-                    ClearStethEventNotif.ClearStethEventCommand.EventType, "ECNotConnectedToRemote", "Disabled");
+                    ClearStethEventNotif.ClearStethEventCommand.ConnectButtonStateChange, "ECNotConnectedToRemote", "Disabled");
                 Logger.Instance.log(LogMsgSource.ClearSteth, "UpdateAudioConnectionStatus() - ECNotConnectedToRemote, Disabled");
             }
             else
             {
                 _clientConnection.SendAudioConnectionEstabMsg(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect, false, (int)_activeAudioTransmission);
                 _clientConnection.SendClearStethEventNotif(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.EncounterConnect,
-                    ClearStethEventNotif.ClearStethEventCommand.EventType, "RemoteAudioNotConnected", "Enabled");
+                    ClearStethEventNotif.ClearStethEventCommand.ConnectButtonStateChange, "RemoteAudioNotConnected", "Enabled");
                 Logger.Instance.log(LogMsgSource.ClearSteth, "UpdateAudioConnectionStatus() - RemoteAudioNotConnected, Enabled");
             }
         }

@@ -59,7 +59,7 @@ namespace ClearSteth
             AlertWindowYesNoDel = new ShowAlertYesNoWindowDelegate(ShowAlertYesNoWindow);
             SetLockLevelDelegate = Level => SetLockLevelSlider(Level);
             CloseAlertWindowsDelegate = () => CloseAlertWindows();
-            _activeAudioTransmission = AudioConnectionType.None;
+            _activeAudioTransmission = AudioConnectionType.NotSelected;
             MainWin = this;
 
             RenviVex.Logger.Instance.SetProjectName(APP_NAME, "");
@@ -84,7 +84,7 @@ namespace ClearSteth
                 string Temp_err = e.InnerException.Message;
             }
 
-            CSConfig.StateFlags._clearStethRcvrType = CSConfig.ClearStethRcvrEnum.ClearStethReceiver;
+            CSConfig.StateFlags._clearStethRcvrType = CSConfig.ClearStethRcvrEnum.ClearSteth;
 
             RenviVex.Logger.Instance.log(LogMsgSource.TelnetLog, "Completed ImitializeComponent()");
             RenviVex.Logger.Instance.log(LogMsgSource.TelnetLog, "Starting Read from Config File");
@@ -99,7 +99,7 @@ namespace ClearSteth
                 //Common network settings
                 if (config.ProxyIP != "")
                 {
-                    Validation.ValidateIPOrHostAddr(config.ProxyIP);
+                    ValidateIPOrHostAddr(config.ProxyIP);
                 }
 
                 if (config.AudioInDev == "") config.AudioInDev = MainWindow.NotConfiguredString;
@@ -110,7 +110,7 @@ namespace ClearSteth
 
                 if (config.CustomLocalIP != "")
                 {
-                    Validation.ValidateIPOrHostAddr(config.CustomLocalIP);
+                    ValidateIPOrHostAddr(config.CustomLocalIP);
                 }
 
                 try
@@ -547,7 +547,7 @@ namespace ClearSteth
                         }
                         else
                         {
-                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_AUSCULTATE;
+                            CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB;
                         }
                     }
                     else
@@ -683,7 +683,7 @@ namespace ClearSteth
                         return;
                     }
 
-                    retcode = CreateSteth(config.AudioInDev, IOType.Cap);
+                    retcode = CreateSteth(config.AudioInDev, IOType.Input);
                     if (!retcode)
                     {
                         RenviVex.Logger.Instance.log(LogMsgSource.DebugLog, "ERROR - Couldn't create Steth.");
@@ -703,7 +703,7 @@ namespace ClearSteth
                         return;
                     }
 
-                    Audio.StartAudioOut(CSConfig.SourceStethoscopeType.STETHTYPE_AUSCULTATE, OutputDevIdx);
+                    Audio.StartAudioOut(CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB, OutputDevIdx);
                     Audio.SetMicrophoneVolume(CSConfig.StateFlags.LockLevel);
 
                     Audio.Mute96K = false;
@@ -724,7 +724,7 @@ namespace ClearSteth
                 bool OkToRock = Audio.GetSelectedAudioOutIndex(config.AudioOutDev, ref AudioOutDevIdx);
 
                 // A missing output device blocks only AUSCULTATE stethoscopes.
-                if (!OkToRock && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_AUSCULTATE)
+                if (!OkToRock && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                 {
                     string S = GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected.");
                     MainWindow.MainWin.ShowAlertWindow(true, true, S, "");
@@ -737,7 +737,7 @@ namespace ClearSteth
                 // The off branch mirrors this with false.
                 Listening = ListenType.LISTENING_TO_LOCAL;
                 Audio._audioOutEnabled = true;
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleListening;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleStandalone;
                 
                 _clientConnection.SendAudioConnectionEstabMsg(
                     ApplicationEndpoint.Collaborate_ClearSteth,
@@ -765,7 +765,7 @@ namespace ClearSteth
 
                 Audio._audioInEnabled = false;
                 Audio._audioOutEnabled = false;
-                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNotListening;
+                CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
                                 
                 _clientConnection.SendAudioConnectionEstabMsg(
                     ApplicationEndpoint.Collaborate_ClearSteth,
