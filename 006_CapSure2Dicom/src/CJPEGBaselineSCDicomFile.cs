@@ -43,8 +43,7 @@ namespace CapSure2.Dicom
         {
             try
             {
-                // The dataset argument is never stored here, so _dataset is still null and
-                // ValidateDicomDataset throws ArgumentNullException.
+                _dataset = dataset;
                 GetJpegBytesFromFile(jpegFile);
 
                 ValidateDicomDataset(_dataset);
@@ -82,7 +81,7 @@ namespace CapSure2.Dicom
 
         private void GetJpegBytesFromFile(string jpegFile)
         {
-            byte[] temp = System.IO.File.ReadAllBytes(jpegFile);
+            _jpegBytes = System.IO.File.ReadAllBytes(jpegFile);
         }
 
         private void ValidateJpegBytes(byte[] jpegBytes)

@@ -29,7 +29,7 @@ namespace CapSure2.Dicom
                         // Web-service response cases each follow the same pattern. The message is
                         // decoded, the JSON and error fields are copied into WSRInterface, a
                         // status string is set, and then the completion flag is written.
-                        case CapSureRemoteCmd.WebServiceIsActiveResp:
+                        case CapSureRemoteCmd.WebServiceIsActiveRespCmd:
                             {
                                 WebServiceIsActiveResp r = new WebServiceIsActiveResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -53,7 +53,7 @@ namespace CapSure2.Dicom
                                     WSRInterface.Instance.WS_Username = r.UserName;
                                     WSRInterface.Instance.WS_Password = r.Password;
                                 }
-                                if (r.ErrorReport == ErrorReportEnum.success)
+                                if (r.ErrorReport == ErrorReportEnum.None)
                                 {
                                     WSRInterface.Instance.WebServiceResponseStatus = "success";
                                 }
@@ -71,12 +71,12 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceIsLoggedInResp:
+                        case CapSureRemoteCmd.WebServiceIsLoggedInRespCmd:
                             {
                                 WebServiceIsLoggedInResp r = new WebServiceIsLoggedInResp();
                                 r = r.GetObjectInstance(msg, mhd);
                                 WSRInterface.Instance.LoggedIn = r.LoggedIn;
-                                if (r.ErrorReport == ErrorReportEnum.success)
+                                if (r.ErrorReport == ErrorReportEnum.None)
                                 {
                                     WSRInterface.Instance.WebServiceResponseStatus = "success";
                                 }
@@ -90,7 +90,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceLoginResp:
+                        case CapSureRemoteCmd.WebServiceLoginRespCmd:
                             {
                                 WebServiceLoginResp r = new WebServiceLoginResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -107,7 +107,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceEmergencyLoginResp:
+                        case CapSureRemoteCmd.WebServiceEmergencyLoginRespCmd:
                             {
                                 WebServiceEmergencyLoginResp r = new WebServiceEmergencyLoginResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -119,7 +119,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceLogoutResp:
+                        case CapSureRemoteCmd.WebServiceLogoutRespCmd:
                             {
                                 WebServiceLogoutResp r = new WebServiceLogoutResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -131,7 +131,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceSavePatientResp:
+                        case CapSureRemoteCmd.WebServiceSavePatientRespCmd:
                             {
                                 WebServiceSavePatientResp r = new WebServiceSavePatientResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -157,7 +157,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceListPatientsResp:
+                        case CapSureRemoteCmd.WebServiceListPatientsRespCmd:
                             {
                                 WebServiceListPatientsResp r = new WebServiceListPatientsResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -169,7 +169,7 @@ namespace CapSure2.Dicom
                                 // is set, whether or not the call succeeded.
                                 DicomPanelViewModel.Instance.CreatePatientResponseList(r.Patients);
 
-                                if (r.ErrorReport == ErrorReportEnum.success)
+                                if (r.ErrorReport == ErrorReportEnum.None)
                                 {
                                     WSRInterface.Instance.WebServiceResponseStatus = "success";
                                 }
@@ -180,7 +180,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceListPhysiciansResp:
+                        case CapSureRemoteCmd.WebServiceListPhysiciansRespCmd:
                             {
                                 WebServiceListPhysiciansResp r = new WebServiceListPhysiciansResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -194,7 +194,7 @@ namespace CapSure2.Dicom
 
                                 DicomPanelViewModel.Instance.Physicians = r.Physicians;
 
-                                if (r.ErrorReport == ErrorReportEnum.success)
+                                if (r.ErrorReport == ErrorReportEnum.None)
                                 {
                                     WSRInterface.Instance.WebServiceResponseStatus = "success";
                                 }
@@ -205,7 +205,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceAssignPhysicianResp:
+                        case CapSureRemoteCmd.WebServiceAssignPhysicianRespCmd:
                             {
                                 WebServiceAssignPhysicianResp r = new WebServiceAssignPhysicianResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -231,7 +231,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServicePatientPhysiciansResp:
+                        case CapSureRemoteCmd.WebServicePatientPhysiciansRespCmd:
                             {
                                 WebServicePatientPhysiciansResp r = new WebServicePatientPhysiciansResp();
                                 r = r.GetObjectInstance(msg, mhd);
@@ -239,7 +239,7 @@ namespace CapSure2.Dicom
                                 WSRInterface.Instance.WebServiceResponseError = r.error;
                                 WSRInterface.Instance.WebServiceResponseErrorNum = r.ErrorReport;
                                 DicomPanelViewModel.Instance.PatientPhysicians = r.PatientPhysicians;
-                                if (r.ErrorReport == ErrorReportEnum.success)
+                                if (r.ErrorReport == ErrorReportEnum.None)
                                 {
                                     WSRInterface.Instance.WebServiceResponseStatus = "success";
                                 }
@@ -250,7 +250,7 @@ namespace CapSure2.Dicom
                                 Utility.WriteRegistry("Done", 1);
                                 break;
                             }
-                        case CapSureRemoteCmd.WebServiceVerifyResp:
+                        case CapSureRemoteCmd.WebServiceVerifyRespCmd:
                             {
                                 DicomPanelViewModel.Instance.Logger.Debug("Response from Encounter Connect received.");
                                 WebServiceVerifyResp r = new WebServiceVerifyResp();
@@ -280,7 +280,7 @@ namespace CapSure2.Dicom
                                 break;
                             }
                         //Endpoint Control
-                        case CapSureRemoteCmd.IsEndpointRunningResp:
+                        case CapSureRemoteCmd.IsEndpointRunningRespCmd:
                             {
                                 IsEndpointRunningResp resp = new IsEndpointRunningResp();
                                 // Endpoint control replies are decoded and passed on to their
@@ -289,14 +289,14 @@ namespace CapSure2.Dicom
                                 ProcessIsEndpointRunningResp(resp);
                                 break;
                             }
-                        case CapSureRemoteCmd.StartStopEndpointResp:
+                        case CapSureRemoteCmd.StartStopEndpointRespCmd:
                             {
                                 StartStopEndpointResp resp = new StartStopEndpointResp();
                                 resp.InitfromXml(msg, mhd);
                                 ProcessStartStopEndpointResp(resp);
                                 break;
                             }
-                        case CapSureRemoteCmd.ECGStatusResp:
+                        case CapSureRemoteCmd.ECGStatusRespCmd:
                             {
                                 ECGStatusResp resp = new ECGStatusResp();
                                 resp.InitfromXml(msg, mhd);
@@ -304,23 +304,23 @@ namespace CapSure2.Dicom
                                 // A Closed status runs the same ECG manager closing command,
                                 // whether it comes as a reply to a status request or as an
                                 // unrequested notification.
-                                if (resp.GetStatusResult() == CapSureRemoteCmdResult.Closed)
+                                if (resp.GetStatusResult() == CapSureRemoteCmdResult.SessionClosed)
                                 {
                                     DicomPanelViewModel.Instance.ECGManagerClosingCmd.Execute(null);
                                 }
                                 break;
                             }
-                        case CapSureRemoteCmd.ECGStatusNotif:
+                        case CapSureRemoteCmd.ECGStatusNotifCmd:
                             {
                                 ECGStatusNotif notif = new ECGStatusNotif();
                                 notif.InitfromXml(msg, mhd);
-                                if (notif.GetStatusResult() == CapSureRemoteCmdResult.Closed)
+                                if (notif.GetStatusResult() == CapSureRemoteCmdResult.SessionClosed)
                                 {
                                     DicomPanelViewModel.Instance.ECGManagerClosingCmd.Execute(null);
                                 }
                                 break;
                             }
-                        case CapSureRemoteCmd.CreatePatientResp:
+                        case CapSureRemoteCmd.CreatePatientRespCmd:
                             {
                                 CreatePatientResp resp = new CreatePatientResp();
                                 resp.InitfromXml(msg, mhd);
@@ -330,7 +330,7 @@ namespace CapSure2.Dicom
                                 DicomPanelViewModel.Instance.Logger.Debug(resp.GetStatusResult().ToString());
                                 break;
                             }
-                        case CapSureRemoteCmd.SendFileResp:
+                        case CapSureRemoteCmd.SendFileRespCmd:
                             {
                                 SendFileResp resp = new SendFileResp();
                                 resp.InitfromXml(msg, mhd);
@@ -339,7 +339,7 @@ namespace CapSure2.Dicom
                             }
                         // The remote command request carries up to five string slots. Each slot is
                         // checked in order as a command keyword.
-                        case CapSureRemoteCmd.SendCapSureDataReq:
+                        case CapSureRemoteCmd.EncounterActionReqCmd:
                             {
                                 EncounterActionReq req = new EncounterActionReq();
                                 req.InitfromXml(msg, mhd);
@@ -430,34 +430,34 @@ namespace CapSure2.Dicom
 
                         // Session control requests map previous, next, view and delete actions
                         // onto the image commands. Any other action is ignored.
-                        case CapSureRemoteCmd.C2SessionControlReq:
+                        case CapSureRemoteCmd.CVLC2SessionCtrlReqCmd:
                             CVLC2SessionCtrlReq req_sess = new CVLC2SessionCtrlReq();
                             req_sess.InitfromXml(msg, mhd);
                             switch (req_sess._sessionAction)
                             {
-                                case C2SessionActionEnum.GotoPrevTest:
+                                case C2SessionActionEnum.MoveLeft:
                                     DicomPanelViewModel.Instance.Logger.Debug("CVL Session Command : Move Left received");
                                     DicomPanelViewModel.Instance.SelectPreviousImageCommand.Execute(null);
                                 break;
 
-                                case C2SessionActionEnum.GotoNextTest:
+                                case C2SessionActionEnum.MoveRight:
                                     DicomPanelViewModel.Instance.Logger.Debug("CVL Session Command : Move Right received");
                                     DicomPanelViewModel.Instance.SelectNextImageCommand.Execute(null);
                                     break;
 
-                                case C2SessionActionEnum.ViewCurrentImage:
+                                case C2SessionActionEnum.ViewImg:
                                     DicomPanelViewModel.Instance.Logger.Debug("CVL Session Command : View Image received");
                                     DicomPanelViewModel.Instance.ViewImageCommand.Execute(null);
                                     break;
 
-                                case C2SessionActionEnum.DeleteCurrentImage:
+                                case C2SessionActionEnum.DeleteImg:
                                     DicomPanelViewModel.Instance.Logger.Debug("CVL Session Command : Delete Image received");
                                     DicomPanelViewModel.Instance.DeleteImageCommand.Execute(null);
                                     break;
                             }
                             break;
                         // Changes the main video source to the camera named in the request.
-                        case CapSureRemoteCmd.SetPrimaryCameraReq:
+                        case CapSureRemoteCmd.SetPrimaryCameraReqCmd:
                             SetPrimaryCameraReq req_layout = new SetPrimaryCameraReq();
                             req_layout.InitfromXml(msg, mhd);
                             DicomPanelViewModel.Instance.ChangeMainVideoSourceCommand.Execute(req_layout._cameraName);

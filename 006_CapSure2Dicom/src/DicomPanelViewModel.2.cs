@@ -33,7 +33,6 @@ using ZalsaNex.CtrlCmdMessage;
 using ZalsaNex.ReportMessage;
 using ZalsaNex.FeedbackMessage;
 using ObleBex;
-using CapSure2.Core.Utilities;
 using CapSure2.Core.Session.Modules;
 using CapSure2.Core.Dicom.Interfaces;
 using CapSure2.Dicom.NewPatient;
@@ -214,7 +213,7 @@ namespace CapSure2.Dicom
 
 
 
-            C2CVLState = C2StatesEnum.Disconnect;
+            C2CVLState = C2StatesEnum.NOTRUNNING;
             string s2jsondata = "";
             string Root = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             string FolderPath = System.IO.Path.Combine(Root, "LANLEDEX GROUP LLC\\CapSure2.0");
@@ -657,8 +656,8 @@ namespace CapSure2.Dicom
                             resp.ScheduledStationAET = r.ScheduledStationAET;
                             resp.ScheduledPerformingPhysiciansName = r.ScheduledPerformingPhysiciansName;
                             resp.RequestedProcedureDescription = r.RequestedProcedureDescription;
-                            resp.StudyInstanceUid = r.StudyInstanceUid;
-                            resp.RequestedProcedureId = r.RequestedProcedureId;
+                            resp.StudyInstanceUID = r.StudyInstanceUid;
+                            resp.RequestedProcedureID = r.RequestedProcedureId;
 
                             // We don't just want to compare the scheduled station AET's because the delimiter and case need to be the same for IsIncluded to work
                             // We do not modify the original AET's because it would make editing the config files more difficult
@@ -895,7 +894,7 @@ namespace CapSure2.Dicom
                         wfWin.Owner.Focus();
 
                         // Marked active only once a session folder exists.
-                        C2CVLState = C2StatesEnum.ActiveSession;
+                        C2CVLState = C2StatesEnum.INSESSION;
                     }
                     else
                     {
@@ -1101,7 +1100,7 @@ namespace CapSure2.Dicom
                 }
 
 
-                C2CVLState = ZalsaNex.C2StatesEnum.Disconnect;
+                C2CVLState = ZalsaNex.C2StatesEnum.NOTRUNNING;
                 string s2jsondata = "";
                 string Root = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 string FolderPath = System.IO.Path.Combine(Root, "LANLEDEX GROUP LLC\\CapSure2.0");

@@ -12,7 +12,6 @@ namespace CapSure2.Dicom
     using Core.ChartData.DataRepository.Domain;
     using Core.ChartData.DataRepository.Repository;
     using Core.UserInterface;
-    using Core.Utilities;
     using Core.WelchAllynService;
     using Core.WelchAllynService.Interfaces;
     using Core.WelchAllynService.Model;
@@ -174,7 +173,7 @@ namespace CapSure2.Dicom
             this.PrepareNewSession();
             this.ClearWorkflowManagementWindow();
             Dicom.acqusition.UnfreezeCameraOnSessionEnd();
-            this.C2CVLState = ZalsaNex.C2StatesEnum.Idle;
+            this.C2CVLState = ZalsaNex.C2StatesEnum.READY;
             this.Logger.Info("Finish EndSessionOnEndSession");
         }
 
@@ -223,7 +222,7 @@ namespace CapSure2.Dicom
             }
 
             this.PrepareNewSession();
-            this.C2CVLState = ZalsaNex.C2StatesEnum.Idle;
+            this.C2CVLState = ZalsaNex.C2StatesEnum.READY;
         }
 
         /// <summary>

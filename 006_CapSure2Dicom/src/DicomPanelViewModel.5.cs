@@ -129,7 +129,7 @@ namespace CapSure2.Dicom
 
                     // Both sends the same set of name queries once for OT and once for XC, so a
                     // match of either image type is returned.
-                    if (WorklistRequest.Modality == Modalities.Both)
+                    if (WorklistRequest.Modality == Modalities.ALL)
                     {
                         switch (searchType)
                         {

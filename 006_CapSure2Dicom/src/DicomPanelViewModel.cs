@@ -779,7 +779,7 @@ namespace CapSure2.Dicom {
 			if (cam != null) cam.Close();
 			WSRInterface.Instance.SendModeToEncounter("IdleMode","");
 			CurrentCapSureMode = GetLocalizedString("Idle");
-			C2CVLState = C2StatesEnum.Standby;
+			C2CVLState = C2StatesEnum.READY;
 		}
 
 		/// <summary>

@@ -502,5 +502,12 @@ namespace CapSure2.Dicom
                         .GetElement(DicomTags.ScheduledProcedureStepStartTime).SetValueString(value);
             }
         }
+
+        // Filled by the older worklist search (DicomPanelViewModel.WorklistSearch) from CFind.
+        public DateTime ResponseDate { get; set; }
+        public bool HasRequestData { get; set; }
+        public string IssuerOfPatientID { get; set; }
+        public string ScheduledStationAET { get; set; }
+        public string ScheduledPerformingPhysiciansName { get; set; }
     }
 }

@@ -1,0 +1,69 @@
+// Stand-in for the DICOM toolkit's server classes (Dicom.Network.Server: DcmServiceBase, DcmServer<T>), only the members
+// the DICOM module (006) calls. DcmServer<T> listens on its ports and gives each connection a new T; T needs no
+// parameterless constructor: the public constructor with the fewest parameters is called with default values.
+// Speaks the stand-in's own framing (see Network.cs), not DICOM.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Dicom.Network.Server
+{
+    public class DcmServiceBase : DcmNetworkBase
+    {
+        public DcmServiceBase() { }
+
+        /// <summary>Answers a C-ECHO on an accepted context with Success.</summary>
+        internal override void OnReceiveDimse(DimseMessage m)
+        {
+            if (m.Command == DimseMessage.CEchoRQ)
+                SendDimse(new DimseMessage { PresentationID = m.PresentationID, Command = DimseMessage.CEchoRQ | DimseMessage.Response, RespondedTo = m.MessageID, ClassUID = m.ClassUID, Status = DcmStatus.Success });
+            else
+                base.OnReceiveDimse(m);
+        }
+
+        protected override void OnReceiveReleaseRequest() { SendReleaseResponse(); }
+    }
+
+    public class DcmServer<T> where T : DcmServiceBase
+    {
+        readonly List<TcpListener> _listeners = new List<TcpListener>();
+
+        public DcmServer() { }
+
+        public void AddPort(int port, DcmSocketType type)
+        {
+            _listeners.Add(new TcpListener(IPAddress.Any, port));
+        }
+
+        public void Start()
+        {
+            foreach (var l in _listeners)
+            {
+                l.Start();
+                var listener = l;
+                new Thread(() => Accept(listener)) { IsBackground = true, Name = typeof(T).Name }.Start();
+            }
+        }
+
+        void Accept(TcpListener listener)
+        {
+            while (true)
+            {
+                TcpClient tcp;
+                try { tcp = listener.AcceptTcpClient(); }
+                catch (Exception) { return; }
+                Create().InitializeService(tcp);
+            }
+        }
+
+        static T Create()
+        {
+            var ctor = typeof(T).GetConstructors().OrderBy(c => c.GetParameters().Length).First();
+            var args = ctor.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray();
+            return (T)ctor.Invoke(args);
+        }
+    }
+}
