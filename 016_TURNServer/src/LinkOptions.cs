@@ -1,0 +1,17 @@
+namespace TURNServer
+{
+    enum TCPLinkOption
+    {
+        SIMPLETCPLINK2
+    }
+
+    enum UDPLinkOption
+    {
+        SIMPLEUDPLINK
+    }
+
+    enum LinkCheckerOption
+    {
+        CHECKLINKBYFILE
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using TeldaVik.TCP.Clients;
+using Xunit;
+using ZalsaNex;
+
+namespace TURNServer.Tests
+{
+    public class TcpRelayTests : IClassFixture<TurnServerProcess>
+    {
+        readonly TurnServerProcess _server;
+        public TcpRelayTests(TurnServerProcess server) { _server = server; }
+
+        // TCPClient_TURN.Connect waits for the link response without a timeout of its own
+        internal static bool Connect(TCPClient_TURN client, int port, decimal id)
+        {
+            Task<bool> t = Task.Run(() => client.Connect("127.0.0.1", port, id));
+            Assert.True(t.Wait(20000), "no link response");
+            return t.Result;
+        }
+
+        [Fact]
+        public void ListedIdLinksTwoClientsAndRelaysBetweenThem()
+        {
+            var atA = new BlockingCollection<CapSureRemoteCmd>();
+            var a = new TCPClient_TURN(-1, (mhd, msg) => atA.Add(mhd.CommandId), null);
+            var b = new TCPClient_TURN(-1, null, null);
+            var c = new TCPClient_TURN(-1, null, null);
+            var bReady = new ManualResetEvent(false);
+            b.FarSideClientConnected += (s, e) => bReady.Set();
+            try
+            {
+                Assert.True(Connect(a, _server.Port, 1001));
+                Assert.True(Connect(b, _server.Port, 1001));
+                // b's ImAlive reaches a, and a's answer reaches b
+                CapSureRemoteCmd cmd;
+                Assert.True(atA.TryTake(out cmd, 5000));
+                Assert.Equal(CapSureRemoteCmd.ImAliveNotifCmd, cmd);
+                Assert.True(bReady.WaitOne(5000));
+                // the link holds two clients: a third with the same id is refused
+                Assert.False(Connect(c, _server.Port, 1001));
+            }
+            finally { a.Disconnect(); b.Disconnect(); c.Disconnect(); }
+        }
+
+        [Fact]
+        public void UnlistedIdGetsFail()
+        {
+            var c = new TCPClient_TURN(-1, null, null);
+            Assert.False(Connect(c, _server.Port, 999));
+        }
+
+        [Fact]
+        public void IdAddedToLinksFileIsAcceptedAfterReload()
+        {
+            var c = new TCPClient_TURN(-1, null, null);
+            Assert.False(Connect(c, _server.Port, 1003));
+            File.AppendAllText(Path.Combine(_server.Dir, "links.txt"), "1003\n");
+            Assert.True(SpinWait.SpinUntil(() => Connect(c, _server.Port, 1003), 10000));
+            c.Disconnect();
+        }
+    }
+}
