@@ -22,6 +22,7 @@ namespace ObleBex
         private string _ip;
         private int _port;
         private TCPClient_Vanilla _client;
+        internal ApplicationEndpoint _appEndpoint;     // set by Connect2EndPoint: the sender of LicensingHelper's query
 
         public BaseClientConnection(string name, string ip, int port)
         {
@@ -46,6 +47,7 @@ namespace ObleBex
         /// </summary>
         public bool Connect2EndPoint(ApplicationEndpoint appEndpoint)
         {
+            _appEndpoint = appEndpoint;
             if (!_client.Connect(_ip, _port))
                 return false;
 

@@ -21,6 +21,7 @@ using Newtonsoft.Json;
 using ISteth;
 using ZalsaNex;
 using CSConfiguration;
+using ObleBex;
 
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;

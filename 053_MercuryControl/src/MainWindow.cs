@@ -24,6 +24,7 @@ using Newtonsoft.Json;
 using System.Configuration;
 using CSConfiguration;
 using MercuryAudio;
+using ObleBex;
 
 namespace MercuryControl
 {

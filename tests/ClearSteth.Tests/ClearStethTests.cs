@@ -43,21 +43,22 @@ namespace ClearSteth.Tests
             Assert.Equal(-1, Rtt(port));
         }
 
-        // Licence stays in force: an answer listing ClearSteth whose signature does not verify leaves it
-        // unlicensed (so sending stays blocked) and runs the unlicensed action.
+        // Licence stays in force (ObleBex.LicensingHelper, shared with 038 and 053): an answer listing the
+        // app whose signature does not verify leaves it unlicensed (so sending stays blocked) and runs the
+        // unlicensed action, not the licensed one.
         [Fact]
         public void UnverifiedLicenceAnswerKeepsSendingBlocked()
         {
-            Type t = App.GetType("ClearSteth.LicensingHelper");
-            object helper = t.GetProperty("Instance").GetValue(null);
-            bool unlicensedRan = false;
-            t.GetMethod("PerformAction_if_or_when_UnLicensed").Invoke(helper, new object[] { (Action)(() => unlicensedRan = true) });
+            bool licensedRan = false, unlicensedRan = false;
+            ObleBex.LicensingHelper.Instance.PerformAction_if_or_when_Licensed(() => licensedRan = true);
+            ObleBex.LicensingHelper.Instance.PerformAction_if_or_when_UnLicensed(() => unlicensedRan = true);
             var resp = new QueryForLicensedAppsResp();
             resp.Init(ApplicationEndpoint.GMPEncounterConnection, ApplicationEndpoint.ClearSteth, CapSureRemoteCmdResult.Success,
-                new List<string> { "REPLACE_WITH_CLEARSTETH_APP_ID" }, Convert.ToBase64String(new byte[128]));
-            t.GetMethod("ProcessQueryForLicensedAppsResp").Invoke(helper, new object[] { resp });
-            Assert.False((bool)t.GetMethod("IsLicensed").Invoke(helper, null));
+                new List<string> { "REPLACE_WITH_APP_ID" }, Convert.ToBase64String(new byte[128]));
+            ObleBex.LicensingHelper.Instance.ProcessQueryForLicensedAppsResp(resp);
+            Assert.False(ObleBex.LicensingHelper.Instance.IsLicensed());
             Assert.True(unlicensedRan);
+            Assert.False(licensedRan);
         }
     }
 }

@@ -4,14 +4,14 @@ using System.Reflection;
 using System.Xml.Serialization;
 using EvmeVik;
 using EvmeVik.LicensingService;
-using LicenseService4StandIn;
+using LicenseServiceStandIn;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LicenceAgent.Tests
 {
-    // 043's licence handler against the refusing licence-service stand-in (stubs/LicenseService4StandIn).
+    // 043's licence handler against the refusing licence-service stand-in (stubs/LicenseServiceStandIn).
     public class LicenceHandlerTests
     {
         [Fact]
@@ -19,7 +19,7 @@ namespace LicenceAgent.Tests
         {
             ResetLastAccess();
             int port = Util.FreePort();
-            using (var svc = new RefusingLicenseService4(port))
+            using (var svc = new RefusingLicenseService(port, Refusal.InvalidKey))
             {
                 svc.Start();
                 var h = new LicenseHandler(null);
@@ -39,7 +39,7 @@ namespace LicenceAgent.Tests
         public void KeyActivationIsRefusedAndMalformedKeyNotSent()
         {
             int port = Util.FreePort();
-            using (var svc = new RefusingLicenseService4(port))
+            using (var svc = new RefusingLicenseService(port, Refusal.InvalidKey))
             {
                 svc.Start();
                 var h = new LicenseHandler(null);

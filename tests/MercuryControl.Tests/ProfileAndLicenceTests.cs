@@ -22,20 +22,5 @@ namespace MercuryControl.Tests
             Assert.Equal(0, eq.current);
             Assert.Single(eq._upCol);
         }
-
-        // The licence check stays in force: a Success answer whose signature does not verify
-        // licenses nothing and the receive-only overlay stays up.
-        [Fact]
-        public void UnverifiedAnswerLeavesTheAppReceiveOnly()
-        {
-            bool ran = false;
-            LicensingHelper.Instance.PerformAction_if_or_when_Licensed(() => ran = true);
-            QueryForLicensedAppsResp resp = new QueryForLicensedAppsResp();
-            resp.Init(ApplicationEndpoint.GMPEncounterConnection, ApplicationEndpoint.PCConnect, CapSureRemoteCmdResult.Success,
-                new List<string> { "REPLACE_WITH_CLEARSTETH_APP_ID" }, "c2lnbmF0dXJl");
-            LicensingHelper.Instance.ProcessQueryForLicensedAppsResp(resp);
-            Assert.False(LicensingHelper.Instance.IsLicensed());
-            Assert.False(ran);
-        }
     }
 }

@@ -116,6 +116,7 @@ namespace VitalsClients.Tests
         {
             var query = _f.Hub.Next(CapSureRemoteCmd.QueryForLicensedAppsReqCmd);
             Assert.Equal(AGENT, query.Item1.DestinationEndpoint);
+            Assert.Equal(VM, query.Item1.SourceEndpoint);     // the endpoint its connection registered
             var resp = new QueryForLicensedAppsResp();
             resp.Init(AGENT, VM, CapSureRemoteCmdResult.Success, new List<string> { "any-app" }, "c2lnbmF0dXJl");
             _f.Hub.Send(resp.GetXml());

@@ -1,5 +1,6 @@
 using CSConfiguration;
 using ZalsaNex;
+using ObleBex;
 
 namespace ClearSteth
 {

@@ -27,6 +27,7 @@ using MercuryAudio;
 using MercuryDebugWindow;
 using ISteth;
 using ZalsaNex;
+using ObleBex;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

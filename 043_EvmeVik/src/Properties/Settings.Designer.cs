@@ -16,7 +16,7 @@ namespace EvmeVik.Properties
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:9121/LicenseService.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:9120/LicenseService.asmx")]
         public string EvmeVik_LicensingService_LicenseService
         {
             get { return ((string)(this["EvmeVik_LicensingService_LicenseService"])); }

@@ -1,5 +1,6 @@
-// Stand-in for the CapSure2 licence web service (see RefusingLicenseService): started for runs on this
-// machine as `mono LicenseServiceStandIn.exe [port] [refusal]` (defaults 9120, InvalidKey).
+// Stand-in for the licence web service of CapSure2 (041) and of the licence agent (043) (see
+// RefusingLicenseService): started for runs on this machine as
+// `mono LicenseServiceStandIn.exe [port] [refusal]` (defaults 9120, InvalidKey).
 using System;
 using System.Threading;
 

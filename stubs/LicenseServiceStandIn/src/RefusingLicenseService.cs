@@ -1,5 +1,6 @@
-// Stand-in for the licence web service (SOAP 1.1, LicenseService.asmx, method AuthenticateLicense3) of the
-// CapSure2 licence client (041 CyteBex.LicensingService). The real service can't be had; this one refuses
+// Stand-in for the licence web service (SOAP 1.1, LicenseService.asmx, methods AuthenticateLicense3 of the
+// CapSure2 licence client (041 CyteBex.LicensingService) and AuthenticateLicense4 of the GM licence agent
+// (043 EvmeVik.LicensingService)). The real service can't be had; this one refuses
 // every request with the refusal it was started with, and never authenticates. It holds no keys.
 using System;
 using System.IO;
@@ -35,6 +36,9 @@ namespace LicenseServiceStandIn
             _refusal = refusal;
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
+
+        /// <summary>Number of AuthenticateLicense3/4 requests answered.</summary>
+        public int Requests { get; private set; }
 
         public void Start()
         {
@@ -77,21 +81,23 @@ namespace LicenseServiceStandIn
             XmlDocument request = new XmlDocument();
             using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                 request.LoadXml(reader.ReadToEnd());
-            XmlElement call = request.GetElementsByTagName("AuthenticateLicense3", NAMESPACE)[0] as XmlElement;
+            XmlElement call = (request.GetElementsByTagName("AuthenticateLicense3", NAMESPACE)[0] ?? request.GetElementsByTagName("AuthenticateLicense4", NAMESPACE)[0]) as XmlElement;
             if (call == null)
             {
                 Respond(ctx, 500, "<soap:Fault><faultcode>soap:Client</faultcode><faultstring>Unknown request.</faultstring></soap:Fault>");
                 return;
             }
             string key = Text(call, "licenseKey");
-            Console.WriteLine("AuthenticateLicense3 key=" + key + " product=" + Text(call, "productId") + ": " + _refusal);
+            string method = call.LocalName;
+            Console.WriteLine(method + " key=" + key + " product=" + Text(call, "productId") + ": " + _refusal);
+            Requests++;
 
             Respond(ctx, 200,
-                "<AuthenticateLicense3Response xmlns=\"" + NAMESPACE + "\"><AuthenticateLicense3Result>" +
+                "<" + method + "Response xmlns=\"" + NAMESPACE + "\"><" + method + "Result>" +
                 "<Status>" + _refusal + "</Status><ErrorMessage>" + Escape(Messages[(int)_refusal]) + "</ErrorMessage>" +
                 "<LicenseKey>" + Escape(key) + "</LicenseKey><MachineId>" + Escape(Text(call, "machineId")) + "</MachineId>" +
                 "<IsActive>false</IsActive><PollServer>false</PollServer>" +
-                "</AuthenticateLicense3Result></AuthenticateLicense3Response>");
+                "</" + method + "Result></" + method + "Response>");
         }
 
         private static readonly string[] Messages =

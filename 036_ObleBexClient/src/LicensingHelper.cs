@@ -4,19 +4,22 @@ using System.Text;
 using System.Threading;
 using ZalsaNex;
 
-namespace ClearSteth
+namespace ObleBex
 {
     /// <summary>
     /// Asks the licence agent (043, endpoint GMPEncounterConnection, through the EC hub) which
-    /// applications are licensed. ClearSteth counts as licensed only when the answer is Success, its
-    /// signature (the app ids followed by the request's nonce) verifies with the agent's public key and
-    /// it lists APP_ID. Both constants are placeholders, as the agent's own key is: until the real
-    /// values are set no answer verifies and sending stays blocked.
+    /// applications are licensed, as the endpoint the connection registered in Connect2EndPoint
+    /// (ClearSteth, GM_WAVitalsManager, PCConnect...). The agent answers with the licensed app ids and
+    /// a signature of the ids followed by the request's nonce (043 AppConnection.ProcessQueryForLicensedAppsReq).
+    /// The program counts as licensed only when such an answer is Success, its signature verifies with
+    /// the agent's public key and it lists APP_ID. Both constants are placeholders, as the agent's own
+    /// key is (043 AppConnection.PRIVATE_KEY): until the real values are set no answer verifies and
+    /// what needs a licence stays blocked.
     /// </summary>
-    internal class LicensingHelper
+    public class LicensingHelper
     {
         private const string AGENT_PUBLIC_KEY = "REPLACE_WITH_LICENSE_AGENT_PUBLIC_KEY_XML";
-        private const string APP_ID = "REPLACE_WITH_CLEARSTETH_APP_ID";
+        private const string APP_ID = "REPLACE_WITH_APP_ID";
 
         private static readonly LicensingHelper _instance = new LicensingHelper();
         private volatile bool _licensed;
@@ -40,19 +43,20 @@ namespace ClearSteth
         /// Sends the query every 3 seconds in the background until the agent has answered; the link
         /// to the hub may not be up yet when this is called.
         /// </summary>
-        public void CheckLicense(ClientConnection connection)
+        public void CheckLicense(BaseClientConnection connection)
         {
             _answered = false;
-            _nonce = Guid.NewGuid().ToString();
-            QueryForLicensedAppsReq req = new QueryForLicensedAppsReq();
-            req.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GMPEncounterConnection, _nonce);
-            byte[] reqBytes = req.GetXml();
+            string nonce = _nonce = Guid.NewGuid().ToString();
             new Thread(() =>
             {
                 while (!_answered)
                 {
                     if (connection.IsConnected2EndPoint())
-                        connection.SendToRemote(reqBytes);
+                    {
+                        QueryForLicensedAppsReq req = new QueryForLicensedAppsReq();
+                        req.Init(connection._appEndpoint, ApplicationEndpoint.GMPEncounterConnection, nonce);
+                        connection.SendToRemote(req.GetXml());
+                    }
                     Thread.Sleep(3000);
                 }
             }) { IsBackground = true }.Start();
