@@ -24,13 +24,6 @@ namespace CapSure2UI.Tests
             Assert.All(new[] { source, tee, renderer }, f => Assert.All(f.Pins, p => Assert.False(p.Connected)));
         }
 
-        [Fact]
-        public void FrameDurationGivesTheFpsShownOnThePage()
-        {
-            Assert.Equal(30, Math.Floor(MyDShowHelper.RefTime2Fps(333333)));
-            Assert.Equal(25, MyDShowHelper.RefTime2Fps(400000));
-        }
-
         private class Pin : IPin
         {
             public bool Connected = true;

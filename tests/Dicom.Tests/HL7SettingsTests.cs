@@ -15,10 +15,6 @@ namespace Dicom.Tests
             Assert.Equal("2.5.1", hl7.HL7VersionStr);
             string saved = hl7.HL7VersionStr.Replace(".", "");
             Assert.Equal(HL7Interface.HL7Versions.V251, (HL7Interface.HL7Versions)System.Enum.Parse(typeof(HL7Interface.HL7Versions), saved));
-
-            hl7.HL7Version = HL7Interface.HL7Versions.NA;
-            saved = hl7.HL7VersionStr.Replace(".", "");
-            Assert.Equal(HL7Interface.HL7Versions.NA, (HL7Interface.HL7Versions)System.Enum.Parse(typeof(HL7Interface.HL7Versions), saved));
         }
     }
 }

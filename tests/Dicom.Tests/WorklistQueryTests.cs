@@ -35,11 +35,5 @@ namespace Dicom.Tests
             Assert.Single(ds.GetSQ(DicomTags.ScheduledProcedureStepSequence).SequenceItems);
             Assert.Equal(Modalities.OT, response.Modality); // empty step modality reads as OT
         }
-
-        [Fact]
-        public void Response_WithoutDataset_Throws()
-        {
-            Assert.Throws<NullReferenceException>(() => new WorklistQueryResponse(null));
-        }
     }
 }

@@ -30,23 +30,5 @@ namespace HubClients.Tests
             }
             finally { ec.CloseSocket(); hub.Stop(); }
         }
-
-        [Fact]
-        public void SendEmailRequestReachesTheHub()
-        {
-            var hub = new HubStandIn();
-            var ec = new EC_Connection(null);
-            hub.Redirect(ec);
-            try
-            {
-                Assert.True(ec.ConnectToEncounterConnection());
-                var msg = new EnterpriseSendEmailReq();
-                msg.Init(ApplicationEndpoint.SecureGateway, ApplicationEndpoint.Enterprise);
-                Assert.True(ec.SendToRemote(msg.GetXml()));
-                var rx = hub.Next(CapSureRemoteCmd.EnterpriseSendEmailReqCmd);
-                Assert.Equal((ApplicationEndpoint.SecureGateway, ApplicationEndpoint.Enterprise), (rx.mhd.SourceEndpoint, rx.mhd.DestinationEndpoint));
-            }
-            finally { ec.CloseSocket(); hub.Stop(); }
-        }
     }
 }

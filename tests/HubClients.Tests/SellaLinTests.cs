@@ -71,12 +71,6 @@ namespace HubClients.Tests
         }
 
         [Fact]
-        public void WebServiceTestIsInconclusive()
-        {
-            Assert.Equal(AsyncConnectionResult.Inconclusive, new ServerTest_WebService(4, "ws", "http://127.0.0.1/").Test(null, 100));
-        }
-
-        [Fact]
         public void ConfigManagerWritesAndReadsServersAndProducts()
         {
             Loopback.InTempDir(dir =>

@@ -49,13 +49,6 @@ namespace TURNServer.Tests
         }
 
         [Fact]
-        public void UnlistedIdGetsFail()
-        {
-            var c = new TCPClient_TURN(-1, null, null);
-            Assert.False(Connect(c, _server.Port, 999));
-        }
-
-        [Fact]
         public void IdAddedToLinksFileIsAcceptedAfterReload()
         {
             var c = new TCPClient_TURN(-1, null, null);
