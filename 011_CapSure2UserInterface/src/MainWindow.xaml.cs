@@ -1851,7 +1851,8 @@ namespace CapSure2.UserInterface
 
             if (loggerService != null)
             {
-                this._logger = loggerService.GetLogger(_name);
+                // Name here is the element name from XAML ("Window"), not _name.
+                this._logger = loggerService.GetLogger(Name);
             }
 
             try

@@ -18,7 +18,7 @@ namespace CameraControl.Tests
 {
     // 003 keeps config.dat under "C:\ProgramData\" (a folder of that name in the working folder under Mono);
     // requests reach it through EC_MessageHandler, as the hub link delivers them.
-    public class CameraControlManagerTests
+    public class CameraControlManagerTests : IClassFixture<EndLogger>
     {
         [Fact]
         public void SetModeReqSwitchesToPolycomSavesConfigAndLogsInOverTelnet() => InTempFolder(() =>
@@ -167,6 +167,18 @@ namespace CameraControl.Tests
         {
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             action();
+        }
+    }
+
+    // The runner puts the working folder back to the project folder after the last test while the camera
+    // threads still log: the logger's writer thread is ended first, so it makes no folder there.
+    public sealed class EndLogger : IDisposable
+    {
+        public void Dispose()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(RenviVex.Logger).GetField("_writeThreadExit", flags).SetValue(RenviVex.Logger.Instance, true);
+            ((Thread)typeof(RenviVex.Logger).GetField("_writeThread", flags).GetValue(RenviVex.Logger.Instance)).Join(2000);
         }
     }
 

@@ -411,10 +411,6 @@ namespace Dicom.Network
 
         public void SendAssociateRequest(DcmAssociate associate) { SendFrame(AssociateRQ, associate.Write); }
         public void SendAssociateAccept(DcmAssociate associate) { SendFrame(AssociateAC, associate.Write); }
-        internal void SendAssociateReject(DcmRejectResult result, DcmRejectSource source, DcmRejectReason reason)
-        {
-            SendFrame(AssociateRJ, w => { w.Write((byte)result); w.Write((byte)source); w.Write((byte)reason); });
-        }
         public void SendReleaseRequest() { SendFrame(ReleaseRQ, null); }
         public void SendReleaseResponse() { _released = true; SendFrame(ReleaseRP, null); }
 

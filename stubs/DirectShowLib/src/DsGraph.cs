@@ -19,11 +19,10 @@ namespace DirectShowLib
         Connected
     }
 
-    /// <summary>Search directions of ICaptureGraphBuilder2.FindInterface (LOOK_UPSTREAM_ONLY / LOOK_DOWNSTREAM_ONLY).</summary>
+    /// <summary>Search direction of ICaptureGraphBuilder2.FindInterface (LOOK_UPSTREAM_ONLY).</summary>
     public static class FindDirection
     {
         public static readonly Guid UpstreamOnly = new Guid(0xac798be0, 0x98e3, 0x11d1, 0xb3, 0xf1, 0x00, 0xaa, 0x00, 0x37, 0x61, 0xc5);
-        public static readonly Guid DownstreamOnly = new Guid(0xac798be1, 0x98e3, 0x11d1, 0xb3, 0xf1, 0x00, 0xaa, 0x00, 0x37, 0x61, 0xc5);
     }
 
     public partial interface IBaseFilter
