@@ -32,15 +32,6 @@ namespace CapSure2.Tests
             return "http://127.0.0.1:" + port + "/LicenseService.asmx";
         }
 
-        private static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void EvaluationGivesTenDaysAndEndsWhenTheClockIsSetBack()
         {
@@ -78,7 +69,7 @@ namespace CapSure2.Tests
             string licFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "License.lic");
             string lastContact = handler.GetLasLicServiceAccessRegistryValueName(ProductId);
             SetPref(lastContact, DateTime.Now.AddDays(-25).Ticks + ",False");
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             string error;
             using (RefusingLicenseService service = new RefusingLicenseService(port, Refusal.InvalidKey))
             {
@@ -100,7 +91,7 @@ namespace CapSure2.Tests
             LicenseHandler handler = new LicenseHandler(Guid.NewGuid());
             string licFile = Path.GetTempFileName();
             File.Delete(licFile);
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             Assert.False(handler.LicenseFileExists(licFile));
             Assert.Equal(VerifyLicenseResult.CorruptFile, handler.VerifyLicense(ProductId, Url(port), licFile, true));
 

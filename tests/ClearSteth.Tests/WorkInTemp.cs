@@ -1,12 +1,6 @@
 using System;
 using System.IO;
 
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    sealed class ModuleInitializerAttribute : Attribute { }
-}
-
 namespace ClearSteth.Tests
 {
     static class WorkInTemp

@@ -33,25 +33,16 @@ namespace Dicom.Tests
             }
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void DoEchoAET_PeerAnswers_True_NoPeer_False()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             var server = new DcmServer<EchoPeer>();
             server.AddPort(port, DcmSocketType.TCP);
             server.Start();
 
             Assert.True(CEcho.DoEchoAET("127.0.0.1", port, "CAPSURE", "PACS", new NullLogger(), null));
-            Assert.False(CEcho.DoEchoAET("127.0.0.1", FreePort(), "CAPSURE", "PACS", new NullLogger(), null));
+            Assert.False(CEcho.DoEchoAET("127.0.0.1", TestSupport.FreePort(), "CAPSURE", "PACS", new NullLogger(), null));
         }
 
         [Fact]
@@ -62,7 +53,7 @@ namespace Dicom.Tests
             try
             {
                 Assert.True(CEcho.TestConnection("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, new NullLogger()));
-                Assert.False(CEcho.TestConnection("127.0.0.1", FreePort(), new NullLogger()));
+                Assert.False(CEcho.TestConnection("127.0.0.1", TestSupport.FreePort(), new NullLogger()));
             }
             finally { listener.Stop(); }
         }

@@ -32,7 +32,7 @@ namespace Hub.Tests
         [Fact]
         public void ProgramStartsHubFromConfigMain()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             string dir = TempDir();
             string cwd = Environment.CurrentDirectory;
             try
@@ -60,7 +60,7 @@ namespace Hub.Tests
         [Fact]
         public void HubRoutesToLocalTwinOfRegisteredEndpointOnly()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             StartHub(port, 0);
             var a = new HubClient(port);
             var b = new HubClient(port);
@@ -121,7 +121,7 @@ namespace Hub.Tests
         [Fact]
         public void WebSocketClientGetsPongAndRoutedMessageAsJson()
         {
-            int port = FreePort(), wsPort = FreePort();
+            int port = TestSupport.FreePort(), wsPort = TestSupport.FreePort();
             StartHub(port, wsPort);
             using (var ws = new TcpClient("127.0.0.1", wsPort))
             {
@@ -164,15 +164,6 @@ namespace Hub.Tests
             Aggregate agg = Aggregate.Factory.Create(AggregateType.Normal);
             agg.Initialize((src, msg) => { }, new ConfigData_Main { ListeningPort = port, WSPort = wsPort });
             agg.Start();
-        }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         static string TempDir()

@@ -18,7 +18,7 @@ namespace HubClients.Tests
 
         public HubStandIn(int port = 0)
         {
-            Port = port != 0 ? port : Loopback.FreePort();
+            Port = port != 0 ? port : TestSupport.FreePort();
             _server = new TCPServer_Vanilla("127.0.0.1", Port, 10, 8192, (msg, lc) =>
             {
                 Client = lc;

@@ -8,12 +8,6 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    sealed class ModuleInitializerAttribute : Attribute { }
-}
-
 namespace HubClients.Tests
 {
     static class Loopback
@@ -30,19 +24,10 @@ namespace HubClients.Tests
             Environment.CurrentDirectory = dir;
         }
 
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         /// <summary>Serves one fixed body on every GET; returns the base URL.</summary>
         public static HttpListener Http(string body, out string url)
         {
-            url = "http://127.0.0.1:" + FreePort() + "/";
+            url = "http://127.0.0.1:" + TestSupport.FreePort() + "/";
             var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();

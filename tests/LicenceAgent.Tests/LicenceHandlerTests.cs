@@ -18,7 +18,7 @@ namespace LicenceAgent.Tests
         public void LicenceFileIsCheckedWithServiceAndRefusalReported()
         {
             ResetLastAccess();
-            int port = Util.FreePort();
+            int port = TestSupport.FreePort();
             using (var svc = new RefusingLicenseService(port, Refusal.InvalidKey))
             {
                 svc.Start();
@@ -38,7 +38,7 @@ namespace LicenceAgent.Tests
         [Fact]
         public void KeyActivationIsRefusedAndMalformedKeyNotSent()
         {
-            int port = Util.FreePort();
+            int port = TestSupport.FreePort();
             using (var svc = new RefusingLicenseService(port, Refusal.InvalidKey))
             {
                 svc.Start();
@@ -60,7 +60,7 @@ namespace LicenceAgent.Tests
         {
             var h = new LicenseHandler(null);
             string id = h.GetMachineIdUnencrypted();
-            string closed = Url(Util.FreePort());
+            string closed = Url(TestSupport.FreePort());
 
             Assert.True(h.ReadXml(WriteLicence("OTHER-MACHINE", AppConnection.INTERNAL_PRODUCT_ID)));
             Assert.Equal(VerifyLicenseResult.Failed, h.VerifyLicense(closed, "unused", id));
@@ -97,7 +97,7 @@ namespace LicenceAgent.Tests
             string id = h.GetMachineIdUnencrypted();
             string lic = WriteLicence(id, AppConnection.INTERNAL_PRODUCT_ID);
             h.ReadXml(lic);
-            Assert.Equal(VerifyLicenseResult.Failed, h.VerifyLicense(Url(Util.FreePort()), lic, id));
+            Assert.Equal(VerifyLicenseResult.Failed, h.VerifyLicense(Url(TestSupport.FreePort()), lic, id));
             Assert.Equal(LicenseStatus.Failed_UnableToConnectToLicServer, h._licenseStatus);
 
             // clock 1 h behind the last contact is tolerated; 2 h behind marks the date invalid

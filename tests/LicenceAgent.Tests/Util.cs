@@ -11,15 +11,6 @@ namespace LicenceAgent.Tests
     {
         public static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "licagent_" + Guid.NewGuid().ToString("N"))).FullName;
 
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         /// <summary>Polls every 100 ms, at most tries times.</summary>
         public static bool Eventually(Func<bool> cond, int tries)
         {

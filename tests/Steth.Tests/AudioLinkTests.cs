@@ -25,15 +25,6 @@ namespace Steth.Tests
             return m;
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static TCPServer_Vanilla Server(int port, Action<MessageHeaderData, byte[], ILocalClient> handler)
         {
             var server = new TCPServer_Vanilla("127.0.0.1", port, 10, 4096,
@@ -124,7 +115,7 @@ namespace Steth.Tests
         public void TcpRelayLinkCarriesAudioToTheCallee()
         {
             // a relay joining the two ends that ask for the same link
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             var linked = new List<ILocalClient>();
             var relay = Server(port, (mhd, msg, lc) =>
             {
@@ -156,7 +147,7 @@ namespace Steth.Tests
         [Fact]
         public void ClearCastLinksWhenTheServiceAccepts()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             decimal askedId = -1;
             var clearCast = Server(port, (mhd, msg, lc) =>
             {

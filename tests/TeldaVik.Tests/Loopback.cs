@@ -8,15 +8,6 @@ namespace TeldaVik.Tests
 {
     static class Loopback
     {
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         public static TCPServer_Vanilla Server(int port, Action<MessageHeaderData, byte[], ILocalClient> handler)
         {
             var server = new TCPServer_Vanilla("127.0.0.1", port, 10, 4096,

@@ -14,7 +14,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void RoundTripProbesGetTheirAnswersOnLoopback()
         {
-            int port = Loopback.FreePort();
+            int port = TestSupport.FreePort();
             var server = Loopback.Peer(port);
             var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             new Thread(() =>

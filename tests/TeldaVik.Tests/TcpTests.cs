@@ -10,7 +10,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void VanillaClientAndServerExchangeMessagesAndHeartbeatsKeepTheLink()
         {
-            int port = Loopback.FreePort();
+            int port = TestSupport.FreePort();
             var atServer = new ManualResetEvent(false);
             var server = Loopback.Server(port, (mhd, msg, lc) =>
             {
@@ -53,7 +53,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void VanillaClientDropsASilentServerAfterTheTimeout()
         {
-            int port = Loopback.FreePort();
+            int port = TestSupport.FreePort();
             var server = Loopback.Server(port, (mhd, msg, lc) => { });
             var client = new TCPClient_Vanilla(300, 100, null, null);
             var dropped = new ManualResetEvent(false);
@@ -73,7 +73,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void TurnClientLinksOnlyWhenThePeerAcceptsTheLinkId()
         {
-            int port = Loopback.FreePort();
+            int port = TestSupport.FreePort();
             var server = Loopback.Peer(port);
             var farSide = new ManualResetEvent(false);
             var linked = new TCPClient_TURN(-1, null, null);

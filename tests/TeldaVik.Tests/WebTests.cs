@@ -31,7 +31,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void WebSocketServerShakesHandsReadsFramesAndAnswersPing()
         {
-            int port = Loopback.FreePort();
+            int port = TestSupport.FreePort();
             var texts = new BlockingCollection<string>();
             var binaries = new BlockingCollection<byte[]>();
             var server = new TCPServer_WebSocket("127.0.0.1", port, 10, 4096,
@@ -75,7 +75,7 @@ namespace TeldaVik.Tests
         [Fact]
         public void HttpClientGetsPostsAndFailsOnAnErrorStatus()
         {
-            string url = "http://127.0.0.1:" + Loopback.FreePort() + "/";
+            string url = "http://127.0.0.1:" + TestSupport.FreePort() + "/";
             var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
