@@ -6,6 +6,9 @@ using System.Threading;
 using TeldaVik.TCP.Clients;
 using Xunit;
 
+// The test classes each start a server process and wait on timeouts: run them one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TURNServer.Tests
 {
     public class TimeoutTests : IClassFixture<TurnServerProcess>
