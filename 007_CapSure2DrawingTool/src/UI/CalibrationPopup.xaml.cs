@@ -190,7 +190,7 @@ namespace CapSure2.DrawingTool.UI
 		public static string GetFilePathFolder()
 		{
 			string apppath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-			var path = System.IO.Path.Combine(apppath, "Contoso Imaging\\CapSure2.0\\");
+			var path = System.IO.Path.Combine(apppath, "LANLEDEX GROUP LLC\\CapSure2.0\\");
 			return path;
 		}
 
