@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using Microsoft.Win32;
 
 namespace CapSure2.Core
@@ -50,13 +51,29 @@ namespace CapSure2.Core
         /// <summary>Opens hive\subKey and makes it the current key.</summary>
         public bool OpenKey(string hive, string subKey, bool writable = false)
         {
-            return SetCurrent(() => GetHive(hive).OpenSubKey(subKey, writable));
+            return SetCurrent(() => OpenSubKey(GetHive(hive), subKey, writable));
         }
 
         /// <summary>Opens a sub-key of the current key and makes it the current key.</summary>
         public bool OpenKeyFromCurrentKey(string name, bool writable = false)
         {
-            return _currentKey != null && SetCurrent(() => _currentKey.OpenSubKey(name, writable));
+            return _currentKey != null && SetCurrent(() => OpenSubKey(_currentKey, name, writable));
+        }
+
+        /// <summary>
+        /// A key asked for writable that this user may only read (HKLM for a standard Windows user)
+        /// is opened read-only, so its values can still be read; writing to it then fails.
+        /// </summary>
+        private static RegistryKey OpenSubKey(RegistryKey key, string name, bool writable)
+        {
+            try
+            {
+                return key.OpenSubKey(name, writable);
+            }
+            catch (Exception e) when (writable && (e is SecurityException || e is UnauthorizedAccessException))
+            {
+                return key.OpenSubKey(name, false);
+            }
         }
 
         /// <summary>Creates (or opens) hive\subKey writable and makes it the current key.</summary>
