@@ -12,6 +12,9 @@ using System.Text;
 using System.Threading;
 using Dicom.Data;
 
+// The tests play the archive, which sends N-EVENT-REPORTs (nothing in 006 does).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dicom.Tests")]
+
 namespace Dicom.Log
 {
     /// <summary>Logger of the network classes (writes to the trace listeners).</summary>

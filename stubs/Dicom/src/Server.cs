@@ -1,6 +1,7 @@
 // Stand-in for the DICOM toolkit's server classes (Dicom.Network.Server: DcmServiceBase, DcmServer<T>), only the members
-// the DICOM module (006) calls. DcmServer<T> listens on its ports and gives each connection a new T; T needs no
-// parameterless constructor: the public constructor with the fewest parameters is called with default values.
+// the DICOM module (006) calls. DcmServer<T> listens on its ports and gives each connection a new T, built by T's
+// public constructor with as many parameters as the owner handed the server (006's storage-commitment SCP has no
+// parameterless one: it takes its logger).
 // Speaks the stand-in's own framing (see Network.cs), not DICOM.
 using System;
 using System.Collections.Generic;
@@ -30,8 +31,10 @@ namespace Dicom.Network.Server
     public class DcmServer<T> where T : DcmServiceBase
     {
         readonly List<TcpListener> _listeners = new List<TcpListener>();
+        readonly object[] _serviceArgs;
 
-        public DcmServer() { }
+        /// <summary>serviceArgs are handed to the constructor of each connection's T.</summary>
+        public DcmServer(params object[] serviceArgs) { _serviceArgs = serviceArgs; }
 
         public void AddPort(int port, DcmSocketType type)
         {
@@ -59,11 +62,10 @@ namespace Dicom.Network.Server
             }
         }
 
-        static T Create()
+        T Create()
         {
-            var ctor = typeof(T).GetConstructors().OrderBy(c => c.GetParameters().Length).First();
-            var args = ctor.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray();
-            return (T)ctor.Invoke(args);
+            var ctor = typeof(T).GetConstructors().First(c => c.GetParameters().Length == _serviceArgs.Length);
+            return (T)ctor.Invoke(_serviceArgs);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ServiceProcess;
+using CapSure2.Core.Log;
 using Dicom.Network;
 using Dicom.Network.Server;
 
@@ -12,6 +13,11 @@ namespace CapSure2.Dicom.DicomLib.StorageCommitment
         private DcmServer<StorageCommitmentServer> server;
 
         #endregion
+
+        /// <summary>
+        /// Handed to the server of each storage-commitment connection, which logs every report.
+        /// </summary>
+        public ILogger Logger { get; set; }
 
         public StorageCommitmentService()
         {
@@ -39,7 +45,7 @@ namespace CapSure2.Dicom.DicomLib.StorageCommitment
         /// <remarks>Required by ServiceBase class.</remarks>
         protected override void OnStart(string[] args)
         {
-            server = new DcmServer<StorageCommitmentServer>();
+            server = new DcmServer<StorageCommitmentServer>(Logger);
 
             // Despite the method's name, it opens only TCP port 104.
             ConfigureServerToListenOnAllPorts();
