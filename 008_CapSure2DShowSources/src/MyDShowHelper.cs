@@ -6,8 +6,9 @@ using DirectShowLib;
 namespace CapSure2.DShowSources
 {
     /// <summary>
-    /// Filter-graph chores of the property page: tear a graph down to some filters, show the
-    /// native property pages of a filter or pin, convert frame durations.
+    /// Filter-graph chores of the property page and of DShowVideo: tear a graph down to some
+    /// filters, show the native property pages of a filter or pin, convert frame durations, choose
+    /// a pin's format.
     /// </summary>
     public static class MyDShowHelper
     {
@@ -56,6 +57,63 @@ namespace CapSure2.DShowSources
         public static double RefTime2Fps(long avgTimePerFrame)
         {
             return 10000000.0 / avgTimePerFrame;
+        }
+
+        /// <summary>
+        /// Sets the pin to its video format of the given size, or to its largest one when it offers
+        /// none of that size (0 x 0 asks for the largest). A pin that can't be configured keeps its
+        /// format.
+        /// </summary>
+        public static void SetFormat(IPin pin, int width, int height)
+        {
+            IAMStreamConfig config = pin as IAMStreamConfig;
+            if (config == null)
+            {
+                return;
+            }
+
+            int count;
+            int size;
+            DsError.ThrowExceptionForHR(config.GetNumberOfCapabilities(out count, out size));
+            IntPtr caps = Marshal.AllocCoTaskMem(size);
+            AMMediaType best = null;
+            long bestRank = -1;
+            try
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    AMMediaType mt;
+                    DsError.ThrowExceptionForHR(config.GetStreamCaps(i, out mt, caps));
+                    long rank = -1;
+                    if (mt.formatType == FormatType.VideoInfo)
+                    {
+                        BitmapInfoHeader bmi = ((VideoInfoHeader)Marshal.PtrToStructure(mt.formatPtr, typeof(VideoInfoHeader))).BmiHeader;
+                        int lines = Math.Abs(bmi.Height);
+                        rank = bmi.Width == width && lines == height ? long.MaxValue : (long)bmi.Width * lines;
+                    }
+
+                    if (rank > bestRank)
+                    {
+                        DsUtils.FreeAMMediaType(best);
+                        best = mt;
+                        bestRank = rank;
+                    }
+                    else
+                    {
+                        DsUtils.FreeAMMediaType(mt);
+                    }
+                }
+
+                if (best != null)
+                {
+                    DsError.ThrowExceptionForHR(config.SetFormat(best));
+                }
+            }
+            finally
+            {
+                DsUtils.FreeAMMediaType(best);
+                Marshal.FreeCoTaskMem(caps);
+            }
         }
 
         private static void ShowPropertyPage(object obj)

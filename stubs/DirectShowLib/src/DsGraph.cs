@@ -32,6 +32,8 @@ namespace DirectShowLib
 
     public partial interface IFilterGraph
     {
+        int AddFilter(IBaseFilter pFilter, string pName);
+
         int RemoveFilter(IBaseFilter pFilter);
 
         int EnumFilters(out IEnumFilters ppEnum);
@@ -46,7 +48,11 @@ namespace DirectShowLib
     {
         int Run();
 
+        int Pause();
+
         int Stop();
+
+        int GetState(int msTimeout, out FilterState pfs);
     }
 
     public interface IPin
@@ -81,7 +87,13 @@ namespace DirectShowLib
 
     public interface IAMStreamConfig
     {
+        int SetFormat(AMMediaType pmt);
+
         int GetFormat(out AMMediaType pmt);
+
+        int GetNumberOfCapabilities(out int piCount, out int piSize);
+
+        int GetStreamCaps(int iIndex, out AMMediaType ppmt, IntPtr pSCC);
     }
 
     public interface ICaptureGraphBuilder2
@@ -89,9 +101,11 @@ namespace DirectShowLib
         int SetFiltergraph(IGraphBuilder pfg);
 
         int FindInterface(DsGuid pCategory, DsGuid pType, IBaseFilter pbf, Guid riid, out object ppint);
+
+        int FindPin(object pSource, PinDirection pindir, DsGuid PinCategory, DsGuid MediaType, bool fUnconnected, int ZeroBasedIndex, out IPin ppPin);
     }
 
-    /// <summary>The capture graph builder; off Windows it finds no interface (E_NOINTERFACE).</summary>
+    /// <summary>The capture graph builder; off Windows it finds no interface or pin (E_NOINTERFACE).</summary>
     public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
     {
         private IGraphBuilder _graph;
@@ -105,6 +119,12 @@ namespace DirectShowLib
         public int FindInterface(DsGuid pCategory, DsGuid pType, IBaseFilter pbf, Guid riid, out object ppint)
         {
             ppint = null;
+            return DsError.E_NoInterface;
+        }
+
+        public int FindPin(object pSource, PinDirection pindir, DsGuid PinCategory, DsGuid MediaType, bool fUnconnected, int ZeroBasedIndex, out IPin ppPin)
+        {
+            ppPin = null;
             return DsError.E_NoInterface;
         }
     }
