@@ -137,6 +137,23 @@ namespace sydeNia.Aggregates
                                 Log(LogMsgSource.NormalAggregate, "NormalAggregate.HandleLocalMessage() - Set local client endpoint: " + (lClient.Token as ClientToken).AppEndpoint.ToString());
                             }
                         }
+                        else if (HeaderData.CommandId == CapSureRemoteCmd.StartStopEndpointReqCmd && (HeaderData.DestinationEndpoint == THISENDPOINT || HeaderData.DestinationEndpoint == THISENDPOINT_LOCAL))
+                        {
+                            // A start/stop request to the hub itself: the program configured for the endpoint is
+                            // started or stopped and the sender gets the outcome.
+                            msgForSelf = true;
+                            StartStopEndpointReq req = new StartStopEndpointReq();
+                            req.InitfromXml(msg, HeaderData);
+                            bool wasRunning = IsEndpointRunning(req._appEndpoint);
+                            bool start = req._action == EndpointStartStopAction.Start;
+                            bool done = start ? StartEndpoint(req._appEndpoint, req._args) : req._action == EndpointStartStopAction.Stop && StopEndpoint(req._appEndpoint);
+                            EndpointStartStopStatus status = !done ? EndpointStartStopStatus.Error
+                                : start ? (wasRunning ? EndpointStartStopStatus.AlreadyRunning : EndpointStartStopStatus.Started)
+                                : (wasRunning ? EndpointStartStopStatus.Stopped : EndpointStartStopStatus.NotRunning);
+                            StartStopEndpointResp resp = new StartStopEndpointResp();
+                            resp.Init(HeaderData.DestinationEndpoint, HeaderData.SourceEndpoint, done ? CapSureRemoteCmdResult.Success : CapSureRemoteCmdResult.Fail, req._appEndpoint, req._action, status);
+                            lClient.SendMessage(resp.GetXml());
+                        }
                         else if ( HeaderData.DestinationEndpoint == ApplicationEndpoint.ALL ||  HeaderData.DestinationEndpoint == ApplicationEndpoint.SELF)
                         {
                             msgForSelf = true;
@@ -150,7 +167,7 @@ namespace sydeNia.Aggregates
                 }
                 // If it is also for another application, pass it through.
                 if ((!msgForSelf && HeaderData.DestinationEndpoint != ApplicationEndpoint.ALL && HeaderData.DestinationEndpoint != ApplicationEndpoint.SELF)
-                        && IsEndpointLocal(HeaderData.DestinationEndpoint))
+                        && (IsEndpointLocal(HeaderData.DestinationEndpoint) || IsEndpointRegistered(HeaderData.DestinationEndpoint)))
                 {
                     SendMessageToAppEndpoint(HeaderData.DestinationEndpoint, msg);
                 }
@@ -187,6 +204,17 @@ namespace sydeNia.Aggregates
 
 
         // Helper methods
+
+        /// <summary>
+        /// True when a client of this hub registered the endpoint as X or X_local, the two names
+        /// SendMessageToAppEndpoint delivers to.
+        /// </summary>
+        private bool IsEndpointRegistered(ApplicationEndpoint appEndpoint)
+        {
+            string name = appEndpoint.ToString().ToLower();
+            return _localClientManager.Any(o => (o.Token as ClientToken).AppEndpoint.Any(ep =>
+                ep.ToString().ToLower() == name || ep.ToString().ToLower() == name + "_local" || ep.ToString().ToLower() + "_local" == name));
+        }
 
         private void SendMessageToAppEndpoint(ApplicationEndpoint appEndpoint, byte[] msg, bool logThis = true)
         {
