@@ -174,6 +174,8 @@ namespace sydeNia.Network
                                             wrappedJsonData = "{" + wrappedJsonData + "}";
                                         }
                                         byte[] buf = Encoding.UTF8.GetBytes(wrappedJsonData);
+                                        // JSON goes out as a text frame, whatever frame type the client last sent.
+                                        DataType = WSDataType.Text;
                                         return lClient.SendMessage(buf);
                                     }
                                 } else
