@@ -3,55 +3,74 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 using ZalsaNex;
 using ZalsaNex.Utilities;
-using Manager = CameraControlManager.CameraControlManager;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CameraControl.Tests
 {
-    // 003 keeps config.dat under "C:\ProgramData\" (a folder of that name in the working folder under Mono);
-    // requests reach it through EC_MessageHandler, as the hub link delivers them.
-    public class CameraControlManagerTests : IClassFixture<EndLogger>
+    // The hub (040) and 003 run as the README starts them, in one temp working folder (003 keeps config.dat under
+    // "C:\ProgramData\" there). The pad's requests are the ones 002 builds (ClientConnection, MainWindow), sent by a
+    // link registered as PelcoGUI: 002's own ClientConnection takes its WPF window and can't be made under Mono.
+    public class CameraControlManagerTests
     {
         [Fact]
-        public void SetModeReqSwitchesToPolycomSavesConfigAndLogsInOverTelnet() => InTempFolder(() =>
+        public void PadRequestsReachManagerThroughHubAndItsAnswerComesBack()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(@"Hardware\DEVICEMAP\SERIALCOMM"))
+                key.SetValue("CamTestSerial", "COM9");
+            try
+            {
+                using (var cam = new TelnetCamera())
+                using (var hub = new RealHub())
+                using (var pad = StartManager(hub))
+                {
+                    var resp = AskMode(pad);
+                    Assert.Equal(CameraControlMode.Pelco, resp._mode);
+                    Assert.Contains("COM9", resp._comPortCol);
+
+                    pad.SendToRemote(SetMode(CameraControlMode.Cisco, CameraControlProtocol.Telnet, cam.Port));
+                    Assert.Equal("admin", cam.Take());
+                    Assert.Equal("secret", cam.Take());
+                    Thread.Sleep(300);
+                    pad.SendToRemote(Pelco(PelcoCommandEnm.MoveRight, "", ApplicationEndpoint.PelcoControl));   // nobody registers it
+                    pad.SendToRemote(Pelco(PelcoCommandEnm.MoveLeft, ""));
+                    pad.SendToRemote(Pelco(PelcoCommandEnm.ToggleScreenShare, ""));
+                    Assert.Equal("xCommand Camera Ramp CameraId:1 Pan:Left", cam.Take());
+                    Assert.Equal("xCommand Key Click Key:Presentation", cam.Take());
+                    Assert.Equal(CameraControlMode.Cisco, AskMode(pad)._mode);
+                }
+            }
+            finally
+            {
+                using (var key = Registry.LocalMachine.OpenSubKey(@"Hardware\DEVICEMAP\SERIALCOMM", true))
+                    key.DeleteValue("CamTestSerial", false);
+            }
+        }
+
+        [Fact]
+        public void SetModeReqSwitchesToPolycomSavesConfigAndLogsInOverTelnet()
         {
             using (var cam = new TelnetCamera())
+            using (var hub = new RealHub())
+            using (var pad = StartManager(hub))
             {
-                var mgr = new Manager();
-                Handle(mgr, SetMode(CameraControlMode.Polycom, CameraControlProtocol.Telnet, cam.Port));
+                AskMode(pad);
+                pad.SendToRemote(SetMode(CameraControlMode.Polycom, CameraControlProtocol.Telnet, cam.Port));
                 Assert.Equal("admin", cam.Take());
                 Assert.Equal("secret", cam.Take());
                 var cd = new CameraControlManager.ConfigManager("CameraControlManager").ReadConfigFile();
                 Assert.Equal((CameraControlMode.Polycom, "127.0.0.1", cam.Port, "admin"), (cd.Mode, cd.IP, cd.Port, cd.Username));
             }
-        });
+        }
 
         [Fact]
-        public void PelcoReqMovesCiscoCodecOverTelnet() => InTempFolder(() =>
-        {
-            using (var cam = new TelnetCamera())
-            {
-                var mgr = new Manager();
-                Handle(mgr, SetMode(CameraControlMode.Cisco, CameraControlProtocol.Telnet, cam.Port));
-                cam.Take(); cam.Take();
-                Thread.Sleep(300);
-                Handle(mgr, Pelco(PelcoCommandEnm.MoveLeft, ""));
-                Handle(mgr, Pelco(PelcoCommandEnm.ToggleScreenShare, ""));
-                Assert.Equal("xCommand Camera Ramp CameraId:1 Pan:Left", cam.Take());
-                Assert.Equal("xCommand Key Click Key:Presentation", cam.Take());
-            }
-        });
-
-        [Fact]
-        public void PelcoModeRoutesReqToPelcoServiceAndSavesComPort() => InTempFolder(() =>
+        public void PelcoModeRoutesReqToPelcoServiceAndSavesComPort()
         {
             var service = new TcpListener(IPAddress.Loopback, 0);
             service.Start();
@@ -59,79 +78,65 @@ namespace CameraControl.Tests
                 key.SetValue("ServerPort", ((IPEndPoint)service.LocalEndpoint).Port, RegistryValueKind.DWord);
             try
             {
-                var mgr = new Manager();
+                using (var hub = new RealHub())
+                using (var pad = StartManager(hub))
                 using (var s = Accept(service))
                 {
                     Assert.Equal(CapSureRemoteCmd.SetApplicationEndpointeReqCmd, ReadMsg(s, out _).CommandId);
                     Assert.Equal(PelcoCommandEnm.Connect, ReadPelco(s).PelcoCommand);
-                    Handle(mgr, Pelco(PelcoCommandEnm.SetPelcoCOMPort_0xD, "COM7"));
+                    AskMode(pad);
+                    pad.SendToRemote(Pelco(PelcoCommandEnm.SetPelcoCOMPort_0xD, "COM7"));
                     Assert.Equal("COM7", ReadPelco(s).COMPort);
+                    Assert.True(RealHub.Eventually(() => new CameraControlManager.ConfigManager("CameraControlManager").ReadConfigFile().COMPort == "COM7"));
                 }
-                Assert.Equal("COM7", new CameraControlManager.ConfigManager("CameraControlManager").ReadConfigFile().COMPort);
             }
             finally
             {
                 service.Stop();
                 Registry.LocalMachine.DeleteSubKey(@"Software\LANLEDEX GROUP,LLC\Pelco", false);
             }
-        });
+        }
 
-        [Fact]
-        public void GetModeReqRepliesThroughHubWithModeAndComPorts() => InTempFolder(() =>
+        /// <summary>Starts 003 and returns the pad's link to the hub.</summary>
+        static HubClient StartManager(RealHub hub)
         {
-            var hub = new TcpListener(IPAddress.Loopback, 9104);
-            hub.Start();
-            using (var key = Registry.LocalMachine.CreateSubKey(@"Hardware\DEVICEMAP\SERIALCOMM"))
-                key.SetValue("CamTestSerial", "COM9");
-            try
-            {
-                var mgr = new Manager();
-                object ec = typeof(Manager).GetField("_EC_Connection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
-                Assert.True((bool)ec.GetType().GetMethod("ConnectToEncounterConnection").Invoke(ec, null));
-                using (var s = Accept(hub))
-                {
-                    ReadMsg(s, out _);
-                    var req = new GetCameraControlModeReq();
-                    req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.CAMERACONTROLMANAGER);
-                    Handle(mgr, req.GetXml());
-                    var mhd = ReadMsg(s, out byte[] msg);
-                    var resp = new GetCameraControlModeResp();
-                    resp.InitfromXml(msg, mhd);
-                    Assert.Equal(CameraControlMode.Pelco, resp._mode);
-                    Assert.Contains("COM9", resp._comPortCol);
-                }
-            }
-            finally
-            {
-                hub.Stop();
-                using (var key = Registry.LocalMachine.OpenSubKey(@"Hardware\DEVICEMAP\SERIALCOMM", true))
-                    key.DeleteValue("CamTestSerial", false);
-            }
-        });
+            hub.Start("CameraControlManager.exe");
+            return new HubClient(ApplicationEndpoint.PelcoGUI);
+        }
 
+        /// <summary>002's mode request (ClientConnection.SendGetCameraControlModeReq), asked until 003 has joined the hub.</summary>
+        static GetCameraControlModeResp AskMode(HubClient pad)
+        {
+            GetCameraControlModeResp resp = null;
+            Assert.True(RealHub.Eventually(() =>
+            {
+                var req = new GetCameraControlModeReq();
+                req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.EncounterConnection);
+                pad.SendToRemote(req.GetXml());
+                return (resp = pad.Next<GetCameraControlModeResp>(500)) != null;
+            }, 30));
+            return resp;
+        }
+
+        // as 002's ClientConnection.SendSetCameraControlModeReq
         static byte[] SetMode(CameraControlMode mode, CameraControlProtocol protocol, int port)
         {
             var req = new SetCameraControlModeReq();
-            req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.CAMERACONTROLMANAGER, mode, protocol, "", "127.0.0.1", port, "admin", "secret", "");
+            req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.EncounterConnection, mode, protocol, "", "127.0.0.1", port, "admin", "secret", "");
             return req.GetXml();
         }
 
-        static byte[] Pelco(PelcoCommandEnm cmd, string comPort)
+        // as 002's MainWindow.SendPelcoRequest
+        static byte[] Pelco(PelcoCommandEnm cmd, string comPort, ApplicationEndpoint to = ApplicationEndpoint.EncounterConnection)
         {
             var req = new PelcoReq();
-            req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.PelcoControl, cmd, PelcoSpeedEnm.Slow, comPort);
+            req.Init(ApplicationEndpoint.PelcoGUI, to, cmd, PelcoSpeedEnm.Slow, comPort);
             return req.GetXml();
-        }
-
-        static void Handle(Manager mgr, byte[] msg)
-        {
-            object[] args = { msg, MessageHeaderData.Factory.Create(msg) };
-            typeof(Manager).GetMethod("EC_MessageHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mgr, args);
         }
 
         static NetworkStream Accept(TcpListener l)
         {
-            Assert.True(l.Server.Poll(5000000, SelectMode.SelectRead), "no connection");
+            Assert.True(l.Server.Poll(10000000, SelectMode.SelectRead), "no connection");
             var s = l.AcceptTcpClient().GetStream();
             s.ReadTimeout = 5000;
             return s;
@@ -160,25 +165,6 @@ namespace CameraControl.Tests
             for (int got = 0, r; got < n; got += r)
                 if ((r = s.Read(b, got, n - got)) <= 0) throw new IOException("closed");
             return b;
-        }
-
-        // Not put back afterwards: the logger's thread writes later, relative to the working folder.
-        internal static void InTempFolder(Action action)
-        {
-            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            action();
-        }
-    }
-
-    // The runner puts the working folder back to the project folder after the last test while the camera
-    // threads still log: the logger's writer thread is ended first, so it makes no folder there.
-    public sealed class EndLogger : IDisposable
-    {
-        public void Dispose()
-        {
-            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            typeof(RenviVex.Logger).GetField("_writeThreadExit", flags).SetValue(RenviVex.Logger.Instance, true);
-            ((Thread)typeof(RenviVex.Logger).GetField("_writeThread", flags).GetValue(RenviVex.Logger.Instance)).Join(2000);
         }
     }
 

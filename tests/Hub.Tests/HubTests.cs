@@ -1,17 +1,14 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Principal;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
-using ObleBex;
 using sydeNia.Aggregates;
 using sydeNia.Configuration;
 using TeldaVik.TCP.Servers;
@@ -26,55 +23,50 @@ namespace Hub.Tests
     public class HubTests
     {
         const ApplicationEndpoint EP_A = ApplicationEndpoint.ECServer;
-        const ApplicationEndpoint EP_A_LOCAL = ApplicationEndpoint.ECServer_LOCAL;
         const ApplicationEndpoint EP_B = ApplicationEndpoint.EMServer;
 
         [Fact]
-        public void ProgramStartsHubFromConfigMain()
+        public void StartStopRequestToHubRunsTheProgramOfConfigAndRegistry()
         {
-            int port = TestSupport.FreePort();
-            string dir = TempDir();
-            string cwd = Environment.CurrentDirectory;
+            const string KEY = @"Software\LANLEDEX GROUP,LLC\HubTestApp";
             try
             {
-                Environment.CurrentDirectory = dir;
-                var mgr = new ConfigManager_Main("sydeNia");
-                var cd = new ConfigData_Main { ListeningPort = port, WSPort = 0, AggType = AggregateType.CVL };
-                cd.Endpoints.Add(new InstalledApplication("ECServer", "HubTestApp"));
-                mgr.WriteConfigFile(cd);
-                var read = (ConfigData_Main)mgr.ReadConfigFile();
-                Assert.Equal(new object[] { port, 0, AggregateType.CVL, "ECServer", "HubTestApp" },
-                    new object[] { read.ListeningPort, read.WSPort, read.AggType, read.Endpoints[0].Endpoint, read.Endpoints[0].RegKey });
-
-                var main = typeof(Aggregate).Assembly.GetType("sydeNia.Program").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-                new Thread(() => main.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
-                var client = new HubClient(port);
-                Assert.True(Eventually(() => client.Connect2EndPoint(EP_A)));
+                using (var hub = new RealHub(() =>
+                {
+                    File.Copy("/bin/sleep", "hubtestsleep.exe");
+                    using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(KEY))
+                    {
+                        rk.SetValue("Path", Environment.CurrentDirectory);
+                        rk.SetValue("ExeName", "hubtestsleep");
+                    }
+                    var cd = new ConfigData_Main();
+                    cd.Endpoints.Add(new InstalledApplication("EncounterConnect", "HubTestApp"));
+                    new ConfigManager_Main("sydeNia").WriteConfigFile(cd);
+                }))
+                using (var pad = new HubClient(ApplicationEndpoint.PelcoGUI))
+                {
+                    Func<ApplicationEndpoint, EndpointStartStopAction, StartStopEndpointResp> ask = (ep, action) =>
+                    {
+                        // 002's ClientConnection.SendStartStopEndpointReq_Local, with an argument for sleep
+                        var req = new StartStopEndpointReq();
+                        req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.AGGREGATE_LOCAL, ep, action, "30");
+                        pad.SendToRemote(req.GetXml());
+                        return pad.Next<StartStopEndpointResp>();
+                    };
+                    StartStopEndpointResp resp = ask(ApplicationEndpoint.EncounterConnect, EndpointStartStopAction.Start);
+                    Assert.Equal((CapSureRemoteCmdResult.Success, EndpointStartStopStatus.Started), (resp.StatusResultId, resp._startStopStatus));
+                    Assert.NotEmpty(Process.GetProcessesByName("hubtestsleep"));
+                    resp = ask(ApplicationEndpoint.EncounterConnect, EndpointStartStopAction.Stop);
+                    Assert.Equal((CapSureRemoteCmdResult.Success, EndpointStartStopStatus.Stopped), (resp.StatusResultId, resp._startStopStatus));
+                    Assert.True(RealHub.Eventually(() => Process.GetProcessesByName("hubtestsleep").Length == 0));
+                    resp = ask(ApplicationEndpoint.CaseCenter, EndpointStartStopAction.Start);
+                    Assert.Equal((CapSureRemoteCmdResult.Fail, EndpointStartStopStatus.Error), (resp.StatusResultId, resp._startStopStatus));
+                }
             }
             finally
             {
-                Environment.CurrentDirectory = cwd;
+                Registry.LocalMachine.DeleteSubKey(KEY, false);
             }
-        }
-
-        [Fact]
-        public void HubRoutesToLocalTwinOfRegisteredEndpointOnly()
-        {
-            int port = TestSupport.FreePort();
-            StartHub(port, 0);
-            var a = new HubClient(port);
-            var b = new HubClient(port);
-            Assert.True(a.Connect2EndPoint(EP_A));
-            Assert.True(b.Connect2EndPoint(EP_B));
-
-            // plain name and ALL stay in the hub; the _local twin reaches the client registered as EP_A
-            b.SendToRemote(Request(EP_B, EP_A));
-            b.SendToRemote(Request(EP_B, ApplicationEndpoint.ALL));
-            Assert.True(Eventually(() => { b.SendToRemote(Request(EP_B, EP_A_LOCAL)); return a.Received.Count > 0; }));
-            MessageHeaderData first = a.Received.First();
-            Assert.Equal(CapSureRemoteCmd.IsEndpointRunningReqCmd, first.CommandId);
-            Assert.Equal(EP_A_LOCAL, first.DestinationEndpoint);
-            Assert.Empty(b.Received);
         }
 
         [Fact]
@@ -87,43 +79,21 @@ namespace Hub.Tests
             hub.Connected(b);
             hub.Handle(Register(EP_A), a);
 
-            hub.Handle(Request(EP_B, EP_A_LOCAL), b);
+            hub.Handle(Request(EP_B, EP_A), b);
             Assert.Single(a.Sent);
             hub.Handle(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, b);
             hub.Disconnected(a);
             Assert.True(a.Disposed);
-            hub.Handle(Request(EP_B, EP_A_LOCAL), b);
+            hub.Handle(Request(EP_B, EP_A), b);
             Assert.Single(a.Sent);
             Assert.Empty(b.Sent);
         }
 
         [Fact]
-        public void StartsAndStopsInstalledEndpointFromConfigAndRegistry()
+        public void WebSocketClientGetsPongAndRoutedMessageAsJsonTextAfterBinaryFrame()
         {
-            string dir = TempDir();
-            File.Copy("/bin/sleep", Path.Combine(dir, "hubtestsleep.exe"));
-            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"Software\LANLEDEX GROUP,LLC\HubTestApp"))
-            {
-                rk.SetValue("Path", dir);
-                rk.SetValue("ExeName", "hubtestsleep");
-            }
-            var cd = new ConfigData_Main { WSPort = 0, BaseRegistryKey = "HKEY_CURRENT_USER" };
-            cd.Endpoints.Add(new InstalledApplication("ecserver", "HubTestApp"));
-            var hub = new HubProbe(cd);
-
-            Assert.False(hub.Start(EP_B));
-            Assert.True(hub.Start(EP_A_LOCAL, "30"));
-            Assert.True(Eventually(() => hub.Running(EP_A)));
-            Assert.True(hub.Stop(EP_A));
-            Assert.False(hub.Running(EP_A));
-        }
-
-        [Fact]
-        public void WebSocketClientGetsPongAndRoutedMessageAsJson()
-        {
-            int port = TestSupport.FreePort(), wsPort = TestSupport.FreePort();
-            StartHub(port, wsPort);
-            using (var ws = new TcpClient("127.0.0.1", wsPort))
+            using (var hub = new RealHub())
+            using (var ws = new TcpClient("127.0.0.1", 9107))
             {
                 NetworkStream s = ws.GetStream();
                 s.ReadTimeout = 5000;
@@ -131,16 +101,18 @@ namespace Hub.Tests
                 s.Write(hs, 0, hs.Length);
                 Assert.Contains("s3pPLMBiTxaQ9kYGzzhZRbK+xOo=", ReadHandshake(s));
 
-                WriteFrame(s, 0x2, Register(EP_A));
                 WriteFrame(s, 0x1, Encoding.UTF8.GetBytes("{\"type\":\"Ping\"}"));
-                Assert.Equal("{\"type\":\"Pong\"}", Encoding.UTF8.GetString(ReadFrame(s)));
+                Assert.Equal("{\"type\":\"Pong\"}", Encoding.UTF8.GetString(ReadFrame(s, out _)));
+                WriteFrame(s, 0x2, Register(EP_A));
 
-                var b = new HubClient(port);
-                Assert.True(b.Connect2EndPoint(EP_B));
-                b.SendToRemote(Request(EP_B, EP_A_LOCAL));
-                string json = Encoding.UTF8.GetString(ReadFrame(s));
-                Assert.StartsWith("{\"type\":\"CRM\", \"messageType\":\"IsEndpointRunningReq\", \"sourceEndpoint\":" + (int)EP_B, json);
-                Assert.EndsWith("\"innerMessage\":{\"Endpoint\":" + (int)EP_A + "}}", json);
+                using (var b = new HubClient(EP_B))
+                {
+                    Assert.True(RealHub.Eventually(() => { b.SendToRemote(Request(EP_B, EP_A)); return ws.Available > 0; }));
+                    string json = Encoding.UTF8.GetString(ReadFrame(s, out byte head));
+                    Assert.Equal(0x81, head);
+                    Assert.StartsWith("{\"type\":\"CRM\", \"messageType\":\"IsEndpointRunningReq\", \"sourceEndpoint\":" + (int)EP_B, json);
+                    Assert.EndsWith("\"innerMessage\":{\"Endpoint\":" + (int)EP_A + "}}", json);
+                }
             }
         }
 
@@ -157,30 +129,6 @@ namespace Hub.Tests
             var req = new SetApplicationEndpointReq();
             req.Init(ep, ApplicationEndpoint.AGGREGATE_LOCAL, ep);
             return req.GetXml();
-        }
-
-        static void StartHub(int port, int wsPort)
-        {
-            Aggregate agg = Aggregate.Factory.Create(AggregateType.Normal);
-            agg.Initialize((src, msg) => { }, new ConfigData_Main { ListeningPort = port, WSPort = wsPort });
-            agg.Start();
-        }
-
-        static string TempDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "hubtests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
-        static bool Eventually(Func<bool> cond)
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                if (cond()) return true;
-                Thread.Sleep(100);
-            }
-            return false;
         }
 
         static string ReadHandshake(NetworkStream s)
@@ -202,9 +150,10 @@ namespace Hub.Tests
             s.Write(f.ToArray(), 0, f.Count);
         }
 
-        static byte[] ReadFrame(NetworkStream s)
+        static byte[] ReadFrame(NetworkStream s, out byte head)
         {
             byte[] h = ReadN(s, 2);
+            head = h[0];
             int len = h[1] & 0x7F;
             if (len == 126) { byte[] l = ReadN(s, 2); len = (l[0] << 8) | l[1]; }
             return ReadN(s, len);
@@ -224,13 +173,6 @@ namespace Hub.Tests
         #endregion
     }
 
-    class HubClient : BaseClientConnection
-    {
-        public ConcurrentQueue<MessageHeaderData> Received = new ConcurrentQueue<MessageHeaderData>();
-        public HubClient(int port) : base("HubTestClient", "127.0.0.1", port) { }
-        public override void ProcessCapSureMsg(MessageHeaderData mhd, byte[] msg) { Received.Enqueue(mhd); }
-    }
-
     /// <summary>NormalAggregate with its protected handlers opened for the tests; not started.</summary>
     class HubProbe : NormalAggregate
     {
@@ -238,9 +180,6 @@ namespace Hub.Tests
         public void Connected(ILocalClient c) { _localServer_ClientConnected(this, c); }
         public void Disconnected(ILocalClient c) { _localServer_ClientDisconnected(this, c); }
         public void Handle(byte[] msg, ILocalClient c) { HandleLocalMessage(msg, c); }
-        public bool Start(ApplicationEndpoint ep, string args = "") { return StartEndpoint(ep, args); }
-        public bool Stop(ApplicationEndpoint ep) { return StopEndpoint(ep); }
-        public bool Running(ApplicationEndpoint ep) { return IsEndpointRunning(ep); }
     }
 
     class FakeClient : ILocalClient

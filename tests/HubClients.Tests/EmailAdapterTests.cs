@@ -1,5 +1,5 @@
-using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using EnterpriseEmailAdapter;
 using Xunit;
 using ZalsaNex;
@@ -9,37 +9,31 @@ namespace HubClients.Tests
     public class EmailAdapterTests
     {
         [Fact]
-        public void InvitationAsksHubToJoinAndStartCVLConnectThenStopsWaitingOnTheReply()
+        public void InvitationAsksCaseCenterToJoinAndStartCVLConnectThenStopsWaitingOnTheReply()
         {
-            // EmailAdapter builds its hub link inside the constructor at the fixed 127.0.0.1:9104.
-            var hub = new HubStandIn(9104);
-            hub.OnMessage = (mhd, lc) =>
-            {
-                if (mhd.CommandId != CapSureRemoteCmd.StartStopEndpointReqCmd) return;
-                var resp = new StartStopEndpointResp();
-                resp.Init(ApplicationEndpoint.CaseCenter, ApplicationEndpoint.EncounterConnection, CapSureRemoteCmdResult.Success,
-                    ApplicationEndpoint.CVLConnect, EndpointStartStopAction.Start, EndpointStartStopStatus.Unknown);
-                lc.SendMessage(resp.GetXml());
-            };
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "<Invitation><IP>127.0.0.1</IP><Port>4433</Port><ConferenceId>77</ConferenceId></Invitation>");
             try
             {
-                var sw = Stopwatch.StartNew();
-                new EmailAdapter(file, null);
-                Assert.True(sw.ElapsedMilliseconds < 5000);
+                // CaseCenter is outside the tree: a link registered under its name answers the start request.
+                using (var hub = new RealHub())
+                using (var caseCenter = new HubClient(ApplicationEndpoint.CaseCenter))
+                {
+                    // EmailAdapter links to the hub at the fixed 127.0.0.1:9104 and waits for the reply in its constructor.
+                    Task adapter = Task.Run(() => new EmailAdapter(file, null));
+                    var join = caseCenter.Next<EnterpriseConnectToeNcounterServerReq>();
+                    Assert.Equal(("127.0.0.1", 4433, 77, ApplicationEndpoint.EncounterConnection), (join._ip, join._port, join._conferenceId, join.SourceEndpoint));
+                    var start = caseCenter.Next<StartStopEndpointReq>();
+                    Assert.Equal((ApplicationEndpoint.CVLConnect, EndpointStartStopAction.Start), (start._appEndpoint, start._action));
 
-                Assert.Equal(ApplicationEndpoint.EncounterConnection, hub.Next(CapSureRemoteCmd.SetApplicationEndpointeReqCmd).mhd.SourceEndpoint);
-                var join = hub.Next(CapSureRemoteCmd.EnterpriseConnectToeNcounterServerReqCmd);
-                var req = new EnterpriseConnectToeNcounterServerReq();
-                req.InitfromXml(join.msg, join.mhd);
-                Assert.Equal(("127.0.0.1", 4433, 77, ApplicationEndpoint.CaseCenter), (req._ip, req._port, req._conferenceId, join.mhd.DestinationEndpoint));
-                var start = hub.Next(CapSureRemoteCmd.StartStopEndpointReqCmd);
-                var ss = new StartStopEndpointReq();
-                ss.InitfromXml(start.msg, start.mhd);
-                Assert.Equal((ApplicationEndpoint.CVLConnect, EndpointStartStopAction.Start), (ss._appEndpoint, ss._action));
+                    var resp = new StartStopEndpointResp();
+                    resp.Init(ApplicationEndpoint.CaseCenter, start.SourceEndpoint, CapSureRemoteCmdResult.Success,
+                        ApplicationEndpoint.CVLConnect, EndpointStartStopAction.Start, EndpointStartStopStatus.Started);
+                    caseCenter.SendToRemote(resp.GetXml());
+                    Assert.True(adapter.Wait(5000));
+                }
             }
-            finally { hub.Stop(); File.Delete(file); }
+            finally { File.Delete(file); }
         }
     }
 }

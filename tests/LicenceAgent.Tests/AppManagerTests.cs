@@ -31,31 +31,45 @@ namespace LicenceAgent.Tests
         }
 
         [Fact]
-        public void ShowRequestReachesLicenceManagerThroughHub()
+        public void ShowRequestAndLicenceRequestsMeetTheirReceiversThroughHub()
         {
-            using (Process hub = Util.Start("sydeNia.exe", Util.TempDir()))
+            using (var hub = new RealHub())
             {
-                try
-                {
-                    var received = new ConcurrentQueue<byte[]>();
-                    var ui = new VeldeVan.EC_Connection();     // 044's hub connection, registered as ECServer
-                    ui.SetMessageHandler((ref byte[] msg, ref MessageHeaderData mhd) => received.Enqueue(msg));
-                    Assert.True(Util.Eventually(() => ui.ConnectToEncounterConnection(), 100));
+                var received = new BlockingCollection<byte[]>();
+                var ui = new VeldeVan.EC_Connection();     // 044's hub connection, registered as ECServer
+                ui.SetMessageHandler((ref byte[] msg, ref MessageHeaderData mhd) => received.Add(msg));
+                Assert.True(ui.ConnectToEncounterConnection());
+                var agentRequests = new BlockingCollection<byte[]>();
+                var agent = new EvmeVik.EC_Connection();   // 043's hub connection, registered as GMPEncounterConnection
+                agent.SetMessageHandler((ref byte[] msg, ref MessageHeaderData mhd) => agentRequests.Add(msg));
+                Assert.True(agent.ConnectToEncounterConnection());
 
-                    Process show = Util.Start("GMShowAppManagerUI.exe", Util.TempDir());
-                    Assert.True(show.WaitForExit(30000));
-                    Assert.Contains("Connected and sent msg", show.StandardOutput.ReadToEnd());
-                    Assert.True(Util.Eventually(() => received.Count > 0, 50));
+                Process show = hub.Start("GMShowAppManagerUI.exe");
+                Assert.True(show.WaitForExit(30000));
+                Assert.Contains("Connected and sent msg", show.StandardOutput.ReadToEnd());
+                Assert.True(received.TryTake(out byte[] m, 5000));
+                MessageHeaderData h = MessageHeaderData.Factory.Create(m);
+                var req = new SetApplicationVisibilityReq();
+                req.InitfromXml(m, h);
+                Assert.Equal((CapSureRemoteCmd.SetApplicationVisibilityReqCmd, ApplicationEndpoint.CapSureMonitorUI, ApplicationVisibilityState.Visible),
+                    (h.CommandId, h.SourceEndpoint, req._visibilityState));
 
-                    byte[] m = received.First();
-                    MessageHeaderData h = MessageHeaderData.Factory.Create(m);
-                    var req = new SetApplicationVisibilityReq();
-                    req.InitfromXml(m, h);
-                    Assert.Equal((CapSureRemoteCmd.SetApplicationVisibilityReqCmd, ApplicationEndpoint.CapSureMonitorUI, ApplicationVisibilityState.Visible),
-                        (h.CommandId, h.SourceEndpoint, req._visibilityState));
-                    ui.CloseSocket();
-                }
-                finally { hub.Kill(); }
+                // 044's MainWindow.SendGetConfigDataLicenseKeyReq, answered as 043's AppConnection answers it
+                var keyReq = new GetConfigDataLicenseKeyReq();
+                keyReq.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection);
+                ui.SendToRemote(keyReq.GetXml());
+                Assert.True(agentRequests.TryTake(out m, 5000));
+                h = MessageHeaderData.Factory.Create(m);
+                Assert.Equal(CapSureRemoteCmd.GetConfigDataLicenseKeyReqCmd, h.CommandId);
+                var keyResp = new GetConfigDataLicenseKeyResp();
+                keyResp.Init(h.DestinationEndpoint, h.SourceEndpoint, CapSureRemoteCmdResult.Success, "KEY-1");
+                agent.SendToRemote(keyResp.GetXml());
+                Assert.True(received.TryTake(out m, 5000));
+                keyResp = new GetConfigDataLicenseKeyResp();
+                keyResp.InitfromXml(m, MessageHeaderData.Factory.Create(m));
+                Assert.Equal("KEY-1", keyResp._licKey);
+                ui.CloseSocket();
+                agent.CloseSocket();
             }
         }
 
