@@ -580,7 +580,7 @@ namespace CameraControl
             Logger.Instance.log(LogMsgSource.MW, strLog);
 
             PelcoReq pReq = new PelcoReq();
-            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.PelcoControl, cmd, speed, "");
+            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.EncounterConnection, cmd, speed, "");
             if (_remoteControlEnabled)
             {
                 pReq.DestinationEndpoint = ApplicationEndpoint.EncounterConnect;
@@ -600,7 +600,7 @@ namespace CameraControl
             Logger.Instance.log(LogMsgSource.MW, strLog);
 
             PelcoReq pReq = new PelcoReq();
-            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.PelcoControl, cmd, PelcoSpeedEnm.Unknown, comPort);
+            pReq.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.EncounterConnection, cmd, PelcoSpeedEnm.Unknown, comPort);
             Byte[] data = pReq.GetXml();
 
             _clientConnection.SendToRemote(data);

@@ -76,6 +76,5 @@ namespace ZalsaNex
         PCConnect,
         STETHOCONTROL,
         STETHOSCOPE,
-        ECServer_LOCAL,
     }
 }

@@ -1104,7 +1104,7 @@ namespace VeldeVan
         private void SendGetLicensePropertiesReq()
         {
             GetLicensePropertiesReq glpr = new GetLicensePropertiesReq();
-            glpr.Init(ApplicationEndpoint.VeldeVan, ApplicationEndpoint.GMAIrisServer);
+            glpr.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection);
             byte[] buf = glpr.GetXml();
             _EC_Connection.SendToRemote(buf);
         }
@@ -1112,7 +1112,7 @@ namespace VeldeVan
         private void SendGetConfigDataLicenseKeyReq()
         {
             GetConfigDataLicenseKeyReq gcdl = new GetConfigDataLicenseKeyReq();
-            gcdl.Init(ApplicationEndpoint.VeldeVan, ApplicationEndpoint.GMAIrisServer);
+            gcdl.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection);
             byte[] buf = gcdl.GetXml();
             _EC_Connection.SendToRemote(buf);
         }
@@ -1120,7 +1120,7 @@ namespace VeldeVan
         private void SendAuthenticateLicenseKeyReq(string licenseKey, bool validateLicKeyOnly)
         {
             AuthenticateLicenseKeyReq alkr = new AuthenticateLicenseKeyReq();
-            alkr.Init(ApplicationEndpoint.VeldeVan, ApplicationEndpoint.GMAIrisServer, licenseKey, validateLicKeyOnly);
+            alkr.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection, licenseKey, validateLicKeyOnly);
             byte[] buf = alkr.GetXml();
             _EC_Connection.SendToRemote(buf);
         }
@@ -1128,7 +1128,7 @@ namespace VeldeVan
         private void SendCheckLicenseReq()
         {
             CheckLicenseReq clr = new CheckLicenseReq();
-            clr.Init(ApplicationEndpoint.VeldeVan, ApplicationEndpoint.GMAIrisServer);
+            clr.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection);
             byte[] buf = clr.GetXml();
             _EC_Connection.SendToRemote(buf);
         }
@@ -1136,7 +1136,7 @@ namespace VeldeVan
         private void SendGetEncryptedMachineIdStrReq()
         {
             GetEncryptedMachineIdStrReq gemisr = new GetEncryptedMachineIdStrReq();
-            gemisr.Init(ApplicationEndpoint.VeldeVan, ApplicationEndpoint.GMAIrisServer);
+            gemisr.Init(ApplicationEndpoint.ECServer, ApplicationEndpoint.GMPEncounterConnection);
             byte[] buf = gemisr.GetXml();
             _EC_Connection.SendToRemote(buf);
         }

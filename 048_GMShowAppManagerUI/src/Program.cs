@@ -24,7 +24,7 @@ namespace GMShowAppManagerUI
                 if (res)
                 {
                     SetApplicationVisibilityReq msg = new SetApplicationVisibilityReq();
-                    msg.Init(ApplicationEndpoint.CapSureMonitorUI, ApplicationEndpoint.ECServer_LOCAL, ApplicationVisibilityState.Visible);
+                    msg.Init(ApplicationEndpoint.CapSureMonitorUI, ApplicationEndpoint.ECServer, ApplicationVisibilityState.Visible);
                     byte[] rawData = msg.GetXml();
                     _EC_Connection.SendToRemote(rawData);
 
