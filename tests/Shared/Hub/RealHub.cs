@@ -26,7 +26,10 @@ sealed class RealHub : IDisposable
         prepare?.Invoke();
         Process hub = Start("sydeNia.exe");
         if (!(hub.StandardOutput.ReadLine() ?? "").Contains("listening"))
+        {
+            Dispose();
             throw new InvalidOperationException("the hub did not start");
+        }
     }
 
     /// <summary>Starts a program of the test's output folder under Mono, working in the temp folder.</summary>
