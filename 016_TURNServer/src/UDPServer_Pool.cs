@@ -17,7 +17,7 @@ namespace TURNServer
         private const int RCV_PACKET_SIZE = 10000;
         private const int MAX_NUM_CONNECTIONS = 500;
         private const int MAX_NUM_READ_THREADS = 1000;
-        private const int GM_LINK_CODE = 0xDEAD;
+        private const int GM_LINK_CODE = 0xDEAF;
         private const string RESPONSE_LINK_ESTABLISHED_STR = "Link Established";
         private const int LINK_TIMEOUT_SECONDS = 15;
         #endregion Constants

@@ -7,9 +7,11 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using MercuryAudio;
+using TURNServer.Tests;
 using TeldaVik.TCP.Servers;
 using Xunit;
 using ZalsaNex;
+using Audio = MercuryAudio.MercuryAudio;
 
 namespace Steth.Tests
 {
@@ -35,8 +37,8 @@ namespace Steth.Tests
 
         // Signalling between two ends as the apps' message channel carries it: the caller's request
         // is answered by the callee on a thread; its response goes back to the caller, whose app
-        // marks the audio connected once the callee's "established" message arrives.
-        static void Link(AudioConnectionUtils caller, AudioConnectionUtils callee, AudioConnectionType type)
+        // marks the audio connected once the callee's "established" message arrives. Returns the request.
+        static byte[] Link(AudioConnectionUtils caller, AudioConnectionUtils callee, AudioConnectionType type)
         {
             byte[] req = null, resp = null;
             var respArrived = new ManualResetEvent(false);
@@ -57,6 +59,7 @@ namespace Steth.Tests
             Assert.True(calleeTask.Wait(10000));
             Assert.Null(failure);
             Assert.True(calleeOk);
+            return req;
         }
 
         static bool Receives(AudioConnectionUtils end, byte[] chunk)
@@ -109,6 +112,68 @@ namespace Steth.Tests
                 Assert.True(Receives(b, chunk));
             }
             finally { a.CloseSocket(); b.CloseSocket(); }
+        }
+
+        // Through the relay (016 run as the README starts it): the scope stand-in's buffers go out
+        // encrypted in chunks, arrive whole at the callee and decrypt there with the key it is sent;
+        // a third end asking for the same link is refused and hears nothing.
+        [Fact]
+        public void UdpRelayLinkCarriesCapturedAudioToTheCalleeOnly()
+        {
+            using (var relay = new TurnServerProcess())
+            {
+                var a = new UdpUtils(Log, "127.0.0.1", Log, "127.0.0.1", relay.Port, "", 0, false);
+                var b = new UdpUtils(Log, "127.0.0.1", Log, "", 0, "", 0, false);
+                var c = new UdpUtils(Log, "127.0.0.1", Log, "", 0, "", 0, false);
+                Audio sender = new Audio(), receiver = new Audio();
+                var captured = new List<byte[]>();
+                try
+                {
+                    byte[] req = Link(a, b, AudioConnectionType.UDP);
+                    string refused = null, pIP; int pPort;
+                    c.Respond2AudioConnReq(Parse<AudioConnectionReq>(req), "", 0, m => { }, t => { }, e => refused = e, true, 5, out pIP, out pPort);
+                    Assert.NotNull(refused);
+
+                    Audio._socketUtils = a;
+                    sender.SetUpEncryption();
+                    sender.SetSendDisplayBufferDelegate((buf, len) => { lock (captured) captured.Add(buf); });
+                    sender.SetSendAudioDelegate(msg => sender.AudioSendQueue.Enqueue(msg));
+                    Assert.True(sender.StartAudioIn("PCP-1", ""));
+                    Assert.True(SpinWait.SpinUntil(() => sender.OutgoingAudioQueue.Count > 0, 5000));
+                    sender.SendAudio();
+
+                    // the chunks reassembled as the receiving app does (0x7F 0xAC, index, count, length)
+                    var chunk = new byte[2000];
+                    byte[] whole = null;
+                    for (int got = 0, n = 0; whole == null || got < n; )
+                    {
+                        Assert.True(b.Poll(5000000, SelectMode.SelectRead));
+                        int len = b.Receive(chunk, chunk.Length, SocketFlags.None);
+                        if (chunk[0] != 0x7F || chunk[1] != 0xAC) continue; // the handshake's last repeats
+                        n = BitConverter.ToUInt16(chunk, 4);
+                        whole = whole ?? new byte[BitConverter.ToUInt16(chunk, 6)];
+                        Buffer.BlockCopy(chunk, 12, whole, BitConverter.ToUInt16(chunk, 2) * Audio.MaxBufferSize, len - 12);
+                        got++;
+                    }
+                    var msg = new BinaryMsg();
+                    Assert.True(msg.InitIncomingMsg(whole));
+                    Assert.Equal(CapSureRemoteCmd.MercuryAudioMsg, msg.CommandId);
+                    receiver.SetUpEncryption();
+                    receiver.Crypt.Key = sender.Crypt.Key;
+                    receiver.Crypt.IV = sender.Crypt.IV;
+                    lock (captured)
+                        Assert.Equal(captured[msg._sequenceNumber], receiver.DecryptBytes(whole.Skip(BinaryMsg.HEADER_SIZE).ToArray()));
+                    Assert.False(c.Poll(500000, SelectMode.SelectRead));
+                }
+                finally
+                {
+                    sender.StopAudioIn();
+                    sender.TerminateAudioInQueueThread();
+                    receiver.TerminateAudioInQueueThread();
+                    Audio._socketUtils = null;
+                    a.CloseSocket(); b.CloseSocket(); c.CloseSocket();
+                }
+            }
         }
 
         [Fact]

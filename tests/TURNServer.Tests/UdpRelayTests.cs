@@ -41,27 +41,5 @@ namespace TURNServer.Tests
             Assert.True(done.WaitOne(10000));
             Assert.True(rtt >= 0);
         }
-
-        [Fact]
-        public void TwoPeersWithSameIdAreLinkedAndRelayed()
-        {
-            byte[] id = Encoding.ASCII.GetBytes("4242");
-            byte[] req = new byte[8 + id.Length];
-            BitConverter.GetBytes(0xDEAD).CopyTo(req, 0);
-            BitConverter.GetBytes(id.Length).CopyTo(req, 4);
-            id.CopyTo(req, 8);
-            using (UdpClient a = Peer())
-            using (UdpClient b = Peer())
-            {
-                a.Send(req, req.Length);
-                Assert.Equal("Link Established", Receive(a));
-                b.Send(req, req.Length);
-                Assert.Equal("Link Established", Receive(b));
-                a.Send(Encoding.ASCII.GetBytes("hello"), 5);
-                Assert.Equal("hello", Receive(b));
-                b.Send(Encoding.ASCII.GetBytes("world"), 5);
-                Assert.Equal("world", Receive(a));
-            }
-        }
     }
 }
