@@ -31,7 +31,6 @@ namespace TURNServer
             _fsw.NotifyFilter = NotifyFilters.FileName
                               | NotifyFilters.DirectoryName
                               | NotifyFilters.LastWrite
-                              | NotifyFilters.LastAccess
                               | NotifyFilters.CreationTime;
 
             _fsw.Created += fsw_Changed;

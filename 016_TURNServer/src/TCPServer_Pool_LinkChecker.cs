@@ -577,7 +577,8 @@ namespace TURNServer
         }
 
         /// <summary>
-        /// Only link requests are handled. Any other command is parsed and then dropped.
+        /// Link requests are handled and an ImAlive (047 TCPClient_TURN.Echo's probe) is sent back.
+        /// Any other command is parsed and then dropped.
         /// </summary>
         private void ProcessZalsaNex(byte[] msg, ref SocketAsyncEventArgs args)
         {
@@ -603,6 +604,9 @@ namespace TURNServer
                                 args.AcceptSocket.Send(respData);
                             }
                             catch { }
+                            break;
+                        case CapSureRemoteCmd.ImAliveNotifCmd:
+                            args.AcceptSocket.Send(msg);
                             break;
 
                         default:

@@ -47,15 +47,45 @@ namespace TURNServer.Tests
             }
             finally { a.Disconnect(); b.Disconnect(); c.Disconnect(); }
         }
+    }
 
+    // A relay of their own: one whose link has just ended may hand a new connection receive state
+    // still in use by the closed link (the process then dies under Mono).
+    public class LinksFileAndProbeTests : IClassFixture<TurnServerProcess>
+    {
+        readonly TurnServerProcess _server;
+        public LinksFileAndProbeTests(TurnServerProcess server) { _server = server; }
+
+        // Started with links.txt, which then changes: read again once for that change, and the new
+        // id is accepted.
         [Fact]
-        public void IdAddedToLinksFileIsAcceptedAfterReload()
+        public void ChangedLinksFileIsReloadedOnceAndItsNewIdAccepted()
         {
             var c = new TCPClient_TURN(-1, null, null);
-            Assert.False(Connect(c, _server.Port, 1003));
+            Assert.False(TcpRelayTests.Connect(c, _server.Port, 1003));
             File.AppendAllText(Path.Combine(_server.Dir, "links.txt"), "1003\n");
-            Assert.True(SpinWait.SpinUntil(() => Connect(c, _server.Port, 1003), 10000));
+            Assert.True(SpinWait.SpinUntil(() => TcpRelayTests.Connect(c, _server.Port, 1003), 10000));
             c.Disconnect();
+            Thread.Sleep(1000);
+            lock (_server.Output)
+                Assert.Single(_server.Output.ToString().Split('\n'), l => l.Contains("fsw_Changed"));
+        }
+
+        // The relay probe of 053 (047 TCPClient_RTT_TURN) and 015 (through the same Echo): a round
+        // trip from the relay, -1 from a closed port.
+        [Fact]
+        public void TcpProbeGetsARoundTripFromTheRelayAndMinusOneFromAClosedPort()
+        {
+            Assert.InRange(Probe(_server.Port), 0, 3000);
+            Assert.Equal(-1, Probe(TestSupport.FreePort()));
+        }
+
+        static double Probe(int port)
+        {
+            var rtt = new BlockingCollection<double>();
+            new TCPClient_RTT_TURN("127.0.0.1", port, null).BeginGetAverage(2, 3000, (ms, token) => rtt.Add(ms));
+            Assert.True(rtt.TryTake(out double got, 15000));
+            return got;
         }
     }
 }

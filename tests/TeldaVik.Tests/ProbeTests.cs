@@ -39,11 +39,6 @@ namespace TeldaVik.Tests
                 Assert.True(results.TryTake(out string e, 10000));
                 Assert.Equal("e:True:True", e);
 
-                new TCPClient_RTT_TURN("127.0.0.1", port, "t").BeginGetAverage(2, 3000,
-                    (rtt, token) => results.Add(token + ":" + (rtt >= 0)));
-                Assert.True(results.TryTake(out string t, 10000));
-                Assert.Equal("t:True", t);
-
                 int udpPort = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
                 new UDPClient_RTT_TURN("127.0.0.1", udpPort, "u").BeginGetAverage(2, 3000,
                     (rtt, token) => results.Add(token + ":" + (rtt >= 0)));
