@@ -731,13 +731,13 @@ namespace MercuryControl
                 if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                 {
                     string outAudio = cbAudioOutput.SelectedItem.ToString();
-                    if (!(outAudio.Contains("Littman")))
+                    if (!(outAudio.Contains("Cylaro")))
                     {
                         //select Cylaro ouput
                         int i1;
                         for (i1 = 0; i1 < cbAudioOutput.Items.Count; i1++)
                         {
-                            if (cbAudioOutput.Items[i1].ToString().Contains("Littman"))
+                            if (cbAudioOutput.Items[i1].ToString().Contains("Cylaro"))
                             {
                                 break;
                             }

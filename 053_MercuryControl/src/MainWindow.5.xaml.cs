@@ -472,11 +472,11 @@ namespace MercuryControl
                             }
 
 
-                            // Only the exact name "Cylaro 3200" selects Cylaro. Every other
+                            // Only the exact name "Cylaro" selects Cylaro. Every other
                             // value, including an empty string, is treated as American Diagnostic.
                             switch (param1)
                             {
-                                case "Cylaro 3200":
+                                case "Cylaro":
 
                                     CSConfig.StateFlags.StethType = CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO;
 
@@ -485,10 +485,10 @@ namespace MercuryControl
 
                                     Audio.Steth = null;
 
-                                    // The test is a case-sensitive substring match on "Littman".
+                                    // The test is a case-sensitive substring match on "Cylaro".
                                     // An empty output name, left from a failed dispatcher call,
                                     // takes the PC line branch.
-                                    if (!selectedAudioOut.Contains("Littman"))
+                                    if (!selectedAudioOut.Contains("Cylaro"))
                                     {
                                         CSConfig.StateFlags.OutputType = CSConfig.AudioOutputType.RNKSteth;
                                         // Notify audio subsystem if source is an ECG stethoscope or not
