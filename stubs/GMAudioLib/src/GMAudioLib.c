@@ -1,7 +1,8 @@
 /* Stand-in for GMAudioLib.dll, the native wave-in library behind 050 ISteth's PCPUSB (USB
- * stethoscope capture). No registry serves it. It offers the one capture device "PCP-1" (the USB
- * scope), whose sound is a steady 500 Hz tone: StartWaveIn calls the callback on its own thread
- * with one buffer of 16-bit mono samples every buffer's length of time until StopWaveIn.
+ * stethoscope capture) and 052 MercuryAudio's device lists. No registry serves it. It offers the
+ * one capture device "PCP-1" (the USB scope), whose sound is a steady 500 Hz tone: StartWaveIn
+ * calls the callback on its own thread with one buffer of 16-bit mono samples every buffer's
+ * length of time until StopWaveIn. There is no output device.
  * Strings come in as UTF-16 and go out as BSTRs (4-byte byte count before the UTF-16 text). */
 #include <pthread.h>
 #include <stdint.h>
@@ -103,4 +104,17 @@ void *GetAudioInDeviceDescription(const uint16_t *DeviceName, uint16_t **Descrip
     if (!equals_utf16(DeviceName, DEVICE_NAME) && !equals_utf16(DeviceName, DEVICE_DESCRIPTION)) return (void *)1;
     *Description = bstr(DEVICE_DESCRIPTION);
     return NULL;
+}
+
+/* The device lists as 052 MercuryAudio reads them: one BSTR of names separated by commas. */
+int GetAudioInDevices(uint16_t **Devices)
+{
+    *Devices = bstr(DEVICE_NAME);
+    return 0;
+}
+
+int GetAudioOutDevices(uint16_t **Devices)
+{
+    *Devices = bstr("");
+    return 0;
 }
