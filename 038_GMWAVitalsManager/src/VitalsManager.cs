@@ -262,7 +262,7 @@ namespace GM_WAVitalsManager
         /// </summary>
         public void ChangeVitalsDevice(VitalsDevices dev)
         {
-            testDisp.Invoke(new Action(() =>
+            testDisp.Invoke(DispatcherPriority.Send, new Action(() =>
             {
                 Log("VitalsManager - ChangeVitalsDevice called: " + dev.ToString());
 

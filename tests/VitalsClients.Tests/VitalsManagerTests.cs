@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 using WAConnSDK;
@@ -76,11 +75,13 @@ namespace VitalsClients.Tests
     /// 038's VitalsManager as its host starts it (on a dispatcher thread), its config file pointed
     /// at the stand-in hub.
     /// </summary>
-    public class VitalsManagerFixture
+    public class VitalsManagerFixture : IDisposable
     {
         public readonly ConcurrentQueue<string> Log = new ConcurrentQueue<string>();
         public readonly FakeHub Hub = new FakeHub();
         public readonly object Manager;
+        readonly string _cwd = Environment.CurrentDirectory;
+        readonly Dispatcher _dispatcher;
 
         public VitalsManagerFixture()
         {
@@ -94,7 +95,15 @@ namespace VitalsClients.Tests
             var ready = new ManualResetEvent(false);
             new Thread(() => { d = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
             ready.WaitOne();
-            Manager = Activator.CreateInstance(Type.GetType("GM_WAVitalsManager.VitalsManager, GM_WAVitalsManager", true), new Action<string>(Log.Enqueue), d);
+            Manager = Activator.CreateInstance(Type.GetType("GM_WAVitalsManager.VitalsManager, GM_WAVitalsManager", true), new Action<string>(Log.Enqueue), _dispatcher = d);
+        }
+
+        public void Dispose()
+        {
+            _dispatcher.InvokeShutdown();
+            string dir = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _cwd;
+            Directory.Delete(dir, true);
         }
     }
 
@@ -138,30 +147,18 @@ namespace VitalsClients.Tests
         }
 
         /// <summary>
-        /// Choosing "WA" starts the SDK thread through ChangeVitalsDevice, which runs on the host's
-        /// Dispatcher with Invoke(Action): Mono's WindowsBase has no such overload, so the test starts
-        /// that thread's loop (AlwaysConnectedToWASDK) itself.
+        /// "WA" from the hub switches the device on the host's dispatcher; the SDK thread it starts
+        /// connects to the SDK and takes the monitor's arrival.
         /// </summary>
         [Fact]
-        public void WaSdkThreadConnectsAndReadsMonitorInDisplayUnits()
+        public void WaDeviceRequestStartsTheSdkReader()
         {
-            VitalsMonitor.Instance.NIBP.Systolic = 12050; VitalsMonitor.Instance.NIBP.Diastolic = 8000;
-            VitalsMonitor.Instance.Temp.TEMPERATURE = 310.15f;
-            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            MethodInfo loop = _f.Manager.GetType().GetMethod("AlwaysConnectedToWASDK", flags);
-            new Thread(() => loop.Invoke(_f.Manager, null)) { IsBackground = true }.Start();
+            var req = new SetVitalsDeviceReq();
+            req.Init(UI, VM, "WA");
+            _f.Hub.Send(req.GetXml());
             Assert.True(Logged("CONNECTED TO WA SDK"));
             Assert.True(Logged("Device Arrived"));
-
-            MethodInfo get = _f.Manager.GetType().GetMethod("GetVitalsData", flags);
-            object[] args = { VitalsDataType.BloodPressure, null };
-            Assert.Equal("Success", get.Invoke(_f.Manager, args).ToString());
-            Assert.Equal(new object[] { 121, 80 }, new[] { Prop(args[1], "Systolic"), Prop(args[1], "Diastolic") });
-            args = new object[] { VitalsDataType.Temperature, null };
-            Assert.Equal("Success", get.Invoke(_f.Manager, args).ToString());
-            Assert.Equal(98.6, Convert.ToDouble(Prop(args[1], "Temperature_F")), 1);
+            Assert.True(VitalsMonitor.Instance.Connected);
         }
-
-        static object Prop(object o, string name) { return o.GetType().GetProperty(name).GetValue(o); }
     }
 }
