@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -34,14 +35,18 @@ namespace Vitals.Tests
             {
                 _oldIp = k.GetValue("ServerIP");
                 _oldPort = k.GetValue("ServerPort");
-                k.SetValue("ServerIP", "127.0.0.1");
-                k.SetValue("ServerPort", Port, RegistryValueKind.DWord);
             }
+            SetAddress("127.0.0.1", Port);
             new Thread(new VitalsService().RunAsApp) { IsBackground = true }.Start();
+            WaitForListener(Port);
+        }
+
+        public static void WaitForListener(int port)
+        {
             DateTime end = DateTime.Now.AddSeconds(15);
             while (true)
             {
-                try { using (var c = new TcpClient("127.0.0.1", Port)) { } return; }
+                try { using (var c = new TcpClient("127.0.0.1", port)) { } return; }
                 catch (SocketException) { if (DateTime.Now > end) throw; Thread.Sleep(200); }
             }
         }
@@ -49,10 +54,18 @@ namespace Vitals.Tests
         public void Dispose()
         {
             Thread.Sleep(2000); // the logger writes about once a second: let it finish in the temp folder
+            SetAddress(_oldIp, _oldPort);
+            // The working folder stays the removed one, so a late log line goes nowhere.
+            Directory.Delete(Environment.CurrentDirectory, true);
+        }
+
+        /// <summary>Sets (or, for null, removes) the service's address values.</summary>
+        public static void SetAddress(object ip, object port)
+        {
             using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Key))
             {
-                if (_oldIp == null) k.DeleteValue("ServerIP", false); else k.SetValue("ServerIP", _oldIp);
-                if (_oldPort == null) k.DeleteValue("ServerPort", false); else k.SetValue("ServerPort", _oldPort, RegistryValueKind.DWord);
+                if (ip == null) k.DeleteValue("ServerIP", false); else k.SetValue("ServerIP", ip);
+                if (port == null) k.DeleteValue("ServerPort", false); else k.SetValue("ServerPort", port, RegistryValueKind.DWord);
             }
         }
     }
@@ -99,9 +112,9 @@ namespace Vitals.Tests
         readonly int _port;
         public VitalsServiceTests(ServiceFixture f) { _port = f.Port; }
 
-        Client ConnectedClient()
+        Client ConnectedClient(int port = 0)
         {
-            var c = new Client(_port);
+            var c = new Client(port == 0 ? _port : port);
             var resp = new ConnectToSDKResp().GetObjectInstance(c.Send(new ConnectToSDKReq()));
             Assert.Equal(GM_WAStatusResult.Success, resp.GetStatusResult());
             Assert.True(resp.IsConnected);
@@ -171,6 +184,42 @@ namespace Vitals.Tests
                 Assert.Equal(GM_WAStatusResult.SDKNotInitialized, bp.GetStatusResult());
                 Assert.False(new IsConnectedToSDKResp().GetObjectInstance(c.Send(new IsConnectedToSDKReq())).IsConnected);
                 Assert.Empty(c.Send(new DisconnectFromSDKReq()));
+            }
+        }
+
+        /// <summary>
+        /// The service started as the README starts it, from a folder whose GM_WAVitalsService.exe.config
+        /// gives the monitor's readings (appSettings "VitalsMonitor.*" of the SDK stand-in).
+        /// </summary>
+        [Fact]
+        public void ServiceProcessAnswersWithTheReadingsOfItsConfig()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            File.Copy(typeof(VitalsService).Assembly.Location, Path.Combine(dir, "GM_WAVitalsService.exe"));
+            File.WriteAllText(Path.Combine(dir, "GM_WAVitalsService.exe.config"), "<configuration><appSettings>" +
+                "<add key=\"WAConnectivityType\" value=\"WAConnSDK.WAConnectivity, WAConnSDK\" />" +
+                "<add key=\"VitalsMonitor.NIBP.Systolic\" value=\"13500\" /><add key=\"VitalsMonitor.SpO2.Sat\" value=\"91\" />" +
+                "</appSettings></configuration>");
+            int port = TestSupport.FreePort();
+            ServiceFixture.SetAddress("127.0.0.1", port);
+            Process p = Process.Start(new ProcessStartInfo("mono", "GM_WAVitalsService.exe /console") { WorkingDirectory = dir, UseShellExecute = false });
+            try
+            {
+                ServiceFixture.WaitForListener(port);
+                using (Client c = ConnectedClient(port))
+                {
+                    Assert.Equal(135, new BloodPressureDataResp().GetObjectInstance(c.Send(new BloodPressureDataReq())).GetSystolicInmmHg());
+                    Assert.Equal(91, new SpO2DataResp().GetObjectInstance(c.Send(new SpO2DataReq())).Sat);
+                }
+            }
+            finally
+            {
+                p.Kill();
+                p.WaitForExit();
+                ServiceFixture.SetAddress("127.0.0.1", _port); // the fixture's address again
+                Directory.Delete(dir, true);
             }
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for the vital-signs monitor that the connectivity SDK reaches (see WAConnectivity.cs).
 // Its readings are set on its objects in SDK units: NIBP in 1/100 mmHg, temperature in kelvin,
-// height in mm, weight in g. While the SDK is not connected every Request/Read fails with the
+// height in mm, weight in g. They start from the program's config where it gives them (appSettings
+// "VitalsMonitor.<object>.<member>", e.g. "VitalsMonitor.NIBP.Systolic", same units), else from the
+// defaults below. While the SDK is not connected every Request/Read fails with the
 // SDK's "not initialised" HRESULT 0x80044008.
 using System;
 using System.Collections.Generic;
@@ -30,6 +32,13 @@ namespace WAConnSDK
         public readonly SpO2Data SpO2 = new SpO2Data();
         public readonly HeightData Height = new HeightData();
         public readonly WeightData Weight = new WeightData();
+
+        /// <summary>The appSettings value "VitalsMonitor." + name of the program's config, or the default.</summary>
+        internal static T Setting<T>(string name, T value)
+        {
+            string s = System.Configuration.ConfigurationManager.AppSettings["VitalsMonitor." + name];
+            return s == null ? value : (T)Convert.ChangeType(s, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+        }
 
         internal static void Check()
         {
@@ -147,10 +156,10 @@ namespace WAConnSDK
     {
         public readonly NIBPConfig Config = new NIBPConfig();
         public NIBPData() { config = Config; }
-        public int Systolic { get; set; } = 12000;
-        public int Diastolic { get; set; } = 8000;
-        public int MAP { get; set; } = 9333;
-        public int HR { get; set; } = 72;
+        public int Systolic { get; set; } = VitalsMonitor.Setting("NIBP.Systolic", 12000);
+        public int Diastolic { get; set; } = VitalsMonitor.Setting("NIBP.Diastolic", 8000);
+        public int MAP { get; set; } = VitalsMonitor.Setting("NIBP.MAP", 9333);
+        public int HR { get; set; } = VitalsMonitor.Setting("NIBP.HR", 72);
         public NIBPExtStatus ExtStatus { get; set; }
         public NIBPSource Source { get; set; } = NIBPSource.CVSM;
         public NIBPMode Mode { get; set; } = NIBPMode.ADULT;
@@ -163,7 +172,7 @@ namespace WAConnSDK
         public TempModule Source { get; set; } = TempModule.SURETEMP_PLUS;
         public TempMode Mode { get; set; } = TempMode.ORAL;
         public TempMethod Method { get; set; } = TempMethod.PREDICT;
-        public float TEMPERATURE { get; set; } = 310.15f;
+        public float TEMPERATURE { get; set; } = VitalsMonitor.Setting("Temp.TEMPERATURE", 310.15f);
     }
 
     public class SpO2Config : SdkConfig, WASpO2Config
@@ -175,8 +184,8 @@ namespace WAConnSDK
     {
         public readonly SpO2Config Config = new SpO2Config();
         public SpO2Data() { config = Config; }
-        public int Sat { get; set; } = 98;
-        public int HR { get; set; } = 72;
+        public int Sat { get; set; } = VitalsMonitor.Setting("SpO2.Sat", 98);
+        public int HR { get; set; } = VitalsMonitor.Setting("SpO2.HR", 72);
         public SpO2ExtStatus ExtStatus { get; set; }
         public SpO2Module Source { get; set; } = SpO2Module.NONIN;
         public SpO2Mode Mode { get; set; }
@@ -194,7 +203,7 @@ namespace WAConnSDK
     {
         public readonly HeightConfig Config = new HeightConfig();
         public HeightData() { config = Config; }
-        public int HEIGHT { get; set; } = 1750;
+        public int HEIGHT { get; set; } = VitalsMonitor.Setting("Height.HEIGHT", 1750);
         public HeightExtStatus ExtStatus { get; set; }
         public HeightMode Mode { get; set; }
         public HeightMethod Method { get; set; } = HeightMethod.HEIGHTMETHOD_DEVICE;
@@ -212,7 +221,7 @@ namespace WAConnSDK
     {
         public readonly WeightConfig Config = new WeightConfig();
         public WeightData() { config = Config; }
-        public int WEIGHT { get; set; } = 70000;
+        public int WEIGHT { get; set; } = VitalsMonitor.Setting("Weight.WEIGHT", 70000);
         public bool Stabilization { get; set; } = true;
         public WeightExtStatus ExtStatus { get; set; }
         public WeightMode Mode { get; set; }
