@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using CSConfiguration;
+using Microsoft.Win32;
 using RenviVex;
 using Xunit;
 
@@ -13,24 +15,82 @@ namespace Tools.Tests
         static void InTempFolder(Action action)
         {
             string old = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            Environment.CurrentDirectory = dir;
             try { action(); }
-            finally { Environment.CurrentDirectory = old; }
+            finally { Environment.CurrentDirectory = old; Directory.Delete(dir, true); }
+        }
+
+        /// <summary>
+        /// Runs <paramref name="run"/> in a temp working folder and an AppDomain of its own (the logger is a
+        /// singleton that reads its filter once; unloading the domain ends its writer) and returns the
+        /// project's log once it holds <paramref name="last"/>, or after 5 s.
+        /// </summary>
+        static string LogOf(string project, string last, CrossAppDomainDelegate run)
+        {
+            string file = @"C:\ProgramData\/LANLEDEX GROUP LLC\" + project + @"\log.txt", text = "";
+            InTempFolder(() =>
+            {
+                AppDomain domain = AppDomain.CreateDomain(project, null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(run);
+                    for (int i = 0; i < 50 && !text.Contains(last); i++, Thread.Sleep(100))
+                        try { if (File.Exists(file)) text = File.ReadAllText(file); } catch (IOException) { }
+                }
+                finally { AppDomain.Unload(domain); }
+            });
+            return text;
         }
 
         [Fact]
-        public void LoggerWritesLineWithSourceAndTime() => InTempFolder(() =>
+        public void LoggerWritesLineWithSourceAndTime()
         {
-            Logger.Instance.SetProjectName("LogTest");
-            Logger.Instance.log(LogMsgSource.Warning, "disk low");
-            string file = @"C:\ProgramData\/LANLEDEX GROUP LLC\LogTest\log.txt", text = "";
-            for (int i = 0; i < 50 && !text.Contains("disk low"); i++)
+            string text = LogOf("LogTest", "disk low", () =>
             {
-                Thread.Sleep(100);
-                try { if (File.Exists(file)) text = File.ReadAllText(file); } catch (IOException) { }
-            }
+                Logger.Instance.SetProjectName("LogTest");
+                Logger.Instance.log(LogMsgSource.Warning, "disk low");
+            });
             Assert.Matches(@"^\[\d+:\d+\] \[\d\d.\d\d.\d{4} \d\d.\d\d.\d\d\.\d{3}\(UTC\)\] \[Warning\] - disk low", text);
-        });
+        }
+
+        [Fact]
+        public void LogFilterFromRegistryDropsSourcesBelowIt()
+        {
+            string text = LogOf("FilterTest", "shown", () =>
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Wow6432Node\LANLEDEX GROUP,LLC\RenviVex"))
+                {
+                    object old = key.GetValue("LogFilter");
+                    key.SetValue("LogFilter", "Warning");
+                    Logger.Instance.SetProjectName("FilterTest"); // the filter is read as the logger is created
+                    if (old == null) key.DeleteValue("LogFilter"); else key.SetValue("LogFilter", old);
+                }
+                Logger.Instance.log(LogMsgSource.Information, "hidden");
+                Logger.Instance.log(LogMsgSource.Error, "shown");
+            });
+            Assert.Contains("shown", text);
+            Assert.DoesNotContain("hidden", text);
+        }
+
+        /// <summary>
+        /// The finalizer ("a final attempt to log") wakes the writer for one last pass. Mono runs it at exit
+        /// only after it has stopped the writer, a background thread, so a short-lived program loses its
+        /// last line here whatever the logger does; the finalizer is called as the runtime would, with a
+        /// long log interval so that log() itself leaves the writer asleep.
+        /// </summary>
+        [Fact]
+        public void FinalizerHasTheWriterWriteWhatIsLeft()
+        {
+            string text = LogOf("LastTest", "last line", () =>
+            {
+                Logger.LogIntervalInSeconds = 60;
+                Logger.Instance.SetProjectName("LastTest");
+                Logger.Instance.log("last line");
+                typeof(Logger).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Logger.Instance, null);
+            });
+            Assert.Contains("last line", text);
+        }
 
         [Fact]
         public void ConfigDataSavedAndReadBack() => InTempFolder(() =>

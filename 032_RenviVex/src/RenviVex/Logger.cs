@@ -331,6 +331,10 @@ namespace RenviVex
         /// <param name="msg"></param>
         public void log(LogMsgSource src, string msg)
         {
+            // With a filter set, sources below it are not queued; None (no LogFilter) keeps every source.
+            if (Filter != LogMsgSource.None && src < Filter)
+                return;
+
             MsgInfo info = new MsgInfo(src, msg);
 
             lock (_writeLock)
@@ -376,7 +380,7 @@ namespace RenviVex
                     // when log() never signals.
                     _writeEvent.WaitOne(1000);
 
-                    if (!_writeThreadExit)
+                    // Also runs once after _writeThreadExit is set, so the finalizer's wake-up writes what is left.
                     {
                         // Captured before the swap, this is the queue log() has been filling; once
                         // the index flips, new messages go to the other queue, so this one can be
