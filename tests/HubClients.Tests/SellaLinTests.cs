@@ -71,6 +71,21 @@ namespace HubClients.Tests
         }
 
         [Fact]
+        public void FirstStartWritesTheDefaultSettings()
+        {
+            Loopback.InTempDir(dir =>
+            {
+                // As ClientWindow.OpenConfigFile finding no file.
+                var mgr = new ConfigManager_Main("SellaLin");
+                Assert.False(mgr.DoesConfigFileExist());
+                mgr.WriteConfigFile(new ConfigData_Main());
+                Assert.True(mgr.DoesConfigFileExist());
+                var read = (ConfigData_Main)mgr.ReadConfigFile();
+                Assert.Equal((5000, "All", 0), (read.Timeout, read.Products[0].Title, read.Products[0].Dependencies.Count));
+            });
+        }
+
+        [Fact]
         public void ConfigManagerWritesAndReadsServersAndProducts()
         {
             Loopback.InTempDir(dir =>

@@ -24,8 +24,7 @@ namespace SellaLin.Configuration
 
             ServerTests = new Dictionary<int, IServerTest>();
 
-            // The default holds one product titled "All" with null Dependencies, which AddProducts
-            // cannot iterate.
+            // The default holds one product titled "All" with no dependencies.
             Products = new List<Product>()
             {
                 new Product("All")
@@ -35,8 +34,7 @@ namespace SellaLin.Configuration
 
 
     /// <summary>
-    /// Dependencies is left null by this constructor; only products read from the file get an empty
-    /// list.
+    /// A new product starts with an empty Dependencies list.
     /// </summary>
     public class Product
     {
@@ -45,6 +43,7 @@ namespace SellaLin.Configuration
         public Product(String title) 
         {
             Title = title;
+            Dependencies = new List<int>();
         }
     }
 }

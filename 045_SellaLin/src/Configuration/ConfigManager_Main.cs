@@ -358,8 +358,7 @@ namespace SellaLin.Configuration
         }
 
         /// <summary>
-        /// Assumes every product has a non-null Dependencies list; a product built only by the
-        /// constructor throws here.
+        /// Writes each product with its list of dependencies.
         /// </summary>
         private void AddProducts(ref ConfigData_Main cd, ref XmlDocument doc, ref XmlNode commandNode)
         {
