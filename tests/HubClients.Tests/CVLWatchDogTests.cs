@@ -1,12 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using CVLWatchDog;
+using Microsoft.CSharp;
 using Microsoft.Win32;
 using Xunit;
 using ZalsaNex;
@@ -16,12 +17,13 @@ namespace HubClients.Tests
     public class CVLWatchDogTests
     {
         const string Company = @"Software\LANLEDEX GROUP,LLC\";
-        static TcpListener quietAgg;
-        static Process quiet;
+        const string Host = "class H { static void Main(string[] a) { var t = System.Type.GetType(\"CVLWatchDog.WatchDog, CVLWatchDog\"); object w = t.GetProperty(\"Instance\").GetValue(null);" +
+            " t.GetField(\"_aggPort\", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w, int.Parse(a[0]));" +
+            " t.GetMethod(\"StartProcess\").Invoke(w, null); System.Console.ReadLine(); } }";
 
-        static void WriteConfig(string xml)
+        static void WriteConfig(string xml, string dir = "")
         {
-            string path = new ConfigManager("CVLWatchDog").GetConfigFilePath();
+            string path = Path.Combine(dir, new ConfigManager("CVLWatchDog").GetConfigFilePath());
             Directory.CreateDirectory(path.Substring(0, path.Length - @"\config.dat".Length));
             File.WriteAllText(path, xml);
         }
@@ -73,17 +75,19 @@ namespace HubClients.Tests
             }
             var agg = new TcpListener(IPAddress.Loopback, 0);
             agg.Start();
-            typeof(WatchDog).GetField("_aggPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(WatchDog.Instance, ((IPEndPoint)agg.LocalEndpoint).Port);
+            WriteConfig("<Command><MonitorInterval>100</MonitorInterval><StartDelay>0</StartDelay><AggStartupTimeout>0</AggStartupTimeout><AggConnectionTimeout>300</AggConnectionTimeout>" +
+                Proc("1", key, "<Arguments>20</Arguments><CheckAggConnection>true</CheckAggConnection>") + "</Command>", bin);
+            // The watchdog runs in a process of its own, which ends it (no thread of it stays in the test run):
+            // a host compiled here does what the app's window does, its aggregate port set to the test's listener.
+            string host = Path.Combine(bin, "host.exe");
+            Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(new string[0], host) { GenerateExecutable = true }, Host).Errors);
+            var psi = new ProcessStartInfo("mono", $"\"{host}\" {((IPEndPoint)agg.LocalEndpoint).Port}") { WorkingDirectory = bin, UseShellExecute = false, RedirectStandardInput = true };
+            psi.EnvironmentVariables["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory;
+            Process watchDog = Process.Start(psi);
             Func<int> pid = () => Process.GetProcessesByName(exe).Select(p => p.Id).FirstOrDefault();
             Func<Func<bool>, bool> waitFor = cond => { for (int i = 0; i < 100; i++) { if (cond()) return true; Thread.Sleep(100); } return false; };
             try
             {
-                Loopback.InTempDir(dir =>
-                {
-                    WriteConfig("<Command><MonitorInterval>100</MonitorInterval><StartDelay>0</StartDelay><AggStartupTimeout>0</AggStartupTimeout><AggConnectionTimeout>300</AggConnectionTimeout>" +
-                        Proc("1", key, "<Arguments>20</Arguments><CheckAggConnection>true</CheckAggConnection>") + "</Command>");
-                    WatchDog.Instance.StartProcess();
-                });
                 Assert.True(waitFor(() => pid() != 0));
                 int first = pid();
                 Process.GetProcessById(first).Kill();
@@ -97,19 +101,12 @@ namespace HubClients.Tests
             }
             finally
             {
-                // The watchdog runs on to the end of the run: leave it a reachable aggregate and a
-                // same-named program that ends with this process (cat reading our stdin pipe).
-                quietAgg = new TcpListener(IPAddress.Loopback, 0);
-                quietAgg.Start();
-                typeof(WatchDog).GetField("_aggPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(WatchDog.Instance, ((IPEndPoint)quietAgg.LocalEndpoint).Port);
-                string quietExe = Path.Combine(Directory.CreateDirectory(Path.Combine(bin, "quiet")).FullName, exe + ".exe");
-                File.Copy("/bin/cat", quietExe);
-                quiet = Process.Start(new ProcessStartInfo(quietExe) { UseShellExecute = false, RedirectStandardInput = true });
-                waitFor(() => Process.GetProcessesByName(exe).Any(p => p.Id == quiet.Id));
-                for (int i = 0; i < 3; i++, Thread.Sleep(300))
-                    foreach (var p in Process.GetProcessesByName(exe)) if (p.Id != quiet.Id) p.Kill();
+                if (!watchDog.HasExited) watchDog.Kill();
+                watchDog.WaitForExit();
+                foreach (var p in Process.GetProcessesByName(exe)) p.Kill();
                 agg.Stop();
                 Registry.LocalMachine.DeleteSubKey(Company + key);
+                Directory.Delete(bin, true);
             }
         }
     }

@@ -17,12 +17,7 @@ namespace HubClients.Tests
         /// the run works in a temp folder so none lands in the project folder.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void WorkInTemp()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "hubclients_run");
-            Directory.CreateDirectory(dir);
-            Environment.CurrentDirectory = dir;
-        }
+        internal static void WorkInTemp() => TestSupport.WorkInTemp("hubclients_run");
 
         /// <summary>Serves one fixed body on every GET; returns the base URL.</summary>
         public static HttpListener Http(string body, out string url)

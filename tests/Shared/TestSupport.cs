@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
@@ -20,5 +22,18 @@ static class TestSupport
         int port = ((IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
         return port;
+    }
+
+    /// <summary>
+    /// Makes a folder of this run under the temp folder the working folder (Mono takes "C:\ProgramData\..."
+    /// as a name in it) and removes it when the test domain is unloaded or the process ends.
+    /// </summary>
+    public static void WorkInTemp(string name)
+    {
+        string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name + "_" + Process.GetCurrentProcess().Id)).FullName;
+        Environment.CurrentDirectory = dir;
+        EventHandler remove = (s, e) => { try { Directory.Delete(dir, true); } catch (Exception) { } };
+        AppDomain.CurrentDomain.ProcessExit += remove;
+        AppDomain.CurrentDomain.DomainUnload += remove;
     }
 }

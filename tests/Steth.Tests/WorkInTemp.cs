@@ -1,12 +1,9 @@
-using System;
-using System.IO;
-
 namespace Steth.Tests
 {
     static class WorkInTemp
     {
         // The logger writes to "C:\ProgramData\...", a name in the working folder under Mono: work in a temp folder.
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Init() => Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "steth_run")).FullName;
+        internal static void Init() => TestSupport.WorkInTemp("steth_run");
     }
 }
