@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -9,19 +10,29 @@ using Xunit;
 
 namespace CapSure2.Tests
 {
-    public class LicenceGateTests
+    public class LicenceGateTests : IDisposable
     {
         private const string Prefs = @"Software\Microsoft\Policies_Procedures\1.0\Preferences";
         private const int ProductId = 97; // keeps the registry values of the real products (1, 2) untouched
+        private readonly List<string> _written = new List<string>(); // values the test or the handlers write, removed after it
 
-        private static void SetPref(string name, string plain)
+        public void Dispose()
         {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Prefs))
+                foreach (string name in _written)
+                    key.DeleteValue(name, false);
+        }
+
+        private void SetPref(string name, string plain)
+        {
+            _written.Add(name);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Prefs))
                 key.SetValue(name, CryptoEngine.Encrypt(plain, true));
         }
 
-        private static string Fresh(string name)
+        private string Fresh(string name)
         {
+            _written.Add(name);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Prefs))
                 key.DeleteValue(name, false);
             return name;
@@ -66,7 +77,7 @@ namespace CapSure2.Tests
             // CapSure2's Utilities accepts only this answer to its security key: the DLL here does not give it.
             Assert.NotEqual(new Guid("80A19050-16E2-43B9-AF70-7A491A491F76"), handler.GetVerificationKey());
 
-            string licFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "License.lic");
+            string licFile = Path.Combine(TestSupport.TempDir(), "License.lic");
             string lastContact = handler.GetLasLicServiceAccessRegistryValueName(ProductId);
             SetPref(lastContact, DateTime.Now.AddDays(-25).Ticks + ",False");
             int port = TestSupport.FreePort();

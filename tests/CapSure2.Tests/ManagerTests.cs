@@ -34,7 +34,7 @@ namespace CapSure2.Tests
         [Fact]
         public void ManagersLoadPluginsFromServicesAndModulesWithTheLoggingServiceFirst()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string dir = TestSupport.TempDir();
             CompilePlugin(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Services")).FullName, "Probe.Service.dll"), "IService", "Probe.Service");
             CompilePlugin(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Modules")).FullName, "Probe.Module.dll"), "IModule", "Probe.Module");
 

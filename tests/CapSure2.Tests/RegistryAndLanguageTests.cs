@@ -12,6 +12,10 @@ namespace CapSure2.Tests
         public void HardKillDateAndProductIdAreReadFromTheInstallKey()
         {
             const string install = @"Software\LANLEDEX GROUP LLC\CapSure®2.0";
+            // An installation's key and values are put back afterwards; a key the test made is removed.
+            object[] saved;
+            using (RegistryKey existing = Registry.LocalMachine.OpenSubKey(install))
+                saved = existing == null ? null : new[] { existing.GetValue("aa123"), existing.GetValue("ProductId") };
             try
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
@@ -33,7 +37,14 @@ namespace CapSure2.Tests
             }
             finally
             {
-                Registry.LocalMachine.DeleteSubKeyTree(install, false);
+                if (saved == null)
+                    Registry.LocalMachine.DeleteSubKeyTree(install, false);
+                else
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
+                    {
+                        if (saved[0] == null) key.DeleteValue("aa123", false); else key.SetValue("aa123", saved[0]);
+                        if (saved[1] == null) key.DeleteValue("ProductId", false); else key.SetValue("ProductId", saved[1]);
+                    }
             }
         }
 

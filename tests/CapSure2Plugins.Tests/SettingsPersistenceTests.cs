@@ -10,7 +10,8 @@ namespace CapSure2Plugins.Tests
     /// <summary>
     /// The service's Init(core) loads settings.xml and then asks the core for its logger. No ICore
     /// can be made under Mono (it names WPF's Application), so the tests run that loading step alone.
-    /// The file lives where the app keeps it; one there before the test is put back afterwards.
+    /// The file lives where the app keeps it; one there before the test is put back afterwards, and
+    /// the folders the test made are removed.
     /// </summary>
     public class SettingsPersistenceTests : IDisposable
     {
@@ -20,16 +21,18 @@ namespace CapSure2Plugins.Tests
         // path as a URI where it is a separator: that spelling is linked to the same folder.
         static readonly string UriFolder = Folder.Replace('\\', '/');
         readonly string saved;
-        readonly bool linked;
+        readonly bool linked, madeFolder, madeUriParent;
 
         [DllImport("libc")]
         static extern int symlink(string target, string link);
 
         public SettingsPersistenceTests()
         {
+            madeFolder = !Directory.Exists(Folder);
             Directory.CreateDirectory(Folder);
             if (!Directory.Exists(UriFolder))
             {
+                madeUriParent = !Directory.Exists(Path.GetDirectoryName(UriFolder));
                 Directory.CreateDirectory(Path.GetDirectoryName(UriFolder));
                 linked = symlink(Folder, UriFolder) == 0;
             }
@@ -45,6 +48,10 @@ namespace CapSure2Plugins.Tests
                 File.Delete(SettingsFile);
             if (linked)
                 File.Delete(UriFolder);
+            if (madeUriParent)
+                Directory.Delete(Path.GetDirectoryName(UriFolder));
+            if (madeFolder)
+                Directory.Delete(Folder, true);
         }
 
         static SettingsPersisteceService Load()

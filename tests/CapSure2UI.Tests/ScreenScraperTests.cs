@@ -12,10 +12,11 @@ namespace CapSure2UI.Tests
         [Fact]
         public void OutputSizeGoesToTheVirtualCameraKeyOnlyWhenTheDriverCreatedIt()
         {
+            using (RegistryKey installed = Registry.CurrentUser.OpenSubKey(@"Software\Datastead"))
+                if (installed != null) return; // an installed driver's key and values stay untouched
             var scraper = new ScreenScraper("CapSure2", new NullLogger());
             try
             {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Datastead", false);
                 scraper.SetOutputSize(1920, 1080);
                 Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Datastead"));
 

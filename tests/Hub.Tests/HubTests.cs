@@ -107,15 +107,19 @@ namespace Hub.Tests
                 rk.SetValue("Path", dir);
                 rk.SetValue("ExeName", "hubtestsleep");
             }
-            var cd = new ConfigData_Main { WSPort = 0, BaseRegistryKey = "HKEY_CURRENT_USER" };
-            cd.Endpoints.Add(new InstalledApplication("ecserver", "HubTestApp"));
-            var hub = new HubProbe(cd);
+            try
+            {
+                var cd = new ConfigData_Main { WSPort = 0, BaseRegistryKey = "HKEY_CURRENT_USER" };
+                cd.Endpoints.Add(new InstalledApplication("ecserver", "HubTestApp"));
+                var hub = new HubProbe(cd);
 
-            Assert.False(hub.Start(EP_B));
-            Assert.True(hub.Start(EP_A_LOCAL, "30"));
-            Assert.True(Eventually(() => hub.Running(EP_A)));
-            Assert.True(hub.Stop(EP_A));
-            Assert.False(hub.Running(EP_A));
+                Assert.False(hub.Start(EP_B));
+                Assert.True(hub.Start(EP_A_LOCAL, "30"));
+                Assert.True(Eventually(() => hub.Running(EP_A)));
+                Assert.True(hub.Stop(EP_A));
+                Assert.False(hub.Running(EP_A));
+            }
+            finally { Registry.CurrentUser.DeleteSubKey(@"Software\LANLEDEX GROUP,LLC\HubTestApp"); }
         }
 
         [Fact]
@@ -166,12 +170,7 @@ namespace Hub.Tests
             agg.Start();
         }
 
-        static string TempDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "hubtests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
+        static string TempDir() => TestSupport.TempDir("hubtests_");
 
         static bool Eventually(Func<bool> cond)
         {

@@ -9,7 +9,7 @@ namespace LicenceAgent.Tests
 {
     static class Util
     {
-        public static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "licagent_" + Guid.NewGuid().ToString("N"))).FullName;
+        public static string TempDir() => TestSupport.TempDir("licagent_");
 
         /// <summary>Polls every 100 ms, at most tries times.</summary>
         public static bool Eventually(Func<bool> cond, int tries)

@@ -30,10 +30,21 @@ static class TestSupport
     /// </summary>
     public static void WorkInTemp(string name)
     {
-        string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name + "_" + Process.GetCurrentProcess().Id)).FullName;
-        Environment.CurrentDirectory = dir;
+        Environment.CurrentDirectory = RemovedAtEnd(Path.Combine(Path.GetTempPath(), name + "_" + Process.GetCurrentProcess().Id));
+    }
+
+    /// <summary>A new folder under the temp folder, removed when the test domain is unloaded or the process ends.</summary>
+    public static string TempDir(string prefix = "")
+    {
+        return RemovedAtEnd(Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N")));
+    }
+
+    static string RemovedAtEnd(string dir)
+    {
+        Directory.CreateDirectory(dir);
         EventHandler remove = (s, e) => { try { Directory.Delete(dir, true); } catch (Exception) { } };
         AppDomain.CurrentDomain.ProcessExit += remove;
         AppDomain.CurrentDomain.DomainUnload += remove;
+        return dir;
     }
 }

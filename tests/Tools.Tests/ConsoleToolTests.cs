@@ -8,7 +8,7 @@ namespace Tools.Tests
     // The console tools run as the README starts them (mono <exe>) in a temp working folder.
     public class ConsoleToolTests
     {
-        static string NewDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        static string NewDir() => TestSupport.TempDir();
 
         static string Run(string exe, string dir, string args = "", string eventLog = null)
         {
@@ -44,10 +44,12 @@ namespace Tools.Tests
         [Fact]
         public void SaveC3ConfigOverwritesTheBackup()
         {
-            // CommonApplicationData is /usr/share under Mono; the rest of the path is one file name.
+            // CommonApplicationData is /usr/share under Mono (fixed there); the rest of the path is one file name.
+            // Files there before the test are put back afterwards.
             string share = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             string src = Path.Combine(share, @"LanleDex Group LLC\sydeNia\e3_config.dat");
             string prev = Path.Combine(share, @"LanleDex Group LLC\sydeNia\e3_config_prev.dat");
+            byte[][] saved = { File.Exists(src) ? File.ReadAllBytes(src) : null, File.Exists(prev) ? File.ReadAllBytes(prev) : null };
             try
             {
                 File.WriteAllText(src, "new");
@@ -55,7 +57,11 @@ namespace Tools.Tests
                 Run("SaveC3Config.exe", NewDir());
                 Assert.Equal("new", File.ReadAllText(prev));
             }
-            finally { File.Delete(src); File.Delete(prev); }
+            finally
+            {
+                if (saved[0] == null) File.Delete(src); else File.WriteAllBytes(src, saved[0]);
+                if (saved[1] == null) File.Delete(prev); else File.WriteAllBytes(prev, saved[1]);
+            }
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Tools.Tests
             Assert.Equal("Hola", loc.GetLocalizedString(GMLocalization.SPANISH_ID, " CS-HELLO ", "Hello"));
             Assert.Equal("Hello", loc.GetLocalizedString(42, "cs-hello", "Hello"));
             Assert.Equal("Bad", loc.GetLocalizedString(GMLocalization.FRENCH_ID, "cs-bad", "Bad"));
+            File.Delete(csv);
         }
     }
 }
