@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Security;
 using System.Net.Sockets;
-using System.Security.Principal;
 using System.Text;
-using System.Threading.Tasks;
 using Microsoft.Win32;
-using sydeNia.Aggregates;
 using sydeNia.Configuration;
-using TeldaVik.TCP.Servers;
-using TeldaVik.Utilities;
 using Xunit;
 using ZalsaNex;
 
@@ -72,21 +66,25 @@ namespace Hub.Tests
         [Fact]
         public void DisconnectedClientIsRemovedAndUnreadableHeaderDropped()
         {
-            var hub = new HubProbe(new ConfigData_Main { WSPort = 0 });
-            var a = new FakeClient();
-            var b = new FakeClient();
-            hub.Connected(a);
-            hub.Connected(b);
-            hub.Handle(Register(EP_A), a);
-
-            hub.Handle(Request(EP_B, EP_A), b);
-            Assert.Single(a.Sent);
-            hub.Handle(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, b);
-            hub.Disconnected(a);
-            Assert.True(a.Disposed);
-            hub.Handle(Request(EP_B, EP_A), b);
-            Assert.Single(a.Sent);
-            Assert.Empty(b.Sent);
+            using (var hub = new RealHub())
+            using (var b = new HubClient(EP_B))
+            {
+                using (var a = new HubClient(EP_A))
+                    Assert.True(RealHub.Eventually(() => { b.SendToRemote(Request(EP_B, EP_A)); return a.Next<IsEndpointRunningReq>(100) != null; }));
+                // a header the hub can't read: it drops that connection
+                using (var raw = new TcpClient("127.0.0.1", 9104))
+                {
+                    NetworkStream s = raw.GetStream();
+                    s.Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 0, 8);
+                    s.ReadTimeout = 5000;
+                    Assert.Equal(0, s.Read(new byte[1], 0, 1));
+                }
+                // b, a and the raw client came, a and the raw client went: the hub's log counts b alone
+                string log = Path.Combine(hub.Dir, @"C:\ProgramData\/LANLEDEX GROUP LLC\sydeNia\log.txt");
+                Func<string[]> counts = () => File.Exists(log) ? File.ReadAllLines(log).Where(l => l.Contains("Total clients:")).ToArray() : new string[0];
+                Assert.True(RealHub.Eventually(() => counts().Length == 5));
+                Assert.EndsWith("Total clients: 1", counts().Last());
+            }
         }
 
         [Fact]
@@ -171,35 +169,5 @@ namespace Hub.Tests
             return b;
         }
         #endregion
-    }
-
-    /// <summary>NormalAggregate with its protected handlers opened for the tests; not started.</summary>
-    class HubProbe : NormalAggregate
-    {
-        public HubProbe(ConfigData_Main cd) { Initialize((src, msg) => { }, cd); }
-        public void Connected(ILocalClient c) { _localServer_ClientConnected(this, c); }
-        public void Disconnected(ILocalClient c) { _localServer_ClientDisconnected(this, c); }
-        public void Handle(byte[] msg, ILocalClient c) { HandleLocalMessage(msg, c); }
-    }
-
-    class FakeClient : ILocalClient
-    {
-        public List<byte[]> Sent = new List<byte[]>();
-        public bool Disposed;
-        public Socket socket { get; set; }
-        public SslStream stream { get; set; }
-        public NegotiateStream negStream { get; set; }
-        public string remoteEndPoint { get; set; }
-        public IIdentity Identity { get; set; }
-        public object Token { get; set; }
-        public short MessageCheckPattern { get; set; }
-        public PendingBuffer2 MessageBuilder_PB { get; set; }
-        public WSMessageBuilder MessageBuilder_WS { get; set; }
-        public int SendTimeout { get; set; }
-        public void Dispose() { Disposed = true; }
-        public void Clone(out ILocalClient clone) { clone = null; }
-        public bool SendMessage(byte[] buffer) { Sent.Add(buffer); return true; }
-        public void Disconnect() { }
-        public void EnqueueMessageTask(Task todo) { todo.RunSynchronously(); }
     }
 }
