@@ -45,23 +45,16 @@ namespace Tools.Tests
         public void SaveC3ConfigOverwritesTheBackup()
         {
             // CommonApplicationData is /usr/share under Mono (fixed there); the rest of the path is one file name.
-            // Files there before the test are put back afterwards.
             string share = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             string src = Path.Combine(share, @"LanleDex Group LLC\sydeNia\e3_config.dat");
             string prev = Path.Combine(share, @"LanleDex Group LLC\sydeNia\e3_config_prev.dat");
-            byte[][] saved = { File.Exists(src) ? File.ReadAllBytes(src) : null, File.Exists(prev) ? File.ReadAllBytes(prev) : null };
-            try
+            PrivateShare.Run(() =>
             {
                 File.WriteAllText(src, "new");
                 File.WriteAllText(prev, "old");
                 Run("SaveC3Config.exe", NewDir());
                 Assert.Equal("new", File.ReadAllText(prev));
-            }
-            finally
-            {
-                if (saved[0] == null) File.Delete(src); else File.WriteAllBytes(src, saved[0]);
-                if (saved[1] == null) File.Delete(prev); else File.WriteAllBytes(prev, saved[1]);
-            }
+            });
         }
 
         [Fact]
