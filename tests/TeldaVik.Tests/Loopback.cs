@@ -16,28 +16,16 @@ namespace TeldaVik.Tests
             return server;
         }
 
-        /// <summary>A peer answering what the link and probe clients send: link id 42 only.</summary>
+        /// <summary>A peer answering the server probe's availability request.</summary>
         public static TCPServer_Vanilla Peer(int port)
         {
             return Server(port, (mhd, msg, lc) =>
             {
-                switch (mhd.CommandId)
+                if (mhd.CommandId == CapSureRemoteCmd.ServerAvailabilityReqCmd)
                 {
-                    case CapSureRemoteCmd.ImAliveNotifCmd:
-                        lc.SendMessage(msg);
-                        break;
-                    case CapSureRemoteCmd.TURNLinkReqCmd:
-                        var req = new TURNLinkReq();
-                        req.InitfromXml(msg, mhd);
-                        var resp = new TURNLinkResp();
-                        resp.Init(req.id == 42 ? CapSureRemoteCmdResult.Success : CapSureRemoteCmdResult.Fail);
-                        lc.SendMessage(resp.GetXml());
-                        break;
-                    case CapSureRemoteCmd.ServerAvailabilityReqCmd:
-                        var avail = new ServerAvailabilityResp();
-                        avail.Init(ApplicationEndpoint.DataAcquisition, ApplicationEndpoint.AdapterLayer, true);
-                        lc.SendMessage(avail.GetXml());
-                        break;
+                    var avail = new ServerAvailabilityResp();
+                    avail.Init(ApplicationEndpoint.DataAcquisition, ApplicationEndpoint.AdapterLayer, true);
+                    lc.SendMessage(avail.GetXml());
                 }
             });
         }

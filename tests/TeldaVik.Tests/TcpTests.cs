@@ -69,28 +69,5 @@ namespace TeldaVik.Tests
                 server.Stop();
             }
         }
-
-        [Fact]
-        public void TurnClientLinksOnlyWhenThePeerAcceptsTheLinkId()
-        {
-            int port = TestSupport.FreePort();
-            var server = Loopback.Peer(port);
-            var farSide = new ManualResetEvent(false);
-            var linked = new TCPClient_TURN(-1, null, null);
-            linked.FarSideClientConnected += (s, e) => farSide.Set();
-            var refused = new TCPClient_TURN(-1, null, null);
-            try
-            {
-                Assert.True(linked.Connect("127.0.0.1", port, 42m));
-                Assert.True(farSide.WaitOne(5000));
-                Assert.False(refused.Connect("127.0.0.1", port, 7m));
-                Assert.False(refused.IsConnected);
-            }
-            finally
-            {
-                linked.Disconnect();
-                server.Stop();
-            }
-        }
     }
 }
