@@ -194,7 +194,7 @@ namespace Vitals.Tests
         [Fact]
         public void ServiceProcessAnswersWithTheReadingsOfItsConfig()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = TestSupport.TempDir();
             foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
             File.Copy(typeof(VitalsService).Assembly.Location, Path.Combine(dir, "GM_WAVitalsService.exe"));

@@ -15,7 +15,7 @@ using ZalsaNex;
 /// </summary>
 sealed class RealHub : IDisposable
 {
-    public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "realhub_" + Guid.NewGuid().ToString("N"))).FullName;
+    public readonly string Dir = TestSupport.TempDir("realhub_");
     readonly string _cwd = Environment.CurrentDirectory;
     readonly List<Process> _programs = new List<Process>();
 
