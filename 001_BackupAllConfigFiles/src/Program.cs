@@ -81,10 +81,12 @@ namespace BackupAllConfigFiles
                     {
                         string destBackup = paths[i] + @"\_prevconfig.dat";
                         // CopyFile already deletes the destination, so this earlier delete repeats
-                        // that step; the log line runs even when the copy fails.
+                        // that step; success is logged only when the copy succeeds.
                         DeleteFile(destBackup);
-                        CopyFile(srcBackup, destBackup);
-                        log("Backed up: " + srcBackup);
+                        if (CopyFile(srcBackup, destBackup))
+                            log("Backed up: " + srcBackup);
+                        else
+                            log("Backup FAILED: " + srcBackup);
                     }
                     if (paths[i].ToLower().EndsWith("encounterconnection"))
                     {
