@@ -154,7 +154,11 @@ namespace CameraControlManager
             cm.Init(ApplicationEndpoint.PELCO_HANDLER, ApplicationEndpoint.CAMERACONTROLMANAGER,
                 PelcoCommandEnm.Connect, PelcoSpeedEnm.Slow, ps_COMPort);
             byte[] msg = cm.GetXml();
-            _PS_Connection.SendToRemote(msg);
+            PS_Connection conn = _PS_Connection;
+            if (conn != null)
+            {
+                conn.SendToRemote(msg);
+            }
         }
 
         private void PS_MessageHandler(ref byte[] msg, ref MessageHeaderData mhd)
