@@ -92,6 +92,8 @@ namespace CameraControlManager
         {
             if (SetIsConnecting())
             {
+                try
+                {
                 client = new TcpClient();
                 client.Connect(ip, port);
                 stream = client.GetStream();
@@ -102,7 +104,11 @@ namespace CameraControlManager
                 read_t.Start();
 
                 authEvent.WaitOne(5000);
-                IsConnecting = false;
+                }
+                finally
+                {
+                    IsConnecting = false;
+                }
             }
         }
 
