@@ -317,7 +317,7 @@ namespace CapSure2
                         // keeps the default.
                         if (currentLine.Length > 15)
                         {
-                            if (currentLine.Trim().Substring(0, 11).ToLower() == "<activelang")
+                            if (currentLine.Trim().ToLower().StartsWith("<activelang", StringComparison.Ordinal))
                             {
                                 if (currentLine.Split('>')[1].Split('<')[0] != String.Empty)
                                 {
