@@ -19,15 +19,16 @@ namespace CapSure2.Core
             // sees the file's current contents.
             document.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 
-            foreach (XmlElement xElement in document.DocumentElement)
+            foreach (XmlNode xElement in document.DocumentElement)
             {
                 if (xElement.Name.Equals(heading))
                 {
                     foreach (XmlNode xNode in xElement.ChildNodes)
                     {
-                        // Matched by position: every child must carry at least two attributes, the
-                        // first being the key and the second the value.
-                        if (xNode.Attributes[0].Value.Equals(setting))
+                        // Matched by position: children without attributes are skipped; a matching
+                        // child must carry at least two attributes, the first being the key and the
+                        // second the value.
+                        if (xNode.Attributes != null && xNode.Attributes.Count > 0 && xNode.Attributes[0].Value.Equals(setting))
                         {
                             xNode.Attributes[1].Value = newValue;
                             isModified = true;
@@ -59,13 +60,13 @@ namespace CapSure2.Core
             document.XmlResolver = null;
             document.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 
-            foreach (XmlElement xElement in document.DocumentElement)
+            foreach (XmlNode xElement in document.DocumentElement)
             {
                 if (xElement.Name.Equals(heading))
                 {
                     foreach (XmlNode xNode in xElement.ChildNodes)
                     {
-                        if (xNode.Attributes[0].Value.Equals(setting))
+                        if (xNode.Attributes != null && xNode.Attributes.Count > 0 && xNode.Attributes[0].Value.Equals(setting))
                         {
                             return xNode.Attributes[1].Value;
                         }
