@@ -52,6 +52,10 @@ namespace CapSure2.Core.UserInterface.ListBoxSettings
         public void InitDefault(IList<ButtonBase> btnList)
         {
             lstAvailableButtons.Clear();
+            foreach (ButtonBase btn in btnList)
+            {
+                lstAvailableButtons.Add(btn);
+            }
             
 
             FireChangeEvent();
