@@ -336,10 +336,11 @@ namespace CapSure2.Dicom
         private void rbNoPACS_Checked(object sender, RoutedEventArgs e)
         {
             // If IsNotVistA is false, No PACS cannot stay selected and the choice jumps to PACS
-            // only. The station and network groups below are still disabled.
+            // only. The station and network groups are then left as PACS only sets them.
             if (!DicomPanelViewModel.Instance.IsNotVistA)
             {
                 rbNonCapSureCloud.IsChecked = true;
+                return;
             }
             else
             {
