@@ -64,6 +64,8 @@ namespace CapSure2.Dicom
             for (int index = 0; index < this.lstSessions.Items.Count; index++)
             {
                 ListViewItem item = (ListViewItem)this.lstSessions.ItemContainerGenerator.ContainerFromIndex(index);
+                if (item == null)
+                    continue;
                 GridViewRowPresenter grpr = FindVisualChild<GridViewRowPresenter>(item);
                 // The row presenter's first child is the cell of the first column, whose template
                 // holds the ckTransfer check box.
