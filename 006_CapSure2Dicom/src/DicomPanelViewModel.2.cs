@@ -784,19 +784,19 @@ namespace CapSure2.Dicom
 
                             // Pull demographics from worklist
                             CurrentPatient.PatientName = CurrentWorklist.PatientsName;
-                            // Assumes a DICOM "Last^First" name; a name without '^' makes index 1
-                            // throw, which the outer catch logs, and the session is then not
-                            // created.
+                            // Assumes a DICOM "Last^First" name; a name without '^' leaves the
+                            // first name empty.
                             string[] patientFullName = CurrentPatient.PatientName.Split('^');
                             CurrentPatient.LastName = patientFullName[0];
-                            CurrentPatient.FirstName = patientFullName[1];
+                            CurrentPatient.FirstName = patientFullName.Length > 1 ? patientFullName[1] : string.Empty;
                             CurrentPatient.PatientID = CurrentWorklist.PatientID;
                             // PatientsBirthDate must be DICOM DA format yyyyMMdd, e.g. "19800215";
-                            // a shorter or blank value throws.
-                            CurrentPatient.DateOfBirth = new DateTime(Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(0, 4)), Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(4, 2)), Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(6, 2)));
-                            // PatientsSex must match a SEX member name, ignoring case, or parsing
-                            // throws.
-                            CurrentPatient.Gender = (SEX)Enum.Parse(typeof(SEX), CurrentWorklist.PatientsSex, true);
+                            // a blank value is skipped.
+                            if (IsFieldValid(CurrentWorklist.PatientsBirthDate))
+                                CurrentPatient.DateOfBirth = new DateTime(Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(0, 4)), Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(4, 2)), Int32.Parse(CurrentWorklist.PatientsBirthDate.Substring(6, 2)));
+                            // A non-blank PatientsSex must match a SEX member name, ignoring case.
+                            if (IsFieldValid(CurrentWorklist.PatientsSex))
+                                CurrentPatient.Gender = (SEX)Enum.Parse(typeof(SEX), CurrentWorklist.PatientsSex, true);
                             WFNewPatientLastName = CurrentPatient.LastName;
                             WFNewPatientFirstName = CurrentPatient.FirstName;
                             WFNewPatientID = CurrentPatient.PatientID;
