@@ -553,6 +553,8 @@ namespace CapSure2.Dicom
 
                     // doingWorklistSearch is reset here, so the no-match text is only updated for
                     // the search that set the flag.
+                    dispMain.BeginInvoke((Action)(() =>
+                    {
                     if (this.doingWorklistSearch)
                     {
                         WorklistNoFind = string.Empty;
@@ -567,6 +569,7 @@ namespace CapSure2.Dicom
                         }
                         this.doingWorklistSearch = false;
                     } 
+                    }), System.Windows.Threading.DispatcherPriority.Normal);
 
                 }
                 catch (Exception e)
