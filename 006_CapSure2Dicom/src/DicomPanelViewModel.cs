@@ -761,11 +761,9 @@ namespace CapSure2.Dicom {
 			var delString = SessionManager.ActiveSession.FolderName;
 			var sList = Utility.ReadSessionRegistry();
 
-			// The folder is removed with its trailing ';' first, then bare (the last entry has no
-			// ';'), then any doubled separators are collapsed. For "a;b;c" with b, the result is
-			// "a;c". A name that is a substring of another name is removed from that name as well.
-			sList = sList.Replace(delString + ";", "");
-			sList = sList.Replace(delString, "");
+			// Only entries equal to the folder name are removed, then any doubled separators are
+			// collapsed. For "a;b;c" with b, the result is "a;c".
+			sList = string.Join(";", sList.Split(';').Where(s => s != delString));
 
 			sList = sList.Replace(";;", ";");
 
