@@ -382,9 +382,9 @@ namespace CapSure2.Dicom.SessionItemGen
         }
 
         /// <summary>
-        /// Writes the item as a .dcm into folderName only while that folder is dirty. The flag is
-        /// cleared only after the image file is written, so an exception leaves it dirty for the
-        /// next call.
+        /// Writes the item as a .dcm into folderName only while that folder is dirty. For an image
+        /// the flag is cleared only after the file is written, so an exception leaves it dirty for
+        /// the next call. For a PDF it is cleared once SavePdf2Dcm returns, which logs its own errors.
         /// </summary>
         public override void Save(string folderName, bool useMirror)
         {
@@ -397,7 +397,10 @@ namespace CapSure2.Dicom.SessionItemGen
                     // Delete builds the same path, so it finds the files written here.
                     _filename = folderName + "\\" + this.Name + this.Extension;
                     if (pdf)
+                    {
                         SavePdf2Dcm(_filename);
+                        SetDirtyFolder(folderName, false);
+                    }
                     else
                     {
                         using (MemoryStream JBstream = new MemoryStream())
