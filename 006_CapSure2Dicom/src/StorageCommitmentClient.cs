@@ -217,9 +217,9 @@ namespace CapSure2.Dicom
         /// </summary>
         protected override void OnReceiveNActionResponse(byte presentationID, ushort messageIdRespondedTo, DicomUID affectedClass, DicomUID affectedInstance, ushort actionTypeID, DcmDataset dataset, DcmStatus status)
         {
-            // Only a successful N-ACTION status shuts the network down here; any other status
-            // leaves the connection open in this handler.
-            if (status.State == DcmState.Success)
+            // Only a failed N-ACTION status shuts the network down here; a successful status
+            // leaves the connection open for the N-EVENT-REPORT.
+            if (status.State != DcmState.Success)
             {
                 ShutdownNetwork();
             }
