@@ -495,7 +495,7 @@ namespace CapSure2.Dicom
         {
             CryptoStream cryptoStream = null;
             RijndaelManaged rm = new RijndaelManaged();
-            byte[] pixelData = stream.GetBuffer();
+            byte[] pixelData = stream.ToArray();
             rm.KeySize = 256;
             rm.BlockSize = 256;
             rm.Mode = CipherMode.CBC;
