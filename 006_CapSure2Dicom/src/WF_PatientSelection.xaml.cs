@@ -19,14 +19,23 @@ namespace CapSure2.Dicom
 
 
         /// <summary>
-        /// Paste is replaced, not allowed: CanExecute is false and the event is handled, so the
+        /// Paste is replaced: CanExecute is true and the paste itself is handled in PreviewExecuted, so the
         /// TextBox never runs its own paste. The whole field is overwritten with the clipboard text
         /// minus Œ, œ and Ÿ. Those three lie outside the allowed ranges used by the TextChanged
         /// checks.
         /// </summary>
         private void Can_Execute_Paste(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false; // cancel the command
+            e.CanExecute = true; // the paste runs through Paste_PreviewExecuted
+            TextBox tbInput = (TextBox)sender;
+            CommandManager.RemovePreviewExecutedHandler(tbInput, Paste_PreviewExecuted);
+            CommandManager.AddPreviewExecutedHandler(tbInput, Paste_PreviewExecuted);
+            e.Handled = true;
+        }
+
+        private void Paste_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Command != ApplicationCommands.Paste) return;
             TextBox tbInput = (TextBox)sender;
             String clipBoard = System.Windows.Clipboard.GetText();
             tbInput.Text = clipBoard.Replace("Œ", "").Replace("œ", "").Replace("Ÿ", "");
