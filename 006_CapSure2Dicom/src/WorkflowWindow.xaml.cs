@@ -82,7 +82,7 @@ namespace CapSure2.Dicom
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            Close();
+            Hide();
             e.Cancel = true;
         }
 
