@@ -34,13 +34,17 @@ namespace CapSure2.Dicom
             _dataset.AddElement(DicomTags.RequestingService);
             _dataset.AddElement(DicomTags.RequestedProcedureDescription);
 
+            _dataset.AddElement(DicomTags.AdmissionID);
+            _dataset.AddElement(DicomTags.SpecialNeeds);
+            _dataset.AddElement(DicomTags.CurrentPatientLocation);
+            _dataset.AddElement(DicomTags.PatientState);
+
             // requested procedure code sequence
             var code = new DcmItemSequenceItem();
             {
-                code.Dataset.AddElement(DicomTags.AdmissionID);
-                code.Dataset.AddElement(DicomTags.SpecialNeeds);
-                code.Dataset.AddElement(DicomTags.CurrentPatientLocation);
-                code.Dataset.AddElement(DicomTags.PatientState);
+                code.Dataset.AddElement(DicomTags.CodeValue);
+                code.Dataset.AddElement(DicomTags.CodingSchemeDesignator);
+                code.Dataset.AddElement(DicomTags.CodeMeaning);
             }
             var rpcs = new DcmItemSequence(DicomTags.RequestedProcedureCodeSequence);
             rpcs.AddSequenceItem(code);

@@ -41,6 +41,9 @@ namespace Dicom.Data
         public static readonly DicomTag AnatomicRegionSequence = new DicomTag(0x0008, 0x2218, "SQ", "AnatomicRegionSequence");
         public static readonly DicomTag BodyPartExamined = new DicomTag(0x0018, 0x0015, "CS", "BodyPartExamined");
         public static readonly DicomTag BurnedInAnnotation = new DicomTag(0x0028, 0x0301, "CS", "BurnedInAnnotation");
+        public static readonly DicomTag CodeMeaning = new DicomTag(0x0008, 0x0104, "LO", "CodeMeaning");
+        public static readonly DicomTag CodeValue = new DicomTag(0x0008, 0x0100, "SH", "CodeValue");
+        public static readonly DicomTag CodingSchemeDesignator = new DicomTag(0x0008, 0x0102, "SH", "CodingSchemeDesignator");
         public static readonly DicomTag ConfidentialityConstraintOnPatientDataDescription = new DicomTag(0x0040, 0x3001, "LO", "ConfidentialityConstraintOnPatientDataDescription");
         public static readonly DicomTag ContentDate = new DicomTag(0x0008, 0x0023, "DA", "ContentDate");
         public static readonly DicomTag ConversionType = new DicomTag(0x0008, 0x0064, "CS", "ConversionType");
