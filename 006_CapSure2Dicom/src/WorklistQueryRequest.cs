@@ -87,8 +87,9 @@ namespace CapSure2.Dicom
             set
             {
                 DcmElement modalityTagElement = GetModalityElement();
-                // The enum name is written as text, so the getter can parse it back.
-                modalityTagElement.SetValueString(value.ToString());
+                // The enum name is written as text, so the getter can parse it back. ALL is written
+                // as an empty value, which matches any modality and reads back as ALL.
+                modalityTagElement.SetValueString(value == Modalities.ALL ? string.Empty : value.ToString());
                 NotifyPropertyChanged("Modality");
             }
         }
