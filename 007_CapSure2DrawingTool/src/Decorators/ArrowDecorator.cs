@@ -184,7 +184,10 @@ namespace CapSure2.DrawingTool.Decorators
                     tt2.Y = this.points[0].Y;
                     // points[1] does not exist until a second point has been added.
                     if (this.Count > 1)
-                        rt2.Angle = Math.Atan2(this.points[0].Y - this.points[1].Y, this.points[0].X - this.points[1].X) * 180 / Math.PI;
+                    {
+                        rt.Angle = Math.Atan2(this.points[0].Y - this.points[1].Y, this.points[0].X - this.points[1].X) * 180 / Math.PI;
+                        rt2.Angle = rt.Angle + 180;
+                    }
                     break;
                 case 1:
                     tt.X = this.points[1].X;
