@@ -76,10 +76,13 @@ namespace CapSure2.DrawingTool.Draw
                 return;
             }
 
-            // skip rebuilding when the text was set to empty
+            // rebuild when the text was set to empty, so the old text is removed
             if (e.Property == LabelObject.TextProperty &&
                 (e.NewValue as string) == string.Empty)
+            {
+                BuildGeometry();
                 return;
+            }
 
             // Any other change rebuilds, including Visible, Position-related font properties and
             // non-empty Text.
