@@ -72,7 +72,7 @@ namespace CapSure2.DrawingTool.Logic
             grid.Children.Add(canvasToDrawOn);
             canvas.Children.Clear();
             foreach (ObjectDraw d in DrawObjects)
-                d.Bind(canvas.Children);
+                d.Bind(canvasToDrawOn.Children);
 
             // Uniform stretch scales the canvas-sized overlay to the image size, so shapes placed
             // in screen coordinates land on the same image spot; a 500x400 canvas over a 1000x800
