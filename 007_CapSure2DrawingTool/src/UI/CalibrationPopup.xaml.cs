@@ -293,7 +293,7 @@ namespace CapSure2.DrawingTool.UI
         {
             // The file name comes from Name, so an empty name cannot be saved. For example, "Lens
             // A" becomes "Lens A.ixm" in the shared folder.
-            if (string.IsNullOrEmpty(this.WorkingCalibration.Name))
+            if (string.IsNullOrEmpty(this.WorkingCalibration.Name) || this.WorkingCalibration.Name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
             {
                 MessageBox.Show(Core.Utilities.Instance.Localize("Please_enter_the_calibration_name"));
                 return;
