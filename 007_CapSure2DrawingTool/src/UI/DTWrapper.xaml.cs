@@ -25,6 +25,9 @@ namespace CapSure2.DrawingTool.UI
             InitializeComponent();
             if (DrawCanv != null)
             {
+                DrawCanv.MouseDown -= new MouseButtonEventHandler(Canvas_MouseDown);
+                DrawCanv.MouseUp -= new MouseButtonEventHandler(DrawCanv_MouseUp);
+                DrawCanv.MouseMove -= new MouseEventHandler(DrawCanv_MouseMove);
                 DrawCanv.MouseDown += new MouseButtonEventHandler(Canvas_MouseDown);
                 DrawCanv.MouseUp += new MouseButtonEventHandler(DrawCanv_MouseUp);
                 DrawCanv.MouseMove += new MouseEventHandler(DrawCanv_MouseMove);
