@@ -179,14 +179,14 @@ namespace CapSure2.DrawingTool.UI
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            BindControls();
+            if (settings != null) BindControls();
         }
 
         private void txtDynamicText_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Copies the text on every keystroke, because a TwoWay binding on TextBox.Text updates
             // its source only when focus is lost.
-            settings.DynamicText = (sender as TextBox).Text;
+            if (settings != null) settings.DynamicText = (sender as TextBox).Text;
         }
 
 
