@@ -180,7 +180,7 @@ namespace CapSure2.DrawingTool.UI
                 Calibration cal = (Calibration)(lbCalibrations.SelectedItem);
                 if (CurrentCalibration == null)
                 {
-                    CurrentCalibration = new Calibration();
+                    _curentCalibration = new Calibration();
                 }
                 CurrentCalibration.MeasureUnit = cal.MeasureUnit;
                 CurrentCalibration.CalibrationFactor1 = cal.CalibrationFactor1;
@@ -277,6 +277,8 @@ namespace CapSure2.DrawingTool.UI
         private bool LoadFromXmlPath(string path)
         {
             bool isCompleteLoad = true;
+            try
+            {
             using (XmlTextReader txtReader = new XmlTextReader(path))
             {
                 // With no resolver, external DTDs and entities referenced by the file are not
@@ -314,6 +316,11 @@ namespace CapSure2.DrawingTool.UI
                     }
                 }
                 txtReader.Close();
+            }
+            }
+            catch (XmlException)
+            {
+                isCompleteLoad = false;
             }
             // Selecting the last entry runs BindCurrentItem, which enables the editors for it.
             if (List.Count > 0)
