@@ -76,12 +76,18 @@ namespace CapSure2.DShowSources
             MyDShowHelper.RemoveAllFiltersButSome(gb, toKeep);
             // The action runs against the stripped graph, so any format it picks is in effect when
             // the graph is reassembled.
-            act();
-            _dshowVideo.Logger.Debug("DShowPropPage->Rebuilding graph...");
-            _dshowVideo.AssembleFullGraph();
-            RefreshInfo();
-            UpdateControls();
-            _dshowVideo.Play();
+            try
+            {
+                act();
+            }
+            finally
+            {
+                _dshowVideo.Logger.Debug("DShowPropPage->Rebuilding graph...");
+                _dshowVideo.AssembleFullGraph();
+                RefreshInfo();
+                UpdateControls();
+                _dshowVideo.Play();
+            }
         }
         #endregion
         #region Event Handlers
