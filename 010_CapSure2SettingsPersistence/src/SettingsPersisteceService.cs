@@ -47,7 +47,10 @@ namespace CapSure2.SettingsPersistence
 
                     xmlDocument.Load(documentPath);
                 else
+                {
+                    Directory.CreateDirectory(filePath);
                     xmlDocument.LoadXml("<capsure2></capsure2>");
+                }
 
             }
             catch (DirectoryNotFoundException)
