@@ -184,6 +184,14 @@ namespace CapSure2.UserInterface
               BindingFlags.NonPublic | BindingFlags.Instance);
 
       object eventHandlersStore = propertyInfo1.GetValue(b, null);
+      if (eventHandlersStore == null)
+      {
+        // no handlers stored yet, so there is nothing to save or remove; the empty entry lets
+        // the restore take the substitute off again
+        _buttonFunctionHash.Add(b, null);
+        b.Click += subFunction;
+        return;
+      }
 
       Type type2 = eventHandlersStore.GetType();
       MethodInfo method = type2.GetMethod("GetRoutedEventHandlers",
@@ -195,7 +203,7 @@ namespace CapSure2.UserInterface
               method.Invoke(eventHandlersStore, parametersArray);
 
       //save handlers to a dictionary for restore later
-      foreach (var handlerInfo in invokedEvents)
+      foreach (var handlerInfo in invokedEvents ?? new RoutedEventHandlerInfo[0])
       {
         Delegate handlerDelegate = handlerInfo.Handler;
 
@@ -226,8 +234,13 @@ namespace CapSure2.UserInterface
         }
       }
 
-      // attach new function to button (the four buttons above keep their old function as well)
-      b.Click += subFunction;
+      if (!_buttonFunctionHash.ContainsKey(b))
+        _buttonFunctionHash.Add(b, null);
+
+      // attach new function to button (the four buttons above keep their old function as well);
+      // an empty entry restores none
+      if (subFunction != null)
+        b.Click += subFunction;
     }
 
     public ButtonBase GetButtonFromToolTip(string toolTip)
