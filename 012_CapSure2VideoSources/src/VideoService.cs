@@ -842,6 +842,7 @@ namespace CapSure2.VideoSources
             if (pipsources.Contains(name))
             {
                 pipsources.Remove(name);
+                pipsources.Add(MainVideoSource());
             }
             // SetMainVideoSource and each AddVideoSource post to the same dispatcher at Normal
             // priority, so they run in call order. All sources are cleared, the named one becomes
@@ -929,7 +930,9 @@ namespace CapSure2.VideoSources
 
                     if (splitSources.Length > 0)
                     {
-                        var mainSource = FindUnusedVideoSourceByName(splitSources[0]);
+                        // An even count means no main name was saved, so the entries start with a PIP.
+                        int firstPip = splitSources.Length % 2;
+                        var mainSource = firstPip == 1 ? FindUnusedVideoSourceByName(splitSources[0]) : null;
                         if (mainSource != null)
                         {
                             // Restoring goes through AddSource, so each restored source is
@@ -938,7 +941,7 @@ namespace CapSure2.VideoSources
                             AddSource(mainSource);
                         }
 
-                        for (int i = 1; i < splitSources.Length; i += 2)
+                        for (int i = firstPip; i < splitSources.Length; i += 2)
                         {
                             var sourceName = splitSources[i];
                             var rectArray = splitSources[i + 1].Split(VIDEO_SOURCE_COORDINATE_SEPARATOR.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
