@@ -1,6 +1,7 @@
 namespace ZalsaNex
 {
     using System;
+using System.Web;
     using System.Xml;
     using System.Xml.Linq;    
 
@@ -44,15 +45,13 @@ namespace ZalsaNex
         }
 
         /// <summary>
-        /// queryParam is concatenated as the enum name, not its number, and is left unquoted;
-        /// queryValue is inserted without escaping, so a quote or backslash in it changes the JSON
-        /// text.
+        /// queryParam is written as its integer value; queryValue is escaped as a JSON string.
         /// </summary>
         public string GetJSON()
         {          
             string jsonStr = "{" +
-                             "\"queryParam\":" + queryParam + "," +                             
-                             "\"queryValue\":\"" + queryValue + "\"}";
+                             "\"queryParam\":" + (int)queryParam + "," +                             
+                             "\"queryValue\":\"" + HttpUtility.JavaScriptStringEncode(queryValue) + "\"}";
             return jsonStr;
         }
 
@@ -89,7 +88,7 @@ namespace ZalsaNex
                 AddXmlElementLevel2(ref xmlDoc, ref _nodeLevel1, X_COMMAND_ID, CommandId2Str());
                 AddXmlElementLevel2(ref xmlDoc, ref _nodeLevel1, X_STATUS, StatusResultId2Str());
 
-                // The XML form carries the parameter as its integer value, unlike GetJSON.
+                // The XML form carries the parameter as its integer value, as GetJSON does.
                 AddXmlElementLevel2(ref xmlDoc, ref _nodeLevel1, X_PARAM, (int)queryParam);
 
                 AddXmlElementLevel2(ref xmlDoc, ref _nodeLevel1, X_VALUE, queryValue);
