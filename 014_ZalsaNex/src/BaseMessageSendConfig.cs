@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -40,16 +41,17 @@ namespace ZalsaNex
             return GetByteStream(this);
         }
         /// <summary>
-        /// Both values are written into the JSON text exactly as they are.
+        /// Both values are written into the JSON text as escaped JSON strings.
         /// </summary>
         public string GetJSON()
         {
             string retVal = "{" +
-                "\"fileName\":\"" + fileName + "\"," +
-                "\"fileData\":\"" + fileData + "\"" +
+                "\"fileName\":\"" + HttpUtility.JavaScriptStringEncode(fileName) + "\"," +
+                "\"fileData\":\"" + HttpUtility.JavaScriptStringEncode(fileData) + "\"" +
                 "}";
             return retVal;
         }
+
         /// <summary>
         /// A false return means at least one of the two file fields could not be read; any field
         /// already set stays as it was.
