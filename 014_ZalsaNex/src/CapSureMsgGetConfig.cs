@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 
 namespace ZalsaNex
@@ -39,9 +40,9 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            // fileName is inserted without escaping. A name containing a quote or a backslash,
-            // such as a Windows path, produces JSON that InitFromJSON will reject.
-            return String.Format("{{\"fileName\":\"{0}\"}}", fileName);
+            // fileName is escaped so that quotes, backslashes and control characters, such as in
+            // a Windows path, still produce JSON that InitFromJSON can read.
+            return String.Format("{{\"fileName\":\"{0}\"}}", HttpUtility.JavaScriptStringEncode(fileName));
         }
 
         public override bool InitFromJSON(dynamic json_o)
@@ -159,9 +160,8 @@ namespace ZalsaNex
             int iItem = (int)StatusResultId;
             // Result is written as the numeric enum value, and InitFromJSON casts it straight
             // back. Renumbering CapSureRemoteCmdResult therefore changes what older peers read.
-            // fileName and fileData are not escaped, so the same quote and backslash rule as in
-            // the request applies.
-            return "{" + "\"Result\":" + iItem.ToString() + ",\"fileName\":\"" + fileName + "\",\"fileData\":\"" + fileData + "\"}";
+            // fileName and fileData are escaped in the same way as in the request.
+            return "{" + "\"Result\":" + iItem.ToString() + ",\"fileName\":\"" + HttpUtility.JavaScriptStringEncode(fileName) + "\",\"fileData\":\"" + HttpUtility.JavaScriptStringEncode(fileData) + "\"}";
         }
 
         public override bool InitFromJSON(dynamic json_o)
