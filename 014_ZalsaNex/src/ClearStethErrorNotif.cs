@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -107,14 +108,14 @@ namespace ZalsaNex
         public string GetJSON()
         {
             // Reason is written as a bare number and Source as a quoted number. The error and
-            // translation texts are put in as they are, so a quote or backslash inside them ends
-            // up in the JSON unchanged.
+            // translation texts are escaped, so a quote or backslash inside them stays part of
+            // the string value.
             string strJson = "{\"Reason\":" + ClearStethErrorEnum2Str(_reason) +
-                ",\"Error1\":\"" + _strError1 +
-                "\",\"Error2\":\"" + _strError2 +
+                ",\"Error1\":\"" + HttpUtility.JavaScriptStringEncode(_strError1) +
+                "\",\"Error2\":\"" + HttpUtility.JavaScriptStringEncode(_strError2) +
                 "\",\"Source\":\"" + ClearStethErrorSource2Str(_Source) +
-                "\",\"TranslationId1\":\"" + _strTranslationId1 +
-                "\",\"TranslationId2\":\"" + _strTranslationId2 + "\"}";
+                "\",\"TranslationId1\":\"" + HttpUtility.JavaScriptStringEncode(_strTranslationId1) +
+                "\",\"TranslationId2\":\"" + HttpUtility.JavaScriptStringEncode(_strTranslationId2) + "\"}";
             return strJson;
         }
 
