@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 
 using System.Xml;
 using System.Xml.Linq;
@@ -50,9 +51,10 @@ namespace ZalsaNex
             string json_str;
 
             //Build JSON formatted object
-            json_str = "{\"var1\":\"" + _var1 + "\",\"var2\":\"" + _var2 + "\",\"var3\":\"" + _var3 + "\"}";
+            json_str = "{\"var1\":\"" + HttpUtility.JavaScriptStringEncode(_var1) + "\",\"var2\":\"" + HttpUtility.JavaScriptStringEncode(_var2) + "\",\"var3\":\"" + HttpUtility.JavaScriptStringEncode(_var3) + "\"}";
             return (json_str);
         }
+
 
 
         public override bool InitFromJSON(object json_o)
