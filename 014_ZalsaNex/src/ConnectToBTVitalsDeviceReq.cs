@@ -67,8 +67,8 @@ namespace ZalsaNex
         /// <returns></returns>
         public String GetJSON()
         {
-            // The JSON holds only the address string inside braces, with no key name.
-            return "{" + "\"" + DeviceAddress + "\"" + "}";
+            // The JSON holds the address string under its key name.
+            return "{" + "\"" + X_BT_DEVICE_ADDRESS + "\":\"" + HttpUtility.JavaScriptStringEncode(DeviceAddress) + "\"" + "}";
         }
 
         /// <summary>
@@ -77,16 +77,15 @@ namespace ZalsaNex
         /// <param name="json_o"></param>
         public override bool InitFromJSON(Object json_o)
         {
-            // The base fields are read first. After that, the whole JSON value is expected to
-            // convert to the address string.
+            // The base fields are read first. After that, the address is read from its key.
             base.InitFromJSON(json_o);
             bool bRetVal = false;
             try
             {
                 dynamic json = json_o;
-                // If the JSON value is not a string, the cast throws, DeviceAddress keeps its old
+                // If the address value is missing or not a string, DeviceAddress keeps its old
                 // value, and the method returns false.
-                DeviceAddress = (String)json;
+                DeviceAddress = (String)json[X_BT_DEVICE_ADDRESS];
                 bRetVal = true;
             }
             catch (Exception)
