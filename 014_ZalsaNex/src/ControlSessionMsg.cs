@@ -83,9 +83,9 @@ namespace ZalsaNex
                 dynamic json = json_o;
                 _inSession = (bool)json.inSession;
                 _startDate = (string)json.startDate;
-                // Throws when the JSON has no patient member, so a session without a patient
-                // yields false here even though inSession and startDate were already set.
-                _patient = (DMPatientResult)json.patient.ToObject<DMPatientResult>();
+                // A JSON without a patient member, as GetJSON writes for a session without a
+                // patient, leaves _patient null.
+                _patient = json.patient != null ? (DMPatientResult)json.patient.ToObject<DMPatientResult>() : null;
                 ret = true;
             }
             catch (Exception ex) { Console.WriteLine(ex.Message); }
