@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -58,9 +59,8 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            // Values are concatenated without JSON escaping. A quote or backslash in any field
-            // produces invalid JSON.
-            return "{\"FolderName\":\"" + FolderName + "\",\"UID\":\"" + UID + "\",\"FileName\":\"" + FileName + "\"}";
+            // Values are JSON-escaped before concatenation.
+            return "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\",\"UID\":\"" + HttpUtility.JavaScriptStringEncode(UID) + "\",\"FileName\":\"" + HttpUtility.JavaScriptStringEncode(FileName) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)
