@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -49,9 +50,9 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            // FolderName is inserted without escaping, so a quote or backslash in the name gives
-            // invalid JSON.
-            return "{\"FolderName\":\"" + FolderName + "\"}";
+            // FolderName is escaped so that quotes, backslashes and control characters keep the
+            // JSON valid.
+            return "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)
