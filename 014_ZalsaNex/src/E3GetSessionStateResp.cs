@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml.Linq;
 
 namespace ZalsaNex
@@ -47,8 +48,9 @@ namespace ZalsaNex
             // The JSON is built by hand. bool.ToString gives "True", so ToLower yields a JSON
             // literal like true. The status goes out as its numeric value, e.g.
             // {"Result":0,"inSession":true,...}.
-            return "{\"Result\":" + (int)StatusResultId + ",\"inSession\":" + _inSession.ToString().ToLower() + ",\"imageFolderPath\":\"" + _imageFolderPath + "\"}";
+            return "{\"Result\":" + (int)StatusResultId + ",\"inSession\":" + _inSession.ToString().ToLower() + ",\"imageFolderPath\":\"" + HttpUtility.JavaScriptStringEncode(_imageFolderPath) + "\"}";
         }
+
         // deserialise from JSON
         public override bool InitFromJSON(object json_o)
         {
