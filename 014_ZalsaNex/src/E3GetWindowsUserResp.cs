@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml.Linq;
 
 namespace ZalsaNex
@@ -36,10 +37,11 @@ namespace ZalsaNex
         // serialise to JSON
         public string GetJSON()
         {
-            // The name is inserted between quotes as it is, with no escaping. The status is
+            // The name is inserted between quotes as a JSON-escaped string. The status is
             // written as its integer, e.g. {"Result":0,"username":"..."}.
-            return "{\"Result\":" + (int)StatusResultId + ",\"username\":\""+ _userName + "\"}";
+            return "{\"Result\":" + (int)StatusResultId + ",\"username\":\""+ HttpUtility.JavaScriptStringEncode(_userName) + "\"}";
         }
+        // escape a string for use inside a JSON string literal
         // deserialise from JSON
         public override bool InitFromJSON(object json_o)
         {
