@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -41,10 +42,9 @@ namespace ZalsaNex
         //Get JSON String to post to ssRemote API
         public string GetJSON()
         {
-            // Field values are concatenated without escaping, so a quote or backslash in a folder
-            // or file name produces invalid JSON. Both are empty strings unless Init or a parser
-            // set them.
-            return "{\"FolderName\":\"" + _folderName + "\",\"FileName\":\"" + _fileName + "\"}";
+            // Field values have quotes and backslashes escaped before concatenation. Both are
+            // empty strings unless Init or a parser set them.
+            return "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(_folderName) + "\",\"FileName\":\"" + HttpUtility.JavaScriptStringEncode(_fileName) + "\"}";
         }
 
         //Decryption from JSON
