@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -59,8 +60,7 @@ namespace ZalsaNex
         /// <returns>JSON message for TM</returns>
         public string GetJSON()
         {
-            // Field values are concatenated as-is with no JSON escaping, so the output is only
-            // valid JSON when no value contains a quote, backslash or control character.
+            // Field values are escaped for JSON string literals before they are concatenated.
             string output = "{\"Patients\":[";
             bool first = true;
             // Patients must be set before this call; an empty list yields {"Patients":[]}, and the
@@ -76,18 +76,18 @@ namespace ZalsaNex
                 {
                     output += ",";
                 }
-                output += "{\"PatientID\":\"" + pat.PatientID + "\",";
-                output += "\"PatientName\":\"" + pat.PatientName + "\",";
-                output += "\"PatientSex\":\"" + pat.PatientSex + "\",";
-                output += "\"PatientDOB\":\"" + pat.PatientDOB + "\",";
-                output += "\"PatientAddress\":\"" + pat.PatientAddress + "\",";
-                output += "\"StudyUID\":\"" + pat.StudyUID + "\",";
-                output += "\"PatientSSN\":\"" + pat.PatientSSN + "\",";
-                output += "\"Modality\":\"" + pat.Modality + "\",";
-                output += "\"AscessionNumber\":\"" + pat.AscessionNumber + "\",";
+                output += "{\"PatientID\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientID) + "\",";
+                output += "\"PatientName\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientName) + "\",";
+                output += "\"PatientSex\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientSex) + "\",";
+                output += "\"PatientDOB\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientDOB) + "\",";
+                output += "\"PatientAddress\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientAddress) + "\",";
+                output += "\"StudyUID\":\"" + HttpUtility.JavaScriptStringEncode(pat.StudyUID) + "\",";
+                output += "\"PatientSSN\":\"" + HttpUtility.JavaScriptStringEncode(pat.PatientSSN) + "\",";
+                output += "\"Modality\":\"" + HttpUtility.JavaScriptStringEncode(pat.Modality) + "\",";
+                output += "\"AscessionNumber\":\"" + HttpUtility.JavaScriptStringEncode(pat.AscessionNumber) + "\",";
                 // The last property has no trailing comma, which keeps each patient object well
                 // formed.
-                output += "\"ProcedureDescription\":\"" + pat.ProcedureDescription + "\"";
+                output += "\"ProcedureDescription\":\"" + HttpUtility.JavaScriptStringEncode(pat.ProcedureDescription) + "\"";
                 output += "}";
             }
             output += "]}";
