@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -58,15 +59,15 @@ namespace ZalsaNex
         }
         public String GetJSON()
         {
-            // Values are concatenated unescaped, so a quote or backslash in any field yields
-            // invalid JSON; FileChunkData is expected to be encoded text. TotalLength is written
+            // String values are escaped before concatenation; FileChunkData is expected to be
+            // encoded text. TotalLength is written
             // as a bare number, e.g. {"...","TotalLength":2048}.
             return
-                "{\"FolderName\":\"" + FolderName +
-                "\",\"FileChunkData\":\"" + FileChunkData +
-                "\",\"Extension\":\"" + Extension +
-                "\",\"UID\":\"" + UID +
-                "\",\"FileName\":\"" + FileName +
+                "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) +
+                "\",\"FileChunkData\":\"" + HttpUtility.JavaScriptStringEncode(FileChunkData) +
+                "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) +
+                "\",\"UID\":\"" + HttpUtility.JavaScriptStringEncode(UID) +
+                "\",\"FileName\":\"" + HttpUtility.JavaScriptStringEncode(FileName) +
                 "\",\"TotalLength\":" + TotalLength + "}";
         }
 
