@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -50,13 +51,13 @@ namespace ZalsaNex
         }
         public String GetJSON()
         {
-            // Fields are concatenated without escaping, so FileData must already be text that is
+            // FileData is concatenated without escaping, so it must already be text that is
             // valid inside a JSON string.
             return
-                "{\"FolderName\":\"" + FolderName +
+                "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) +
                 "\",\"FileData\":\"" + FileData +
-                "\",\"Extension\":\"" + Extension +
-                "\",\"UID\":\"" + UID + "\"}";
+                "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) +
+                "\",\"UID\":\"" + HttpUtility.JavaScriptStringEncode(UID) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)
