@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -46,9 +47,8 @@ namespace ZalsaNex
         public string GetJSON()
         {
             string ret;
-            // Values are joined in as they are, without escaping; a quote or backslash in any
-            // field yields JSON that a parser will reject.
-            ret = "{\"FolderName\":\"" + FolderName + "\",\"TextData\":\"" + TextData + "\",\"Extension\":\"" + Extension + "\"}";
+            // Values are escaped as JSON string content before they are joined in.
+            ret = "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\",\"TextData\":\"" + HttpUtility.JavaScriptStringEncode(TextData) + "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) + "\"}";
             return ret;
         }
         public override bool InitFromJSON(object json_o)
