@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -35,9 +36,8 @@ namespace ZalsaNex
         public string GetJSON()
         {
             string ret;
-            // The folder name is joined in without escaping; a backslash in a path makes an
-            // invalid JSON escape.
-            ret = "{\"FolderName\":\"" + FolderName + "\"}";
+            // The folder name is escaped so backslashes and quotes stay valid JSON.
+            ret = "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\"}";
             return ret;
         }
         public override bool InitFromJSON(object json_o)
