@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -41,9 +42,9 @@ namespace ZalsaNex
 
         public string GetJSON ()
         {
-            // The user name is inserted without escaping, so a quote or backslash in it yields
-            // JSON that will not parse.
-            return "{\"userId\":" + _userId + ",\"userName\":\"" + _userName + "\",\"conferenceId\":" + _conferenceId + "}";
+            // The user name is escaped so that quotes, backslashes and control characters stay
+            // inside the string value.
+            return "{\"userId\":" + _userId + ",\"userName\":\"" + HttpUtility.JavaScriptStringEncode(_userName) + "\",\"conferenceId\":" + _conferenceId + "}";
         }
 
         public override bool InitFromJSON (Object json_o)
