@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -70,7 +71,7 @@ namespace ZalsaNex
             string tmpStatusResultId = ((int)StatusResultId).ToString();
             string tmpGmCamera = ((int)_gmCamera).ToString();
             string jsonstr =
-                "{\"Result\":" + tmpStatusResultId + ",\"imageFolderPath\":\"" + _imageFolderPath + "\",\"imageFileName\":\"" + _imageFileName + "\",\"imageFileThumbName\":\"" + _imageFileThumbName+ "\",\"gmCamera\":" + tmpGmCamera + ",\"distance\":" + _distance + "}";
+                "{\"Result\":" + tmpStatusResultId + ",\"imageFolderPath\":\"" + HttpUtility.JavaScriptStringEncode(_imageFolderPath) + "\",\"imageFileName\":\"" + HttpUtility.JavaScriptStringEncode(_imageFileName) + "\",\"imageFileThumbName\":\"" + HttpUtility.JavaScriptStringEncode(_imageFileThumbName) + "\",\"gmCamera\":" + tmpGmCamera + ",\"distance\":" + _distance + "}";
 
             return jsonstr;
         }
