@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
@@ -76,10 +77,9 @@ namespace ZalsaNex
             if (_comPortCol != null) {
                 s_com = String.Join(",", _comPortCol);
             }
-            // Values are concatenated without escaping, so a quote or backslash in any string
-            // field produces invalid JSON. The port list is sent as one string, for example
-            // "COM1,COM2", not as a JSON array.
-            string j = "{\"Result\":"+int_status+",\"mode\":"+ int_mode+",\"protocol\":"+ int_protocol+",\"cameraName\":\""+ _cameraName + "\",\"ipAddress\":\""+ _ipAddress + "\",\"port\":"+ _port+",\"username\":\""+ _username+"\",\"password\":\""+ _password+ "\",\"comPort\":\"" + _comPort + "\",\"comPortCol\":\"" + s_com + "\"}";
+            // String values are escaped before being concatenated. The port list is sent as one
+            // string, for example "COM1,COM2", not as a JSON array.
+            string j = "{\"Result\":"+int_status+",\"mode\":"+ int_mode+",\"protocol\":"+ int_protocol+",\"cameraName\":\""+ HttpUtility.JavaScriptStringEncode(_cameraName) + "\",\"ipAddress\":\""+ HttpUtility.JavaScriptStringEncode(_ipAddress) + "\",\"port\":"+ _port+",\"username\":\""+ HttpUtility.JavaScriptStringEncode(_username)+"\",\"password\":\""+ HttpUtility.JavaScriptStringEncode(_password)+ "\",\"comPort\":\"" + HttpUtility.JavaScriptStringEncode(_comPort) + "\",\"comPortCol\":\"" + HttpUtility.JavaScriptStringEncode(s_com) + "\"}";
             return j;
         }
 
