@@ -42,8 +42,6 @@ namespace ZalsaNex
         {
             int audioTYpe = (int)_audioType;
 
-            // The key is written as "AudioType" but InitFromJSON reads "audioTYpe", so this output
-            // does not parse back through InitFromJSON.
             return "{\"AudioType\":" + audioTYpe +
                 "}";
         }
@@ -56,7 +54,7 @@ namespace ZalsaNex
             {
                 // A missing member throws inside the try and the method returns false, leaving
                 // _audioType unchanged.
-                _audioType = (ClearStethAudioType)json_o.audioTYpe;
+                _audioType = (ClearStethAudioType)json_o.AudioType;
                 ret = true;
             }
             catch (Exception)
