@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Linq;
@@ -47,9 +48,9 @@ namespace ZalsaNex
                 for (int i = 0; i < this._pacsUserProfileCol.Count; i++)
                 {
                     var profile = this._pacsUserProfileCol[i];
-                    // desc is inserted without escaping, so a quote or backslash in it yields JSON
-                    // that will not parse back.
-                    String profile_json = "{\"pk\":" + profile.pk.ToString() + ",\"desc\":\"" + profile.desc + "\"}";
+                    // desc is escaped so quotes, backslashes and control characters keep the JSON
+                    // parseable.
+                    String profile_json = "{\"pk\":" + profile.pk.ToString() + ",\"desc\":\"" + HttpUtility.JavaScriptStringEncode(profile.desc) + "\"}";
                     // A comma goes after every profile but the last, so an empty list gives
                     // "Profiles":[].
                     if (i != (this._pacsUserProfileCol.Count - 1))
