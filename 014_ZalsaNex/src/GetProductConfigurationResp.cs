@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -40,8 +41,7 @@ namespace ZalsaNex
 
         /// <summary>
         /// Builds the JSON by hand, e.g. Result 0 with {a:1} gives
-        /// {"Result":0,"configuration":{"a":"1"}}. Keys and values are not escaped, so a quote or
-        /// backslash in either yields invalid JSON.
+        /// {"Result":0,"configuration":{"a":"1"}}. Keys and values are escaped as JSON strings.
         /// </summary>
         public string GetJSON()
         {
@@ -52,7 +52,7 @@ namespace ZalsaNex
                 //{\"key1\":\"value1\",\"key2\":\"value2\"}
                 foreach (KeyValuePair<string, string> kvp in configuration)
                 {
-                    text = text + "\"" + kvp.Key + "\":\"" + kvp.Value + "\"" + ",";
+                    text = text + "\"" + HttpUtility.JavaScriptStringEncode(kvp.Key) + "\":\"" + HttpUtility.JavaScriptStringEncode(kvp.Value) + "\"" + ",";
                 }
                 // Removes the comma after the last pair; with an empty or null dictionary the
                 // result is "configuration":{}.
