@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -59,12 +60,12 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            // Built by concatenation with no escaping, so a quote or backslash in a name yields
-            // invalid JSON. GroupPk uses the current culture's decimal format, so a comma
-            // separator also breaks it.
+            // Built by concatenation, with string values escaped for JSON. GroupPk uses the
+            // current culture's decimal format, so a comma
+            // separator breaks it.
             string json = "{"
-                                                                + "\"" + "InstName" + "\":\"" + InstitutionName + "\","
-                                                                + "\"" + "GroupName" + "\":\"" + GroupName + "\","
+                                                                + "\"" + "InstName" + "\":\"" + HttpUtility.JavaScriptStringEncode(InstitutionName) + "\","
+                                                                + "\"" + "GroupName" + "\":\"" + HttpUtility.JavaScriptStringEncode(GroupName) + "\","
                                                                 + "\"" + "GroupPk" + "\":" + GroupPk + ","
                                                                 + "\"" + "DeviceIcons" + "\":" + "[";
             // A null or empty list still writes "DeviceIcons":[] so readers always see an array.
@@ -79,7 +80,7 @@ namespace ZalsaNex
                     // {"command":1,"Pk":"7","type":2,"Version":3}.
                     string json1 = "{"
                                                + "\"" + "command" + "\":" + command + ","
-                                               + "\"" + "Pk" + "\":" + "\"" + devIcon.Pk + "\"" + ","
+                                               + "\"" + "Pk" + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(devIcon.Pk) + "\"" + ","
                                                + "\"" + "type" + "\":" + type + ","
                                                + "\"" + "Version" + "\":" + devIcon.Version
                                                + "}";
