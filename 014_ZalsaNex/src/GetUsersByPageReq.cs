@@ -49,7 +49,7 @@ namespace ZalsaNex
             msg = msg + "\"InstPk\":" + institutionPk + ",";
             msg = msg + "\"Quantity\":" + Quantity + ",";
             msg = msg + "\"Page\":" + Page + ",";
-            msg = msg + "\"SubscriptionID\":" + SubscriptionID + ",";
+            msg = msg + "\"SubscriptionID\":" + SubscriptionID;
             msg = msg + "}";
             return msg;
         }
