@@ -64,7 +64,7 @@ namespace ZalsaNex
                 ",\"From_Index\":" + From_Index +
                 ",\"To_Index\":" + To_Index +
                 ",\"SubscriptionID\":" + SubscriptionID +
-                ",}";
+                "}";
             return ret;
             }
         /// <summary>
