@@ -40,7 +40,7 @@ namespace ZalsaNex
         public string GetJSON()
         {
             return "{" +
-                    "\"SessionToken\"" + ":" + "\"" + _SessionToken.ToString() + "\"" + "," +
+                    "\"SessionToken\"" + ":" + "\"" + _SessionToken.ToString() + "\"" +
                 "}";
         }
 
