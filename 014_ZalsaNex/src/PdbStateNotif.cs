@@ -51,9 +51,9 @@ namespace ZalsaNex
         {
             string str;
 
-            // Booleans are lowered to JSON literals. decimal.ToString uses the current culture, so
-            // a comma decimal separator, as in "87,5", breaks the JSON.
-            str = "{" + "\"IsACPower\":" + this._isACPower.ToString().ToLower() + ",\"BatteryLevel\":" + this._batteryLevel.ToString() + ",\"IsDrawerLocked\":" + this._isDrawerLocked.ToString().ToLower() + "}";
+            // Booleans are lowered to JSON literals. The decimal is written with the invariant
+            // culture, so its separator is always a period.
+            str = "{" + "\"IsACPower\":" + this._isACPower.ToString().ToLower() + ",\"BatteryLevel\":" + this._batteryLevel.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"IsDrawerLocked\":" + this._isDrawerLocked.ToString().ToLower() + "}";
             return str;
         }
 
