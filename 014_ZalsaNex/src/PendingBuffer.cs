@@ -54,7 +54,7 @@ namespace ZalsaNex
                 ret = false;
             }
 
-            if (_nextOffsetToWrite >= _msgSize)
+            else if (_nextOffsetToWrite >= _msgSize)
             {
                 ret = true;
             }
@@ -153,7 +153,7 @@ namespace ZalsaNex
                             throw new IndexOutOfRangeException("Invalid Check Pattern");
                         }
                         _msgSize = DetermineMessageSize();
-                        ret = _msgSize - origoff;
+                        ret = _msgSize > 0 ? Math.Min(_msgSize - origoff, lenToAdd) : lenToAdd;
                     }
                 }
             }
@@ -198,7 +198,7 @@ namespace ZalsaNex
                             throw new IndexOutOfRangeException("Invalid Check Pattern");
                         }
                         _msgSize = DetermineMessageSize();
-                        ret = _msgSize - origoff;
+                        ret = _msgSize > 0 ? Math.Min(_msgSize - origoff, lenToAdd) : lenToAdd;
                     }
                 }
             }
