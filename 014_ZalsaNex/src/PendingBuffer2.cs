@@ -133,7 +133,15 @@ namespace ZalsaNex
                     Buffer.BlockCopy(_buffer, 0, ret, 0, _bufferLength);
                     var runOff = new Byte[_buffer.Length - _bufferLength];
                     Buffer.BlockCopy(_buffer, _bufferLength, runOff, 0, runOff.Length);
-                    Reset(runOff);
+                    try
+                    {
+                        Reset(runOff);
+                    }
+                    catch (FormatException)
+                    {
+                        // leave the header unparsed so the next Append validates it again and reports the error
+                        _bufferLength = 0;
+                    }
                     return ret;
                 }
             }
