@@ -54,15 +54,15 @@ namespace ZalsaNex
         /// <summary>
         /// JSON is built by plain string concatenation, so field text is inserted as it stands.
         /// Result is the numeric enum value, for example {"Result":0,"Info":{...}}. When Info is
-        /// null, only Result and a trailing comma come before the closing brace.
+        /// null, only Result comes before the closing brace.
         /// </summary>
         public string GetJSON()
         {
             int r = (int)StatusResultId;
-            string stream = "{\"Result\":" + r.ToString() + ",";
+            string stream = "{\"Result\":" + r.ToString();
             if (Info != null)
             {
-                stream = stream + "\"Info\":" + "{";  // PatientCardInfo Object
+                stream = stream + ",\"Info\":" + "{";  // PatientCardInfo Object
                 stream = stream + "\"FullName\":\"" + Info.FullName + "\",";
                 stream = stream + "\"ID\":\"" + Info.ID + "\",";
                 stream = stream + "\"Sex\":\"" + Info.Sex + "\",";
