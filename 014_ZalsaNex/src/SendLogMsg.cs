@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 
 namespace ZalsaNex
@@ -41,8 +42,7 @@ namespace ZalsaNex
             return GetByteStream(this);
         }
         /// <summary>
-        /// The message is placed between quotes without escaping, so a quote or backslash in it
-        /// yields JSON the reader cannot parse. Example: id 2, type 1, message "ok" gives
+        /// The message is escaped and placed between quotes. Example: id 2, type 1, message "ok" gives
         /// {"id":2,"type":1,"message":"ok"}.
         /// </summary>
         public string GetJSON()
@@ -50,7 +50,7 @@ namespace ZalsaNex
             int _id = (int)this.id;
             int _type = (int)this.type;
 
-            return "{\"id\":"+ _id + ",\"type\":" + _type + ",\"message\":\""+  this.message + "\"}";
+            return "{\"id\":"+ _id + ",\"type\":" + _type + ",\"message\":\""+  HttpUtility.JavaScriptStringEncode(this.message) + "\"}";
         }
         /// <summary>
         /// Fields are set in order, so a failure on message leaves id and type already updated
