@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -132,26 +133,26 @@ namespace ZalsaNex
             // Booleans use .NET ToString, so they come out as "True" or "False". The receiver must
             // convert these strings, and InitFromJSON relies on dynamic conversion to do it.
             string _json = "{"
-                + "\"audioInDev\":\"" + _audioInDev
-                + "\",\"audioOutDev\":\"" + _audioOutDev
+                + "\"audioInDev\":\"" + HttpUtility.JavaScriptStringEncode(_audioInDev)
+                + "\",\"audioOutDev\":\"" + HttpUtility.JavaScriptStringEncode(_audioOutDev)
                 + "\",\"eq2Type\":\"" + _eq2Type
-                + "\",\"audioInDevList\":\"" + _audioInDevList
-                + "\",\"audioOutDevList\":\"" + _audioOutDevList
+                + "\",\"audioInDevList\":\"" + HttpUtility.JavaScriptStringEncode(_audioInDevList)
+                + "\",\"audioOutDevList\":\"" + HttpUtility.JavaScriptStringEncode(_audioOutDevList)
                 + "\",\"stethType\":\"" + _stethType
 
-                + "\",\"ECIpAddr\":\"" + _ECIpAddr
+                + "\",\"ECIpAddr\":\"" + HttpUtility.JavaScriptStringEncode(_ECIpAddr)
                 + "\",\"ECPort\":\"" + _ECPort
                 + "\",\"BypassSTUNServer\":\"" + _BypassSTUNServer.ToString()
                 + "\",\"EnableP2P\":\"" + _EnableP2P.ToString()
                 + "\",\"EnableUDPTurn\":\"" + _EnableUDPTurn.ToString()
                 + "\",\"EnableTCPTurn\":\"" + _EnableTCPTurn.ToString()
                 + "\",\"useSSOIP\":\"" + _useSSOIP.ToString()
-                + "\",\"StunIP\":\"" + _StunIP
+                + "\",\"StunIP\":\"" + HttpUtility.JavaScriptStringEncode(_StunIP)
                 + "\",\"StunPort\":\"" + _StunPort
-                + "\",\"TurnIP_TCP\":\"" + _TurnIP_TCP
+                + "\",\"TurnIP_TCP\":\"" + HttpUtility.JavaScriptStringEncode(_TurnIP_TCP)
                 + "\",\"TurnPort_TCP\":\"" + _TurnPort_TCP
                 + "\",\"overrideLocalIP\":\"" + _overrideLocalIP.ToString()
-                + "\",\"customLocalIP\":\"" + _customLocalIP
+                + "\",\"customLocalIP\":\"" + HttpUtility.JavaScriptStringEncode(_customLocalIP)
 
                 + "\",\"startEC\":\"" + _startEC.ToString()
 
@@ -160,10 +161,10 @@ namespace ZalsaNex
                 + "\",\"isLevelLocked\":\"" + _isLevelLocked.ToString()
                 + "\",\"lockLevel\":\"" + _lockLevel
 
-                + "\",\"currentCylaroSteth\":\"" + _currentCylaroSteth
+                + "\",\"currentCylaroSteth\":\"" + HttpUtility.JavaScriptStringEncode(_currentCylaroSteth)
 
                 + "\",\"useProxy\":\"" + _useProxy.ToString()
-                + "\",\"proxyIP\":\"" + _proxyIP
+                + "\",\"proxyIP\":\"" + HttpUtility.JavaScriptStringEncode(_proxyIP)
                 + "\",\"proxyPort\":\"" + _proxyPort
                 + "\",\"languageId\":\"" + _languageId
                 + "\",\"thinkLabs\":\"" + _thinkLabs.ToString()
