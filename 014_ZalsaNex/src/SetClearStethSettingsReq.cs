@@ -103,7 +103,7 @@ namespace ZalsaNex
 
             try
             {
-                _internalLimiterValue = (int)json_o.limiterValue;
+                _internalLimiterValue = (int)json_o.limiter;
                 _enableEq = (bool)json_o.enableEq;
                 _eqSetting = (ClearStethEqEnum)json_o.eqSetting;
                 _lockLevel = json_o.lockLevel;
