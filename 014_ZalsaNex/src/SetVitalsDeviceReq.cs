@@ -43,7 +43,7 @@ namespace ZalsaNex
         {
             // The name is placed between quotes with no escaping, so a quote or backslash in it
             // produces invalid JSON.
-            return "{\"" + VitalsDevice + "\"}";
+            return "\"" + VitalsDevice + "\"";
         }
 
         public override bool InitFromJSON(object json_o)
@@ -54,7 +54,7 @@ namespace ZalsaNex
 
             try {
                 // This expects the JSON value to be a bare string, not an object with a named
-                // field, so it is not the inverse of GetJSON.
+                // field, matching the output of GetJSON.
                 VitalsDevice = (string)(dynamic)json_o;
                 ret = true;
             } catch (Exception) {
