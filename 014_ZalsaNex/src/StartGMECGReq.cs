@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -94,13 +95,14 @@ namespace ZalsaNex
         }
 
 
+
         // ================================ JSON interface methods ================================
         public string GetJSON()
         {
-            // Values are concatenated without escaping, so a quote or backslash in any field (e.g.
-            // a last name containing a double quote) yields JSON the receiver cannot parse. The
+            // Values are escaped before concatenation, so a quote, backslash or control character
+            // in any field is kept as text inside its JSON string. The
             // device is sent as its integer value in quotes, e.g. "3".
-            return "{\"ECGDevice\":\"" + ECGDeviceEnum2Str(this.ECGDevice) + "\",\"PatientID\":\"" + this.PatientID + "\",\"LastName\":\"" + this.LastName + "\",\"FirstName\":\"" + this.FirstName + "\",\"MiddleInitial\":\"" + this.MiddleInitial + "\",\"Gender\":\"" + this.Gender + "\",\"DateOfBirth\":\"" + this.DOB + "\",\"Race\":\"" + this.Race + "\",\"DrName\":\"" + this.DrName + "\",\"TechName\":\"" + this.TechName + "\"}";
+            return "{\"ECGDevice\":\"" + ECGDeviceEnum2Str(this.ECGDevice) + "\",\"PatientID\":\"" + HttpUtility.JavaScriptStringEncode(this.PatientID) + "\",\"LastName\":\"" + HttpUtility.JavaScriptStringEncode(this.LastName) + "\",\"FirstName\":\"" + HttpUtility.JavaScriptStringEncode(this.FirstName) + "\",\"MiddleInitial\":\"" + HttpUtility.JavaScriptStringEncode(this.MiddleInitial) + "\",\"Gender\":\"" + HttpUtility.JavaScriptStringEncode(this.Gender) + "\",\"DateOfBirth\":\"" + HttpUtility.JavaScriptStringEncode(this.DOB) + "\",\"Race\":\"" + HttpUtility.JavaScriptStringEncode(this.Race) + "\",\"DrName\":\"" + HttpUtility.JavaScriptStringEncode(this.DrName) + "\",\"TechName\":\"" + HttpUtility.JavaScriptStringEncode(this.TechName) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)
