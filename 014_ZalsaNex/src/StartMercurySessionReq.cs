@@ -68,9 +68,9 @@ namespace ZalsaNex
             try
             {
                 CommandId = cmd;
-                // Compares against StartUltrasoundReqCmd, not this class's own command id; any
+                // Compares against this class's own command id; any
                 // other id takes the Fail path.
-                if (CommandId == CapSureRemoteCmd.StartUltrasoundReqCmd)
+                if (CommandId == CapSureRemoteCmd.StartMercurySessionReqCmd)
                 {
                     int statnum = GetXmlValueInt(abstracts, X_STATUS);
                     StatusResultId = (CapSureRemoteCmdResult)statnum;
