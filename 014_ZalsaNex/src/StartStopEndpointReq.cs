@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 
 namespace ZalsaNex
 {
@@ -44,9 +45,8 @@ namespace ZalsaNex
         {
             int appEP = (int)_appEndpoint;
             int act = (int)_action;
-            // The endpoint and action are bare integers; _args is placed in quotes unescaped, so a
-            // quote or backslash in it breaks the JSON.
-            return "{\"AppEndpoint\":" + appEP + ",\"Action\":" + act + ",\"Args\":\"" + _args + "\"}";
+            // The endpoint and action are bare integers; _args is escaped and placed in quotes.
+            return "{\"AppEndpoint\":" + appEP + ",\"Action\":" + act + ",\"Args\":\"" + HttpUtility.JavaScriptStringEncode(_args) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)
