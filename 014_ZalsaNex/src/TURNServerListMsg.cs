@@ -55,7 +55,16 @@ namespace ZalsaNex
             {
                 dynamic json = json_o;
 
-                this._serverList = json.ServerList;
+                dynamic list = json.ServerList;
+                try
+                {
+                    this._serverList = list;
+                }
+                catch (Exception)
+                {
+                    // Values that are not strings, such as arrays, are kept as their JSON text.
+                    this._serverList = list.ToString();
+                }
 
                 result = true;
             }
