@@ -118,7 +118,7 @@ namespace ZalsaNex
                 // Fields are read only when the command id matches the one tested here; any other
                 // id resets the message through the three-argument Init with a Fail status,
                 // leaving these fields at their prior values.
-                if (CommandId == DraneRenRemoteCmd.AudioConnectionReqCmd)
+                if (CommandId == DraneRenRemoteCmd.UdpConnectionReqCmd)
                 {
                     int status = GetXmlValueInt(abstracts, X_STATUS);
                     StatusResultId = (DraneRenRemoteCmdResult)status;
