@@ -63,7 +63,7 @@ namespace ZalsaNex
                 CommandId = cmd;
                 // The payload is read only when the command id equals the one tested here;
                 // otherwise the base Init marks the message as failed.
-                if (CommandId == DraneRenRemoteCmd.AudioTerminateConnMsgCmd)
+                if (CommandId == DraneRenRemoteCmd.UdpTerminateConnMsgCmd)
                 {
                     int status = GetXmlValueInt(abstracts, X_STATUS);
                     StatusResultId = (DraneRenRemoteCmdResult)status;
