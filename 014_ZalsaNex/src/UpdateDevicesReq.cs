@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -59,10 +60,10 @@ namespace ZalsaNex
                     string resIconGray = dm.icon_gray != null ? System.Convert.ToBase64String(dm.icon_gray) : "";
 
                     // typeCol[i] is paired with deviceCol[i] by position. typeCol must be at least
-                    // as long as deviceCol, or the indexer throws. The name is inserted without
-                    // escaping, so a quote or backslash in it gives invalid JSON.
+                    // as long as deviceCol, or the indexer throws. The name is escaped as a JSON
+                    // string before it is inserted.
                     string resEntry = "{\"UpdateType\":" + ((int) typeCol[i]) + ",\"pk\":" + dm.pk + ",\"Version\":" + dm.Version +
-                        ",\"name\":" + '"' + dm.name + '"' + ",\"icon_normal\":" + '"' + resIcon + '"' +
+                        ",\"name\":" + '"' + HttpUtility.JavaScriptStringEncode(dm.name) + '"' + ",\"icon_normal\":" + '"' + resIcon + '"' +
                         ",\"icon_gray\":" + '"' + resIconGray + '"' + "}";
 
                     res = res + resEntry;
