@@ -143,7 +143,7 @@ namespace ZalsaNex {
                     UserLock_Object ul = UserLocks[i];
                     string s = "{" +
                         "\"LockType_FriendlyName\":\"" + ul.LockType_FriendlyName + "\"" +
-                        ",\"ExpirationDate\":\"" + ul.ExpirationDate.ToString() + "\"" +
+                        ",\"ExpirationDate\":\"" + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", ul.ExpirationDate) + "\"" +
                         ",\"command\":" + (int)ul.command +
                         "}";
 
