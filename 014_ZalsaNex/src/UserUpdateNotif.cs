@@ -126,9 +126,9 @@ namespace ZalsaNex
                         // bool.ToString gives "True" or "False", which are not valid JSON
                         // literals. Lowercasing gives true or false.
                         string devicestate = item.DeviceState.ToString().ToLower(); // to change the case (true / false)
-                        // DeviceName is inserted without escaping, unlike the string fields above,
-                        // so a name containing a quote or backslash produces malformed JSON.
-                        string devitem = "{\"DeviceName\":\"" + item.DeviceName + "\",\"DeviceState\":" + devicestate + "}";
+                        // DeviceName is not percent-encoded, unlike the string fields above. Its
+                        // backslashes and quotes are escaped in standard JSON form instead.
+                        string devitem = "{\"DeviceName\":\"" + (item.DeviceName ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"DeviceState\":" + devicestate + "}";
                         json = json + devitem;
                         // A comma goes between items but not after the last one. For example, two
                         // devices give [{..},{..}].
