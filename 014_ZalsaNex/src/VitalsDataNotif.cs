@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -236,9 +237,9 @@ namespace ZalsaNex
             {
                 json += "\"Temperature\":" +
                     "{" +
-                    "\"Kelvin\":" + _temperature_Kelvin.ToString() + "," +
-                    "\"Fahrenheit\":" + _temperature_Fahrenheit.ToString() + "," +
-                    "\"Celcius\":" + _temperature_Celcius.ToString() +
+                    "\"Kelvin\":" + _temperature_Kelvin.ToString(CultureInfo.InvariantCulture) + "," +
+                    "\"Fahrenheit\":" + _temperature_Fahrenheit.ToString(CultureInfo.InvariantCulture) + "," +
+                    "\"Celcius\":" + _temperature_Celcius.ToString(CultureInfo.InvariantCulture) +
                     "}" + ",";
             }
             if (_contains_SPO2)
@@ -265,7 +266,7 @@ namespace ZalsaNex
                 json += "\"Height\":" +
                     "{" +
                     "\"Millimeters\":" + _height_Height_MM.ToString() + "," +
-                    "\"Inches\":" + _height_Height_IN.ToString() + "," +
+                    "\"Inches\":" + _height_Height_IN.ToString(CultureInfo.InvariantCulture) + "," +
                     "\"Enabled\":" + _height_Enabled.ToString().ToLower() + "," +
                     "\"Default\":" + _height_HeightDefault.ToString() + "," +
                     "\"Manual\":" + _height_ManualHeight.ToString().ToLower() +
@@ -276,10 +277,10 @@ namespace ZalsaNex
                 json += "\"Weight\":" +
                     "{" +
                     "\"Stabilization\":" + _weight_Stabilization.ToString().ToLower() + "," +
-                    "\"Kilograms\":" + _weight_Weight_KG.ToString() + "," +
-                    "\"Pounds\":" + _weight_Weight_LB.ToString() + "," +
+                    "\"Kilograms\":" + _weight_Weight_KG.ToString(CultureInfo.InvariantCulture) + "," +
+                    "\"Pounds\":" + _weight_Weight_LB.ToString(CultureInfo.InvariantCulture) + "," +
                     "\"Enabled\":" + _weight_Enabled.ToString().ToLower() + "," +
-                    "\"Default\":" + _weight_WeightDefault.ToString() + "," +
+                    "\"Default\":" + _weight_WeightDefault.ToString(CultureInfo.InvariantCulture) + "," +
                     "\"Manual\":" + _weight_ManualWeight.ToString().ToLower() +
                     "}" + ",";
             }
@@ -287,7 +288,7 @@ namespace ZalsaNex
             {
                 json += "\"BMI\":" +
                     "{" +
-                    "\"Index\":" + _bmi_BodyMassIndex.ToString() + "," +
+                    "\"Index\":" + _bmi_BodyMassIndex.ToString(CultureInfo.InvariantCulture) + "," +
                     "\"Height\":" + _bmi_Height.ToString() + "," +
                     "\"Weight\":" + _bmi_Weight.ToString() + "," +
                     "\"Enabled\":" + _bmi_Enabled.ToString().ToLower() +
@@ -305,7 +306,7 @@ namespace ZalsaNex
             {
                 json += "\"Glucose\":" +
                     "{" +
-                    "\"Level\":" + _glucose_Level.ToString() + "," +
+                    "\"Level\":" + _glucose_Level.ToString(CultureInfo.InvariantCulture) + "," +
                     "\"Units\":" + "\"" + _glucose_Units.ToString() + "\"" + "," +
                     "\"Results\":" + "\"" + _glucose_Results.ToString() + "\"" + "," +
                     "\"Enabled\":" + _glucose_Enabled.ToString().ToLower() +
