@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Net.Sockets;
@@ -46,12 +47,12 @@ namespace ZalsaNex
         }
 
         /// <summary>
-        /// The values are concatenated without escaping, so a quote or backslash in UserList or
-        /// type yields invalid JSON.
+        /// The values are escaped before concatenation, so a quote or backslash in UserList or
+        /// type still yields valid JSON.
         /// </summary>
         public string GetJSON()
         {
-            return "{\"UserList\":\"" + UserList + "\",\"type\":\"" + type + "\"}";
+            return "{\"UserList\":\"" + HttpUtility.JavaScriptStringEncode(UserList) + "\",\"type\":\"" + HttpUtility.JavaScriptStringEncode(type) + "\"}";
         }
 
         /// <summary>
