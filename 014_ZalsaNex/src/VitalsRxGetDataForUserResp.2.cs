@@ -31,7 +31,7 @@ namespace ZalsaNex
                     return new VitalsRx_UserVitalsRec
                     {
                         UserId = v.UserId,
-                        VitalsSpO2 = Array.ConvertAll<U, VitalsRx_SpO2Rec>(v.VitalsSpO2 as U[], o =>
+                        VitalsSpO2 = Array.ConvertAll<U, VitalsRx_SpO2Rec>((v.VitalsSpO2 as U[]) ?? new U[0], o =>
                         {
                             try
                             {
@@ -43,7 +43,7 @@ namespace ZalsaNex
                                 return null;
                             }
                         }),
-                        VitalsTemp = Array.ConvertAll<V, VitalsRx_TemperatureRec>(v.VitalsTemp as V[], o =>
+                        VitalsTemp = Array.ConvertAll<V, VitalsRx_TemperatureRec>((v.VitalsTemp as V[]) ?? new V[0], o =>
                         {
                             try
                             {
@@ -55,7 +55,7 @@ namespace ZalsaNex
                                 return null;
                             }
                         }),
-                        VitalsNibp = Array.ConvertAll<W, VitalsRx_NibpRec>(v.VitalsNibp as W[], o =>
+                        VitalsNibp = Array.ConvertAll<W, VitalsRx_NibpRec>((v.VitalsNibp as W[]) ?? new W[0], o =>
                         {
                             try
                             {
@@ -67,7 +67,7 @@ namespace ZalsaNex
                                 return null;
                             }
                         }),
-                        VitalsDaily = Array.ConvertAll<X, VitalsRx_DailyCheckRec>(v.VitalsDaily as X[], o =>
+                        VitalsDaily = Array.ConvertAll<X, VitalsRx_DailyCheckRec>((v.VitalsDaily as X[]) ?? new X[0], o =>
                         {
                             try
                             {
@@ -113,7 +113,7 @@ namespace ZalsaNex
                                     TotalNumberLowO2 = r.TotalNumberLowO2,
                                     LowestO2Value = r.LowestO2Value,
                                     AverageO2Value = r.AverageO2Value,
-                                    SleepSpO2Data = Array.ConvertAll<O, VitalsRx_SleepSpO2Rec>(r.SleepSpO2Data as O[], sp =>
+                                    SleepSpO2Data = Array.ConvertAll<O, VitalsRx_SleepSpO2Rec>((r.SleepSpO2Data as O[]) ?? new O[0], sp =>
                                     {
                                         // A bad sample becomes a null entry, so the sample array
                                         // keeps its source length and positions.
