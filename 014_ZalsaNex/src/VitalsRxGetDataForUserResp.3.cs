@@ -3,6 +3,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ZalsaNex
@@ -26,19 +27,19 @@ namespace ZalsaNex
             StringBuilder json = new StringBuilder();
             json.Append("{");
             // Result is the numeric value of StatusResultId, not its name.
-            json.Append("\"Result\":" + result + ",");
+            json.Append("\"Result\":" + result);
             // Each collection key appears only when it holds at least one record. An absent key
             // means there is no data of that kind.
             if (VitalsCollection != null && VitalsCollection.Count > 0)
             {
-                json.Append("\"VitalsCollection\":[");
+                json.Append(",\"VitalsCollection\":[");
                 AddVitalsCollection_JSON(ref json);
-                json.Append("],");
+                json.Append("]");
             }
             // Sleep data comes last in the object.
             if (SleepCollection != null && SleepCollection.Count > 0)
             {
-                json.Append("\"SleepCollection\":[");
+                json.Append(",\"SleepCollection\":[");
                 AddSleepCollection_JSON(ref json);
                 json.Append("]");
             }
@@ -68,7 +69,7 @@ namespace ZalsaNex
                         json.Append("\"measureDateTime\":\"" + val.measureDateTime.ToString("yyyyMMddHHmmss") + "\",");
                         json.Append("\"SpO2Value\":" + val.SpO2Value + ",");
                         json.Append("\"PulseRate\":" + val.PulseRate + ",");
-                        json.Append("\"PI\":" + val.PI);
+                        json.Append("\"PI\":" + val.PI.ToString(CultureInfo.InvariantCulture));
                         json.Append("}");
                         // A comma is added after every element except the last. With three entries
                         // the commas follow indexes 0 and 1 only.
@@ -85,8 +86,8 @@ namespace ZalsaNex
                     {
                         json.Append("{");
                         json.Append("\"measureDateTime\":\"" + val.measureDateTime.ToString("yyyyMMddHHmmss") + "\",");
-                        json.Append("\"TempValue_C\":" + val.TempValue_C + ",");
-                        json.Append("\"TempValue_F\":" + val.TempValue_F);
+                        json.Append("\"TempValue_C\":" + val.TempValue_C.ToString(CultureInfo.InvariantCulture) + ",");
+                        json.Append("\"TempValue_F\":" + val.TempValue_F.ToString(CultureInfo.InvariantCulture));
                         json.Append("}");
                         if (temp_index < record.VitalsTemp.Length - 1) { json.Append(","); }
                         temp_index++;
@@ -120,10 +121,12 @@ namespace ZalsaNex
                         json.Append("\"measureDateTime\":\"" + val.measureDateTime.ToString("yyyyMMddHHmmss") + "\",");
                         json.Append("\"HeartRate\":" + val.HeartRate + ",");
                         json.Append("\"SpO2\":" + val.SpO2 + ",");
-                        json.Append("\"PI\":" + val.PI + ",");
-                        json.Append("\"ECGData\":{");
+                        json.Append("\"PI\":" + val.PI.ToString(CultureInfo.InvariantCulture));
+                        if (val.ECGData != null)
+                        {
+                        json.Append(",\"ECGData\":{");
                         json.Append("\"HR\":" + val.ECGData.HR + ",");
-                        json.Append("\"ST\":" + val.ECGData.ST + ",");
+                        json.Append("\"ST\":" + val.ECGData.ST.ToString(CultureInfo.InvariantCulture) + ",");
                         json.Append("\"QRS\":" + val.ECGData.QRS + ",");
                         json.Append("\"PVCs\":" + val.ECGData.PVCs + ",");
                         json.Append("\"QTc\":" + val.ECGData.QTc + ",");
@@ -148,6 +151,7 @@ namespace ZalsaNex
                         }
                         json.Append("]");
                         json.Append("}");
+                        }
                         json.Append("}");
                         if (daily_index < record.VitalsDaily.Length - 1) { json.Append(","); }
                         daily_index++;
