@@ -1,5 +1,7 @@
 using System;
+using System.Web;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -83,12 +85,12 @@ namespace ZalsaNex
                 {
                     VitalsRx_UserRec userRec = this.UserRecCol[nn];
 
-                    // Values are concatenated without escaping, so a name holding a quote or
-                    // backslash yields invalid JSON; booleans are lowered because bool.ToString()
+                    // The name is escaped so quotes and backslashes keep the JSON valid;
+                    // booleans are lowered because bool.ToString()
                     // gives "True"/"False" and JSON needs true/false.
-                    outStr += "{\"userId\":" + userRec.userId + ",\"name\":\"" + userRec.name +
+                    outStr += "{\"userId\":" + userRec.userId + ",\"name\":\"" + HttpUtility.JavaScriptStringEncode(userRec.name) +
                         "\",\"gender\":" + userRec.gender +
-                        ",\"dob\":\"" + userRec.dob.ToString("MM/dd/yyyy HH:mm:ss") +
+                        ",\"dob\":\"" + userRec.dob.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) +
                         "\",\"pacemaker\":" + userRec.pacemaker.ToString().ToLower() +
                         ",\"SpO2Available\":" + userRec.SpO2Available.ToString().ToLower() +
                         ",\"TemperatureAvailable\":" + userRec.TemperatureAvailable.ToString().ToLower() +
@@ -132,7 +134,7 @@ namespace ZalsaNex
                             userId = user_o.userId,
                             name = user_o.name,
                             gender = user_o.gender,
-                            dob = DateTime.ParseExact((string)user_o.dob, "MM/dd/yyyy HH:mm:ss", null),
+                            dob = DateTime.ParseExact((string)user_o.dob, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
                             pacemaker = user_o.pacemaker,
                             SpO2Available = user_o.SpO2Available,
                             TemperatureAvailable = user_o.TemperatureAvailable,
