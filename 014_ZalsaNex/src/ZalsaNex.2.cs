@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 
 namespace ZalsaNex
 {
@@ -635,7 +636,7 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            string json = "{\"HTMLString\":\"" + HTMLString + "\",\"FolderName\":\"" + FolderName + "\",\"Extension\":\"" + Extension + "\"}";
+            string json = "{\"HTMLString\":\"" + HttpUtility.JavaScriptStringEncode(HTMLString) + "\",\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) + "\"}";
             return json;
         }
 
