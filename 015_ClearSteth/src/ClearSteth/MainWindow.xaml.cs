@@ -82,7 +82,9 @@ namespace ClearSteth
             }
             catch (Exception e)
             {
-                string Temp_err = e.InnerException.Message;
+                string Temp_err = (e.InnerException ?? e).Message;
+                RenviVex.Logger.Instance.log(LogMsgSource.TelnetLog | LogMsgSource.IssueLog, "ERROR: InitializeComponent() failed - " + Temp_err);
+                throw;
             }
 
             CSConfig.StateFlags._clearStethRcvrType = CSConfig.ClearStethRcvrEnum.ClearSteth;
