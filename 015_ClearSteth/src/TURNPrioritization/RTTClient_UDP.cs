@@ -27,7 +27,7 @@ namespace TURNPrioritization
                 IPAddress ipaddress = null;
                 this.GetIPAddress(address, out ipaddress);
                 // Binds to any local interface on a port the OS picks.
-                this.sock = new UdpClient(new IPEndPoint(IPAddress.Parse("0.0.0.0"), 0));
+                this.sock = new UdpClient(new IPEndPoint((ipaddress != null && ipaddress.AddressFamily == AddressFamily.InterNetworkV6) ? IPAddress.IPv6Any : IPAddress.Parse("0.0.0.0"), 0));
                 this.remotehost = new IPEndPoint(ipaddress, port);
             }
             catch (Exception ex)
