@@ -6,8 +6,8 @@ using System.IO;
 namespace TURNServer
 {
     /// <summary>
-    /// Raises FileUpdated when the watched file is created or written to, but only if the file can
-    /// then be opened for reading.
+    /// Raises FileUpdated when the watched file is created, written to or renamed, but only if the
+    /// file can then be opened for reading.
     /// </summary>
     class FileWatcher
     {
@@ -35,6 +35,7 @@ namespace TURNServer
 
             _fsw.Created += fsw_Changed;
             _fsw.Changed += fsw_Changed;
+            _fsw.Renamed += fsw_Changed;
         }
 
         public void SetLog(Action<string> logMethod)
@@ -95,6 +96,7 @@ namespace TURNServer
 
             if (e.ChangeType == WatcherChangeTypes.Created ||
                 e.ChangeType == WatcherChangeTypes.Changed ||
+                e.ChangeType == WatcherChangeTypes.Renamed ||
                 e.ChangeType == WatcherChangeTypes.Deleted)
             {
                 if (IsFileReady(e.FullPath))
