@@ -393,7 +393,7 @@ namespace TURNServer
                     {
                         // false means the receive completed synchronously and Completed will not
                         // be raised, so the handler is called directly.
-                        if (!args.AcceptSocket.ReceiveFromAsync(args))
+                        while (args.AcceptSocket != null && !args.AcceptSocket.ReceiveFromAsync(args))
                             OnDataReceived(null, args);
                     }
                 }
@@ -455,6 +455,8 @@ namespace TURNServer
                                         byte[] msg = token.PendingBuf.GetMessage();
                                         ProcessZalsaNex(msg, ref e);
                                         token.PendingBuf.ClearData();
+                                        if (e == null)
+                                            return;
                                     }
                                     // If the pending message used up every byte of this receive,
                                     // there is nothing left to parse.
@@ -504,6 +506,8 @@ namespace TURNServer
                                         byte[] fullMessage = new byte[messageLength];
                                         Buffer.BlockCopy(e.Buffer, e.Offset + totalBytesRead, fullMessage, 0, messageLength);
                                         ProcessZalsaNex(fullMessage, ref e);
+                                        if (e == null)
+                                            return;
                                         totalBytesRead += messageLength;
 
                                         if (totalBytesRead >= e.BytesTransferred)
@@ -550,8 +554,9 @@ namespace TURNServer
 
 
                         // sender is null only on the synchronous path, where WaitForClientData
-                        // called this method directly. The next receive is posted only when this
-                        // method was raised by the Completed event.
+                        // called this method directly and its loop posts the next receive. Here
+                        // the next receive is posted only when this method was raised by the
+                        // Completed event.
                         if (sender != null)
                             WaitForClientData(e);
                     }
@@ -756,6 +761,8 @@ namespace TURNServer
         //unlink a client from their social group
         private void CloseSocketClient(ref SocketAsyncEventArgs args, bool isLinkBeingDestroyed = false)
         {
+            if (args == null)
+                return;
             ITCPLink<decimal> link = null; ;
             bool isLinked = false;
 
