@@ -265,11 +265,7 @@ namespace TURNServer
             //Optimistic start waiting for more data synchronously since we often times already have it buffered
             //locally when we get the call;
 
-            bool waited = false;
-            if (sender != null)
-            {
-                waited = WaitForData();
-            }
+            bool waited = WaitForData();
 
 
             try
@@ -411,7 +407,7 @@ namespace TURNServer
             
             this.m_readWritePool.Push(e);
 
-            if (sender != null && !waited)
+            if (!waited)
             {
                 WaitForData(true);
             }
