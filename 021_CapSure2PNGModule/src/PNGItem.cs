@@ -43,7 +43,7 @@ namespace CapSure2.PNGModule
                 TiffBitmapDecoder originalImage
           = new TiffBitmapDecoder(stream,
               BitmapCreateOptions.PreservePixelFormat,
-              BitmapCacheOption.Default);
+              BitmapCacheOption.OnLoad);
 
                 // Only the first TIFF frame is kept; any further pages are dropped.
                 var AA = originalImage.Frames[0];
@@ -96,10 +96,8 @@ namespace CapSure2.PNGModule
                             using (FileStream stream = new FileStream(fileName, FileMode.Create))
                             {
                                 PngBitmapEncoder encoder = new PngBitmapEncoder();
-                                // When "new.png" exists, that file is written instead of _bitmap,
-                                // so a later converted TIFF takes precedence over this item's own
-                                // frame.
-                                if (File.Exists("new.png"))
+                                // "new.png" is only used when this item has no bitmap of its own.
+                                if (_bitmap == null && File.Exists("new.png"))
                                 {
                                     encoder.Frames.Add(BitmapFrame.Create(uri));
                                 }
