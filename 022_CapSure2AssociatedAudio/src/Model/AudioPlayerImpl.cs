@@ -98,7 +98,10 @@ namespace CapSure2.AssociatedAudio.Model
         {
             if (!IsPlaying)
             {
-                SendMCICommand("resume " + alias);
+                // Play without "from" goes on from the paused position and asks again for the
+                // notify at the end of playback, which the pause ended; a notify on resume would
+                // come as soon as the resume itself is done.
+                SendMCICommand("play " + alias + " notify", hwnd.Handle);
             }
             IsPlaying = true;
         }
