@@ -5,7 +5,7 @@ using System.Windows;
 namespace CapSure2.AssociatedAudio.Model
 {
     /// <summary>
-    /// MCI waveaudio recorder; the device stays open between takes until CloseRecord.
+    /// MCI waveaudio recorder; the device stays open after a take until CloseRecord or the next start.
     /// </summary>
     public class AudioRecorderImp : MCIWrapper, IAudioRecorder
     {
@@ -14,6 +14,7 @@ namespace CapSure2.AssociatedAudio.Model
 
         public void StartRecording()
         {
+            CloseRecord();
             if (!isOpen)
             {
                 // "new" opens an empty waveaudio buffer that exists only in memory until
@@ -21,7 +22,7 @@ namespace CapSure2.AssociatedAudio.Model
                 SendMCICommand("open new Type waveaudio Alias " + alias);
                 isOpen = true;
             }
-            // Record runs on each start, even when the device is already open.
+            // Record runs on each start, on a freshly opened empty buffer.
             SendMCICommand("record " + alias);
         }
 
