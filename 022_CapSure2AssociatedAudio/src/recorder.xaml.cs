@@ -33,8 +33,8 @@ namespace CapSure2.AssociatedAudio
         /// <param name="filePath">Ruta del archivo definitivo </param>
         public Recorder(string filePath)
         {
-            // Any failure here is swallowed, so the window may open with recorder, player or the
-            // temporary path left null.
+            // Any failure here is passed on to the caller, so the window never opens with recorder,
+            // player or the temporary path left null.
             try
             {
                 this.filePath = filePath;
@@ -61,6 +61,7 @@ namespace CapSure2.AssociatedAudio
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
