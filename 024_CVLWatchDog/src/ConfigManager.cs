@@ -340,10 +340,9 @@ namespace CVLWatchDog
                                 // whitespace or a failed parse leaves the flag false.
                                 bool.TryParse(el_checkAggConnection.Value, out checkAggConnection);
                             }
-                            // A Process element without EpName, RegKey or Arguments throws here,
-                            // which abandons the whole file through the catch below and returns
-                            // false.
-                            WDProcess p = GetEndpointFromRegistry(el_key.Value, el_name.Value, isHidden, el_args.Value, checkAggConnection);
+                            // A Process element without EpName or RegKey is passed on as null and
+                            // rejected by the registry lookup; missing Arguments become empty.
+                            WDProcess p = GetEndpointFromRegistry(el_key != null ? el_key.Value : null, el_name != null ? el_name.Value : null, isHidden, el_args != null ? el_args.Value : string.Empty, checkAggConnection);
                             if (p != null)
                             {
                                 list.Add(p);
