@@ -87,16 +87,16 @@ namespace CapSure2.Ruler
       private Transform panZoomTransform;
 
       //storage of text geometries. often is used in calculation.
-      private static Dictionary<int, Geometry> LookUpTopTextGeometries = new Dictionary<int, Geometry>();
+      private Dictionary<int, Geometry> LookUpTopTextGeometries = new Dictionary<int, Geometry>();
       //integer variables that help to build new text geometries only when necessary
-      private static int topStep = int.MaxValue;
-      private static double topUnitLevel = 1;
+      private int topStep = int.MaxValue;
+      private double topUnitLevel = 1;
 
       //storage of text geometries. often is used in calculation.
-      private static Dictionary<int, Geometry> LookUpLeftTextGeometries = new Dictionary<int, Geometry>();
+      private Dictionary<int, Geometry> LookUpLeftTextGeometries = new Dictionary<int, Geometry>();
       //integer variables that help to build new text geometries only when necessary
-      private static int leftStep = int.MaxValue;
-      private static double leftUnitLevel = 1;
+      private int leftStep = int.MaxValue;
+      private double leftUnitLevel = 1;
 
       // in this dictionary we store the next step for each step in step sequence
       // is important to calculate coordinates of units
@@ -192,13 +192,29 @@ namespace CapSure2.Ruler
       //if left translation changed
       void leftTranslate_Changed(object sender, EventArgs e)
       {
-         BuildLeftTextGeometries();
+         try
+         {
+            BuildLeftTextGeometries();
+         }
+         catch (Exception ex)
+         {
+            if (RulerModule.C2Logger != null)
+               RulerModule.C2Logger.Error("Ruler error", ex);
+         }
       }
 
       //if top translation changed
       void topTranslate_Changed(object sender, EventArgs e)
       {
-         BuildTopTextGeometries();
+         try
+         {
+            BuildTopTextGeometries();
+         }
+         catch (Exception ex)
+         {
+            if (RulerModule.C2Logger != null)
+               RulerModule.C2Logger.Error("Ruler error", ex);
+         }
       }
 
       /// <summary>
@@ -435,7 +451,7 @@ namespace CapSure2.Ruler
             // subunitScale 100.
             int value_scale = 1;
             double value = Width / ZoomValue * UnitsPxDistance;
-            while (value < 100)
+            while (value > 0 && value < 100)
             {
                value *= 10;
                value_scale *= 10;
