@@ -184,9 +184,9 @@ namespace CapSure2.Ruler.Model
             this.TextGeometry.Children.Clear();
             for (double position = GetStartPosition(Unit); position <= GetEndPosition(Unit); position += Unit)
             {
-                // The labels here receive position - Origin, so their display value is shifted by
-                // Origin a second time.
-                this.TextGeometry.Children.Add(BuildText(position - Origin));
+                // The labels here receive the raw position, and GetDisplayValue subtracts Origin
+                // once.
+                this.TextGeometry.Children.Add(BuildText(position));
             }
         }
 
