@@ -25,9 +25,9 @@ namespace CapSure2.Ruler.Model
 
         protected override Geometry BuildText(double position)
         {
-            // The key is the display value rounded to a whole number. Positions whose values round
-            // to the same integer share one cached geometry.
-            long key = (long)Math.Round(GetDisplayValue(position), MidpointRounding.AwayFromZero);
+            // The key is taken from the exact position, so each distinct position has its own
+            // cached geometry.
+            long key = BitConverter.DoubleToInt64Bits(position);
 
             if (!textGeometries.ContainsKey(key))
             {
@@ -91,7 +91,7 @@ namespace CapSure2.Ruler.Model
 
         protected override LineGeometry BuildLine(double position, double lineLength)
         {
-            long key = (long)Math.Round(GetDisplayValue(position), MidpointRounding.AwayFromZero);
+            long key = BitConverter.DoubleToInt64Bits(position);
 
             if (!linesGeometries.ContainsKey(key))
             {
@@ -157,7 +157,7 @@ namespace CapSure2.Ruler.Model
             // These properties change the values or layout behind each key, so both caches are
             // cleared before the base class rebuilds. Zoom and Padding changes reuse the cached
             // geometries.
-            if (e.Property == ConcreteRuler.UnitProperty || e.Property == ConcreteRuler.ScaleFactorProperty || e.Property == ConcreteRuler.DistanceProperty)
+            if (e.Property == ConcreteRuler.UnitProperty || e.Property == ConcreteRuler.ScaleFactorProperty || e.Property == ConcreteRuler.DistanceProperty || e.Property == ConcreteRuler.OriginProperty)
             {
                 textGeometries.Clear();
                 linesGeometries.Clear();
