@@ -159,9 +159,9 @@ namespace CapSure2.Ruler.Model
         {
             this.LinesGeometry.Children.Clear();
             double lineLength = LineLength;
-            // The minor tick spacing is Unit / 10^Depth. A Depth of -1 makes the spacing Unit *
-            // 10.
-            for (double position = GetStartPosition(Unit); position <= GetEndPosition(Unit); position += Unit / Math.Pow(10.0, Depth))
+            // The minor tick spacing is Unit * Step / 10^Depth. A Depth of -1 makes the spacing
+            // Unit * Step * 10.
+            for (double position = GetStartPosition(Unit * Step); position <= GetEndPosition(Unit * Step); position += Unit * Step / Math.Pow(10.0, Depth))
             {
                 LinesGeometry.Children.Add(BuildLine(position, lineLength));
             }
