@@ -103,9 +103,14 @@ namespace CapSure2.StoreForward
       {
         ISettingsPersistence settings = _core.ServiceManager.GetService("CapSure2.SettingsPersistence") as ISettingsPersistence;
         string localFolder = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-        // The store folder always comes from this fixed path under the common application data
-        // folder. The saved "store_folder" value is never read back here.
+        // The store folder comes from the saved "store_folder" value; with none saved, it falls
+        // back to this fixed path under the common application data folder.
         string folder = System.IO.Path.Combine(localFolder, "LANLEDEX GROUP LLC\\CapSure2.0\\Sessions");
+        string store_folder = settings.GetDataRef<string>(Name, "store_folder");
+        if (!string.IsNullOrWhiteSpace(store_folder))
+        {
+          folder = store_folder;
+        }
         folderLocation.Text = folder;
 
         string dest_add = settings.GetDataRef<string>(Name, "mirror_folder");
