@@ -241,8 +241,8 @@ namespace CapSure2.StoreForward
       }
 
       // The mirror is skipped when it is the same folder as the store, compared without case, so
-      // an item is not saved twice to one place. If FolderLocation is null, ToLower throws here.
-      if (UseMirrorStore && !string.IsNullOrEmpty(BackupFolder) && !FolderLocation.ToLower().Equals(BackupFolder.ToLower()))
+      // an item is not saved twice to one place. An unset FolderLocation never matches.
+      if (UseMirrorStore && !string.IsNullOrEmpty(BackupFolder) && (string.IsNullOrEmpty(FolderLocation) || !FolderLocation.ToLower().Equals(BackupFolder.ToLower())))
       {
         string backup_folder = BackupFolder + "\\" + sessionName;
         try
@@ -283,7 +283,7 @@ namespace CapSure2.StoreForward
         }
       }
 
-      if (UseMirrorStore && !string.IsNullOrEmpty(BackupFolder) && !FolderLocation.ToLower().Equals(BackupFolder.ToLower()))
+      if (UseMirrorStore && !string.IsNullOrEmpty(BackupFolder) && (string.IsNullOrEmpty(FolderLocation) || !FolderLocation.ToLower().Equals(BackupFolder.ToLower())))
       {
         string folder = BackupFolder + "\\" + sessionName;
         try
@@ -475,10 +475,9 @@ namespace CapSure2.StoreForward
         if (modulePatient != null)
         {
           string sessionList = modulePatient.GetSessionList();
-          // A plain substring replace. For example, removing "A" from "A;AB;C" gives ";B;C", so a
-          // name that is a prefix of another also damages that other name. Collapsing ";;" tidies
-          // the gap a middle entry leaves.
-          sessionList = sessionList.Replace(delPath, "");
+          // Only whole entries equal to the name are removed, so other names that contain it stay
+          // intact. Collapsing ";;" tidies any gap left in the list.
+          sessionList = string.Join(";", sessionList.Split(';').Where(s => s != delPath).ToArray());
           sessionList = sessionList.Replace(";;", ";");
           modulePatient.UpdateSessionList(sessionList);
         }
