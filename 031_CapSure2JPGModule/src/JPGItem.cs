@@ -22,11 +22,11 @@ namespace CapSure2.JPGModule
         {
             if (JPGModule.acqusition != null)
             {
-                // Save prefers new.jpg when it exists, so a leftover from an earlier conversion is
-                // cleared first; a failed delete is ignored.
+                // A leftover new.jpg from an earlier conversion is cleared first; a failed delete
+                // is ignored.
                 if (File.Exists("new.jpg")) { try { File.Delete("new.jpg"); } catch { } }
                 
-                // The snapped frame is only used by Save when new.jpg does not exist.
+                // The snapped frame is the image that Save writes.
                 _bitmap = JPGModule.acqusition.SnapFrame();
 
                 // Starts dirty so the first Save to each folder writes the file.
@@ -59,7 +59,7 @@ namespace CapSure2.JPGModule
                         // the same image that goes into new.jpg.
                         BitmapSource frame = encoder1.Frames[0];
                         _bitmap = frame;
-                        // If writing new.jpg fails, the error is swallowed and Save falls back to
+                        // If writing new.jpg fails, the error is swallowed; Save writes from
                         // _bitmap.
                         encoder1.Save(stream1);
 
@@ -87,9 +87,6 @@ namespace CapSure2.JPGModule
 
         public override void Save(string folderName, bool useMirror)
         {
-            // Relative name, so new.jpg is resolved against the current working directory, as in
-            // the constructors.
-            Uri jpgResizeImageuri = new Uri("new.jpg", UriKind.RelativeOrAbsolute);
             if (IsDirtyFolder(folderName))
             {
                 try
@@ -101,8 +98,7 @@ namespace CapSure2.JPGModule
                     {
                         JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                         encoder.QualityLevel = 100;
-                        if (File.Exists("new.jpg")) { encoder.Frames.Add(BitmapFrame.Create(jpgResizeImageuri)); }
-                        else { encoder.Frames.Add(BitmapFrame.Create(_bitmap)); }
+                        encoder.Frames.Add(BitmapFrame.Create(_bitmap));
 
                         encoder.Save(stream);
                         // Cleared only after a successful encode; on failure the folder stays
