@@ -32,9 +32,9 @@ namespace CapSure2.PictureInPicture.Converters
                 }
                 else
                 {
-                    // Any other shape or type of input throws, including while a bound brush is
-                    // still null.
-                    throw new Exception("Invalid Input Values");
+                    // Three values of other types yield an unset value, including while a bound
+                    // brush is still null.
+                    return DependencyProperty.UnsetValue;
                 }
             }
             else
