@@ -151,8 +151,8 @@ namespace CapSure2.PictureInPicture
         }
 
         /// <summary>
-        /// Reads the new content's size straight after assignment, before a layout pass, so its
-        /// ActualWidth and ActualHeight may still be zero.
+        /// Reads the new content's size after a forced layout pass; if its ActualWidth or
+        /// ActualHeight is still zero, the current aspect ratio is kept.
         /// </summary>
         internal void ChangeContent(UIElement newContent)
         {
@@ -160,11 +160,15 @@ namespace CapSure2.PictureInPicture
             double oldHeight = (m_image.Content as FrameworkElement).ActualHeight;
 
             m_image.Content = newContent;
+            m_image.UpdateLayout();
 
             double newWidth = (m_image.Content as FrameworkElement).ActualWidth;
             double newHeight = (m_image.Content as FrameworkElement).ActualHeight;
 
-            m_imageAspectRatio = newWidth / newHeight;
+            if (newWidth > 0 && newHeight > 0)
+            {
+                m_imageAspectRatio = newWidth / newHeight;
+            }
 
             // Keeps the current width and recomputes the height from the new aspect ratio.
             Resize(this.ActualWidth, this.ActualWidth / m_imageAspectRatio);
