@@ -53,11 +53,12 @@ namespace CapSure2.BMPModule
             {
                 TiffBitmapDecoder decoder = new TiffBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                 BitmapSource frame = decoder.Frames[0];
+                _bitmap = frame;
 
                 try
                 {
                     // The converted image is also written to "new.bmp" in the working directory,
-                    // which Save prefers over the in-memory bitmap while the file exists.
+                    // which Save uses only when the item holds no in-memory bitmap.
                     using (System.IO.FileStream file = new System.IO.FileStream("new.bmp", System.IO.FileMode.Create))
                     {
 
@@ -109,7 +110,7 @@ namespace CapSure2.BMPModule
                     using (System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Create))
                     {
                         BmpBitmapEncoder encoder = new BmpBitmapEncoder();
-                        if (File.Exists("new.bmp"))
+                        if (_bitmap == null && File.Exists("new.bmp"))
                         {
                             encoder.Frames.Add(BitmapFrame.Create(source));
                         }
