@@ -420,6 +420,7 @@ namespace ObleBex.Client
                     }
 
                     this.isSSL = true;
+                    this.WaitForData();
                     return true;
                 }
                 else
@@ -545,6 +546,9 @@ namespace ObleBex.Client
                     System.Buffer.BlockCopy(theSockId.dataBuffer, 0, socketBuffer, 0, iRx);
                     if (_usingProxy && !_connectedToProxy) {
                         this.ProcessProxy_HTTP(socketBuffer, ref bCloseConnection);
+                        if (_connectedToProxy) {
+                            return;
+                        }
                     }
                     else {
                         this.ProcessSocketMessage(socketBuffer, ref bCloseConnection);
