@@ -492,10 +492,30 @@ namespace GM_WAVitalsManager
         {
             BTDisconnect();
 
+            discoveryTimer.Stop();
+            if (_managementEventWatcher1 != null)
+            {
+                _managementEventWatcher1.Stop();
+                _managementEventWatcher1.Dispose();
+                _managementEventWatcher1 = null;
+            }
+            if (_managementEventWatcher2 != null)
+            {
+                _managementEventWatcher2.Stop();
+                _managementEventWatcher2.Dispose();
+                _managementEventWatcher2 = null;
+            }
+
             if (thBt != null)
             {
                 thBt.Abort();
                 thBt = null;
+            }
+            if (hSerial != IntPtr.Zero || hBluetooth != IntPtr.Zero)
+            {
+                CloseBT();
+                hSerial = IntPtr.Zero;
+                hBluetooth = IntPtr.Zero;
             }
             SerialPort = 0;
             btDeviceConnected = false;
@@ -1495,6 +1515,8 @@ namespace GM_WAVitalsManager
             {
                 string name = mObject["Name"].ToString();
                 string[] deviceInfo = name.Split('(');
+                if (deviceInfo.Length < 2)
+                    continue;
                 string nums = "";
                 for (int i = 3; i < (deviceInfo[1].Length - 1); i++)
                 {
