@@ -283,8 +283,11 @@ namespace GM_WAVitalsManager
                     }
                     else if (m_selectedVitalsDevice == VitalsDevices.SpotCheckBT || m_selectedVitalsDevice == VitalsDevices.SpotCheckUSB) // reset SDK connection
                     {
-                        _scFunctions.ResetAll();
-                        _scFunctions = null;
+                        lock (_vitalsLock)
+                        {
+                            _scFunctions.ResetAll();
+                            _scFunctions = null;
+                        }
                     }
                     else if (m_selectedVitalsDevice == VitalsDevices.VitalsRx)
                     {
@@ -820,7 +823,8 @@ namespace GM_WAVitalsManager
             {
                 // No polling happens unless the wall system object exists or the spot-check serial
                 // port is connected; the loop still waits and rechecks every pass.
-                if (_waFunctions != null || (_scFunctions != null && _scFunctions.IsSerialPortConnected()))
+                SC_Functions sc = _scFunctions;
+                if (_waFunctions != null || (sc != null && sc.IsSerialPortConnected()))
                 {
                     // Holding _vitalsLock for the whole batch keeps subscribe, unsubscribe and
                     // one-off requests from changing the dictionaries while they are being
@@ -935,12 +939,17 @@ namespace GM_WAVitalsManager
                         }
                         vd = _bpd;
                     }
-                    else
+                    else if (_waFunctions != null)
                     {
                         BloodPressureData bpd;
                         result = _waFunctions.GetBloodPressureData(out bpd);
 
                         vd = bpd;
+                    }
+                    else
+                    {
+                        vd = new BloodPressureData();
+                        result = GM_WAStatusResult.Unknown;
                     }
                     break;
                 case VitalsDataType.Temperature:
@@ -958,12 +967,17 @@ namespace GM_WAVitalsManager
                         }
                         vd = _td;
                     }
-                    else
+                    else if (_waFunctions != null)
                     {
                         TemperatureData td;
                         result = _waFunctions.GetTemperatureData(out td);
 
                         vd = td;
+                    }
+                    else
+                    {
+                        vd = new TemperatureData();
+                        result = GM_WAStatusResult.Unknown;
                     }
                     break;
                 case VitalsDataType.SPO2:
@@ -981,12 +995,17 @@ namespace GM_WAVitalsManager
                         }
                         vd = _sd;
                     }
-                    else
+                    else if (_waFunctions != null)
                     {
                         SpO2Data sd;
                         result = _waFunctions.GetSpO2Data(out sd);
 
                         vd = sd;
+                    }
+                    else
+                    {
+                        vd = new SpO2Data();
+                        result = GM_WAStatusResult.Unknown;
                     }
                     break;
                 case VitalsDataType.BMI:
