@@ -161,7 +161,7 @@ namespace GM_WAVitalsManager
             if (m_oDeviceData == null)
                 return GM_WAStatusResult.FailNoDeviceConnectedToPC;
 
-            // This method never sets Success, so it returns Fail even when the id was read.
+            // Stays Fail unless the id is read without an exception.
             GM_WAStatusResult ret = GM_WAStatusResult.Fail;
 
             try
@@ -178,6 +178,7 @@ namespace GM_WAVitalsManager
                 // contain the bug fix that solves the problem
                 objLocation.Request(null);
                 locData.Id = objLocation.id;
+                ret = GM_WAStatusResult.Success;
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
@@ -210,8 +211,7 @@ namespace GM_WAVitalsManager
             if (m_oDeviceData == null)
                 return GM_WAStatusResult.FailNoDeviceConnectedToPC;
 
-            // As with location, success is never assigned here, so a completed read still returns
-            // Fail.
+            // As with location, this stays Fail unless the read completes without an exception.
             GM_WAStatusResult ret = GM_WAStatusResult.Fail;
 
             try
@@ -226,6 +226,7 @@ namespace GM_WAVitalsManager
 
                 firmwareData.Description = objEcgFirmware.Description;
                 firmwareData.Version = objEcgFirmware.Version;
+                ret = GM_WAStatusResult.Success;
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
