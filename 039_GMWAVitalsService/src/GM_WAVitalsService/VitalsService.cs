@@ -39,6 +39,8 @@ namespace GM_WAVitalsService
 
     // Handle for the socket server thread
     Thread _serverThread;
+    // Listener owned by the socket server thread, stopped by OnStop
+    private volatile TcpListener _tcpListener;
     // Determines whether to write to Event Log
     private bool _writeToEventLog;
 
@@ -255,20 +257,31 @@ namespace GM_WAVitalsService
 
       // Set up the TCP/IP connection and get it listening for connections
       TcpListener tcpListener = new TcpListener(_ipAddress, _port);
+      _tcpListener = tcpListener;
       TcpClient tcpClient = null;
       int count = 0;
 
       tcpListener.Start();
 
       count = 0;
-      // Accepts clients for ever; the count only grows, and each client gets the next number as
-      // its label.
+      // Accepts clients until OnStop stops the listener; the count only grows, and each client
+      // gets the next number as its label.
       for (; ; )
       {
         count += 1;
 
         // wait until we get a message...  This pauses the server.
-        tcpClient = tcpListener.AcceptTcpClient();
+        try
+        {
+          tcpClient = tcpListener.AcceptTcpClient();
+        }
+        catch (Exception)
+        {
+          // The listener was stopped by OnStop, so leave the accept loop.
+          if (_tcpListener != tcpListener)
+            break;
+          throw;
+        }
         string result = "Client No:" + Convert.ToString(count) + " connected";
 
         // advise we are connected now
@@ -296,6 +309,7 @@ namespace GM_WAVitalsService
 
       // Start the socket server
       _serverThread = new Thread(new ThreadStart(this.SocketServerThreadHandler));
+      _serverThread.IsBackground = true;
       _serverThread.Start();
     }
 
@@ -324,6 +338,12 @@ namespace GM_WAVitalsService
       }
       Logger.Instance.log(LogMsgSource.Service, "VitalsService Stopping.");
 
+      TcpListener listener = _tcpListener;
+      _tcpListener = null;
+      if (listener != null)
+      {
+        listener.Stop();
+      }
     }
 
     protected override void Dispose(bool disposing)
