@@ -63,6 +63,7 @@ namespace VeldeVan
         {
             if (_mainDispathcer.CheckAccess())
             {
+                WarningWindow dialog = null;
                 lock (ww_lock)
                 {
                     // An open window only gets its text replaced, so repeated calls never stack
@@ -77,13 +78,15 @@ namespace VeldeVan
                         {
                             isOpen = false;
                         };
-                        // ShowDialog blocks inside the lock until the dialog closes; the lock is
-                        // reentrant on this thread, so nested calls still get through.
-                        ww.ShowDialog();
+                        // The dialog is shown after the lock is released so other threads are not
+                        // blocked while it is open.
+                        dialog = ww;
                     }
                     else
                         ww.SetAlertMessages(line);
                 }
+                if (dialog != null)
+                    dialog.ShowDialog();
             }
             else
             {
