@@ -65,9 +65,9 @@ namespace GMLocalizationLib
         public void AddLocalizedString (int langId, string translationCode, string translationStr)
         {
             translationCode = (translationCode != null) ? translationCode.Trim().ToLower() : "";
-            // The text is wrapped in quotes, so empty or blank text still becomes a non-empty
-            // string and only null text is skipped.
-            translationStr = (translationStr != null) ? "\"" + translationStr.Trim() + "\"" : "";
+            // The text is trimmed, so null, empty or blank text becomes an empty string and is
+            // skipped.
+            translationStr = (translationStr != null) ? translationStr.Trim() : "";
 
             if ((langId >= FIRST_LANG_ID) && (langId <= LAST_LANG_ID) &&
                 (translationCode != "") && (translationStr != ""))
@@ -95,8 +95,7 @@ namespace GMLocalizationLib
         {
             if (s != null)
             {
-                // Interior quotes become spaces and edge quotes are trimmed away, so quotes added
-                // by the single-language overload are removed here.
+                // Interior quotes become spaces and edge quotes are trimmed away.
                 s = s.Replace('"', ' ');
                 s = s.Trim();
             }
