@@ -88,7 +88,7 @@ namespace TeldaVik.TCP.Clients.Base
                     if (EnableSSL)
                     {
                         _stream = new SslStream(new NetworkStream(_socket, false), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
-                        _stream.AuthenticateAsClient(ip, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Default, false);
+                        _stream.AuthenticateAsClient(ip, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
 
                         Log(LogMsgSource.InternalMsg, "Connect() - ssl stream is authenticated");
                     }
@@ -139,7 +139,7 @@ namespace TeldaVik.TCP.Clients.Base
                     if (EnableSSL)
                     {
                         _stream = new SslStream(new NetworkStream(_socket, false), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
-                        _stream.AuthenticateAsClient(ip, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Default, false);
+                        _stream.AuthenticateAsClient(ip, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
 
                         Log(LogMsgSource.InternalMsg, "Connect() - ssl stream is authenticated");
                     }
@@ -274,6 +274,8 @@ namespace TeldaVik.TCP.Clients.Base
             catch { }
 
             // reset all relevant flags/fields
+            _stream = null;
+            _negStream = null;
             _connectedToProxy = false;
             _proxyResponse = new StringBuilder();
 
@@ -420,7 +422,7 @@ namespace TeldaVik.TCP.Clients.Base
                     if (EnableSSL)
                     {
                         _stream = new SslStream(new NetworkStream(_socket, false), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
-                        _stream.AuthenticateAsClient(pt.RemoteServerIP, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Default, false);
+                        _stream.AuthenticateAsClient(pt.RemoteServerIP, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
 
                         Log(LogMsgSource.InternalMsg, "BeginConnectCallback() - ssl stream is authenticated");
                     }
@@ -470,7 +472,7 @@ namespace TeldaVik.TCP.Clients.Base
                         if (EnableSSL)
                         {
                             _stream = new SslStream(new NetworkStream(_socket, false), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
-                            _stream.AuthenticateAsClient(pt.RemoteServerIP, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Default, false);
+                            _stream.AuthenticateAsClient(pt.RemoteServerIP, null, System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
 
                             Log(LogMsgSource.InternalMsg, "Connect() - ssl stream is authenticated");
                         }
@@ -532,9 +534,6 @@ namespace TeldaVik.TCP.Clients.Base
 
         private bool ValidateServerCertificate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            var IssuerName = "CN=eNcounterServerCA";
-            var SubjectName = "CN=eNcounterServerCA";
-
             if (!IgnoreCertificate && sslPolicyErrors != SslPolicyErrors.None)
             {
                 Log(LogMsgSource.Error, "ValidateServerCertificate() - Certificate error:" + sslPolicyErrors.ToString());
@@ -548,7 +547,7 @@ namespace TeldaVik.TCP.Clients.Base
                 }
             }
 
-            return IgnoreCertificate || certificate.Subject == SubjectName || certificate.Issuer == IssuerName || (sslPolicyErrors == SslPolicyErrors.None);
+            return IgnoreCertificate || (sslPolicyErrors == SslPolicyErrors.None);
         }
 
         private void WaitForData()
@@ -620,10 +619,12 @@ namespace TeldaVik.TCP.Clients.Base
                         int offset = 0;
                         int recv;
 
-                        while ((recv = _socket.Receive(payload, offset, len - offset, SocketFlags.None)) > 0)
+                        while (offset < len && (recv = _socket.Receive(payload, offset, len - offset, SocketFlags.None)) > 0)
                         {
                             offset += recv;
                         }
+
+                        _proxyResponseEvent.Set();
                     }
                     else
                     {
@@ -683,9 +684,8 @@ namespace TeldaVik.TCP.Clients.Base
                     _proxyResponse.Append(s);
                     Log(LogMsgSource.Error, "ProcessProxy_HTTP() - Failed. Response: " + _proxyResponse.ToString());
                     _connectedToProxy = false;
+                    _proxyResponseEvent.Set();
                 }
-
-                _proxyResponseEvent.Set();
             }
         }
 
