@@ -81,8 +81,7 @@ namespace TeldaVik.TCP.Clients
                     {
                         using (Stream responseStream = result.GetResponseStream())
                         {
-                            data = new byte[result.ContentLength];
-                            ReadAll(responseStream, data);
+                            data = ReadBody(responseStream, result.ContentLength);
                             ret = true;
                         }
                     }
@@ -180,8 +179,7 @@ namespace TeldaVik.TCP.Clients
                     {
                         using (Stream responseStream = result1.GetResponseStream())
                         {
-                            data = new byte[result1.ContentLength];
-                            ReadAll(responseStream, data);
+                            data = ReadBody(responseStream, result1.ContentLength);
                             result = AsyncConnectionResult.Success;
                         }
                     }
@@ -250,8 +248,7 @@ namespace TeldaVik.TCP.Clients
                     {
                         using (Stream responseStream = result.GetResponseStream())
                         {
-                            data = new byte[result.ContentLength];
-                            ReadAll(responseStream, data);
+                            data = ReadBody(responseStream, result.ContentLength);
                             ret = true;
                         }
                     }
@@ -305,6 +302,21 @@ namespace TeldaVik.TCP.Clients
                     break;
                 }
                 total += read;
+            }
+        }
+
+        private static byte[] ReadBody(Stream stream, long contentLength)
+        {
+            if (contentLength >= 0)
+            {
+                byte[] buffer = new byte[contentLength];
+                ReadAll(stream, buffer);
+                return buffer;
+            }
+            using (MemoryStream ms = new MemoryStream())
+            {
+                stream.CopyTo(ms);
+                return ms.ToArray();
             }
         }
 
