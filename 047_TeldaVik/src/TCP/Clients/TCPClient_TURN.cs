@@ -259,8 +259,8 @@ namespace TeldaVik.TCP.Clients
                 connectedResult = async_result;
                 connectedEventResult.Set();
             };
-            // This flag is never cleared here, so a later BeginConnect on this instance will not
-            // link either.
+            // This flag is cleared again before returning, so a later BeginConnect on this
+            // instance still links.
             _doNotLinkWhenConnected = true;
             if (base.BeginConnect(ip, port, connected_cb))
             {
@@ -278,6 +278,7 @@ namespace TeldaVik.TCP.Clients
                 }
             }
             Disconnect();
+            _doNotLinkWhenConnected = false;
             return result;
         }
         public override void Disconnect()
