@@ -324,8 +324,8 @@ namespace TeldaVik.TCP.Servers
                     #region [.DetectedType = CRM.]
                     else if (this.DetectedType == AutoDetectedType.CRM)
                     {
-                        // The CRM path writes the raw buffer without WebSocket framing and without
-                        // taking the socket lock.
+                        // The CRM path writes the raw buffer without WebSocket framing, under the
+                        // socket lock.
                         int cntBytesSent = 0;
                         if (this.MessageCheckPattern != 0)
                         {
@@ -337,12 +337,18 @@ namespace TeldaVik.TCP.Servers
                                     // The converted copy is sent in place of the original buffer;
                                     // the original is left as is.
                                     byte[] cookedBuffer = msgData.ConvertTo(this.MessageCheckPattern, buffer);
-                                    this.stream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                    lock (this.socket)
+                                    {
+                                        this.stream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                    }
                                     return true;
                                 }
                             }
                         }
-                        this.stream.Write(buffer, cntBytesSent, buffer.Length - cntBytesSent);
+                        lock (this.socket)
+                        {
+                            this.stream.Write(buffer, cntBytesSent, buffer.Length - cntBytesSent);
+                        }
                         return true;
                     }
                     #endregion
