@@ -92,6 +92,17 @@ namespace TeldaVik.UDP.Clients
                 {
                     bool sendSuccess = false;
                     bool recvSuccess = false;
+                    try
+                    {
+                        IPEndPoint staleFrom = null;
+                        while (sock.Client.Available > 0)
+                        {
+                            sock.Receive(ref staleFrom);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
                     sw.Restart();
                     if (SendEcho())
                     {
