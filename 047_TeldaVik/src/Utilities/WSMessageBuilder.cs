@@ -91,7 +91,7 @@ namespace TeldaVik.Utilities
 
             if (LEN == 126)
             {
-                if (hIndex <= 2) return false;
+                if (hIndex <= 3) return false;
                 LEN = header[2];
                 LEN = LEN << 8 | header[3];
                 attachment = 4;
