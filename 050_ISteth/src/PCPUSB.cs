@@ -126,12 +126,18 @@ namespace ISteth
                 return false;
             }
 
+            if (_waveInHandle == -1)
+            {
+                return false;
+            }
+
             System.IntPtr DevRef = new System.IntPtr();
             IntPtr ret = GetAudioInDeviceDescription(strAudioDevice, ref DevRef);
-            // Capture is already running when this returns false, but _stethRunning stays false
+            // Capture is closed again when this returns false, and _stethRunning stays false
             // until the description is read.
             if (DevRef == System.IntPtr.Zero)
             {
+                Stop();
                 return false;
             }
 
