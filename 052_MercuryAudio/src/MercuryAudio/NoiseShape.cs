@@ -398,6 +398,9 @@ namespace MercuryAudio
                 tempPoints.Add((decimal)Points[ii].Y);
             }
 
+            if (_SendDelegate != null)
+                _SendDelegate(tempPoints);
+
             // Triger frame display in WPF UI thread
             UpdateShape();
         }
