@@ -282,7 +282,7 @@ namespace MercuryAudio
                                 OnSuccess(ucReq._connectionType);
                             }
                         }
-                        else
+                        if (!ret)
                         {
                             SendToLog("TcpUtils.Respond2TcpConnReq() - failed to establish tcp connection, sending TcpConnectionEstabMsg(connectionEstablished = false)");
                             AudioConnectionEstabMsg audio_connectionEstabMsg = new AudioConnectionEstabMsg();
@@ -356,7 +356,8 @@ namespace MercuryAudio
             if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.ImAliveNotifCmd)
                 return;
 
-            IncomingQueue.Enqueue(msg);
+            lock (IncomingQueue)
+                IncomingQueue.Enqueue(msg);
 
         }
 
@@ -365,7 +366,8 @@ namespace MercuryAudio
             if (mhd.CommandId == ZalsaNex.CapSureRemoteCmd.ImAliveNotifCmd)
                 return;
 
-            IncomingQueue.Enqueue(msg);
+            lock (IncomingQueue)
+                IncomingQueue.Enqueue(msg);
         }
 
         private bool ConnectToTURNServer(string ip, int port, decimal conferenceId, Action<ZalsaNex.MessageHeaderData, byte[]> HandleMessage)
@@ -554,10 +556,14 @@ namespace MercuryAudio
         public override int Receive(byte[] buffer, int size, SocketFlags socketFlags)
         {
             // Non-blocking: returns 0 at once when nothing is queued.
-            if (IncomingQueue.Count == 0)
-                return (0);
+            byte[] NewBuf;
+            lock (IncomingQueue)
+            {
+                if (IncomingQueue.Count == 0)
+                    return (0);
 
-            byte[] NewBuf = IncomingQueue.Dequeue();
+                NewBuf = IncomingQueue.Dequeue();
+            }
 
             MessageHeaderData hdr;
             hdr = MessageHeaderData.Factory.Create(NewBuf);	// header is included in message
