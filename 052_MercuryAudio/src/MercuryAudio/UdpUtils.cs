@@ -189,8 +189,8 @@ namespace MercuryAudio
                             IPAddress TurnIP;
                             try
                             {
-                                // A host name is resolved and its first address used; an empty DNS
-                                // result throws into the catch below and aborts.
+                                // A host name is resolved and its first IPv4 address used; a DNS
+                                // result with no IPv4 address throws into the catch below and aborts.
                                 if (isIpAddress(_TURNIP) == true)
                                 {
                                     TurnIP = IPAddress.Parse(_TURNIP);
@@ -198,9 +198,9 @@ namespace MercuryAudio
                                 else
                                 {
                                     IPAddress[] IpAddrs = Dns.GetHostAddresses(_TURNIP);
-                                    // The first address returned may be IPv6 while the socket is
-                                    // IPv4 only.
-                                    TurnIP = IpAddrs[0];
+                                    // The socket is IPv4 only, so an IPv4 address is picked even
+                                    // when IPv6 addresses are listed first.
+                                    TurnIP = Array.Find(IpAddrs, a => a.AddressFamily == AddressFamily.InterNetwork);
                                 }
                                 TURNserver = new IPEndPoint(TurnIP, _TURNPort);
                             }
