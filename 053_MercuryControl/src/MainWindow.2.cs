@@ -224,6 +224,8 @@ namespace MercuryControl
                                 if (pin == -1)
                                 {
                                     MainWin.ShowAlertWindow(true, true, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-CylaroNotAvail", "The selected Cylaro stethoscope is unavailable."), "");
+                                    Audio.ClearCastConn.CloseSocket();
+                                    _clientConnection.SendClearCastStateNotif(false);
                                     return;
                                 }
                                 // Adds the Cylaro tab before audio input starts, so the pin list
@@ -262,6 +264,13 @@ namespace MercuryControl
                                     (CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB))
                                 {
                                     MainWin.ShowAlertWindow(true, true, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected."), "");
+                                    Audio.ClearCastConn.CloseSocket();
+                                    Audio.StopAudioIn();
+                                    CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
+                                    SetComboBoxIsEnabled(cbAudioInput, true);
+                                    MainWin.SetComboBoxIsEnabled(cbAudioOutput, true);
+                                    SetIcons();
+                                    _clientConnection.SendClearCastStateNotif(false);
                                     return;
                                 }
                                 Audio.StartAudioOut(CSConfig.SourceStethoscopeType.STETHTYPE_CYLARO, out_dev);
