@@ -643,6 +643,9 @@ namespace MercuryControl
 
             String name = Type.ToString();
 
+            if (DebugWin == null)
+                return;
+
             lock (DebugWin.ErrorList)
             {
                 DebugWin.ErrorList.Add(newEntry);
@@ -730,7 +733,7 @@ namespace MercuryControl
                 }
                 if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                 {
-                    string outAudio = cbAudioOutput.SelectedItem.ToString();
+                    string outAudio = Convert.ToString(cbAudioOutput.SelectedItem);
                     if (!(outAudio.Contains("Cylaro")))
                     {
                         //select Cylaro ouput
