@@ -811,9 +811,9 @@ namespace MercuryControl
 
             List<string> devices = new List<string>();
 
-            // Split() with no arguments splits on any whitespace. A device name that contains a
-            // space arrives as several entries, and back-to-back separators add empty entries.
-            string[] devs = deviceList.Split();
+            // The list is split on commas only, as the audio library separates the names, so a
+            // device name that contains a space stays whole, and empty entries are dropped.
+            string[] devs = deviceList.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string d in devs)
             {
