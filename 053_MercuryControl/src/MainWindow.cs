@@ -289,6 +289,7 @@ namespace MercuryControl
 
         byte[] receiveBuffer = new byte[8208];
         bool InRecThread = false;
+        private DevNotifyDelegate _devNotifyDelegate = null;
 
 
         private System.Threading.Thread _udpMsgRcvThread = null;
@@ -701,7 +702,7 @@ namespace MercuryControl
             DebugWin = new MercuryDebugWindow.DebugWindow();
             DebugWin.Visible = false;
 
-            DevNotifyDelegate TempDel = new DevNotifyDelegate( NotifyCallbackFunc );
+            DevNotifyDelegate TempDel = _devNotifyDelegate = new DevNotifyDelegate( NotifyCallbackFunc );
             RegisterDevNotify( TempDel );
 
 
