@@ -250,6 +250,14 @@ namespace MercuryControl
                 if (speakerNumSelected == -1 && CSConfig.StateFlags.StethType == CSConfig.SourceStethoscopeType.STETHTYPE_PCP_USB)
                 {
                     MainWin.ShowAlertWindow(true, true, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-AlertWin-AudioOutNotSel", "Audio output device is not selected."));
+                    Audio.Mute96K = true;
+                    Audio.Steth.Stop();
+                    StopAudioOut();
+                    Audio.Steth = null;
+                    Audio._audioInEnabled = false;
+                    MainWin.SetComboBoxIsEnabled(cbAudioInput, true);
+                    MainWin.SetComboBoxIsEnabled(cbAudioOutput, true);
+                    SetIcons();
                     return;
                 }
                 // need to add some type of status indicator for the user that we are connecting, just sleep
