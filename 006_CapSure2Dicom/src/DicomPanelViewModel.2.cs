@@ -1177,8 +1177,7 @@ namespace CapSure2.Dicom
 
                         // Delete from registry
                         string r = Utility.ReadSessionRegistry();
-                        r = r.Replace(s + ";", "");
-                        r = r.Replace(s, "");
+                        r = string.Join(";", r.Split(';').Where(x => x != s));
                         r = r.Replace(";;", ";");
                         Utility.WriteSessionRegistry(r);
                         SessionList.Remove(s);
