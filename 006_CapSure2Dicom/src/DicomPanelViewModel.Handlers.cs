@@ -294,8 +294,7 @@ namespace CapSure2.Dicom
             else if (Directory.Exists(Path.Combine(RootStoreFolder, folder)))
                 Directory.Delete(Path.Combine(RootStoreFolder, folder), true);
             string sList = Utility.ReadSessionRegistry();
-            sList = sList.Replace(folder + ";", "");
-            sList = sList.Replace(folder, "");
+            sList = string.Join(";", sList.Split(';').Where(s => s != folder));
             sList = sList.Replace(";;", ";");
             Utility.WriteSessionRegistry(sList);
             UpdateSessionListDisplay(sList);
