@@ -65,12 +65,10 @@ namespace CapSure2.Dicom
                     // setting the session registry in terms of remove this session.
                     string sfolderName = sessionToStore.FolderName;
                     // The session registry is one string of folder names separated by ";".
-                    // Removing "B" from "A;B;C" gives "A;C". Removing the last entry "C" takes the
-                    // second Replace and leaves "A;B;". Any ";;" left where an entry sat between
-                    // two others is collapsed to one.
+                    // Only the entry equal to the folder name is removed: removing "B" from
+                    // "A;B;C" gives "A;C". Any ";;" left is collapsed to one.
                     string selectedSessions = Utility.ReadSessionRegistry();
-                    selectedSessions = selectedSessions.Replace(sfolderName + ";", "");
-                    selectedSessions = selectedSessions.Replace(sfolderName, "");
+                    selectedSessions = string.Join(";", selectedSessions.Split(';').Where(s => s != sfolderName));
                     selectedSessions = selectedSessions.Replace(";;", ";");
                     Utility.WriteSessionRegistry(selectedSessions);
                     // The list display is rebuilt from the same string just written, so the screen
@@ -382,8 +380,7 @@ namespace CapSure2.Dicom
                             SessionManager.DeleteSession(sessionToStore);
                             string sfolderName = sessionToStore.FolderName;
                             string selectedSessions = Utility.ReadSessionRegistry();
-                            selectedSessions = selectedSessions.Replace(sfolderName + ";", "");
-                            selectedSessions = selectedSessions.Replace(sfolderName, "");
+                            selectedSessions = string.Join(";", selectedSessions.Split(';').Where(s => s != sfolderName));
                             selectedSessions = selectedSessions.Replace(";;", ";");
                             Utility.WriteSessionRegistry(selectedSessions);
                             UpdateSessionListDisplay(selectedSessions);
