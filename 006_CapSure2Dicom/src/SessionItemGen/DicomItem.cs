@@ -737,7 +737,7 @@ namespace CapSure2.Dicom.SessionItemGen
                             savedDs.AddElementWithValue(DicomTags.PixelAspectRatio, "4\\3");
                         }
 
-                        CJPEGBaselineSCDicomFile file = new CJPEGBaselineSCDicomFile(savedDs, JBstream.GetBuffer());
+                        CJPEGBaselineSCDicomFile file = new CJPEGBaselineSCDicomFile(savedDs, JBstream.ToArray());
                         file.SaveToFile(_filename);
                         
                         SetDirtyFolder(folderName, false);
