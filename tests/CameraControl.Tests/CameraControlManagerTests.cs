@@ -97,6 +97,18 @@ namespace CameraControl.Tests
             }
         }
 
+        [Fact]
+        public void TelnetConnectsAfterAnEarlierConnectFailed()
+        {
+            var telnet = new CameraControlManager.TelnetProtocol();
+            Assert.ThrowsAny<SocketException>(() => telnet.Connect("127.0.0.1", TestSupport.FreePort(), "admin", "secret"));
+            using (var cam = new TelnetCamera())
+            {
+                telnet.Connect("127.0.0.1", cam.Port, "admin", "secret");
+                Assert.Equal("admin", cam.Take());
+            }
+        }
+
         /// <summary>Starts 003 and returns the pad's link to the hub.</summary>
         static HubClient StartManager(RealHub hub)
         {
@@ -166,6 +178,13 @@ namespace CameraControl.Tests
                 if ((r = s.Read(b, got, n - got)) <= 0) throw new IOException("closed");
             return b;
         }
+    }
+
+    static class WorkInTemp
+    {
+        // TelnetProtocol's reader thread logs to "C:\ProgramData\...", a name in the working folder under Mono.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => TestSupport.WorkInTemp("cameracontrol_run");
     }
 
     // A Telnet camera on 127.0.0.1: asks for login and password, then records each "\r\0"-ended line it is sent.
