@@ -1,4 +1,6 @@
+using System;
 using System.Globalization;
+using System.IO;
 using CapSure2.Core;
 using Microsoft.Win32;
 using WPFLocalizeExtension.Engine;
@@ -46,6 +48,28 @@ namespace CapSure2.Tests
                         if (saved[1] == null) key.DeleteValue("ProductId", false); else key.SetValue("ProductId", saved[1]);
                     }
             }
+        }
+
+        [Fact]
+        public void AppSettingIsReadFromAConfigFileWithComments()
+        {
+            // AppConfigManager reads the domain's own config file, so it runs in a domain given this one.
+            string config = Path.Combine(TestSupport.TempDir(), "CapSure2.exe.config");
+            File.WriteAllText(config, "<configuration>\n  <!-- licence service -->\n  <appSettings>\n    <!-- stand-in -->\n" +
+                "    <add key=\"serverURL\" value=\"http://127.0.0.1:9120/LicenseService.asmx\" />\n  </appSettings>\n</configuration>\n");
+            AppDomain domain = AppDomain.CreateDomain("config", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                domain.DoCallBack(ReadServerUrl);
+                Assert.Equal("http://127.0.0.1:9120/LicenseService.asmx", domain.GetData("serverURL"));
+            }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        static void ReadServerUrl()
+        {
+            AppDomain.CurrentDomain.SetData("serverURL", AppConfigManager.GetAttribute("appSettings", "serverURL"));
         }
 
         [Fact]
