@@ -46,7 +46,18 @@ namespace Capsure2.AssociatedAudio
 
         void button_Click(object sender, RoutedEventArgs e)
         {
-            Recorder recorder = new Recorder(tempPath);
+            Recorder recorder;
+            try
+            {
+                recorder = new Recorder(tempPath);
+            }
+            catch (Exception ex)
+            {
+                // The recorder could not be set up (e.g. the earlier recording is locked), so no
+                // window opens.
+                MessageBox.Show(ex.Message);
+                return;
+            }
             // ShowDialog returns a nullable bool; .Value throws if it is null.
             if (recorder.ShowDialog().Value)
             {
