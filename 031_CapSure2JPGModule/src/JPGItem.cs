@@ -43,7 +43,7 @@ namespace CapSure2.JPGModule
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
 
-                TiffBitmapDecoder tiffDecoder = new TiffBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                TiffBitmapDecoder tiffDecoder = new TiffBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
                 // Only the first page of a multi-page TIFF is kept.
                 BitmapSource bitmapSource = tiffDecoder.Frames[0];
 
