@@ -66,6 +66,19 @@ namespace CapSure2Plugins.Tests
         }
 
         [Fact]
+        public void FirstRunWithoutTheFolderCreatesItAndSaves()
+        {
+            PrivateShare.Run(() =>
+            {
+                Assert.False(Directory.Exists(Folder));
+                var service = Load();
+                service.SetDataRef("CapSure2.StoreForward", "mirror_folder", "/tmp/mirror");
+                service.SaveSettings();
+                Assert.True(File.Exists(SettingsFile));
+            });
+        }
+
+        [Fact]
         public void UnreadableFileStartsEmptyAndClearedModuleLosesItsKeys()
         {
             InAppFolder(() =>
