@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Xml.Linq;
 using System.Xml;
 
@@ -41,30 +42,29 @@ namespace ZalsaNex
             return GetByteStream(this);
         }
         /// <summary>
-        /// Built by string concatenation with no escaping, so a quote or backslash inside any field
-        /// ends up in the output as is. The patient object is omitted entirely when _patient is
-        /// null, e.g. {"inSession":false,"startDate":""}.
+        /// Built by string concatenation with the text fields JSON-escaped. The patient object is
+        /// omitted entirely when _patient is null, e.g. {"inSession":false,"startDate":""}.
         /// </summary>
         public string GetJSON()
         {
             string result = "{\"inSession\":" + _inSession.ToString().ToLower() +
-                            ",\"startDate\":\"" + _startDate + "\"";
+                            ",\"startDate\":\"" + HttpUtility.JavaScriptStringEncode(_startDate) + "\"";
             if (_patient != null)
             {
                 result += ",";
                 result += "\"patient\":{";
-                result += "\"PatientID\":\"" + _patient.PatientID + "\",";
-                result += "\"PatientName\":\"" + _patient.PatientName + "\",";
-                result += "\"PatientSex\":\"" + _patient.PatientSex + "\",";
-                result += "\"PatientDOB\":\"" + _patient.PatientDOB + "\",";
-                result += "\"PatientAddress\":\"" + _patient.PatientAddress + "\",";
-                result += "\"StudyUID\":\"" + _patient.StudyUID + "\",";
-                result += "\"PatientSSN\":\"" + _patient.PatientSSN + "\",";
-                result += "\"Modality\":\"" + _patient.Modality + "\",";
+                result += "\"PatientID\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientID) + "\",";
+                result += "\"PatientName\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientName) + "\",";
+                result += "\"PatientSex\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientSex) + "\",";
+                result += "\"PatientDOB\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientDOB) + "\",";
+                result += "\"PatientAddress\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientAddress) + "\",";
+                result += "\"StudyUID\":\"" + HttpUtility.JavaScriptStringEncode(_patient.StudyUID) + "\",";
+                result += "\"PatientSSN\":\"" + HttpUtility.JavaScriptStringEncode(_patient.PatientSSN) + "\",";
+                result += "\"Modality\":\"" + HttpUtility.JavaScriptStringEncode(_patient.Modality) + "\",";
                 // The key spelling "AscessionNumber" matches the property name; InitFromJSON maps
                 // the patient back by these names, so renaming one side breaks the round trip.
-                result += "\"AscessionNumber\":\"" + _patient.AscessionNumber + "\",";
-                result += "\"ProcedureDescription\":\"" + _patient.ProcedureDescription + "\"";
+                result += "\"AscessionNumber\":\"" + HttpUtility.JavaScriptStringEncode(_patient.AscessionNumber) + "\",";
+                result += "\"ProcedureDescription\":\"" + HttpUtility.JavaScriptStringEncode(_patient.ProcedureDescription) + "\"";
                 result += "}";
             }
             result += "}";
