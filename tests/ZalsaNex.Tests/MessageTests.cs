@@ -115,6 +115,60 @@ namespace ZalsaNex.Tests
         }
 
         [Fact]
+        public void JsonKeepsBackslashesAndQuotesOfText()
+        {
+            var req = new E3StoreFilesReq();
+            req.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, @"C:\Sessions\Doe ""Jr""");
+            var back = new E3StoreFilesReq();
+            Assert.True(back.InitFromJSON(JObject.Parse(req.GetJSON())));
+            Assert.Equal(req.FolderName, back.FolderName);
+        }
+
+        [Fact]
+        public void JsonOfSessionWithoutPatientReadsBack()
+        {
+            var msg = new ControlSessionMsg();
+            msg.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, true, null, "2026-12-14");
+            var back = new ControlSessionMsg();
+            Assert.True(back.InitFromJSON(JObject.Parse(msg.GetJSON())));
+            Assert.True(back._inSession);
+            Assert.Equal("2026-12-14", back._startDate);
+            Assert.Null(back._patient);
+        }
+
+        [Fact]
+        public void JsonOfDirectoryQueryReadsBack()
+        {
+            var req = new ADQueryForIdentityReq();
+            req.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, ADParam.SamAccountName, "jdoe");
+            var back = new ADQueryForIdentityReq();
+            Assert.True(back.InitFromJSON(JObject.Parse(req.GetJSON())));
+            Assert.Equal(ADParam.SamAccountName, back.queryParam);
+            Assert.Equal("jdoe", back.queryValue);
+        }
+
+        [Fact]
+        public void JsonOfBluetoothConnectReadsBack()
+        {
+            var req = new ConnectToBTVitalsDeviceReq();
+            req.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, "00:11:22:33:44:55");
+            var back = new ConnectToBTVitalsDeviceReq();
+            Assert.True(back.InitFromJSON(JObject.Parse(req.GetJSON())));
+            Assert.Equal("00:11:22:33:44:55", back.DeviceAddress);
+        }
+
+        [Fact]
+        public void JsonOfClearStethAudioDeviceListReqReadsBack()
+        {
+            var req = new GetClearStethAudioDeviceListReq();
+            req.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethAudioType.Output);
+            Assert.Equal("{\"AudioType\":1}", req.GetJSON());
+            var back = new GetClearStethAudioDeviceListReq();
+            Assert.True(back.InitFromJSON(JObject.Parse(req.GetJSON())));
+            Assert.Equal(ClearStethAudioType.Output, back._audioType);
+        }
+
+        [Fact]
         public void HeadersConvertBetweenVersions()
         {
             var req = new StartStopEndpointReq();
