@@ -50,7 +50,7 @@ namespace ZalsaNex
         public string GetJSON()
         {
             return "{" +
-                "\"Visible\":\"" + _visible.ToString() + "\"," +
+                "\"Visible\":\"" + _visible.ToString() + "\"" +
                 "}";
         }
 
