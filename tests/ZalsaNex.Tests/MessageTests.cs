@@ -219,5 +219,93 @@ namespace ZalsaNex.Tests
             Assert.Throws<FormatException>(() => new PendingBuffer2().Append(bad));
             Assert.Null(MessageHeaderData.Factory.Create(bad));
         }
+    
+
+        [Fact]
+        public void XmlReadAcceptsTheMessagesOwnCommand()
+        {
+            var s = new StartMercurySessionReq();
+            s.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.STETHOCONTROL);
+            byte[] bytes = s.GetXml();
+            var back = new StartMercurySessionReq();
+            back.InitfromXml(bytes, Header(bytes));
+            Assert.Equal(ApplicationEndpoint.STETHOCONTROL, back.DestinationEndpoint);
+            Assert.Equal(CapSureRemoteCmdResult.NoStatus, back.GetStatusResult());
+
+            var u = new UdpConnectionReq();
+            u.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, "10.0.0.2", 5000, "192.168.1.2", 5001, true, 1);
+            bytes = u.GetXml();
+            var ub = new UdpConnectionReq();
+            ub.InitfromXml(bytes, Header(bytes));
+            Assert.Equal("10.0.0.2", ub._publicIp);
+            Assert.Equal(5001, ub._privatePort);
+        }
+
+        [Fact]
+        public void PendingBufferCountsOnlyTheBytesItTook()
+        {
+            Assert.False(new PendingBuffer(64).HasFullMessage());
+
+            var a = new StartStopEndpointReq();
+            a.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Start);
+            byte[] m = a.GetXml();
+            var pb = new PendingBuffer(4096);
+            pb.SaveBuffer(m.Take(3).ToArray(), 0, 0);
+            Assert.Equal(5, pb.AppendBuffer(m, 3, 5));
+            Assert.False(pb.HasFullMessage());
+            Assert.Equal(m.Length - 8, pb.AppendBuffer(m, 8, m.Length - 8));
+            Assert.Equal(m, pb.GetMessage());
+        }
+
+        [Fact]
+        public void PendingBuffer2KeepsAWholeMessageBeforeABadHeader()
+        {
+            var a = new StartStopEndpointReq();
+            a.Init(ApplicationEndpoint.CVLConnect, ApplicationEndpoint.ECServer, ApplicationEndpoint.Kiosk, EndpointStartStopAction.Start);
+            byte[] m = a.GetXml();
+            var pb = new PendingBuffer2();
+            pb.Append(m.Concat(new byte[6]).ToArray());
+            Assert.True(pb.HasFullMessage());
+            Assert.Equal(m, pb.GetMessage());
+            Assert.Throws<FormatException>(() => pb.Append(new byte[1]));
+        }
+
+        [Fact]
+        public void JsonOfSettingsAndVitalsReadsBack()
+        {
+            var s = new SetClearStethSettingsReq();
+            s.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethEqEnum.Unknown, 120, true, false, 7);
+            var sb = new SetClearStethSettingsReq();
+            Assert.True(sb.InitFromJSON(JObject.Parse(s.GetJSON())));
+            Assert.Equal(120, sb._limiterValue);
+
+            var rec = new VitalsRx_UserVitalsRec { UserId = 4, VitalsDaily = new[] { new VitalsRx_DailyCheckRec { HeartRate = 70 } } };
+            var r = new VitalsRxGetDataForUserResp();
+            r.Init(ApplicationEndpoint.Unknown, ApplicationEndpoint.Unknown, CapSureRemoteCmdResult.Success, new System.Collections.Generic.List<VitalsRx_UserVitalsRec> { rec }, null);
+            var j = JObject.Parse(r.GetJSON());
+            Assert.Equal(70, (int)j["VitalsCollection"][0]["VitalsDaily"][0]["HeartRate"]);
+        }
+
+        [Fact]
+        public void LockDateInJsonReadsBackUnderACommaCulture()
+        {
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var when = new DateTime(2026, 12, 14, 13, 5, 0);
+                var u = new UpdateUserReq();
+                u.Init(ApplicationEndpoint.Unknown, ApplicationEndpoint.ECServer, 1, "ann", "pw", 0, "", "", "", "", "", "", "", "", "",
+                    new System.Collections.Generic.List<decimal>(), new System.Collections.Generic.List<UserGroup_Object>(),
+                    new System.Collections.Generic.List<UserLock_Object> { new UserLock_Object(UserLockType.Admin, when) });
+                var back = new UpdateUserReq();
+                Assert.True(back.InitFromJSON(JObject.Parse(u.GetJSON())));
+                Assert.Equal(when, back.UserLocks[0].ExpirationDate);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = old;
+            }
+        }
     }
 }
