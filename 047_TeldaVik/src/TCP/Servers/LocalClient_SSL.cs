@@ -195,14 +195,20 @@ namespace TeldaVik.TCP.Servers
                                 byte[] cookedBuffer = msgData.ConvertTo(this.MessageCheckPattern, message);
                                 // Only the converted copy is written; the original message is sent
                                 // only when no conversion applied.
-                                this.stream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                lock (this.socket)
+                                {
+                                    this.stream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                }
                                 return true;
                             }
                         }
                     }
-                    // Writes are not locked here, so callers sending from several threads are not
-                    // serialized by this method.
-                    this.stream.Write(message, cntBytesSent, message.Length - cntBytesSent);
+                    // Writes are taken under the socket lock, so callers sending from several
+                    // threads are serialized by this method.
+                    lock (this.socket)
+                    {
+                        this.stream.Write(message, cntBytesSent, message.Length - cntBytesSent);
+                    }
                     return true;
                 }
                 catch (Exception)
