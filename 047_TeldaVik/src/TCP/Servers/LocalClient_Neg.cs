@@ -201,12 +201,18 @@ namespace TeldaVik.TCP.Servers
                                 // The converted copy replaces the message on the wire; the
                                 // caller's array is sent only when no conversion is needed.
                                 byte[] cookedBuffer = msgData.ConvertTo(this.MessageCheckPattern, message);
-                                negStream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                lock (this.socket)
+                                {
+                                    negStream.Write(cookedBuffer, cntBytesSent, cookedBuffer.Length - cntBytesSent);
+                                }
                                 return true;
                             }
                         }
                     }
-                    negStream.Write(message, cntBytesSent, message.Length - cntBytesSent);
+                    lock (this.socket)
+                    {
+                        negStream.Write(message, cntBytesSent, message.Length - cntBytesSent);
+                    }
                     return true;
                 }
                 catch (Exception)
