@@ -230,7 +230,7 @@ namespace MercuryAudio
                                 else
                                 {
                                     IPAddress[] IpAddrs = Dns.GetHostAddresses(_TCPIP);
-                                    TurnIP = IpAddrs[0];
+                                    TurnIP = Array.Find(IpAddrs, a => a.AddressFamily == AddressFamily.InterNetwork);
                                 }
                                 TURNserver = new IPEndPoint(TurnIP, _TCPPort);
                             }
@@ -418,7 +418,7 @@ namespace MercuryAudio
                                 else
                                 {
                                     IPAddress[] IpAddrs = Dns.GetHostAddresses(ucReq._serverUrl);
-                                    TurnIP = IpAddrs[0];
+                                    TurnIP = Array.Find(IpAddrs, a => a.AddressFamily == AddressFamily.InterNetwork);
                                 }
                                 IPEndPoint turnAddr = new IPEndPoint(TurnIP, ucReq._serverPort);
                                 tempstring = string.Format("UdpUtils.Respond2UdpConnReq() - _serverUrl: {0}, turnAddr: {1}",
@@ -980,7 +980,7 @@ namespace MercuryAudio
                 else
                 {
                     IPAddress[] IpAddrs = Dns.GetHostAddresses(IP);
-                    IPAddr = IpAddrs[0];
+                    IPAddr = Array.Find(IpAddrs, a => a.AddressFamily == AddressFamily.InterNetwork);
                 }
 
                 IPEndPoint localEndPoint = new IPEndPoint(IPAddr, Port);
