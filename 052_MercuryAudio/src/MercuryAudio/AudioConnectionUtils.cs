@@ -201,9 +201,9 @@ namespace MercuryAudio
                     else
                     {
                         IPAddress[] addresses = Dns.GetHostAddresses(stunSvr);
-                        // Only the first resolved address is tried; an empty result throws and is
-                        // caught below.
-                        ipAddr = addresses[0];
+                        // Only the first resolved IPv4 address is tried; a result without one
+                        // throws and is caught below.
+                        ipAddr = Array.Find(addresses, a => a.AddressFamily == AddressFamily.InterNetwork);
                     }
 
                     // IPAddress.Address is obsolete and throws for IPv6 addresses; an IPv6 result
