@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using TeldaVik.TCP.Clients;
 using TeldaVik.TCP.Servers;
+using TeldaVik.Utilities;
 using Xunit;
 
 namespace TeldaVik.Tests
@@ -111,6 +112,45 @@ namespace TeldaVik.Tests
             {
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void HttpClientGetsABodySentWithoutContentLength()
+        {
+            string url = "http://127.0.0.1:" + TestSupport.FreePort() + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            new Thread(() =>
+            {
+                var ctx = listener.GetContext();
+                ctx.Response.SendChunked = true;
+                byte[] answer = Encoding.UTF8.GetBytes("chunked");
+                ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                ctx.Response.Close();
+            }) { IsBackground = true }.Start();
+            try
+            {
+                byte[] data;
+                Assert.True(new HTTPClient_Vanilla(null).Get(url, "text/plain", out data));
+                Assert.Equal("chunked", Encoding.UTF8.GetString(data));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void FrameWithTwoByteLengthIsReadWhenItsHeaderArrivesInPieces()
+        {
+            byte[] payload = Enumerable.Range(0, 200).Select(i => (byte)i).ToArray();
+            byte[] frame = new byte[] { 0x82, 126, 0, 200 }.Concat(payload).ToArray();
+            var builder = new WSMessageBuilder();
+            builder.AppendBuffer(frame, 0, 3);
+            builder.AppendBuffer(frame, 3, frame.Length - 3);
+            Assert.True(builder.IsFullMessage());
+            Assert.Equal(payload, builder.Message);
         }
     }
 }
