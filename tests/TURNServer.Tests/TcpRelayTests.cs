@@ -47,6 +47,24 @@ namespace TURNServer.Tests
             }
             finally { a.Disconnect(); b.Disconnect(); c.Disconnect(); }
         }
+
+        // A linked BeginConnect after an Echo on the same client still asks for its link: an
+        // unlisted id is refused.
+        [Fact]
+        public void LinkedBeginConnectAfterEchoStillAsksForTheLink()
+        {
+            var c = new TCPClient_TURN(-1, null, null);
+            var linked = new BlockingCollection<bool>();
+            try
+            {
+                Assert.True(c.Echo("127.0.0.1", _server.Port, 3000));
+                Assert.True(c.BeginConnect("127.0.0.1", _server.Port, 1009,
+                    r => linked.Add(r == TeldaVik.TCP.Clients.AsyncConnectionResult.Success)));
+                Assert.True(linked.TryTake(out bool got, 20000));
+                Assert.False(got);
+            }
+            finally { c.Disconnect(); }
+        }
     }
 
     // A relay of their own: one whose link has just ended may hand a new connection receive state
