@@ -53,8 +53,8 @@ namespace HubClients.Tests
                         new object[] { cd.MonitorInterval, cd.StartDelay, cd.AggStartupTimeout, cd.AggConnectionTimeout, p.Endpoint, p.File, p.Path, p.IsHidden, p.Arguments, p.CheckAggConnection });
 
                     WriteConfig("<Command><MonitorInterval>500</MonitorInterval>" + Proc("1", key, "") + "</Command>");
-                    Assert.False(new ConfigManager("CVLWatchDog").ReadConfigFile(out cd));
-                    Assert.Empty(cd.WDProcessCol);
+                    Assert.True(new ConfigManager("CVLWatchDog").ReadConfigFile(out cd));
+                    Assert.Equal("", Assert.Single(cd.WDProcessCol).Arguments);
                 });
             }
             finally { Registry.LocalMachine.DeleteSubKey(Company + key); }
