@@ -19,5 +19,14 @@ namespace Tools.Tests
             Assert.Equal("Bad", loc.GetLocalizedString(GMLocalization.FRENCH_ID, "cs-bad", "Bad"));
             File.Delete(csv);
         }
+
+        [Fact]
+        public void SingleLanguageTranslationIsReturnedAsGiven()
+        {
+            var loc = GMLocalization.Instance;
+            loc.ResetDictionary();
+            loc.AddLocalizedString(GMLocalization.GERMAN_ID, "cs-Yes", " Ja ");
+            Assert.Equal("Ja", loc.GetLocalizedString(GMLocalization.GERMAN_ID, "cs-yes", "Yes"));
+        }
     }
 }
