@@ -223,6 +223,28 @@ namespace Vitals.Tests
             }
         }
 
+        class StoppableService : VitalsService
+        {
+            public void StartService() { OnStart(null); }
+            public void StopService() { OnStop(); }
+        }
+
+        [Fact]
+        public void StoppedServiceNoLongerListens()
+        {
+            int port = TestSupport.FreePort();
+            ServiceFixture.SetAddress("127.0.0.1", port);
+            var service = new StoppableService();
+            try
+            {
+                service.StartService();
+                ServiceFixture.WaitForListener(port);
+                service.StopService();
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port).Close());
+            }
+            finally { ServiceFixture.SetAddress("127.0.0.1", _port); }
+        }
+
         [Fact]
         public void BinderRefusesTypesOutsideTheProtocol()
         {
