@@ -280,7 +280,7 @@ namespace CapSure2
 
                 // Timers start only when the Dicom module is present; for IsCapSure2Vista, tab
                 // index 2 is hidden first.
-                _vsciModule.StartDicomTimers(); // Fix issue: CapSure does not work with remote machine (SISCAPSURE-136)
+                _vsciModule.StartDicomTimers();
                 _vsciModule = null;
             }
             else
