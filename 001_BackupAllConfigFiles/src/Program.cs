@@ -9,8 +9,7 @@ namespace BackupAllConfigFiles
         string ProgramData = @"C:\ProgramData\LANLEDEX GROUP LLC";
         static void Main(string[] args)
         {
-            var cp = new Program();
-            cp.Main2(args);
+            new Program().Run(args);
         }
 
         /// <summary>
@@ -66,7 +65,7 @@ namespace BackupAllConfigFiles
 
         
 
-        void Main2(string[] args)
+        void Run(string[] args)
         {
             // AllDirectories includes nested folders, so every subfolder at any depth gets its own
             // _prevconfig.dat; the root folder itself is not scanned. A missing root throws here
