@@ -185,8 +185,7 @@ namespace CameraControlManager
 
 		private string GetDir()
 		{			
-			string path = Path.Combine ( "C:\\ProgramData\\", @"LANLEDEX GROUP LLC\" + _projectName);
-			return path;
+			return Path.Combine ( "C:\\ProgramData\\", @"LANLEDEX GROUP LLC\" + _projectName);
 		}
 
 
