@@ -46,19 +46,18 @@ namespace CapSure2.PNGModule
               BitmapCacheOption.OnLoad);
 
                 // Only the first TIFF frame is kept; any further pages are dropped.
-                var AA = originalImage.Frames[0];
+                var firstFrame = originalImage.Frames[0];
 
                 try
                 {
-                    using (FileStream stream5 = new FileStream("new.png", FileMode.Create))
+                    using (FileStream pngStream = new FileStream("new.png", FileMode.Create))
                     {
-                        PngBitmapEncoder encoder5 = new PngBitmapEncoder();
-                        encoder5.Frames.Add(BitmapFrame.Create(AA));
-                        var BB = encoder5.Frames[0];
+                        PngBitmapEncoder pngEncoder = new PngBitmapEncoder();
+                        pngEncoder.Frames.Add(BitmapFrame.Create(firstFrame));
                         // The thumbnail bitmap is set before encoding, so it survives even if
                         // writing "new.png" throws.
-                        _bitmap = BB;
-                        encoder5.Save(stream5);
+                        _bitmap = pngEncoder.Frames[0];
+                        pngEncoder.Save(pngStream);
                     }
                 }
                 catch (Exception ex)
