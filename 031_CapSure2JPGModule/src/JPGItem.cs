@@ -57,8 +57,7 @@ namespace CapSure2.JPGModule
 
                         // _bitmap is taken from the encoder frame, so the thumbnail and Save use
                         // the same image that goes into new.jpg.
-                        BitmapSource frame = encoder1.Frames[0];
-                        _bitmap = frame;
+                        _bitmap = encoder1.Frames[0];
                         // If writing new.jpg fails, the error is swallowed; Save writes from
                         // _bitmap.
                         encoder1.Save(stream1);

@@ -64,8 +64,7 @@ namespace CapSure2.BMPModule
 
                         BmpBitmapEncoder encoder = new BmpBitmapEncoder();
                         encoder.Frames.Add(BitmapFrame.Create(frame));
-                        BitmapSource firstFrame = encoder.Frames[0];
-                        _bitmap = firstFrame;
+                        _bitmap = encoder.Frames[0];
                         encoder.Save(file);
                        
                     }
