@@ -138,7 +138,7 @@ namespace CapSure2.PictureInPicture
 
             // Default width is 40 % of the canvas, e.g. 1000 wide gives 400, unless a positive
             // initial width was stored.
-            double desiredWidth = m_canvas.ActualWidth * 0.4;
+            double desiredWidth = m_canvas.ActualWidth * DEFAULT_SIZE;
 
             if (m_desiredInitialWidth > 0)
             {
