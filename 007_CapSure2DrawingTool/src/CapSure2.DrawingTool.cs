@@ -601,7 +601,7 @@ namespace CapSure2.DrawingTool.Draw
             // that, font, colour and size changes on this object flow into the TextBox.
             textbox.DataContext = this;
             elements.Add(textbox);
-            OnPointSetEvent += new OnPointSet(DynamicLabelObject_OnPointSetEvent);
+            OnPointSetEvent += new OnPointSet(TextBoxObject_OnPointSetEvent);
         }
 
         private void dynamicTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
@@ -622,7 +622,7 @@ namespace CapSure2.DrawingTool.Draw
         {
         }  
 
-        void DynamicLabelObject_OnPointSetEvent(int index)
+        void TextBoxObject_OnPointSetEvent(int index)
         {
             Point point = points[index];
             switch (index)

@@ -47,7 +47,7 @@ namespace CapSure2.DrawingTool.Draw
             this.Text = dynamictext;
             this.labelGeometry = null;
             this.position = new Point(0, 0);
-            this.OnPointSetEvent += new OnPointSet(this.DynamicLabelObject_OnPointSetEvent);
+            this.OnPointSetEvent += new OnPointSet(this.LabelObject_OnPointSetEvent);
         }
 
         public LabelObject() : this("")
@@ -116,7 +116,7 @@ namespace CapSure2.DrawingTool.Draw
 
         #region Methods
 
-        private void DynamicLabelObject_OnPointSetEvent(int index)
+        private void LabelObject_OnPointSetEvent(int index)
         {
             // The point is read before the switch, so the index must be valid in points even
             // though only index 0 is used.

@@ -67,13 +67,13 @@ namespace CapSure2.Annotation.Objects
             this.labelGeometry = null;
             this.position = new Point(0.0d, 0.0d);
 
-            this.OnPointSetEvent += new OnPointSet(DynamicLabelObject_OnPointSetEvent);
+            this.OnPointSetEvent += new OnPointSet(LabelObject_OnPointSetEvent);
         }
 
         /// <summary>
         /// Only the first point places the label; other point indexes are ignored.
         /// </summary>
-        void DynamicLabelObject_OnPointSetEvent(int index)
+        void LabelObject_OnPointSetEvent(int index)
         {
             Point pt = points[index];
 
