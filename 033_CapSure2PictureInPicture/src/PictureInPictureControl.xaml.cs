@@ -13,7 +13,7 @@ using CapSure2.Core.PictureInPicture;
 namespace CapSure2.PictureInPicture
 {
     /// <summary>
-    /// Interaction logic for PictureInPictureControll.xaml
+    /// Interaction logic for PictureInPictureControl.xaml
     /// </summary>
     public partial class PictureInPictureControl : UserControl
     {
