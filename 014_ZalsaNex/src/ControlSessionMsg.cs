@@ -100,49 +100,49 @@ namespace ZalsaNex
         {
             if (_patient != null)
             {
-                XmlNode osatient = doc.CreateElement(X_PATIENT);
+                XmlNode patient = doc.CreateElement(X_PATIENT);
 
                 XmlNode patientId = doc.CreateElement(X_PATIENTID);
                 patientId.AppendChild(doc.CreateTextNode(_patient.PatientID));
-                osatient.AppendChild(patientId);
+                patient.AppendChild(patientId);
 
                 XmlNode patientName = doc.CreateElement(X_PATIENTNAME);
                 patientName.AppendChild(doc.CreateTextNode(_patient.PatientName));
-                osatient.AppendChild(patientName);
+                patient.AppendChild(patientName);
 
                 XmlNode sex = doc.CreateElement(X_SEX);
                 sex.AppendChild(doc.CreateTextNode(_patient.PatientSex));
-                osatient.AppendChild(sex);
+                patient.AppendChild(sex);
 
                 XmlNode dob = doc.CreateElement(X_DOB);
                 dob.AppendChild(doc.CreateTextNode(_patient.PatientDOB));
-                osatient.AppendChild(dob);
+                patient.AppendChild(dob);
 
-                XmlNode partientAddress = doc.CreateElement(X_PATIENTADDRESS);
-                partientAddress.AppendChild(doc.CreateTextNode(_patient.PatientAddress));
-                osatient.AppendChild(partientAddress);
+                XmlNode patientAddress = doc.CreateElement(X_PATIENTADDRESS);
+                patientAddress.AppendChild(doc.CreateTextNode(_patient.PatientAddress));
+                patient.AppendChild(patientAddress);
 
                 XmlNode ssn = doc.CreateElement(X_SSN);
                 ssn.AppendChild(doc.CreateTextNode(_patient.PatientSSN));
-                osatient.AppendChild(ssn);
+                patient.AppendChild(ssn);
 
                 XmlNode studyUID = doc.CreateElement(X_STUDYUID);
                 studyUID.AppendChild(doc.CreateTextNode(_patient.StudyUID));
-                osatient.AppendChild(studyUID);
+                patient.AppendChild(studyUID);
 
                 XmlNode modality = doc.CreateElement(X_MODALITY);
                 modality.AppendChild(doc.CreateTextNode(_patient.Modality));
-                osatient.AppendChild(modality);
+                patient.AppendChild(modality);
 
                 XmlNode ascessionNumber = doc.CreateElement(X_ASCESSIONNUMBER);
                 ascessionNumber.AppendChild(doc.CreateTextNode(_patient.AscessionNumber));
-                osatient.AppendChild(ascessionNumber);
+                patient.AppendChild(ascessionNumber);
 
                 XmlNode procedureDescription = doc.CreateElement(X_PROCEDUREDESCRIPTION);
                 procedureDescription.AppendChild(doc.CreateTextNode(_patient.ProcedureDescription));
-                osatient.AppendChild(procedureDescription);
+                patient.AppendChild(procedureDescription);
 
-                commandNode.AppendChild(osatient);
+                commandNode.AppendChild(patient);
             }
         }
         /// <summary>
@@ -151,21 +151,21 @@ namespace ZalsaNex
         /// </summary>
         private void GetPatient(ref XElement abstracts)
         {
-            XElement osatient = abstracts.Element(X_PATIENT);
-            if (osatient != null)
+            XElement patient = abstracts.Element(X_PATIENT);
+            if (patient != null)
             {
                 _patient = new DMPatientResult();
 
-                _patient.PatientID = GetXmlValueString(osatient, X_PATIENTID);
-                _patient.PatientName = GetXmlValueString(osatient, X_PATIENTNAME);
-                _patient.PatientSex = GetXmlValueString(osatient, X_SEX);
-                _patient.PatientDOB = GetXmlValueString(osatient, X_DOB);
-                _patient.PatientAddress = GetXmlValueString(osatient, X_PATIENTADDRESS);
-                _patient.PatientSSN = GetXmlValueString(osatient, X_SSN);
-                _patient.StudyUID = GetXmlValueString(osatient, X_STUDYUID);
-                _patient.Modality = GetXmlValueString(osatient, X_MODALITY);
-                _patient.AscessionNumber = GetXmlValueString(osatient, X_ASCESSIONNUMBER);
-                _patient.ProcedureDescription = GetXmlValueString(osatient, X_PROCEDUREDESCRIPTION);
+                _patient.PatientID = GetXmlValueString(patient, X_PATIENTID);
+                _patient.PatientName = GetXmlValueString(patient, X_PATIENTNAME);
+                _patient.PatientSex = GetXmlValueString(patient, X_SEX);
+                _patient.PatientDOB = GetXmlValueString(patient, X_DOB);
+                _patient.PatientAddress = GetXmlValueString(patient, X_PATIENTADDRESS);
+                _patient.PatientSSN = GetXmlValueString(patient, X_SSN);
+                _patient.StudyUID = GetXmlValueString(patient, X_STUDYUID);
+                _patient.Modality = GetXmlValueString(patient, X_MODALITY);
+                _patient.AscessionNumber = GetXmlValueString(patient, X_ASCESSIONNUMBER);
+                _patient.ProcedureDescription = GetXmlValueString(patient, X_PROCEDUREDESCRIPTION);
             }
         }
         /// <summary>

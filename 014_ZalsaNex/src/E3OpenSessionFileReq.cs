@@ -72,23 +72,23 @@ namespace ZalsaNex
         public override byte[] GetXml()
         {
             byte[] retByteArray = null;
-            XmlDocument xXmlDocument = null;
+            XmlDocument xmlDocument = null;
             XmlNode rootNode = null;
             try
             {
                 //Create xml root
-                CreateInitialXml(ref xXmlDocument, ref rootNode);
+                CreateInitialXml(ref xmlDocument, ref rootNode);
 
                 //Create xml node for different data
-                AddXmlElementLevel2(ref xXmlDocument, ref rootNode, X_COMMAND_ID, CommandId2Str());
-                AddXmlElementLevel2(ref xXmlDocument, ref rootNode, X_STATUS, StatusResultId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref rootNode, X_COMMAND_ID, CommandId2Str());
+                AddXmlElementLevel2(ref xmlDocument, ref rootNode, X_STATUS, StatusResultId2Str());
                 // X_PATH carries the folder and X_FULLNAME the file name; InitfromXmlInternal
                 // reads them back under the same keys.
-                AddXmlElementLevel2(ref xXmlDocument, ref rootNode, X_PATH, _folderName);
-                AddXmlElementLevel2(ref xXmlDocument, ref rootNode, X_FULLNAME, _fileName);
+                AddXmlElementLevel2(ref xmlDocument, ref rootNode, X_PATH, _folderName);
+                AddXmlElementLevel2(ref xmlDocument, ref rootNode, X_FULLNAME, _fileName);
 
                 //Convert XmlDocument to Byte Array
-                retByteArray = XmlDocument2ByteArray(xXmlDocument);
+                retByteArray = XmlDocument2ByteArray(xmlDocument);
             }
             catch
             {

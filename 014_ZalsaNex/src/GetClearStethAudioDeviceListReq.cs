@@ -40,9 +40,9 @@ namespace ZalsaNex
         }
         public string GetJSON()
         {
-            int audioTYpe = (int)_audioType;
+            int audioType = (int)_audioType;
 
-            return "{\"AudioType\":" + audioTYpe +
+            return "{\"AudioType\":" + audioType +
                 "}";
         }
 
@@ -74,7 +74,7 @@ namespace ZalsaNex
 
                 AddXmlElementLevel2(ref root, ref commandNode, X_COMMAND_ID, CommandId2Str());           // populate the command element
                 AddXmlElementLevel2(ref root, ref commandNode, X_STATUS, StatusResultId2Str());          // populate the Status element
-                AddXmlElementLevel2(ref root, ref commandNode, X_AUDIOTYPE, ClearStethAudioType2Str(_audioType));  // populate the audioTYpe status element
+                AddXmlElementLevel2(ref root, ref commandNode, X_AUDIOTYPE, ClearStethAudioType2Str(_audioType));  // populate the audioType status element
                 retVal = XmlDocument2ByteArray(root);
             }
             catch

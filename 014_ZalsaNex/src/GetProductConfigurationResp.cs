@@ -45,8 +45,8 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            int stausIntValue = (int)StatusResultId;
-            string text = "{\"Result\":" + stausIntValue + ",\"configuration\":{";
+            int statusIntValue = (int)StatusResultId;
+            string text = "{\"Result\":" + statusIntValue + ",\"configuration\":{";
             if (configuration != null)
             {
                 //{\"key1\":\"value1\",\"key2\":\"value2\"}

@@ -148,7 +148,7 @@ namespace ZalsaNex
         /// </summary>
         private void AddDeviceIcons(ref System.Xml.XmlDocument doc, ref System.Xml.XmlNode commandNode)
         {
-            System.Xml.XmlNode lit = doc.CreateElement(X_LIST);
+            System.Xml.XmlNode list = doc.CreateElement(X_LIST);
             foreach(DeviceIcon_Struct devIcon in devIconCol)
             {
                 System.Xml.XmlNode device = doc.CreateElement(X_DEVICE);
@@ -169,10 +169,10 @@ namespace ZalsaNex
                 ver.AppendChild(doc.CreateTextNode( devIcon.Version.ToString()));
                 device.AppendChild(ver);
 
-                lit.AppendChild(device);
+                list.AppendChild(device);
             }
 
-            commandNode.AppendChild(lit);
+            commandNode.AppendChild(list);
         }
 
         private void GetDeviceIcons(ref XElement abstracts)
