@@ -56,12 +56,11 @@ namespace ZalsaNex
             bool res = false;
             try {
                 dynamic json = json_o;
-                EnterpriseConnectReq req = this;
                 // A missing member or a value that cannot be cast throws, which is caught and
                 // makes the method return false, possibly with earlier fields already changed.
-                req._userId = (decimal)json.userId;
-                req._userName = (string)json.userName;
-                req._conferenceId = (int)json.conferenceId;
+                _userId = (decimal)json.userId;
+                _userName = (string)json.userName;
+                _conferenceId = (int)json.conferenceId;
                 res = true;
             } catch (System.Exception ) {
 

@@ -184,8 +184,7 @@ namespace ZalsaNex
             // A missing list element makes Element return null and this line throw;
             // InitfromXmlInternal catches it and marks the message failed.
             IEnumerable<XElement> devices = abstracts.Element(X_LIST).Elements(X_DEVICE);
-            var tqsAbstracts = from el in devices select el;
-            foreach (XElement el in tqsAbstracts)
+            foreach (XElement el in devices)
             {
                 DeviceIcon_Struct devIcon = new DeviceIcon_Struct();
                 

@@ -39,8 +39,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            var bsObject = this;
-            return GetByteStream(bsObject);
+            return GetByteStream(this);
         }
 
         public string GetJSON()
