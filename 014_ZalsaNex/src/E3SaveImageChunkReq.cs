@@ -60,8 +60,7 @@ namespace ZalsaNex
         public String GetJSON()
         {
             // String values are escaped before concatenation; FileChunkData is expected to be
-            // encoded text. TotalLength is written
-            // as a bare number, e.g. {"...","TotalLength":2048}.
+            // encoded text. TotalLength is written as a bare number, e.g. {"...","TotalLength":2048}.
             return
                 "{\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) +
                 "\",\"FileChunkData\":\"" + HttpUtility.JavaScriptStringEncode(FileChunkData) +

@@ -61,8 +61,7 @@ namespace ZalsaNex
         public string GetJSON()
         {
             // Built by concatenation, with string values escaped for JSON. GroupPk uses the
-            // current culture's decimal format, so a comma
-            // separator breaks it.
+            // current culture's decimal format, so a comma separator breaks it.
             string json = "{"
                                                                 + "\"" + "InstName" + "\":\"" + HttpUtility.JavaScriptStringEncode(InstitutionName) + "\","
                                                                 + "\"" + "GroupName" + "\":\"" + HttpUtility.JavaScriptStringEncode(GroupName) + "\","
