@@ -1,6 +1,0 @@
-namespace ZalsaNex
-{
-    public partial class VitalsRxGetDataForUserResp : BaseMessage<VitalsRxGetDataForUserResp>
-    {
-    }
-}
