@@ -64,8 +64,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            var sendByte = GetByteStream(this);
-            return sendByte;
+            return GetByteStream(this);
         }
 
         public string GetJSON()

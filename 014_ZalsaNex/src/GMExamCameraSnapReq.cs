@@ -34,8 +34,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            byte[] stream = GetByteStream(this);
-            return stream;
+            return GetByteStream(this);
         }
 
         /// <summary>

@@ -37,8 +37,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            byte[] stream = GetByteStream(this);
-            return stream;
+            return GetByteStream(this);
         }
 
         private void AddUsers(ref XmlDocument doc, ref XmlNode commandNode)

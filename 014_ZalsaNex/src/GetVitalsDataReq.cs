@@ -37,8 +37,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            byte[] stream = GetByteStream(this);
-            return stream;
+            return GetByteStream(this);
         }
 
         public string GetJSON()

@@ -33,11 +33,7 @@ namespace ZalsaNex
         /// </summary>
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
 
         /// <summary>
@@ -129,11 +125,7 @@ namespace ZalsaNex
         }
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()
@@ -212,11 +204,7 @@ namespace ZalsaNex
         }
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
 
         public override byte[] GetXml()
@@ -300,11 +288,7 @@ namespace ZalsaNex
         }
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
         public string GetJSON()
         {
@@ -411,11 +395,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
         public string GetJSON()
         {
@@ -518,11 +498,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
 
         public string GetJSON()
@@ -627,11 +603,7 @@ namespace ZalsaNex
         }
         public override byte[] GetTransportByteStream()
         {
-            byte[] tmpbstr = null;
-
-            tmpbstr = GetByteStream(this);
-
-            return tmpbstr;
+            return GetByteStream(this);
         }
 
         public string GetJSON()

@@ -53,8 +53,7 @@ namespace ZalsaNex
 
         public override byte[] GetTransportByteStream()
 		{
-            byte[] retByteArray = GetByteStream(this);
-			return retByteArray;
+            return GetByteStream(this);
 		}
 
         /// <summary>

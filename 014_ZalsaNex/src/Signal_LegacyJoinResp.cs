@@ -37,8 +37,7 @@ namespace ZalsaNex
 	
 		public override byte[] GetTransportByteStream()
 		{
-            byte[] retByteArray = GetByteStream(this);
-			return retByteArray;
+            return GetByteStream(this);
 		}
 
         /// <remarks>

@@ -51,8 +51,7 @@ namespace ZalsaNex
 
 		public override byte[] GetTransportByteStream()
 		{
-            byte[] retByteArray = GetByteStream(this);
-			return retByteArray;
+            return GetByteStream(this);
 		}
 
 		public String GetJSON()

@@ -41,8 +41,7 @@ namespace ZalsaNex
 
 		public override byte[] GetTransportByteStream()
 		{
-			byte[] ret = GetByteStream(this);
-			return ret;
+			return GetByteStream(this);
 		}
 
 		private string DeviceStatus2Str(DeviceStatusEnum deviceStatus)

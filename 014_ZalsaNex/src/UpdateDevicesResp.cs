@@ -29,8 +29,7 @@ namespace ZalsaNex
 
 		public override byte[] GetTransportByteStream()
 		{
-			byte[] ret = GetByteStream(this);
-			return ret;
+			return GetByteStream(this);
 		}
 
 		public string GetJSON()

@@ -79,8 +79,7 @@ namespace ZalsaNex
         //Overriden functions from common base class
         public override byte[] GetTransportByteStream()
         {
-            byte[] messageBytes = GetByteStream(this);
-            return messageBytes;
+            return GetByteStream(this);
         }
 
         /// <summary>
