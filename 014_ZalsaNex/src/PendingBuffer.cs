@@ -147,7 +147,7 @@ namespace ZalsaNex
                         Buffer.BlockCopy(buf, 0, _buffer, _nextOffsetToWrite, lenToAdd);
                         var origoff = _nextOffsetToWrite;
                         _nextOffsetToWrite += lenToAdd;
-                        var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                        var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, MessageHeaderData.MSG_CHECK_PATTERN_OFFSET);
                         if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
                         {
                             throw new IndexOutOfRangeException("Invalid Check Pattern");
@@ -192,7 +192,7 @@ namespace ZalsaNex
                         Buffer.BlockCopy(buf, offset, _buffer, _nextOffsetToWrite, lenToAdd);
                         var origoff = _nextOffsetToWrite;
                         _nextOffsetToWrite += lenToAdd;
-                        var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                        var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, MessageHeaderData.MSG_CHECK_PATTERN_OFFSET);
                         if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
                         {
                             throw new IndexOutOfRangeException("Invalid Check Pattern");
@@ -242,9 +242,9 @@ namespace ZalsaNex
             var ret = 0;
             try
             {
-                if (_buffer != null && _nextOffsetToWrite >= 6)
+                if (_buffer != null && _nextOffsetToWrite >= MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
                 {
-                    ret = BitConverter.ToInt32(_buffer, 2);
+                    ret = BitConverter.ToInt32(_buffer, MessageHeaderData.MSG_LENGTH_OFFSET);
                 }
             }
             catch

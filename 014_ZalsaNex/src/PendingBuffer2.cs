@@ -19,7 +19,7 @@ namespace ZalsaNex
         {
             if (runOff == null)
             {
-                _buffer = new byte[6];
+                _buffer = new byte[MessageHeaderData.MESSAGE_HEADER_DATA_BYTES];
                 _bufferOffset = 0;
                 _bufferLength = 0;
             }
@@ -28,15 +28,15 @@ namespace ZalsaNex
                 _buffer = runOff;
                 _bufferOffset = runOff.Length;
                 _bufferLength = 0;
-                if(_bufferOffset >= 6)
+                if(_bufferOffset >= MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
                 {
-                    var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                    var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, MessageHeaderData.MSG_CHECK_PATTERN_OFFSET);
                     if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
                     {
                         throw new FormatException("Invalid Check Pattern");
                     }
-                    _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
-                    if (_bufferLength < 6)
+                    _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, MessageHeaderData.MSG_LENGTH_OFFSET);
+                    if (_bufferLength < MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
                     {
                         throw new FormatException("Invalid Message Length");
                     }
@@ -62,16 +62,16 @@ namespace ZalsaNex
             Buffer.BlockCopy(data, 0, _buffer, _bufferOffset, data.Length);
             _bufferOffset += data.Length;
 
-            if(_bufferLength == 0 && _bufferOffset >= 6)
+            if(_bufferLength == 0 && _bufferOffset >= MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
             {
                 // we dont know what the length of the message is, we know a new header should contain it.
-                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, MessageHeaderData.MSG_CHECK_PATTERN_OFFSET);
                 if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
                 {
                     throw new FormatException("Invalid Check Pattern");
                 }
-                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
-                if (_bufferLength < 6)
+                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, MessageHeaderData.MSG_LENGTH_OFFSET);
+                if (_bufferLength < MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
                 {
                     throw new FormatException("Invalid Message Length");
                 }
@@ -89,16 +89,16 @@ namespace ZalsaNex
             Buffer.BlockCopy(data, offset, _buffer, _bufferOffset, length);
             _bufferOffset += length;
 
-            if (_bufferLength == 0 && _bufferOffset >= 6)
+            if (_bufferLength == 0 && _bufferOffset >= MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
             {
                 // we dont know what the length of the message is, we know a new header should contain it.
-                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, 0);
+                var checkPattern = Utilities.BytewiseHelper.GetInt16FromByteArr(_buffer, MessageHeaderData.MSG_CHECK_PATTERN_OFFSET);
                 if (!MessageHeaderData.IsCheckPatternValid(checkPattern))
                 {
                     throw new FormatException("Invalid Check Pattern");
                 }
-                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, 2);
-                if (_bufferLength < 6)
+                _bufferLength = Utilities.BytewiseHelper.GetIntFromByteArr(_buffer, MessageHeaderData.MSG_LENGTH_OFFSET);
+                if (_bufferLength < MessageHeaderData.MESSAGE_HEADER_DATA_BYTES)
                 {
                     throw new FormatException("Invalid Message Length");
                 }
