@@ -459,10 +459,10 @@ namespace ObleBex.Client
             string normalizedIssuer = "CN=" + CN;
             string normalizedSubject = "CN=" + CN;
 
-            bool isal_valid = false;
+            bool isInvalid = false;
             switch (policyerrors) {
                 case SslPolicyErrors.None:
-                    isal_valid = false;
+                    isInvalid = false;
                     break;
                 case SslPolicyErrors.RemoteCertificateChainErrors:
                     bool hasError = false;
@@ -483,13 +483,13 @@ namespace ObleBex.Client
                                 break;
                         }
                     }
-                    isal_valid = hasError;
+                    isInvalid = hasError;
                     break;
                 default:
-                    isal_valid = true;
+                    isInvalid = true;
                     break;
             }
-            return !isal_valid;
+            return !isInvalid;
         }
 
         /// <summary>
