@@ -15,7 +15,7 @@ namespace GMShowAppManagerUI
 
         private static void AlwaysConnectedToEncounterConnection()
         {
-            bool previewRes = false;
+            bool previousRes = false;
             // At most five attempts. The first success sends the visibility request once and stops
             // retrying. If all five fail, nothing is sent and Main returns.
             for (int i = 0; i < 5; ++i)
@@ -37,9 +37,9 @@ namespace GMShowAppManagerUI
                 else
                 {
                     Console.WriteLine("Failed to connect");
-                    if (res != previewRes)
+                    if (res != previousRes)
                     {
-                        previewRes = res;
+                        previousRes = res;
                     }
                     // One-second gap between failed attempts, so five failures take about five
                     // seconds.
