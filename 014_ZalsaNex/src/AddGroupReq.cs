@@ -73,7 +73,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string retVal = "{" +
+            return "{" +
                 "\"InstPk\":" + this.InstPk +
                 ",\"GroupName\":\"" + Uri.EscapeDataString(this.GroupName) + "\"" +
                 ",\"Description\":\"" + Uri.EscapeDataString(this.Description) + "\"" +
@@ -84,7 +84,6 @@ namespace ZalsaNex
                 ",\"StateProv\":\"" + Uri.EscapeDataString(this.StateProv) + "\"" +
                 ",\"Zip\":\"" + Uri.EscapeDataString(this.Zip) + "\"" +
             "}";
-            return retVal;
         }
 
         public override bool InitFromJSON(object json_o)

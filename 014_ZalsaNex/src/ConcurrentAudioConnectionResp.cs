@@ -43,12 +43,11 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            string instr = "{\"Result\":" + (int)StatusResultId + ",\"publicIp\":\"" + 
+            return "{\"Result\":" + (int)StatusResultId + ",\"publicIp\":\"" + 
                 Uri.EscapeDataString(_publicIp) + "\"" +
                 ",\"publicPort\":" + _publicPort + ",\"privateIp\":\"" + 
                 Uri.EscapeDataString(_privateIp) + 
                 "\"" + ",\"privatePort\":" + _privatePort + "}";
-            return (instr);
         }
         public override bool InitFromJSON(dynamic json_o)
         {

@@ -38,8 +38,7 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            string j = "{\"uid\":" + this.uid + "}";
-            return j;
+            return "{\"uid\":" + this.uid + "}";
         }
 
         public override Boolean InitFromJSON(Object json_o)

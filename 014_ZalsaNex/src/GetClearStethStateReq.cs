@@ -39,9 +39,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string d = @"{}";
-
-            return d;
+            return @"{}";
         }
 
         /// <summary>

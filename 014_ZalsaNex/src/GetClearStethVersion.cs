@@ -41,9 +41,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string d = @"{}";
-
-            return d;
+            return @"{}";
         }
 
         public override bool InitFromJSON(Object json_o)

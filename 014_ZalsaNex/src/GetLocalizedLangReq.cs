@@ -39,10 +39,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string jsonStr =
-                @"{}";
-
-            return jsonStr;
+            return @"{}";
         }
 
         /// <summary>

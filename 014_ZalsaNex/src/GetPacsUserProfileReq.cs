@@ -40,10 +40,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string jsonStr =
-                @"{}";
-
-            return jsonStr;
+            return @"{}";
         }
 
         /// <summary>

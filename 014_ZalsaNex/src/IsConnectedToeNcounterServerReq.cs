@@ -34,8 +34,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string jsonPayload = "{}";
-            return jsonPayload;
+            return "{}";
         }
 
         /// <summary>

@@ -34,9 +34,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string strRet = "{}";
-
-            return strRet;
+            return "{}";
         }
 
         public override bool InitFromJSON(object json_o)

@@ -608,8 +608,7 @@ namespace ZalsaNex
 
         public string GetJSON()
         {
-            string json = "{\"HTMLString\":\"" + HttpUtility.JavaScriptStringEncode(HTMLString) + "\",\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) + "\"}";
-            return json;
+            return "{\"HTMLString\":\"" + HttpUtility.JavaScriptStringEncode(HTMLString) + "\",\"FolderName\":\"" + HttpUtility.JavaScriptStringEncode(FolderName) + "\",\"Extension\":\"" + HttpUtility.JavaScriptStringEncode(Extension) + "\"}";
         }
 
         public override bool InitFromJSON(object json_o)

@@ -83,7 +83,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string json = "{\"InstPk\":" + this.InstPk
+            return "{\"InstPk\":" + this.InstPk
                         + ",\"GroupPk\":" + this.GroupPk
                         + ",\"GroupName\":\"" + Uri.EscapeDataString(this.GroupName)
                         + "\",\"Description\":\"" + Uri.EscapeDataString(this.Description)
@@ -94,7 +94,6 @@ namespace ZalsaNex
                         + "\",\"Stateprov\":\"" + Uri.EscapeDataString(this.Stateprov)
                         + "\",\"Zip\":\"" + Uri.EscapeDataString(this.Zip)
                         + "\"}";
-            return json;
         }
 
         public override bool InitFromJSON(Object json_o)

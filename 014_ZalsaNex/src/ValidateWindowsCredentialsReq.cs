@@ -44,9 +44,8 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string json = "{\"username\":\"" + Uri.EscapeDataString(username==null?"": username) +
+            return "{\"username\":\"" + Uri.EscapeDataString(username==null?"": username) +
                 "\",\"password\":\"" + Uri.EscapeDataString(password==null?"": password) + "\"}";
-            return json;
         }
 
         public override bool InitFromJSON(dynamic json_o)

@@ -37,8 +37,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string json = "{}";
-            return json;
+            return "{}";
         }
 
         /// <summary>

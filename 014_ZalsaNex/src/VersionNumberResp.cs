@@ -41,8 +41,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string json = "{\"AppName\":\"" + _appName + "\",\"Version\":\"" + _version.ToString() + "\"}";
-            return json;
+            return "{\"AppName\":\"" + _appName + "\",\"Version\":\"" + _version.ToString() + "\"}";
         }
 
         public override bool InitFromJSON(dynamic json_o)

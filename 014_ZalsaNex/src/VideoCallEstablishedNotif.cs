@@ -37,8 +37,7 @@ namespace ZalsaNex
         /// </summary>
         public string GetJSON()
         {
-            string json = "{\"URL\":\"" + URL + "\"}";
-            return json;
+            return "{\"URL\":\"" + URL + "\"}";
         }
 
         public override bool InitFromJSON(dynamic json_o)
