@@ -114,7 +114,7 @@ namespace TURNServer
 
             while (true)
             {
-                Thread.Sleep(MAX_NUM_READ_THREADS);
+                Thread.Sleep(1000);
                 if (this.packet_count > prev)
                 {
                     prev = this.packet_count;
@@ -130,7 +130,7 @@ namespace TURNServer
         {
             while (true)
             {
-                Thread.Sleep(MAX_NUM_READ_THREADS);
+                Thread.Sleep(1000);
                 //Get a copy of the link at this point in time
                 decimal[] _l = null;
                 lock (_linkIdsLock)
