@@ -234,7 +234,7 @@ namespace TURNServer
 
                 if (tkeyType == typeof(decimal))
                 {
-                    decimal d = (decimal)0;
+                    decimal d = 0;
                     if (decimal.TryParse(line, out d))
                     {
                         key = (TKey)Convert.ChangeType(d, tkeyType);

@@ -763,10 +763,10 @@ namespace TURNServer
         {
             if (args == null)
                 return;
-            ITCPLink<decimal> link = null; ;
+            ITCPLink<decimal> link = null;
             bool isLinked = false;
 
-            bool lockTaken = false;;
+            bool lockTaken = false;
             try
             {
                 lockTaken = false;
