@@ -359,7 +359,7 @@ namespace CSConfiguration
 			_useSSOIP = true;
 			_RecordingEnabled = false;
 			_BypassSTUNServer = false;
-			_EnableP2P = false;;
+			_EnableP2P = false;
 			_EnableUDPTurn = false;
 			_EnableTCPTurn = false;
 			_overrideLocalIP = false;
