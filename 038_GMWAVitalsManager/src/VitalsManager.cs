@@ -42,7 +42,7 @@ namespace GM_WAVitalsManager
 
         Thread thWA = null;
         Thread thSC = null;
-        public Dispatcher testDisp;
+        public Dispatcher deviceDispatcher;
         ApplicationEndpoint scCallingEndpoint;
         ApplicationEndpoint rxCallingEndpoint;
 
@@ -60,7 +60,7 @@ namespace GM_WAVitalsManager
             _isReading = false;
             _sleepEvent = new ManualResetEvent(false);
 
-            testDisp = d;
+            deviceDispatcher = d;
 
             _configManager = new ConfigManager("GM_WAVitalsManager");
             LoadConfiguration();
@@ -262,7 +262,7 @@ namespace GM_WAVitalsManager
         /// </summary>
         public void ChangeVitalsDevice(VitalsDevices dev)
         {
-            testDisp.Invoke(DispatcherPriority.Send, new Action(() =>
+            deviceDispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
                 Log("VitalsManager - ChangeVitalsDevice called: " + dev.ToString());
 
