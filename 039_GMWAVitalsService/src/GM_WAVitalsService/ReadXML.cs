@@ -6,19 +6,19 @@ namespace GM_WAVitalsService
     {
         public static string GetValueStr(string xml, string tag)
         {
-            string str = "";
+            string value = "";
             try
             {
-                string str2 = "<" + tag + ">";
-                string str3 = "</" + tag + ">";
-                int index = xml.IndexOf(str2);
+                string openTag = "<" + tag + ">";
+                string closeTag = "</" + tag + ">";
+                int index = xml.IndexOf(openTag);
                 if (index >= 0)
                 {
-                    int num2 = xml.IndexOf(str3);
-                    int num3 = index + str2.Length;
-                    str = xml.Substring(num3, num2 - num3);
+                    int closeIndex = xml.IndexOf(closeTag);
+                    int valueIndex = index + openTag.Length;
+                    value = xml.Substring(valueIndex, closeIndex - valueIndex);
                 }
-                return str;
+                return value;
             }
             catch
             {

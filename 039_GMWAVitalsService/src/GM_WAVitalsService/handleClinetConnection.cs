@@ -11,12 +11,12 @@ namespace GM_WAVitalsService
     {
         private object thisLock = new object();
         private TcpClient clientSocket;
-        private string clNo;
+        private string clientNo;
 
-        public void startClient(TcpClient inClientSocket, string clineNo)
+        public void startClient(TcpClient inClientSocket, string clientNo)
         {
             this.clientSocket = inClientSocket;
-            this.clNo = clineNo;
+            this.clientNo = clientNo;
             new Thread(new ThreadStart(this.doClientSession)).Start();
         }
 
@@ -47,49 +47,46 @@ namespace GM_WAVitalsService
         private void doClientSession()
         {
             Logger.Instance.log(LogMsgSource.CI_LOG_DEBUG, "doClientSession() - entering");
-            int num = 0;
-            byte[] buffer = new byte[70000];
-            byte[] buffer2 = new byte[70000];
+            byte[] payload = new byte[70000];
+            byte[] received = new byte[70000];
             byte[] vSendBuffer = null;
-            string str = null;
-            num = 0;
-            bool flag = false;
-            bool binaryDataFormat = true;
+            string report = null;
+            bool closeSession = false;
+            bool welcomePending = true;
             TransportMessage message = new TransportMessage();
             WA_Functions instance = WA_Functions.Instance;
             GM_WA_Command command = default(GM_WA_Command);
-            while (!flag)
+            while (!closeSession)
             {
                 try
                 {
-                    num++;
                     NetworkStream s = this.clientSocket.GetStream();
-                    if (binaryDataFormat)
+                    if (welcomePending)
                     {
                         MgmtConnectResp resp = new MgmtConnectResp();
                         resp.Init(GM_WAStatusResult.Success, true);
                         byte[] transportByteStream = resp.GetTransportByteStream();
                         s.Write(transportByteStream, 0, transportByteStream.Length);
                         s.Flush();
-                        binaryDataFormat = false;
+                        welcomePending = false;
                     }
-                    if (s.Read(buffer2, 0, Math.Min(this.clientSocket.ReceiveBufferSize, buffer2.Length)) == 0)
+                    if (s.Read(received, 0, Math.Min(this.clientSocket.ReceiveBufferSize, received.Length)) == 0)
                     {
                         break;
                     }
-                    byte version = buffer2[0];
-                    Buffer.BlockCopy(buffer2, 1, buffer, 0, 69999);
+                    byte version = received[0];
+                    Buffer.BlockCopy(received, 1, payload, 0, 69999);
                     if (version == 1)
                     {
-                        message = message.GetObjectInstance(buffer);
+                        message = message.GetObjectInstance(payload);
                         command = message.GetCommandId();
                     }
                     else
                     {
-                        string xml = this.ByteArrayToString(buffer, EncodingType.ASCII);
+                        string xml = this.ByteArrayToString(payload, EncodingType.ASCII);
                         command = (GM_WA_Command)ReadXML.GetValueInt(xml, "Command");
                     }
-                    bool flag4 = false;
+                    bool reply = false;
                     Logger.Instance.log(LogMsgSource.CI_LOG_LOCAL, "doClientSession() - received command: " + command.ToString());
                     lock (this.thisLock)
                     {
@@ -97,182 +94,182 @@ namespace GM_WAVitalsService
                         {
                             case GM_WA_Command.DeviceDataReqCmd:
                             {
-                                DeviceData data15 = new DeviceData();
-                                object obj11 = data15;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.DeviceDataReqCmd, ref obj11);
+                                DeviceData vData = new DeviceData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.DeviceDataReqCmd, ref o);
                                 if (version == 1)
                                 {
-                                    DeviceDataResp resp15 = new DeviceDataResp();
-                                    resp15.Init(result, data15.DT, data15.DeviceGUID, data15.ModelName, data15.ModelNumber, data15.RunTime, data15.SerialNumber);
-                                    vSendBuffer = resp15.GetTransportByteStream();
+                                    DeviceDataResp resp = new DeviceDataResp();
+                                    resp.Init(result, vData.DT, vData.DeviceGUID, vData.ModelName, vData.ModelNumber, vData.RunTime, vData.SerialNumber);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
                                 else
                                 {
-                                    string str13 = data15.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str13);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
-                                str = "Sending DeviceDataResp to Client";
-                                flag4 = true;
+                                report = "Sending DeviceDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.FirmwareDataReqCmd:
                             {
-                                FirmwareData data14 = new FirmwareData();
-                                object obj10 = data14;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.FirmwareDataReqCmd, ref obj10);
+                                FirmwareData vData = new FirmwareData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.FirmwareDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str12 = data14.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str12);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    FirmwareDataResp resp14 = new FirmwareDataResp();
-                                    resp14.Init(result, data14.Description, data14.Version);
-                                    vSendBuffer = resp14.GetTransportByteStream();
+                                    FirmwareDataResp resp = new FirmwareDataResp();
+                                    resp.Init(result, vData.Description, vData.Version);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending FirmwareDataResp to Client";
-                                flag4 = true;
+                                report = "Sending FirmwareDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.LocationDataReqCmd:
                             {
-                                LocationData data13 = new LocationData();
-                                object obj9 = data13;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.LocationDataReqCmd, ref obj9);
+                                LocationData vData = new LocationData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.LocationDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str11 = data13.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str11);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    LocationDataResp resp13 = new LocationDataResp();
-                                    resp13.Init(result, data13.Location);
-                                    vSendBuffer = resp13.GetTransportByteStream();
+                                    LocationDataResp resp = new LocationDataResp();
+                                    resp.Init(result, vData.Location);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending LocationDataResp to Client";
-                                flag4 = true;
+                                report = "Sending LocationDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.TemperatureDataReqCmd:
                             {
-                                TemperatureData data12 = new TemperatureData();
-                                object obj8 = data12;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.TemperatureDataReqCmd, ref obj8);
+                                TemperatureData vData = new TemperatureData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.TemperatureDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str10 = data12.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str10);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    TemperatureDataResp resp12 = new TemperatureDataResp();
-                                    resp12.Init(result, data12.ExtStatus, data12.Method, data12.Mode, data12.Source, data12.Status, data12.STime, data12.Temperature, data12.ErrClassID, data12.ErrorCode, data12.ErrorText, data12.Description);
-                                    vSendBuffer = resp12.GetTransportByteStream();
+                                    TemperatureDataResp resp = new TemperatureDataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime, vData.Temperature, vData.ErrClassID, vData.ErrorCode, vData.ErrorText, vData.Description);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending TemperatureDataResp to Client";
-                                flag4 = true;
+                                report = "Sending TemperatureDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.SpO2DataReqCmd:
                             {
-                                SpO2Data data11 = new SpO2Data();
-                                object obj7 = data11;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.SpO2DataReqCmd, ref obj7);
+                                SpO2Data vData = new SpO2Data();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.SpO2DataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str9 = data11.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str9);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    SpO2DataResp resp11 = new SpO2DataResp();
-                                    resp11.Init(result, data11.ExtStatus, data11.Method, data11.Mode, data11.Source, data11.Status, data11.STime, data11.HR, data11.Sat, data11.Enabled, data11.InstalledModule, data11.ErrClassID, data11.ErrorCode, data11.ErrorText, data11.Description);
-                                    vSendBuffer = resp11.GetTransportByteStream();
+                                    SpO2DataResp resp = new SpO2DataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime, vData.HR, vData.Sat, vData.Enabled, vData.InstalledModule, vData.ErrClassID, vData.ErrorCode, vData.ErrorText, vData.Description);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending SpO2DataResp to Client";
-                                flag4 = true;
+                                report = "Sending SpO2DataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.BloodPressureDataReqCmd:
                             {
-                                BloodPressureData data10 = new BloodPressureData();
-                                object obj6 = data10;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.BloodPressureDataReqCmd, ref obj6);
+                                BloodPressureData vData = new BloodPressureData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.BloodPressureDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str8 = data10.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str8);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    BloodPressureDataResp resp10 = new BloodPressureDataResp();
-                                    resp10.Init(result, data10.Diastolic, data10.ExtStatus, data10.HR, data10.MAP, data10.Method, data10.Mode, data10.Source, data10.Status, data10.STime, data10.Systolic, data10.DisplayUnits, data10.MAPDisplay, data10.ErrClassID, data10.ErrorCode, data10.ErrorText, data10.Description);
-                                    vSendBuffer = resp10.GetTransportByteStream();
+                                    BloodPressureDataResp resp = new BloodPressureDataResp();
+                                    resp.Init(result, vData.Diastolic, vData.ExtStatus, vData.HR, vData.MAP, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime, vData.Systolic, vData.DisplayUnits, vData.MAPDisplay, vData.ErrClassID, vData.ErrorCode, vData.ErrorText, vData.Description);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending BloodPressureDataResp to Client";
-                                flag4 = true;
+                                report = "Sending BloodPressureDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.HeightDataReqCmd:
                             {
-                                HeightData data9 = new HeightData();
-                                object obj5 = data9;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.HeightDataReqCmd, ref obj5);
+                                HeightData vData = new HeightData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.HeightDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str7 = data9.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str7);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    HeightDataResp resp9 = new HeightDataResp();
-                                    resp9.Init(result, data9.ExtStatus, data9.HEIGHT, data9.Method, data9.Mode, data9.Source, data9.Status, data9.STime, data9.DisplayUnits, data9.Enabled, data9.HeightDefault, data9.ManualHeight);
-                                    vSendBuffer = resp9.GetTransportByteStream();
+                                    HeightDataResp resp = new HeightDataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.HEIGHT, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime, vData.DisplayUnits, vData.Enabled, vData.HeightDefault, vData.ManualHeight);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending HeightDataResp to Client";
-                                flag4 = true;
+                                report = "Sending HeightDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.WeightDataReqCmd:
                             {
-                                WeightData data8 = new WeightData();
-                                object obj4 = data8;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.WeightDataReqCmd, ref obj4);
+                                WeightData vData = new WeightData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.WeightDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str6 = data8.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str6);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    WeightDataResp resp8 = new WeightDataResp();
-                                    resp8.Init(result, data8.ExtStatus, data8.Method, data8.Mode, data8.Source, data8.Stabilization, data8.Status, data8.STime, data8.WEIGHT, data8.DisplayUnits, data8.Enabled, data8.ManualWeight, data8.WeightDefault);
-                                    vSendBuffer = resp8.GetTransportByteStream();
+                                    WeightDataResp resp = new WeightDataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.Method, vData.Mode, vData.Source, vData.Stabilization, vData.Status, vData.STime, vData.WEIGHT, vData.DisplayUnits, vData.Enabled, vData.ManualWeight, vData.WeightDefault);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending WeightDataResp to Client";
-                                flag4 = true;
+                                report = "Sending WeightDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.ClinicianDataReqCmd:
                             {
-                                ClinicianData data7 = new ClinicianData();
-                                object obj3 = data7;
-                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.ClinicianDataReqCmd, ref obj3);
+                                ClinicianData vData = new ClinicianData();
+                                object o = vData;
+                                GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.ClinicianDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str5 = data7.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str5);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    ClinicianDataResp resp7 = new ClinicianDataResp();
-                                    resp7.Init(result, data7.ExtStatus, data7.Identifier, data7.Method, data7.Mode, data7.Source, data7.Status, data7.STime);
-                                    vSendBuffer = resp7.GetTransportByteStream();
+                                    ClinicianDataResp resp = new ClinicianDataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.Identifier, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending ClinicianDataResp to Client";
-                                flag4 = true;
+                                report = "Sending ClinicianDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.PatientDataReqCmd:
@@ -282,37 +279,37 @@ namespace GM_WAVitalsService
                                 GM_WAStatusResult result = instance.MakeWADeviceRequest(GM_WA_Command.PatientDataReqCmd, ref o);
                                 if (version != 1)
                                 {
-                                    string str4 = vData.BuildXML(result);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str4);
+                                    string xml = vData.BuildXML(result);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    PatientDataResp resp6 = new PatientDataResp();
-                                    resp6.Init(result, vData.ExtStatus, vData.Identifier, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime);
-                                    vSendBuffer = resp6.GetTransportByteStream();
+                                    PatientDataResp resp = new PatientDataResp();
+                                    resp.Init(result, vData.ExtStatus, vData.Identifier, vData.Method, vData.Mode, vData.Source, vData.Status, vData.STime);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending PatientDataResp to Client";
-                                flag4 = true;
+                                report = "Sending PatientDataResp to Client";
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.IsConnectedToSDKReqCmd:
                             {
-                                bool flag5 = instance.IsConnectedToSDK();
+                                bool isConnected = instance.IsConnectedToSDK();
                                 if (version != 1)
                                 {
-                                    IsConnectedData data3 = new IsConnectedData();
-                                    data3.IsConnected = flag5;
-                                    string str3 = data3.BuildXML(GM_WAStatusResult.Success);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str3);
+                                    IsConnectedData vData = new IsConnectedData();
+                                    vData.IsConnected = isConnected;
+                                    string xml = vData.BuildXML(GM_WAStatusResult.Success);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    IsConnectedToSDKResp resp3 = new IsConnectedToSDKResp();
-                                    resp3.Init(GM_WAStatusResult.Success, flag5);
-                                    vSendBuffer = resp3.GetTransportByteStream();
+                                    IsConnectedToSDKResp resp = new IsConnectedToSDKResp();
+                                    resp.Init(GM_WAStatusResult.Success, isConnected);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending IsConnectedToSDKResp to Client = " + flag5.ToString();
-                                flag4 = true;
+                                report = "Sending IsConnectedToSDKResp to Client = " + isConnected.ToString();
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.ConnectToSDKReqCmd:
@@ -321,24 +318,24 @@ namespace GM_WAVitalsService
                                 GM_WAStatusResult result = instance.ConnectToSDK("wasdkconfig.xml", ref vIsConnected);
                                 if (version != 1)
                                 {
-                                    ConnectToSDKData data2 = new ConnectToSDKData();
-                                    data2.IsConnected = vIsConnected;
-                                    string str2 = data2.BuildXML(GM_WAStatusResult.Success);
-                                    vSendBuffer = Encoding.ASCII.GetBytes(str2);
+                                    ConnectToSDKData vData = new ConnectToSDKData();
+                                    vData.IsConnected = vIsConnected;
+                                    string xml = vData.BuildXML(GM_WAStatusResult.Success);
+                                    vSendBuffer = Encoding.ASCII.GetBytes(xml);
                                 }
                                 else
                                 {
-                                    ConnectToSDKResp resp2 = new ConnectToSDKResp();
-                                    resp2.Init(result, vIsConnected);
-                                    vSendBuffer = resp2.GetTransportByteStream();
+                                    ConnectToSDKResp resp = new ConnectToSDKResp();
+                                    resp.Init(result, vIsConnected);
+                                    vSendBuffer = resp.GetTransportByteStream();
                                 }
-                                str = "Sending ConnectToSDKResp to Client" + vIsConnected.ToString();
-                                flag4 = true;
+                                report = "Sending ConnectToSDKResp to Client" + vIsConnected.ToString();
+                                reply = true;
                                 break;
                             }
                             case GM_WA_Command.DisconnectFromSDKReqCmd:
-                                flag = true;
-                                str = "Closing socket connection";
+                                closeSession = true;
+                                report = "Closing socket connection";
                                 Logger.Instance.log(LogMsgSource.CI_LOG_LOCAL, "doClientSession() - Closing socket connection");
                                 break;
 
@@ -347,19 +344,19 @@ namespace GM_WAVitalsService
                         }
                         Thread.Sleep(100);
                     }
-                    if (flag4)
+                    if (reply)
                     {
                         s.Write(vSendBuffer, 0, vSendBuffer.Length);
                         s.Flush();
                     }
-                    string line = string.Format("Connection #{0} >> {1}", this.clNo, str);
+                    string line = string.Format("Connection #{0} >> {1}", this.clientNo, report);
                     Console.WriteLine(line);
                 }
-                catch (Exception exception1)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(" >> " + exception1.ToString());
-                    flag = true;
-                    Logger.Instance.log(LogMsgSource.CI_LOG_ERROR, "doClientSession() - exception: " + exception1.ToString());
+                    Console.WriteLine(" >> " + ex.ToString());
+                    closeSession = true;
+                    Logger.Instance.log(LogMsgSource.CI_LOG_ERROR, "doClientSession() - exception: " + ex.ToString());
                 }
             }
             try
