@@ -548,26 +548,26 @@ namespace ClearSteth
             ConfigData ClearStethConfig = ConfigData.Instance;
 
             // Convert audio device list into a string
-            string listResult = "";
+            string audioInDevList = "";
             foreach (string item in AudioInDeviceList)
             {
-                if (listResult.Length > 0)
-                    listResult += ","; // append a ;
-                listResult += item;
+                if (audioInDevList.Length > 0)
+                    audioInDevList += ","; // append a ,
+                audioInDevList += item;
             }
 
-            string listResult2 = "";
+            string audioInInterfaceList = "";
             if (AudioInDeviceInterfacesList != null)
             {
-                listResult2 = String.Join<string>(",", AudioInDeviceInterfacesList);
+                audioInInterfaceList = String.Join<string>(",", AudioInDeviceInterfacesList);
             }
 
-            string listResult3 = "";
+            string audioOutDevList = "";
             foreach (string item in AudioOutDeviceList)
             {
-                if (listResult3.Length > 0)
-                    listResult3 += ","; // append a ;
-                listResult3 += item;
+                if (audioOutDevList.Length > 0)
+                    audioOutDevList += ","; // append a ,
+                audioOutDevList += item;
             }
 
             // Any exception from the send is caught and dropped. Nothing is retried and the caller
@@ -576,7 +576,7 @@ namespace ClearSteth
             {
                 _clientConnection.SendSetClearStethConfigNotif(sourceEndpoint, destinationEndpoint,
                     ClearStethConfig.AudioInDev, ClearStethConfig.AudioOutDev, 
-                    ClearStethConfig.sSOIPEqType, listResult, listResult3, "",
+                    ClearStethConfig.sSOIPEqType, audioInDevList, audioOutDevList, "",
                     -1, "", -1, "", -1, ClearStethConfig.BypassSTUNServer, ClearStethConfig.EnableP2P, ClearStethConfig.EnableUDPTurn,
                     ClearStethConfig.EnableTCPTurn, false, ClearStethConfig.OverrideLocalIP, ClearStethConfig.CustomLocalIP, false,
                     0, ClearStethConfig.AudioUDPPort, true, ClearStethConfig.IsLevelLocked, 
