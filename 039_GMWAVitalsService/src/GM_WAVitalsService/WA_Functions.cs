@@ -208,8 +208,7 @@ namespace GM_WAVitalsService
         private void GetTemperatureData(MelreFen.WADeviceData deviceData, ref TemperatureData tempData)
         {
             MelreFen.WADatum waData = deviceData.GetDatum();
-            Object obj = ((Object)waData.Item(MelreFen.WASDKObjectID.WA_TempDataID));
-            MelreFen.WATempData tempDat = (MelreFen.WATempData)obj;
+            MelreFen.WATempData tempDat = (MelreFen.WATempData)waData.Item(MelreFen.WASDKObjectID.WA_TempDataID);
             tempDat.Request(null);
 
             tempData.ExtStatus = tempDat.ExtStatus;
@@ -236,7 +235,7 @@ namespace GM_WAVitalsService
             // Casting the COM object to an SDK interface queries it for that interface. If it is
             // not supported, this throws InvalidCastException, which MakeWADeviceRequest reports
             // as UnknownError.
-            MelreFen.ISpO2Data spo2Dat = (MelreFen.ISpO2Data )(Object)waData.Item(MelreFen.WASDKObjectID.WA_SpO2DataID);
+            MelreFen.ISpO2Data spo2Dat = (MelreFen.ISpO2Data)waData.Item(MelreFen.WASDKObjectID.WA_SpO2DataID);
             spo2Dat.Request(null);
             spO2Data.ExtStatus = spo2Dat.ExtStatus;
             spO2Data.Method = spo2Dat.Method;
@@ -248,7 +247,7 @@ namespace GM_WAVitalsService
             spO2Data.Sat = spo2Dat.Sat;
             // The configuration is a separate object. Read must come before Enabled and
             // InstalledModule are used, or they would not be refreshed.
-            MelreFen.ISpO2Config spO2Config = (MelreFen.ISpO2Config)(Object)spo2Dat.Properties();
+            MelreFen.ISpO2Config spO2Config = (MelreFen.ISpO2Config)spo2Dat.Properties();
             spO2Config.Read(null);
             spO2Data.Enabled = spO2Config.Enabled;
             spO2Data.InstalledModule = spO2Config.InstalledModule;
@@ -265,7 +264,7 @@ namespace GM_WAVitalsService
         private void GetBloodPressureData(MelreFen.WADeviceData deviceData, ref BloodPressureData bpData)
         {
             MelreFen.WADatum waData = deviceData.GetDatum();
-            MelreFen.INIBPData nibpData = (MelreFen.INIBPData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_NIBPDataID);
+            MelreFen.INIBPData nibpData = (MelreFen.INIBPData)waData.Item(MelreFen.WASDKObjectID.WA_NIBPDataID);
             nibpData.Request(null);
             bpData.Diastolic = nibpData.Diastolic;
             bpData.ExtStatus = nibpData.ExtStatus;
@@ -277,7 +276,7 @@ namespace GM_WAVitalsService
             bpData.Status = nibpData.Status;
             bpData.STime = nibpData.STime;
             bpData.Systolic = nibpData.Systolic;
-            MelreFen.INIBPConfig nibpConfig = (MelreFen.INIBPConfig)(Object)nibpData.Properties();
+            MelreFen.INIBPConfig nibpConfig = (MelreFen.INIBPConfig)nibpData.Properties();
             nibpConfig.Read(null);
             bpData.DisplayUnits = nibpConfig.DisplayUnits;
             bpData.MAPDisplay = nibpConfig.MAPDisplay;
@@ -297,7 +296,7 @@ namespace GM_WAVitalsService
         private void GetHeightData(MelreFen.WADeviceData deviceData, ref HeightData hData)
         {
             MelreFen.WADatum waData = deviceData.GetDatum();
-            MelreFen.IHeightData heightData = (MelreFen.IHeightData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_HeightDataID);
+            MelreFen.IHeightData heightData = (MelreFen.IHeightData)waData.Item(MelreFen.WASDKObjectID.WA_HeightDataID);
             heightData.Request(null);
             hData.ExtStatus = heightData.ExtStatus;
             hData.HEIGHT = heightData.HEIGHT;
@@ -306,7 +305,7 @@ namespace GM_WAVitalsService
             hData.Source = heightData.Source;
             hData.Status = heightData.Status;
             hData.STime = heightData.STime;
-            MelreFen.IHeightConfig hConfig = (MelreFen.IHeightConfig)(Object)heightData.Properties();
+            MelreFen.IHeightConfig hConfig = (MelreFen.IHeightConfig)heightData.Properties();
             hConfig.Read(null);
             hData.DisplayUnits = hConfig.DisplayUnits;
             hData.Enabled = hConfig.Enabled;
@@ -317,7 +316,7 @@ namespace GM_WAVitalsService
         private void GetWeightData(MelreFen.WADeviceData deviceData, ref WeightData wData)
         {
             MelreFen.WADatum waData = deviceData.GetDatum();
-            MelreFen.IWeightData weightData = (MelreFen.IWeightData)(Object)waData.Item(MelreFen.WASDKObjectID.WA_WeightDataID);
+            MelreFen.IWeightData weightData = (MelreFen.IWeightData)waData.Item(MelreFen.WASDKObjectID.WA_WeightDataID);
             weightData.Request(null);
             wData.WEIGHT = weightData.WEIGHT;
             wData.Stabilization = weightData.Stabilization;
@@ -327,7 +326,7 @@ namespace GM_WAVitalsService
             wData.Method = weightData.Method;
             wData.Mode = weightData.Mode;
             wData.Source = weightData.Source;
-            MelreFen.IWeightConfig wConfig = (MelreFen.IWeightConfig)(Object)weightData.Properties();
+            MelreFen.IWeightConfig wConfig = (MelreFen.IWeightConfig)weightData.Properties();
             wConfig.Read(null);
             wData.DisplayUnits = wConfig.DisplayUnits;
             wData.Enabled = wConfig.Enabled;
@@ -561,8 +560,7 @@ namespace GM_WAVitalsService
 
             try
             {                
-                Object obj = ((Object)waDeviceData.GetDatum().Item(MelreFen.WASDKObjectID.WA_TempDataID));
-                MelreFen.WATempData tempData = (MelreFen.WATempData)obj;
+                MelreFen.WATempData tempData = (MelreFen.WATempData)waDeviceData.GetDatum().Item(MelreFen.WASDKObjectID.WA_TempDataID);
                 
                 tempData.Request(null);
                 toReturn = DataStatus2Str(tempData.Status) + ", ";
