@@ -218,16 +218,16 @@ namespace RenviVex
 
         private static void GetFilter()
         {
-            RegistryKey ctXkey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\LANLEDEX GROUP,LLC\\RenviVex");
+            RegistryKey renviVexKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\LANLEDEX GROUP,LLC\\RenviVex");
 
             // A missing key leaves the filter at None.
-            if (ctXkey == null)
+            if (renviVexKey == null)
             {
                 Filter = LogMsgSource.None;
                 return;
             }
 
-            String userFilter = (String)ctXkey.GetValue("LogFilter");
+            String userFilter = (String)renviVexKey.GetValue("LogFilter");
             switch (userFilter)
             {
                 case "Debug":
@@ -308,11 +308,8 @@ namespace RenviVex
                 // log1 to log2 and log to log1.
                 for (int i = TargetFileCount - 1; i > 0; i--)
                 {
-                    int source = i;
-                    int target = i - 1;
-
-                    string destination = fullPath + GetLogFileName(source);
-                    string sourcePath = fullPath + GetLogFileName(target);
+                    string destination = fullPath + GetLogFileName(i);
+                    string sourcePath = fullPath + GetLogFileName(i - 1);
 
                     if (File.Exists(sourcePath))
                     {
