@@ -4,7 +4,7 @@ using CSConfiguration;
 namespace MercuryControl
 {
     /// <summary>
-    /// Members the other slices call and none declared.
+    /// The input choices: Cylaro or another stethoscope.
     /// </summary>
     public partial class MainWindow : Window
     {
