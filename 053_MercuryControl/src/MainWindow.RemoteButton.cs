@@ -133,7 +133,6 @@ namespace MercuryControl
                 _localIP = GetRecommendedIp();
             }
             
-            // BW #2098
             if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ClearCast)
             {
                 // This stays false on every path except a successful link. So the state sent at
@@ -361,7 +360,6 @@ namespace MercuryControl
                 }
                 RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.MercuryUI, "btnRemote_Click() - _clearStethRcvrType -s " + CSConfig.StateFlags._clearStethRcvrType);
 
-                // BW #2098
                 if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ClearCast)
                 {
                 }
@@ -455,7 +453,7 @@ namespace MercuryControl
                                     if ((idx != -1) ||
                                         (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver))
                                     {
-                                        /// BW #2037: Disconnect or unlink based on role
+                                        // Disconnect or unlink based on role
                                         if (CSConfig.StateFlags.Role == CSConfig.MercuryRole.RoleReceiver)
                                         {
                                             _clientConnection.SendMercuryDisconnectMsg();

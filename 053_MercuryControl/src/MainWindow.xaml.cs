@@ -272,7 +272,7 @@ namespace MercuryControl
                             RenviVex.Logger.Instance.log(LogMsgSource.MERCURY_AUDIO, "Couldn't start NoiseShapeInitthread - " + ex.Message);
                         }
 
-                        //The reset listmust be null for other pairing devices to join the session. #1019
+                        //The reset listmust be null for other pairing devices to join the session.
                         _otherSideServerList = null;
 
                         RenviVex.Logger.Instance.log(LogMsgSource.CLIENT_CONNECTION, "Sending ClearStethVersionReq");
