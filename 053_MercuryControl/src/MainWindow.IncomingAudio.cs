@@ -212,7 +212,7 @@ namespace MercuryControl
                 if (incMsg.InitIncomingMsg(receiveBuffer))
                 {
                     {
-                        if ((int)incMsg.CommandId == 4000)
+                        if (incMsg.CommandId == CapSureRemoteCmd.MercuryAudioMsg)
                         {
                             ReceivingAudioData = true;
                             LastBufferTimeIn = HighPerfTimer.GetTime();
@@ -224,7 +224,7 @@ namespace MercuryControl
                             if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.RNKSteth)
                                 Audio.AudioDevEvent.Set();
                         }
-                        else if ((int)incMsg.CommandId == 4002)
+                        else if (incMsg.CommandId == CapSureRemoteCmd.InitAudioFileReceiveCmd)
                         {
                             String dir = MakeAudioDir();
                             SavedAudioFileName = dir + "\\ClearSteth.wav";
@@ -270,7 +270,7 @@ namespace MercuryControl
 
 
                         }
-                        else if ((int)incMsg.CommandId == 4003)
+                        else if (incMsg.CommandId == CapSureRemoteCmd.ReceiveAudioFileDataMsg)
                         {
                             if (SendFileBinWriter != null)
                             {
@@ -279,7 +279,7 @@ namespace MercuryControl
                                 TotalBytesReceived += rawLength;
                             }
                         }
-                        else if ((int)incMsg.CommandId == 4004)
+                        else if (incMsg.CommandId == CapSureRemoteCmd.EndAudioFileReceiveCmd)
                         {
                             // Now write the length of the data chunk
                             if (SendFileBinWriter != null)
@@ -308,7 +308,7 @@ namespace MercuryControl
                                 }));
                             }
                         }
-                        else if ((int)incMsg.CommandId == 4005)
+                        else if (incMsg.CommandId == CapSureRemoteCmd.MercuryDisconnectCmd)
                         {
                             MercuryDisconnect(true);
                         }
