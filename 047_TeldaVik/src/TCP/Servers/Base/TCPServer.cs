@@ -173,7 +173,7 @@ namespace TeldaVik.TCP.Servers.Base
 			try
 			{
 				Log(LogMsgSource.INFO, "WaitForClients()");
-				res = _socketListener.BeginAccept(new AsyncCallback(AcceptClient), (object)_socketListener);
+				res = _socketListener.BeginAccept(new AsyncCallback(AcceptClient), _socketListener);
                 if (res != null)
                 {
                     if (!res.CompletedSynchronously)
