@@ -210,7 +210,7 @@ namespace MercuryAudio
                     // lands in the catch and returns false.
                     IPEndPoint stun = new IPEndPoint(ipAddr.Address, stunSvrPort);
 
-                    byte[] data = (byte[])(ASCIIEncoding.ASCII.GetBytes("msg"));
+                    byte[] data = ASCIIEncoding.ASCII.GetBytes("msg");
 
                     // The relay is expected to answer with the sender's address as seen from
                     // outside, in the form "ip:port".
