@@ -274,8 +274,8 @@ namespace MercuryControl
                         {
                             if (SendFileBinWriter != null)
                             {
-                                int rawLength = incMsg._bMsg.Length - 29;
-                                SendFileBinWriter.Write(incMsg._bMsg, 29, rawLength);
+                                int rawLength = incMsg._bMsg.Length - BinaryMsg.HEADER_SIZE;
+                                SendFileBinWriter.Write(incMsg._bMsg, BinaryMsg.HEADER_SIZE, rawLength);
                                 TotalBytesReceived += rawLength;
                             }
                         }
@@ -413,13 +413,13 @@ namespace MercuryControl
                 }
 
                 int rawLength = newMsg._dataLength;
-                if (newMsg._bMsg == null || rawLength < 0 || rawLength > newMsg._bMsg.Length - 29)
+                if (newMsg._bMsg == null || rawLength < 0 || rawLength > newMsg._bMsg.Length - BinaryMsg.HEADER_SIZE)
                 {
                     Logger.Instance.log(LogMsgSource.EXTERNAL, "Toss Buffer - data length does not match message size: " + rawLength);
                     return;
                 }
                 byte[] rawBytes = new byte[rawLength];
-                Array.Copy(newMsg._bMsg, 29, rawBytes, 0, rawLength);
+                Array.Copy(newMsg._bMsg, BinaryMsg.HEADER_SIZE, rawBytes, 0, rawLength);
 
                 if (LastSequenceNumberReceived == -1)
                 {
