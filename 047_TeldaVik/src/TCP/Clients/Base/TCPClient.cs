@@ -20,7 +20,7 @@ namespace TeldaVik.TCP.Clients.Base
         private SslStream _stream;
         private NegotiateStream _negStream;
 
-        private byte[] _buffer = new byte[20000];
+        private byte[] _buffer = new byte[_clientBufferSize];
         private const int _clientBufferSize = 20000;
 
         private IAsyncResult asynResult;
