@@ -554,7 +554,7 @@ namespace MercuryControl
                             // name twice.
                             if (CSConfig.StateFlags.OutputType == CSConfig.AudioOutputType.CylaroSteth)
                             {
-                                audioStarted = Audio.StartRemoteAudioOut((int)Audio.SYSTEM_SAMPLE_RATE,
+                                audioStarted = Audio.StartRemoteAudioOut(Audio.SYSTEM_SAMPLE_RATE,
                                      CSConfig.StateFlags.OutputType, GetSelectedCylaroSteth(), selectedAudioOut);
                             }
                             else

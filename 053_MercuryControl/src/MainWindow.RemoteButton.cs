@@ -236,7 +236,7 @@ namespace MercuryControl
                             {
                                 RenviVex.Logger.Instance.log(RenviVex.LogMsgSource.MercuryUI, "btnRemote_Click() 4");
                                 Audio.StartAudioIn(sItem, "");   // devInfo only for Cylaro
-                                Audio.Steth.SetVolume((int)CSConfig.StateFlags.LockLevel);
+                                Audio.Steth.SetVolume(CSConfig.StateFlags.LockLevel);
                                 CSConfig.StateFlags.EQActive = MainWin.GetEQChecked();
                                 if (Audio.Steth.EQDialogAvailable())
                                 {

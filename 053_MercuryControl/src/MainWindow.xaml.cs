@@ -212,7 +212,7 @@ namespace MercuryControl
                                 Audio.Steth = Audio.CreateRNKSteth();
                             success = Audio.StartAudioIn(micName, "");
 
-                            Audio.Steth.SetVolume((int)CSConfig.StateFlags.LockLevel);
+                            Audio.Steth.SetVolume(CSConfig.StateFlags.LockLevel);
                             // fix for TFS 1375 
                             CSConfig.StateFlags.EQActive = MainWin.GetEQChecked();
 
