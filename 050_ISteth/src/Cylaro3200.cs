@@ -539,8 +539,7 @@ namespace ISteth
         /// <remarks></remarks>
         public override EQState GetEQState()
         {
-            EQState eqState = EQState.NotEnabled;
-            return eqState;
+            return EQState.NotEnabled;
         }
         /// <summary>
         /// Writes audio data to the stethoscope's output stream.
@@ -869,8 +868,7 @@ namespace ISteth
         /// <remarks></remarks>
         public override EQState GetEQState()
         {
-            EQState eqState = EQState.NotEnabled;
-            return eqState;
+            return EQState.NotEnabled;
         }
         /// <summary>
         /// Passes audio data on to the aggregated stethoscope.

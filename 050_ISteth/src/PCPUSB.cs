@@ -82,8 +82,7 @@ namespace ISteth
             GetAudioInDevices(ref DevRef);
             string _AudioInDevs = Marshal.PtrToStringBSTR(DevRef);
 
-            String[] AllDevs = _AudioInDevs.Split(',');
-            return AllDevs;
+            return _AudioInDevs.Split(',');
         }
 
         public int GetWaveInID()
@@ -210,8 +209,7 @@ namespace ISteth
 
         public override EQState GetEQState()
         {
-            EQState state = EQState.NotEnabled;
-            return state;
+            return EQState.NotEnabled;
         }
 
         public override void Write(byte[] AudioData)
