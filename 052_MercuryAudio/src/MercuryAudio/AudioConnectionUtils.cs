@@ -273,8 +273,7 @@ namespace MercuryAudio
 		protected decimal GetUniqueConferenceId()
         {
                 Guid convertableGuid = GetConvertableGuid();
-                Decimal uniqueConferenceId = GuidToDecimal(convertableGuid);
-                return uniqueConferenceId;  
+                return GuidToDecimal(convertableGuid);
         }
 
         /// <summary>
