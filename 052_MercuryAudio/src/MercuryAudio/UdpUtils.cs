@@ -540,7 +540,7 @@ namespace MercuryAudio
             bool isSuccess = false;
             try
             {
-                IPEndPoint localEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
+                IPEndPoint turnEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
 
                 SendToLog("Local End Point: " + _Socket.LocalEndPoint.ToString());
 
@@ -550,7 +550,7 @@ namespace MercuryAudio
                 {
                     try
                     {
-                        _Socket.SendTo(sendArray, localEndPoint);
+                        _Socket.SendTo(sendArray, turnEndPoint);
                     }
                     catch (Exception ex)
                     {
@@ -983,12 +983,12 @@ namespace MercuryAudio
                     IPAddr = Array.Find(IpAddrs, a => a.AddressFamily == AddressFamily.InterNetwork);
                 }
 
-                IPEndPoint localEndPoint = new IPEndPoint(IPAddr, Port);
+                IPEndPoint turnEndPoint = new IPEndPoint(IPAddr, Port);
                 do
                 {
                     try
                     {
-                        Socket.SendTo(sendArray, localEndPoint);
+                        Socket.SendTo(sendArray, turnEndPoint);
                     }
                     catch (Exception ex)
                     {
