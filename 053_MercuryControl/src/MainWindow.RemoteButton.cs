@@ -71,7 +71,7 @@ namespace MercuryControl
         public void InitNoiseShape()
         {
             // All work is marshalled to the waveform grid's dispatcher, so this may be called from
-            // another thread, as it is at 237.
+            // another thread, as it is by btnRemote_Click.
             gNoiseShape.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
             {
                 // Clearing first keeps a single NoiseShape in the grid when sending is started
@@ -136,13 +136,13 @@ namespace MercuryControl
             if (CSConfig.StateFlags._clearStethRcvrType == CSConfig.ClearStethRcvrEnum.ClearCast)
             {
                 // This stays false on every path except a successful link. So the state sent at
-                // 296 is false after a stop, a failed link or a missing licence.
+                // the end is false after a stop, a failed link or a missing licence.
                 bool cc_connect_result = false;
                 string dev_desc = "";
                 int input_dev = cbAudioInput.SelectedIndex;
 
                 // With no input selected, any existing ClearCast socket is closed before the
-                // alert. The early return also skips the state notification at 296.
+                // alert. The early return also skips the state notification at the end.
                 if (input_dev != -1)
                     // device description
                     dev_desc = cbAudioInput.SelectedItem.ToString();
@@ -299,7 +299,7 @@ namespace MercuryControl
                             SetImage(imgEQ, EQ_DISABLED);
 
                             // Set last so that only a fully completed start reports true to the
-                            // client at 296.
+                            // client at the end.
                             cc_connect_result = true;
                             SetIcons();
                             SetImage(imgEQ, EQ_OFF);
@@ -334,8 +334,8 @@ namespace MercuryControl
                     Listening = ListenType.NOT_LISTENING;
                     SetLabel(ListenLabel, GMLocalizationLib.GMLocalization.Instance.GetLocalizedString(_languageId, "cs-NotListening-Label", "Not Listening."));
                     Audio._audioInEnabled = false;
-                    // Returning to IDLE lets the UPLOADER check at 389 see a stopped state on the
-                    // next click.
+                    // Returning to RoleNone lets the RoleSender check below see a stopped state on
+                    // the next click.
                     CSConfig.StateFlags.Role = CSConfig.MercuryRole.RoleNone;
                     SetImage(imgEQ, EQ_DISABLED);
 
