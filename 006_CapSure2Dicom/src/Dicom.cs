@@ -506,7 +506,7 @@ namespace CapSure2.Dicom
             bool pulseManual = !_dicomPanelViewModel.vitalsTab.GetRadioButtonIsChecked(_dicomPanelViewModel.vitalsTab.rbPulseFromDevice);
             bool spo2Selected = _dicomPanelViewModel.vitalsTab.GetCheckBoxValue(_dicomPanelViewModel.vitalsTab.cbSpO2Level);
             bool spo2Manual = !_dicomPanelViewModel.vitalsTab.GetRadioButtonIsChecked(_dicomPanelViewModel.vitalsTab.rbSpO2FromDevice);
-            bool tempFahrenheit = !GetTempInFahrenheitChecked();
+            bool tempCelsius = !GetTempInFahrenheitChecked();
             int updatedSys = sys;
             int updatedDia = dia;
             int updatedSpO2 = spo2;
@@ -599,7 +599,7 @@ namespace CapSure2.Dicom
             if (WSRInterface.Instance._ClientConnection != null)
             {
                 WSRInterface.Instance._ClientConnection.SendCVLVitalsValues(bpSelected, bpManual, updatedSys, updatedDia, tempSelected, tempManual, updatedTemp,
-                                                      tempFahrenheit, pulseSelected, pulseManual, updatedPulse, spo2Selected, spo2Manual, updatedSpO2);
+                                                      tempCelsius, pulseSelected, pulseManual, updatedPulse, spo2Selected, spo2Manual, updatedSpO2);
             }
         }
 
