@@ -223,23 +223,17 @@ namespace Vitals.Tests
             }
         }
 
-        class StoppableService : VitalsService
-        {
-            public void StartService() { OnStart(null); }
-            public void StopService() { OnStop(); }
-        }
-
         [Fact]
         public void StoppedServiceNoLongerListens()
         {
             int port = TestSupport.FreePort();
             ServiceFixture.SetAddress("127.0.0.1", port);
-            var service = new StoppableService();
+            var service = new VitalsService();
             try
             {
-                service.StartService();
+                new Thread(service.RunAsApp) { IsBackground = true }.Start();
                 ServiceFixture.WaitForListener(port);
-                service.StopService();
+                service.Stop();
                 Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port).Close());
             }
             finally { ServiceFixture.SetAddress("127.0.0.1", _port); }
