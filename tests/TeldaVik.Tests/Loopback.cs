@@ -2,7 +2,11 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using TeldaVik.TCP.Servers;
+using Xunit;
 using ZalsaNex;
+
+// Mono can crash when the test classes load the networking assemblies for their first tests at once: run them one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TeldaVik.Tests
 {
