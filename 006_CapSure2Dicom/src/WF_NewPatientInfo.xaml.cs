@@ -39,15 +39,11 @@ namespace CapSure2.Dicom
         private void Can_Execute_Paste(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true; // the paste runs through Paste_PreviewExecuted
-            TextBox tb = (TextBox)sender;
-            CommandManager.RemovePreviewExecutedHandler(tb, Paste_PreviewExecuted);
-            CommandManager.AddPreviewExecutedHandler(tb, Paste_PreviewExecuted);
             e.Handled = true;
         }
 
         private void Paste_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (e.Command != ApplicationCommands.Paste) return;
             TextBox tb = (TextBox)sender;
             string text = Clipboard.GetText();
             // Because Text is set directly, MaxLength does not limit pasted text.

@@ -27,15 +27,11 @@ namespace CapSure2.Dicom
         private void Can_Execute_Paste(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true; // the paste runs through Paste_PreviewExecuted
-            TextBox tbInput = (TextBox)sender;
-            CommandManager.RemovePreviewExecutedHandler(tbInput, Paste_PreviewExecuted);
-            CommandManager.AddPreviewExecutedHandler(tbInput, Paste_PreviewExecuted);
             e.Handled = true;
         }
 
         private void Paste_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (e.Command != ApplicationCommands.Paste) return;
             TextBox tbInput = (TextBox)sender;
             String clipBoard = System.Windows.Clipboard.GetText();
             tbInput.Text = clipBoard.Replace("Œ", "").Replace("œ", "").Replace("Ÿ", "");
