@@ -98,8 +98,16 @@ namespace ZalsaNex
             }
             // Text fields are percent-encoded with Uri.EscapeDataString instead of JSON-escaped,
             // so quotes and backslashes never reach the output raw; InitFromJSON reverses this
-            // with UnescapeDataString. Configuration is never written to JSON, so it does not
-            // survive a JSON round trip.
+            // with UnescapeDataString. Configuration goes out as one object of "key":"value"
+            // members escaped the same way; a null value is sent as "", as the XML form carries it.
+            string c = "";
+            if (configuration != null)
+            {
+                foreach (KeyValuePair<string, string> kvp in configuration)
+                {
+                    c += "\"" + Uri.EscapeDataString(kvp.Key) + "\":\"" + Uri.EscapeDataString(InsureNotNull(kvp.Value)) + "\",";
+                }
+            }
             return
                 "{" +
                 "\"FullName\":\"" + Uri.EscapeDataString(FullName) + "\"," +
@@ -118,7 +126,8 @@ namespace ZalsaNex
                 "\"PhoneNumber\":\"" + Uri.EscapeDataString(PhoneNumber) + "\"," +
                 "\"Website\":\"" + Uri.EscapeDataString(Website) + "\"," +
                 "\"LockInactiveAccounts\":" + LockInactiveAccounts.ToString().ToLower() + "," +
-                "\"DaysOfInactivity\":" + DaysOfInactivity +
+                "\"DaysOfInactivity\":" + DaysOfInactivity + "," +
+                "\"configuration\":{" + c.TrimEnd(',') + "}" +
                 "}";
         }
 
@@ -150,9 +159,9 @@ namespace ZalsaNex
                 Zip = Uri.UnescapeDataString((string)((dynamic)json_o).Zip);
                 PhoneNumber = Uri.UnescapeDataString((string)((dynamic)json_o).PhoneNumber);
                 Website = Uri.UnescapeDataString((string)((dynamic)json_o).Website);
-                // LockInactiveAccounts and DaysOfInactivity are the only members allowed to be
-                // absent; they fall back to false and 0. Every other member missing or of the
-                // wrong type throws and is reported as a false return.
+                // LockInactiveAccounts, DaysOfInactivity and configuration are the only members
+                // allowed to be absent; they fall back to false, 0 and no pairs. Every other member
+                // missing or of the wrong type throws and is reported as a false return.
                 if (((dynamic)json_o).LockInactiveAccounts != null)
                     LockInactiveAccounts = (bool)((dynamic)json_o).LockInactiveAccounts;
                 else
@@ -161,6 +170,15 @@ namespace ZalsaNex
                     DaysOfInactivity = (int)((dynamic)json_o).DaysOfInactivity;
                 else
                     DaysOfInactivity = 0;
+                // As in the XML form the dictionary is always replaced.
+                configuration = new Dictionary<string, string>();
+                if (((dynamic)json_o).configuration != null)
+                {
+                    foreach (dynamic kvp in ((dynamic)json_o).configuration)
+                    {
+                        configuration.Add(Uri.UnescapeDataString((string)kvp.Name), Uri.UnescapeDataString((string)kvp.Value));
+                    }
+                }
                 b = true;
             }
             catch (Exception)

@@ -128,6 +128,17 @@ namespace ZalsaNex
                 slogob64 = Convert.ToBase64String( this.Logo  );
             }
 
+            // Configuration goes out as one object of "key":"value" members, both escaped like
+            // the other strings; a null value is sent as "", as the XML form carries it.
+            string sconfig = "";
+            if (this.configuration != null)
+            {
+                foreach (var kvp in this.configuration)
+                {
+                    sconfig += "\"" + Uri.EscapeDataString(kvp.Key) + "\":\"" + Uri.EscapeDataString(InsureNotNull(kvp.Value)) + "\",";
+                }
+            }
+
             // Strings are percent-encoded with Uri.EscapeDataString rather than JSON-escaped, so
             // quotes and backslashes never appear raw; the reader must call
             // Uri.UnescapeDataString, as InitFromJSON does. For example "A&B Bank" is written as
@@ -151,7 +162,8 @@ namespace ZalsaNex
                 "\"PhoneNumber\":" + "\"" + Uri.EscapeDataString(this.PhoneNumber) + "\"" + "," +
                 "\"Website\":" + "\"" + Uri.EscapeDataString(this.Website) + "\"" + "," +
                 "\"LockInactiveAccounts\":" + this.LockInactiveAccounts.ToString().ToLower() + "," +
-                "\"DaysOfInactivity\":" + this.DaysOfInactivity + 
+                "\"DaysOfInactivity\":" + this.DaysOfInactivity + "," +
+                "\"configuration\":{" + sconfig.TrimEnd(',') + "}" +
                 "}";
 
 
@@ -195,9 +207,9 @@ namespace ZalsaNex
                 this.Zip = Uri.UnescapeDataString((string)json_o.Zip);
                 this.PhoneNumber = Uri.UnescapeDataString((string)json_o.PhoneNumber);
                 this.Website = Uri.UnescapeDataString((string)json_o.Website);
-                // These two fields are checked for null so JSON without them still parses,
-                // defaulting to false and 0; every other field is required and a missing one makes
-                // the method return false.
+                // These two fields and configuration are checked for null so JSON without them
+                // still parses, defaulting to false, 0 and no pairs; every other field is required
+                // and a missing one makes the method return false.
                 if (json_o.LockInactiveAccounts != null)
                 {
                     this.LockInactiveAccounts = (bool)json_o.LockInactiveAccounts;
@@ -213,6 +225,15 @@ namespace ZalsaNex
                 else
                 {
                     this.DaysOfInactivity = 0;
+                }
+                // As in the XML form the dictionary is always replaced.
+                this.configuration = new Dictionary<string, string>();
+                if (json_o.configuration != null)
+                {
+                    foreach (dynamic kvp in json_o.configuration)
+                    {
+                        this.configuration.Add(Uri.UnescapeDataString((string)kvp.Name), Uri.UnescapeDataString((string)kvp.Value));
+                    }
                 }
 
 

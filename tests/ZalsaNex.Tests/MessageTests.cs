@@ -137,6 +137,25 @@ namespace ZalsaNex.Tests
         }
 
         [Fact]
+        public void JsonOfInstitutionRequestsKeepsConfiguration()
+        {
+            var pairs = new System.Collections.Generic.Dictionary<string, string> { { "theme", "dark" }, { "sms.from", "A&B \"Clinic\"" } };
+            var u = new UpdateInst2Req();
+            u.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, 7, "Full", "Short", "Id", "Nc", true, 5, null,
+                "s1", "s2", "c", "city", "st", "z", "p", "w", false, 0, pairs);
+            var ub = new UpdateInst2Req();
+            Assert.True(ub.InitFromJSON(JObject.Parse(u.GetJSON())));
+            Assert.Equal(pairs, ub.configuration);
+
+            var a = new AddInst2Req();
+            a.Init(ApplicationEndpoint.Kiosk, ApplicationEndpoint.ECServer, "Full", "Short", "Id", "Nc", true, 5, null,
+                "s1", "s2", "c", "city", "st", "z", "p", "w", false, 0, pairs);
+            var ab = new AddInst2Req();
+            Assert.True(ab.InitFromJSON(JObject.Parse(a.GetJSON())));
+            Assert.Equal(pairs, ab.configuration);
+        }
+
+        [Fact]
         public void JsonOfDirectoryQueryReadsBack()
         {
             var req = new ADQueryForIdentityReq();
