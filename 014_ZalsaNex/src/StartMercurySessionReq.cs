@@ -39,8 +39,8 @@ namespace ZalsaNex
         public override bool InitFromJSON(object json_o)
         {
             base.InitFromJSON(json_o);
-            // Always false, even though the base parse runs first.
-            return false;
+            // Nothing is read from the JSON object, so this returns true once the base call returns.
+            return true;
         }
 
         public override byte[] GetXml()

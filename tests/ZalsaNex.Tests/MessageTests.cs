@@ -156,6 +156,14 @@ namespace ZalsaNex.Tests
         }
 
         [Fact]
+        public void JsonOfStartSessionRequestReadsBack()
+        {
+            var req = new StartMercurySessionReq();
+            req.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.STETHOCONTROL);
+            Assert.True(new StartMercurySessionReq().InitFromJSON(JObject.Parse(req.GetJSON())));
+        }
+
+        [Fact]
         public void JsonOfDirectoryQueryReadsBack()
         {
             var req = new ADQueryForIdentityReq();
