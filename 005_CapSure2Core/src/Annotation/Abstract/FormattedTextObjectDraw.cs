@@ -33,12 +33,11 @@ namespace CapSure2.Core.Annotation.Abstract
             DependencyProperty.Register("FontColor", typeof(Brush), typeof(FormattedTextObjectDraw), new UIPropertyMetadata(System.Windows.Media.Brushes.White, new PropertyChangedCallback(Propert_PropertyChanged)));
 
         /// <summary>
-        /// Shared callback for all five font properties. The cast holds because they are registered
-        /// only with this class as owner.
+        /// Shared callback for all five font properties. The change has already reached
+        /// OnPropertyChanged, whose base calls this callback, so it is not passed on again.
         /// </summary>
         public static void Propert_PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((FormattedTextObjectDraw)d).OnPropertyChanged(e);
         }
 
         public FontFamily FontFamily
