@@ -152,5 +152,23 @@ namespace TeldaVik.Tests
             Assert.True(builder.IsFullMessage());
             Assert.Equal(payload, builder.Message);
         }
+
+        [Fact]
+        public void FrameAnnouncingALongPayloadHoldsOnlyWhatHasArrived()
+        {
+            byte[] frame = { 0x82, 127, 0, 0, 0, 0, 0x7F, 0xFF, 0xFF, 0xFF, 1, 2, 3 };
+            var builder = new WSMessageBuilder();
+            builder.AppendBuffer(frame, 0, frame.Length);
+            Assert.False(builder.IsFullMessage());
+            Assert.Equal(new byte[] { 1, 2, 3 }, builder.Message);
+        }
+
+        [Fact]
+        public void FrameAnnouncingMoreThanAMessageCanHoldIsRejected()
+        {
+            byte[] header = { 0x82, 127, 0, 0, 0, 1, 0, 0, 0, 0 };
+            var builder = new WSMessageBuilder();
+            Assert.Throws<System.FormatException>(() => builder.AppendBuffer(header, 0, header.Length));
+        }
     }
 }

@@ -70,6 +70,13 @@ namespace TeldaVik.Utilities
 
         private void AppendToMessage(byte[] buffer, int offset, int count)
         {
+            if (Message.Length < mIndex + count)
+            {
+                // the payload buffer grows with what has arrived, up to LEN
+                var temp = new byte[(int)Math.Max(mIndex + count, Math.Min(Message.Length * 2L, LEN))];
+                Buffer.BlockCopy(Message, 0, temp, 0, mIndex);
+                Message = temp;
+            }
             Buffer.BlockCopy(buffer, offset, Message, mIndex, count);
             mIndex += count;
         }
@@ -106,6 +113,10 @@ namespace TeldaVik.Utilities
                     LEN |= header[i];
                 }
                 attachment = 10;
+                if (LEN < 0 || LEN > int.MaxValue)
+                {
+                    throw new FormatException("Invalid Message Length");
+                }
             }
 
             MASKKEY = new byte[4];
@@ -124,14 +135,14 @@ namespace TeldaVik.Utilities
             int totalsize = mask_attachment;
 
             headerLength = totalsize;
-            Message = new byte[LEN];
+            Message = new byte[0];
 
             return true;
         }
 
         public bool IsFullMessage()
         {
-            return headerLength > 0 && mIndex == Message.Length;
+            return headerLength > 0 && mIndex == LEN;
         }
 
         public void AppendBuffer(byte[] buffer, int offset, int count)
@@ -146,7 +157,7 @@ namespace TeldaVik.Utilities
                 {
                     int realappend = headerLength - beforeLength;
                     int remain_count = count - realappend;
-                    remain_count = Math.Min(Message.Length, remain_count);
+                    remain_count = (int)Math.Min(LEN, remain_count);
                     AppendToMessage(buffer, offset + realappend, remain_count);//오프셋, 카운트 다시 잡기
                     if(IsFullMessage())
                     {
@@ -165,7 +176,7 @@ namespace TeldaVik.Utilities
             }
             else if(headerLength > 0)//header completed
             {
-                int remain = Message.Length - mIndex;
+                int remain = (int)LEN - mIndex;
                 remain = Math.Min(count, remain);
                 AppendToMessage(buffer, offset, remain);
                 if (IsFullMessage())
