@@ -456,9 +456,6 @@ namespace ObleBex.Client
             //RemoteCertificateNotAvailable   = 0x00000001,
             //RemoteCertificateNameMismatch   = 0x00000002,
             //RemoteCertificateChainErrors    = 0x00000004
-            string normalizedIssuer = "CN=" + CN;
-            string normalizedSubject = "CN=" + CN;
-
             bool isInvalid = false;
             switch (policyerrors) {
                 case SslPolicyErrors.None:
@@ -469,14 +466,6 @@ namespace ObleBex.Client
                     foreach (X509ChainStatus x509 in chain.ChainStatus) {
                         switch (x509.Status) {
                             case X509ChainStatusFlags.NoError:
-                                break;
-                            case X509ChainStatusFlags.UntrustedRoot:
-                            case X509ChainStatusFlags.PartialChain:
-                                //if we issued the cert, AND matching CN, it's ok
-                                if (cert.Subject != normalizedSubject
-                                || cert.Issuer != normalizedIssuer) {
-                                    hasError = true;
-                                }
                                 break;
                             default:
                                 hasError = true;
