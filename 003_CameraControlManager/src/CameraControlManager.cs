@@ -197,9 +197,10 @@ namespace CameraControlManager
 
 						_mode = scm._mode;
 
+						SaveToConfigFile (scm);
+
 						if (HasController()) {
 
-							SaveToConfigFile (scm);
 							controller[(int)_mode].Create (scm);
 						}
 

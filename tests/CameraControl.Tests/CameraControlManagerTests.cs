@@ -70,6 +70,28 @@ namespace CameraControl.Tests
         }
 
         [Fact]
+        public void SetModeReqToLogitechIsSavedThoughItHasNoController()
+        {
+            using (var cam = new TelnetCamera())
+            using (var hub = new RealHub())
+            using (var pad = StartManager(hub))
+            {
+                AskMode(pad);
+                pad.SendToRemote(SetMode(CameraControlMode.Polycom, CameraControlProtocol.Telnet, cam.Port));
+                Assert.Equal("admin", cam.Take());
+                // as 002's ClientConnection.SendSetCameraControlModeReq_Logitech
+                var req = new SetCameraControlModeReq();
+                req.Init(ApplicationEndpoint.PelcoGUI, ApplicationEndpoint.EncounterConnection, CameraControlMode.Logitech, CameraControlProtocol.Unknown, "Webcam", "", -1, "", "", "");
+                pad.SendToRemote(req.GetXml());
+                Assert.True(RealHub.Eventually(() =>
+                {
+                    var cd = new CameraControlManager.ConfigManager("CameraControlManager").ReadConfigFile();
+                    return cd.Mode == CameraControlMode.Logitech && cd.CameraName == "Webcam";
+                }));
+            }
+        }
+
+        [Fact]
         public void PelcoModeRoutesReqToPelcoServiceAndSavesComPort()
         {
             var service = new TcpListener(IPAddress.Loopback, 0);
