@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Threading;
 using SellaLin.Configuration;
 using SellaLin.ServerTests;
 using TeldaVik.TCP.Clients;
@@ -106,6 +111,68 @@ namespace HubClients.Tests
                 Assert.Equal(new[] { 8, 7 }, read.Products[0].Dependencies);
                 Assert.Equal(mgr.CalculateChecksum(), read.checksum);
             });
+        }
+
+        [Fact]
+        public void SavingOnAFullDiskKeepsTheOldSettings()
+        {
+            Loopback.InTempDir(dir =>
+            {
+                var mgr = new ConfigManager_Main("SellaLin");
+                // the folder that holds config.dat (under Mono the backslashes are part of its name)
+                string folder = Path.GetDirectoryName(Path.GetFullPath(mgr.GetFilePath()));
+                Directory.CreateDirectory(folder);
+                OnSmallDisk(folder, () =>
+                {
+                    mgr.WriteConfigFile(new ConfigData_Main { Timeout = 1234 });
+                    try
+                    {
+                        using (var fill = File.Create(Path.Combine(folder, "fill")))
+                            for (byte[] b = new byte[4096]; ; fill.Flush())
+                                fill.Write(b, 0, b.Length);
+                    }
+                    catch (IOException) { }
+
+                    // As ClientWindow.UpdateConfigFromUI after the settings changed: a longer server list.
+                    var cd = new ConfigData_Main { Timeout = 4321 };
+                    for (int i = 0; i < 400; i++)
+                        cd.ServerTests.Add(i, new ServerTest_TCPServer(i, "server " + i, "127.0.0.1", 4443, true, false, false));
+                    mgr.WriteConfigFile(cd);
+                    Assert.Equal(1234, ((ConfigData_Main)mgr.ReadConfigFile()).Timeout);
+                });
+            });
+        }
+
+        const int CLONE_NEWNS = 0x20000;
+        const ulong MS_REC = 0x4000, MS_PRIVATE = 0x40000;
+
+        [DllImport("libc", SetLastError = true)]
+        static extern int unshare(int flags);
+
+        [DllImport("libc", SetLastError = true)]
+        static extern int mount(string source, string target, string type, UIntPtr flags, string data);
+
+        /// <summary>
+        /// Runs body on a thread of its own in a new mount namespace where folder is a 256 KB tmpfs, so a disk
+        /// gets full there without touching the machine's disks. Needs root (as CI runs).
+        /// </summary>
+        static void OnSmallDisk(string folder, Action body)
+        {
+            ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    if (unshare(CLONE_NEWNS) != 0 || mount(null, "/", null, (UIntPtr)(MS_REC | MS_PRIVATE), null) != 0
+                        || mount("tmpfs", folder, "tmpfs", UIntPtr.Zero, "size=256k") != 0)
+                        throw new InvalidOperationException("no private tmpfs (needs root), errno " + Marshal.GetLastWin32Error());
+                    body();
+                }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+            });
+            thread.Start();
+            thread.Join();
+            error?.Throw();
         }
     }
 }

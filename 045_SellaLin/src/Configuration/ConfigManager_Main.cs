@@ -55,7 +55,7 @@ namespace SellaLin.Configuration
 
         /// <summary>
         /// Any other ConfigData subtype throws on the cast before the try block; errors inside the
-        /// try are swallowed, so a failed write leaves no sign.
+        /// try are swallowed, so a failed write leaves the old file, or none on a first write.
         /// </summary>
         override public void WriteConfigFile(ConfigData configdata)
         {
@@ -92,19 +92,20 @@ namespace SellaLin.Configuration
 
                     //Create the file, overwriting if it exists
                     string filePath = dir + CONFIG_FILE;
-                    // Deleting first means a failure between delete and write leaves no file at
-                    // all.
-                    if (File.Exists(filePath))
-                    {
-                        File.Delete(filePath);
-                    }
-
-                    using (StreamWriter sw = File.CreateText(filePath))
+                    // The new settings are written beside the old file first, so a failed write
+                    // leaves the old file as it was.
+                    using (StreamWriter sw = File.CreateText(filePath + ".tmp"))
                     {
                         // WriteLine adds a trailing newline, which changes the bytes and so the
                         // checksum taken when the file is read.
                         sw.WriteLine(xmlStr);
                     }
+
+                    if (File.Exists(filePath))
+                    {
+                        File.Delete(filePath);
+                    }
+                    File.Move(filePath + ".tmp", filePath);
                 }
                 catch { }
             }
