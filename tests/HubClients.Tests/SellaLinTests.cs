@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
-using System.Threading;
 using SellaLin.Configuration;
 using SellaLin.ServerTests;
 using TeldaVik.TCP.Clients;
@@ -122,7 +119,7 @@ namespace HubClients.Tests
                 // the folder that holds config.dat (under Mono the backslashes are part of its name)
                 string folder = Path.GetDirectoryName(Path.GetFullPath(mgr.GetFilePath()));
                 Directory.CreateDirectory(folder);
-                OnSmallDisk(folder, () =>
+                PrivateShare.OnSmallDisk(folder, "256k", () =>
                 {
                     mgr.WriteConfigFile(new ConfigData_Main { Timeout = 1234 });
                     try
@@ -141,38 +138,6 @@ namespace HubClients.Tests
                     Assert.Equal(1234, ((ConfigData_Main)mgr.ReadConfigFile()).Timeout);
                 });
             });
-        }
-
-        const int CLONE_NEWNS = 0x20000;
-        const ulong MS_REC = 0x4000, MS_PRIVATE = 0x40000;
-
-        [DllImport("libc", SetLastError = true)]
-        static extern int unshare(int flags);
-
-        [DllImport("libc", SetLastError = true)]
-        static extern int mount(string source, string target, string type, UIntPtr flags, string data);
-
-        /// <summary>
-        /// Runs body on a thread of its own in a new mount namespace where folder is a 256 KB tmpfs, so a disk
-        /// gets full there without touching the machine's disks. Needs root (as CI runs).
-        /// </summary>
-        static void OnSmallDisk(string folder, Action body)
-        {
-            ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    if (unshare(CLONE_NEWNS) != 0 || mount(null, "/", null, (UIntPtr)(MS_REC | MS_PRIVATE), null) != 0
-                        || mount("tmpfs", folder, "tmpfs", UIntPtr.Zero, "size=256k") != 0)
-                        throw new InvalidOperationException("no private tmpfs (needs root), errno " + Marshal.GetLastWin32Error());
-                    body();
-                }
-                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-            });
-            thread.Start();
-            thread.Join();
-            error?.Throw();
         }
     }
 }
