@@ -24,6 +24,7 @@ namespace ISteth
         private System.IO.Stream StethStream;
         private int BytesRead = 0;
         private byte[] InputBuffer;
+        private readonly object TickLock = new object();
 
         private bool Running = false;
         private IOType IOType;
@@ -362,156 +363,169 @@ namespace ISteth
         /// </summary>
         public void CylaroTimerProc(object sender, System.Timers.ElapsedEventArgs e, Cylaro3200 This)
         {
-            // The stream is fetched lazily on the first tick after connecting; if the scope is not
-            // ready yet, this tick is skipped and the next one tries again.
-            if (StethStream == null)
+            // A tick that finds the previous one still running (a slow read or callback) is
+            // skipped, so ticks never share the stream, the buffer and the count at once.
+            if (!Monitor.TryEnter(TickLock))
             {
-                try
-                {
-                    StethStream = TheSteth.AudioInputStream;
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                // The buffer is sized once, together with the stream, from the sample count at
-                // that moment; two bytes per sample.
-                InputBuffer = new byte[BufferSizeInSamples * 2];
+                return;
             }
-            if (_useHalfBuffer)
+            try
             {
-                try
+                // The stream is fetched lazily on the first tick after connecting; if the scope is not
+                // ready yet, this tick is skipped and the next one tries again.
+                if (StethStream == null)
                 {
-                    int Actual = 0;
-                    // Only the first 1024 bytes are filled in half-buffer mode; each tick tops up
-                    // from BytesRead, so a buffer may take several ticks to fill. With the default
-                    // 1024-sample buffer that is half of the 2048-byte array.
-                    Actual = StethStream.Read(InputBuffer, BytesRead, 1024 - BytesRead);
-                    BytesRead += Actual;
-                }
-                catch (Exception e2)
-                {
-                    System.Console.WriteLine("Cylaro stream Read() failed.");
-                }
-
-                // A buffer goes out only once exactly 1024 bytes have gathered; a short read just
-                // waits for the next tick.
-                if (BytesRead == 1024)
-                {
-                    // DataFound latches: once any nonzero byte has been seen, the scan is skipped
-                    // for every later buffer.
-                    if (!DataFound)
-                    {
-                        for (int x = 0; x < BufferSizeInSamples * 2; x++)
-                        {
-                            if (InputBuffer[x] != 0)
-                            {
-                                DataFound = true;
-                                break;
-                            }
-                        }
-                    }
-                    // Until real sound arrives, an all-zero buffer is still delivered so the
-                    // consumer keeps getting buffers at a steady rate.
-                    if (!DataFound)
-                    {
-                        for (int x = 0; x < InputBuffer.Length; x++)
-                        {
-                            InputBuffer[x] = 0;
-                        }
-                        // Fake out that we got data, since this steth just returns zero's
-                        BytesRead = InputBuffer.Length;
-                    }
-
-                    // The upper half is cleared so the callback, which is always given the full
-                    // array length, never sees stale bytes past the 1024 just read.
-                    for (int i = 1024; i < 2048; i++)
-                    {
-                        InputBuffer[i] = 0;
-                    }
-
-                    // Exceptions from the consumer are swallowed so a faulty callback cannot stop
-                    // the timer from delivering later buffers.
                     try
                     {
-                        if (AudioInCallback != null)
-                            AudioInCallback(InputBuffer, InputBuffer.Length);
-
-                        if (_FireAudioDevEvent != null)
-                            _FireAudioDevEvent();
-
+                        StethStream = TheSteth.AudioInputStream;
                     }
                     catch (Exception)
-                    { }
-
-                    // The event is signalled after the callback has run, so a waiter sees the
-                    // buffer already handed over.
-                    if (_NewBufferEvent != null)
                     {
-                        _NewBufferEvent.Set();
+                        return;
                     }
-
-                    // Reset only after delivery; the next tick starts filling from offset zero
-                    // again.
-                    BytesRead = 0;
+                    // The buffer is sized once, together with the stream, from the sample count at
+                    // that moment; two bytes per sample.
+                    InputBuffer = new byte[BufferSizeInSamples * 2];
                 }
-            }
-            else
-            {   // Full
-                try
+                if (_useHalfBuffer)
                 {
-                    int Actual = 0;
-                    // Full mode asks for whatever is still missing from BufferSizeInSamples * 2
-                    // bytes, two bytes per sample, e.g. 2048 bytes for 1024 samples.
-                    Actual = StethStream.Read(InputBuffer, BytesRead, BufferSizeInSamples * 2 - BytesRead);
-                    BytesRead += Actual;
-                }
-                catch (Exception e2)
-                {
-                    System.Console.WriteLine("Cylaro stream Read() failed.");
-                }
-
-                if (BytesRead >= BufferSizeInSamples * 2)
-                {
-                    if (!DataFound)
-                    {
-                        for (int x = 0; x < BufferSizeInSamples * 2; x++)
-                        {
-                            if (InputBuffer[x] != 0)
-                            {
-                                DataFound = true;
-                                break;
-                            }
-                        }
-                    }
-                    if (!DataFound)
-                    {
-                        for (int x = 0; x < InputBuffer.Length; x++)
-                        {
-                            InputBuffer[x] = 0;
-                        }
-                        // Fake out that we got data, since this steth just returns zero's
-                        BytesRead = InputBuffer.Length;
-                    }
-
                     try
                     {
-                        if (AudioInCallback != null)
-                            AudioInCallback(InputBuffer, InputBuffer.Length);
-
-                        if (_FireAudioDevEvent != null)
-                            _FireAudioDevEvent();
-
+                        int Actual = 0;
+                        // Only the first 1024 bytes are filled in half-buffer mode; each tick tops up
+                        // from BytesRead, so a buffer may take several ticks to fill. With the default
+                        // 1024-sample buffer that is half of the 2048-byte array.
+                        Actual = StethStream.Read(InputBuffer, BytesRead, 1024 - BytesRead);
+                        BytesRead += Actual;
                     }
-                    catch (Exception)
-                    { }
-
-                    if (_NewBufferEvent != null)
+                    catch (Exception e2)
                     {
-                        _NewBufferEvent.Set();
+                        System.Console.WriteLine("Cylaro stream Read() failed.");
                     }
-                    BytesRead = 0;
+
+                    // A buffer goes out only once exactly 1024 bytes have gathered; a short read just
+                    // waits for the next tick.
+                    if (BytesRead == 1024)
+                    {
+                        // DataFound latches: once any nonzero byte has been seen, the scan is skipped
+                        // for every later buffer.
+                        if (!DataFound)
+                        {
+                            for (int x = 0; x < BufferSizeInSamples * 2; x++)
+                            {
+                                if (InputBuffer[x] != 0)
+                                {
+                                    DataFound = true;
+                                    break;
+                                }
+                            }
+                        }
+                        // Until real sound arrives, an all-zero buffer is still delivered so the
+                        // consumer keeps getting buffers at a steady rate.
+                        if (!DataFound)
+                        {
+                            for (int x = 0; x < InputBuffer.Length; x++)
+                            {
+                                InputBuffer[x] = 0;
+                            }
+                            // Fake out that we got data, since this steth just returns zero's
+                            BytesRead = InputBuffer.Length;
+                        }
+
+                        // The upper half is cleared so the callback, which is always given the full
+                        // array length, never sees stale bytes past the 1024 just read.
+                        for (int i = 1024; i < 2048; i++)
+                        {
+                            InputBuffer[i] = 0;
+                        }
+
+                        // Exceptions from the consumer are swallowed so a faulty callback cannot stop
+                        // the timer from delivering later buffers.
+                        try
+                        {
+                            if (AudioInCallback != null)
+                                AudioInCallback(InputBuffer, InputBuffer.Length);
+
+                            if (_FireAudioDevEvent != null)
+                                _FireAudioDevEvent();
+
+                        }
+                        catch (Exception)
+                        { }
+
+                        // The event is signalled after the callback has run, so a waiter sees the
+                        // buffer already handed over.
+                        if (_NewBufferEvent != null)
+                        {
+                            _NewBufferEvent.Set();
+                        }
+
+                        // Reset only after delivery; the next tick starts filling from offset zero
+                        // again.
+                        BytesRead = 0;
+                    }
                 }
+                else
+                {   // Full
+                    try
+                    {
+                        int Actual = 0;
+                        // Full mode asks for whatever is still missing from BufferSizeInSamples * 2
+                        // bytes, two bytes per sample, e.g. 2048 bytes for 1024 samples.
+                        Actual = StethStream.Read(InputBuffer, BytesRead, BufferSizeInSamples * 2 - BytesRead);
+                        BytesRead += Actual;
+                    }
+                    catch (Exception e2)
+                    {
+                        System.Console.WriteLine("Cylaro stream Read() failed.");
+                    }
+
+                    if (BytesRead >= BufferSizeInSamples * 2)
+                    {
+                        if (!DataFound)
+                        {
+                            for (int x = 0; x < BufferSizeInSamples * 2; x++)
+                            {
+                                if (InputBuffer[x] != 0)
+                                {
+                                    DataFound = true;
+                                    break;
+                                }
+                            }
+                        }
+                        if (!DataFound)
+                        {
+                            for (int x = 0; x < InputBuffer.Length; x++)
+                            {
+                                InputBuffer[x] = 0;
+                            }
+                            // Fake out that we got data, since this steth just returns zero's
+                            BytesRead = InputBuffer.Length;
+                        }
+
+                        try
+                        {
+                            if (AudioInCallback != null)
+                                AudioInCallback(InputBuffer, InputBuffer.Length);
+
+                            if (_FireAudioDevEvent != null)
+                                _FireAudioDevEvent();
+
+                        }
+                        catch (Exception)
+                        { }
+
+                        if (_NewBufferEvent != null)
+                        {
+                            _NewBufferEvent.Set();
+                        }
+                        BytesRead = 0;
+                    }
+                }
+            }
+            finally
+            {
+                Monitor.Exit(TickLock);
             }
         }
         /// <summary>

@@ -19,6 +19,7 @@ namespace Cylaro3200
         private System.IO.Stream StethStream = null;
         private int BytesRead = 0;
         private byte[] InputBuffer;
+        private readonly object TickLock = new object();
         private int BufferSizeInSamples;
         /// <summary>
         /// This is the default rate in Hz. The setter only stores the value and does not change the
@@ -268,92 +269,105 @@ namespace Cylaro3200
 
         public void CylaroTimerProc(object sender, ElapsedEventArgs e, Cylaro3200 This)
         {
-            // Get the stream
-            if (StethStream == null)
+            // A tick that finds the previous one still running (a slow read or callback) is
+            // skipped, so ticks never share the stream, the buffer and the count at once.
+            if (!System.Threading.Monitor.TryEnter(TickLock))
             {
+                return;
+            }
+            try
+            {
+                // Get the stream
+                if (StethStream == null)
+                {
+                    try
+                    {
+                        StethStream = TheSteth.AudioInputStream;
+                    }
+                    catch (System.Exception)
+                    {
+                        // With no stream yet the tick ends and the next tick retries, so nothing is
+                        // read until the device supplies one.
+                        return;
+                    }
+                    // Two bytes per sample because the stream is 16-bit PCM (u-law is turned off in
+                    // Start). A buffer of 400 samples needs 800 bytes before it is passed on.
+                    InputBuffer = new byte[BufferSizeInSamples * 2];
+                }
+
                 try
                 {
-                    StethStream = TheSteth.AudioInputStream;
+                    // Reads are appended at BytesRead, so a short read keeps its bytes and the next
+                    // tick continues filling the same buffer. The requested count is the space left,
+                    // never more than the buffer holds.
+                    BytesRead += StethStream.Read(InputBuffer, BytesRead, (BufferSizeInSamples * 2) - BytesRead);
                 }
                 catch (System.Exception)
                 {
-                    // With no stream yet the tick ends and the next tick retries, so nothing is
-                    // read until the device supplies one.
-                    return;
+                    Console.WriteLine("Cylaro stream Read() failed.");
                 }
-                // Two bytes per sample because the stream is 16-bit PCM (u-law is turned off in
-                // Start). A buffer of 400 samples needs 800 bytes before it is passed on.
-                InputBuffer = new byte[BufferSizeInSamples * 2];
-            }
 
-            try
-            {
-                // Reads are appended at BytesRead, so a short read keeps its bytes and the next
-                // tick continues filling the same buffer. The requested count is the space left,
-                // never more than the buffer holds.
-                BytesRead += StethStream.Read(InputBuffer, BytesRead, (BufferSizeInSamples * 2) - BytesRead);
-            }
-            catch (System.Exception)
-            {
-                Console.WriteLine("Cylaro stream Read() failed.");
-            }
-
-            if (BytesRead >= BufferSizeInSamples * 2)
-            {
-                int i;
-
-                //--------------------------------------------------------------------------------
-                // Pass silence until the first block holding non-zero data is received.
-                //--------------------------------------------------------------------------------
-                if (!DataFound)
+                if (BytesRead >= BufferSizeInSamples * 2)
                 {
-                    // Scanning stops at the first non-zero byte. DataFound is never cleared here,
-                    // so later silent blocks pass through as data.
-                    for (i = 0; i < BufferSizeInSamples * 2; i++)
+                    int i;
+
+                    //--------------------------------------------------------------------------------
+                    // Pass silence until the first block holding non-zero data is received.
+                    //--------------------------------------------------------------------------------
+                    if (!DataFound)
                     {
-                        if (InputBuffer[i] != 0)
+                        // Scanning stops at the first non-zero byte. DataFound is never cleared here,
+                        // so later silent blocks pass through as data.
+                        for (i = 0; i < BufferSizeInSamples * 2; i++)
                         {
-                            DataFound = true;
-                            break;
+                            if (InputBuffer[i] != 0)
+                            {
+                                DataFound = true;
+                                break;
+                            }
                         }
                     }
-                }
 
-                if (!DataFound)
-                {
-                    for (i = 0; i < InputBuffer.Length; i++)
+                    if (!DataFound)
                     {
-                        this.InputBuffer[i] = (byte)0;
+                        for (i = 0; i < InputBuffer.Length; i++)
+                        {
+                            this.InputBuffer[i] = (byte)0;
+                        }
+                        // The whole block is zeroed and marked full, so the host still gets a silent
+                        // buffer of the full size at the normal rate.
+                        BytesRead = InputBuffer.Length;
                     }
-                    // The whole block is zeroed and marked full, so the host still gets a silent
-                    // buffer of the full size at the normal rate.
-                    BytesRead = InputBuffer.Length;
-                }
 
-                //------------------------------------------------------------------------
-                // Pass the data to R4.
-                //------------------------------------------------------------------------
-                IntPtr UnsafeBufferPtr = Marshal.AllocHGlobal(InputBuffer.Length);
-                // The callback takes an unmanaged pointer, so the managed buffer is copied into
-                // unmanaged memory first. The memory is freed only after the callback returns, so
-                // the host must copy any data it keeps.
-                Marshal.Copy(InputBuffer, 0, UnsafeBufferPtr, InputBuffer.Length);
-                AudioInCallback(UnsafeBufferPtr, InputBuffer.Length);
+                    //------------------------------------------------------------------------
+                    // Pass the data to R4.
+                    //------------------------------------------------------------------------
+                    IntPtr UnsafeBufferPtr = Marshal.AllocHGlobal(InputBuffer.Length);
+                    // The callback takes an unmanaged pointer, so the managed buffer is copied into
+                    // unmanaged memory first. The memory is freed only after the callback returns, so
+                    // the host must copy any data it keeps.
+                    Marshal.Copy(InputBuffer, 0, UnsafeBufferPtr, InputBuffer.Length);
+                    AudioInCallback(UnsafeBufferPtr, InputBuffer.Length);
 
-                if (FirstCallToAudioCallback == false)
-                {
-                    FirstCallToAudioCallback = true;
-                }
+                    if (FirstCallToAudioCallback == false)
+                    {
+                        FirstCallToAudioCallback = true;
+                    }
 
-                if (_NewBufferEvent != null)
-                { _NewBufferEvent.Set(); }
+                    if (_NewBufferEvent != null)
+                    { _NewBufferEvent.Set(); }
 
-                Marshal.FreeHGlobal(UnsafeBufferPtr);
+                    Marshal.FreeHGlobal(UnsafeBufferPtr);
 
-                // Resetting the count starts the next buffer at offset zero. A read that throws
-                // leaves the count unchanged, so that buffer is filled on a later tick.
-                BytesRead = 0;
-            } // end if (BytesRead >= BufferSizeInSamples * 2)
+                    // Resetting the count starts the next buffer at offset zero. A read that throws
+                    // leaves the count unchanged, so that buffer is filled on a later tick.
+                    BytesRead = 0;
+                } // end if (BytesRead >= BufferSizeInSamples * 2)
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(TickLock);
+            }
         }
 
         public bool EQDialogAvailable()

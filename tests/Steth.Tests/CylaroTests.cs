@@ -40,6 +40,46 @@ namespace Steth.Tests
             finally { steth.Stop(); }
         }
 
+        // The scope's sound; counts the reads, so a test can wait for the next tick's read.
+        class CountedStream : MemoryStream
+        {
+            public int Reads;
+            public CountedStream(byte[] bytes) : base(bytes) { }
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                Interlocked.Increment(ref Reads);
+                return base.Read(buffer, offset, count);
+            }
+        }
+
+        [Fact]
+        public void SlowCallbackGetsEachBlockOnceAndOneAtATime()
+        {
+            var input = new CountedStream(new byte[] { 1, 2, 3 }.SelectMany(v => Enumerable.Repeat(v, 1024)).ToArray());
+            _scope.Input = input;
+            var got = new List<byte>();
+            int inCallback = 0, overlapped = 0;
+            var steth = new Cylaro3200((a, b) => { }, null, null, null, IOType.Input);
+            try
+            {
+                Assert.True(steth.Start("1234", (buf, len) =>
+                {
+                    if (Interlocked.Increment(ref inCallback) > 1) Interlocked.Increment(ref overlapped);
+                    int n;
+                    lock (got) { got.Add(buf[0]); n = got.Count; }
+                    // the host is slow over the first block: it returns once a later tick has read the scope, or after 2 s
+                    int reads = input.Reads;
+                    for (int i = 0; n == 1 && i < 40 && input.Reads == reads; i++) Thread.Sleep(50);
+                    Interlocked.Decrement(ref inCallback);
+                }, IOType.Input, false));
+                for (int i = 0; i < 50 && got.Count < 3; i++) Thread.Sleep(100);
+                Thread.Sleep(300);
+            }
+            finally { steth.Stop(); }
+            Assert.Equal(new byte[] { 1, 2, 3 }, got);
+            Assert.Equal(0, overlapped);
+        }
+
         [Fact]
         public void PairedStethsListsThePinsFindStethLooksUp()
         {
