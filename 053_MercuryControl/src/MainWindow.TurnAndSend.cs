@@ -474,15 +474,17 @@ namespace MercuryControl
         public void GetOtherSideVersionNumber()
         {
             string version = "";
-            // Cleared before the request so that a list from an earlier peer is not reused.
+            // Cleared before the request so that a version or list from an earlier peer is not reused.
+            OtherSideVersion = "";
             _otherSideServerList = null;
 
             _clientConnection.SendGetClearStethVersionReq();
 
-            // Blocks the calling thread for 8 × 500 ms = 4 s.
+            // Blocks the calling thread for up to 8 × 500 ms = 4 s, until the answer has set OtherSideVersion.
             for (int i = 0; i < 8; i++)
             {
                 Thread.Sleep(500);
+                version = OtherSideVersion;
                 if (version != "")
                 {
                     break;
