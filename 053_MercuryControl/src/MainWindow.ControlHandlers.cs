@@ -295,13 +295,15 @@ namespace MercuryControl
         private void imgRecord_Toggle()
         {
             // When a recording is running, this only clears _RecordingAudio. The worker thread
-            // clears _localRecord_Toggle and restores the icon when it finishes.
+            // clears _localRecord_Toggle and restores the icon when it finishes. While the remote
+            // recording thread runs, a click starts nothing, as both share InRecThread and
+            // _RecordingAudio.
             if (_localRecord_Toggle == true)
             {
                 _RecordingAudio = false;
                 SetImgToolTip(imgRecord, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-Stopping-TT", "Stopping"));
             }
-            else
+            else if (InRecThread == false)
             {
                 _localRecord_Toggle = true;
                 SetImage(imgRecord, LOCALREC_RECORDING);
@@ -316,13 +318,14 @@ namespace MercuryControl
         private void imgRemoteRecord_Toggle()
         {
             // As with local recording, the worker thread resets _remoteRecord_Toggle and the icon
-            // after it has sent the stop message.
+            // after it has sent the stop message, and a click starts nothing while the local
+            // recording thread runs.
             if (_remoteRecord_Toggle == true)
             {
                 _RecordingAudio = false;
                 SetImgToolTip(imgRemoteRecord, GMLocalization.Instance.GetLocalizedString(_languageId, "cs-Image-Stopping-TT", "Stopping"));
             }
-            else
+            else if (InRecThread == false)
             {
                 _remoteRecord_Toggle = true;
                 SetImage(imgRemoteRecord, REMOTEREC_RECORDING);
