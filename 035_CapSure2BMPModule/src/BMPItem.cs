@@ -123,7 +123,7 @@ namespace CapSure2.BMPModule
                     }
                   
                 }
-                catch (Exception exp) { }
+                catch (Exception exp) { throw; }
             }
         }
         /// <summary>
