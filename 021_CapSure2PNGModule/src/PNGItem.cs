@@ -115,7 +115,7 @@ namespace CapSure2.PNGModule
                     }
                     catch (Exception ex)
                     {
-
+                        throw;
                     }
 
             }
