@@ -89,7 +89,7 @@ namespace ZalsaNex
             // The equalizer is sent as its integer value, not its name.
             int jsonEqSetting = (int)this._eqSetting;
 
-            return "{" + $"\"limiter\":{this._internalLimiterValue},\"enableEq\":{this._enableEq.ToString().ToLower()},\"eqSetting\":{jsonEqSetting},\"isLevelLocked\":\"{this._isLevelLocked.ToString()}\",\"lockLevel\":{this._lockLevel}" + "}";
+            return "{" + $"\"limiter\":{this._internalLimiterValue},\"enableEq\":{this._enableEq.ToString().ToLower()},\"eqSetting\":{jsonEqSetting},\"isLevelLocked\":{this._isLevelLocked.ToString().ToLower()},\"lockLevel\":{this._lockLevel}" + "}";
         }
 
         /// <summary>

@@ -314,6 +314,23 @@ namespace ZalsaNex.Tests
         }
 
         [Fact]
+        public void SettingsRequestJsonSendsLevelLockAsABooleanAndStillReadsTheQuotedForm()
+        {
+            var s = new SetClearStethSettingsReq();
+            s.Init(ApplicationEndpoint.ClearSteth, ApplicationEndpoint.GmAudio, ClearStethEqEnum.Unknown, 120, true, true, 7);
+            var j = JObject.Parse(s.GetJSON());
+            Assert.Equal(JTokenType.Boolean, j["isLevelLocked"].Type);
+            var back = new SetClearStethSettingsReq();
+            Assert.True(back.InitFromJSON(j));
+            Assert.True(back._isLevelLocked);
+
+            j["isLevelLocked"] = "True";
+            var quoted = new SetClearStethSettingsReq();
+            Assert.True(quoted.InitFromJSON(j));
+            Assert.True(quoted._isLevelLocked);
+        }
+
+        [Fact]
         public void LockDateInJsonReadsBackUnderACommaCulture()
         {
             var old = System.Threading.Thread.CurrentThread.CurrentCulture;
