@@ -282,7 +282,7 @@ namespace ZalsaNex
                             vitals_itemx.AppendChild(pulse);
 
                             XmlNode pi = doc.CreateElement(X_PI);
-                            pi.AppendChild(doc.CreateTextNode(vitals.PI.ToString()));
+                            pi.AppendChild(doc.CreateTextNode(vitals.PI.ToString(CultureInfo.InvariantCulture)));
                             vitals_itemx.AppendChild(pi);
                         }
                     }
@@ -302,11 +302,11 @@ namespace ZalsaNex
                             vitals_itemx.AppendChild(time_stamp);
 
                             XmlNode celcius = doc.CreateElement(X_CELCIUS);
-                            celcius.AppendChild(doc.CreateTextNode(vitals.TempValue_C.ToString()));
+                            celcius.AppendChild(doc.CreateTextNode(vitals.TempValue_C.ToString(CultureInfo.InvariantCulture)));
                             vitals_itemx.AppendChild(celcius);
 
                             XmlNode fahrenheit = doc.CreateElement(X_FAHRENHEIT);
-                            fahrenheit.AppendChild(doc.CreateTextNode(vitals.TempValue_F.ToString()));
+                            fahrenheit.AppendChild(doc.CreateTextNode(vitals.TempValue_F.ToString(CultureInfo.InvariantCulture)));
                             vitals_itemx.AppendChild(fahrenheit);
                         }
                     }
@@ -365,7 +365,7 @@ namespace ZalsaNex
                             vitals_itemx.AppendChild(ttilt_umbral);
 
                             XmlNode fall_umbral = doc.CreateElement(X_PI);
-                            fall_umbral.AppendChild(doc.CreateTextNode(vitals.PI.ToString()));
+                            fall_umbral.AppendChild(doc.CreateTextNode(vitals.PI.ToString(CultureInfo.InvariantCulture)));
                             vitals_itemx.AppendChild(fall_umbral);
 
                             // The ECG element is written only when ECGData exists. The reader
@@ -383,7 +383,7 @@ namespace ZalsaNex
                                 ecgdata.AppendChild(nrml_umbral_ecg);
 
                                 XmlNode ttilt_umbral_ecg = doc.CreateElement(X_ST);
-                                ttilt_umbral_ecg.AppendChild(doc.CreateTextNode(vitals.ECGData.ST.ToString()));
+                                ttilt_umbral_ecg.AppendChild(doc.CreateTextNode(vitals.ECGData.ST.ToString(CultureInfo.InvariantCulture)));
                                 ecgdata.AppendChild(ttilt_umbral_ecg);
 
                                 XmlNode fall_umbral_ecg = doc.CreateElement(X_QRS);
@@ -571,9 +571,9 @@ namespace ZalsaNex
                                 spo2.measureDateTime = DateTime.ParseExact(GetXmlValueString(spo2_item, X_TIMESTAMP), "yyyyMMddHHmmss", null);
                                 spo2.SpO2Value = GetXmlValueInt(spo2_item, X_SPO2);
                                 spo2.PulseRate = GetXmlValueInt(spo2_item, X_PULSE);
-                                // PI is read as a float using the current culture. It is the same
-                                // form float.ToString wrote on the sending side.
-                                spo2.PI = float.Parse(GetXmlValueString(spo2_item, X_PI));
+                                // PI is read as a float in the invariant culture, the same form
+                                // the sending side wrote, whatever either side's culture.
+                                spo2.PI = float.Parse(GetXmlValueString(spo2_item, X_PI), CultureInfo.InvariantCulture);
 
                                 item.VitalsSpO2[index] = spo2;
                                 index += 1;
@@ -597,8 +597,8 @@ namespace ZalsaNex
                                 temp.measureDateTime = DateTime.ParseExact(GetXmlValueString(temp_item, X_TIMESTAMP), "yyyyMMddHHmmss", null);
                                 // Celsius and Fahrenheit are read independently as sent. Neither
                                 // is derived from the other.
-                                temp.TempValue_C = float.Parse(GetXmlValueString(temp_item,X_CELCIUS));
-                                temp.TempValue_F = float.Parse(GetXmlValueString(temp_item, X_FAHRENHEIT));
+                                temp.TempValue_C = float.Parse(GetXmlValueString(temp_item,X_CELCIUS), CultureInfo.InvariantCulture);
+                                temp.TempValue_F = float.Parse(GetXmlValueString(temp_item, X_FAHRENHEIT), CultureInfo.InvariantCulture);
 
                                 item.VitalsTemp[index] = temp;
                                 index += 1;
@@ -648,7 +648,7 @@ namespace ZalsaNex
                                 daily.measureDateTime = DateTime.ParseExact(GetXmlValueString(daily_item, X_TIMESTAMP), "yyyyMMddHHmmss", null);
                                 daily.HeartRate = GetXmlValueInt(daily_item, X_HR);
                                 daily.SpO2 = GetXmlValueInt(daily_item, X_SPO2);
-                                daily.PI = float.Parse(GetXmlValueString(daily_item, X_PI));
+                                daily.PI = float.Parse(GetXmlValueString(daily_item, X_PI), CultureInfo.InvariantCulture);
                                 XElement ecgdata = daily_item.Element(X_ECGDATA);
                                 // ECG data is optional in XML. When the element is absent, ECGData
                                 // is left unset rather than filled with zeros, which matches the
@@ -659,7 +659,7 @@ namespace ZalsaNex
                                     daily.ECGData.HR = GetXmlValueInt(ecgdata, X_HR);
                                     // ST is the only ECG value read as a float. All the others are
                                     // integers.
-                                    daily.ECGData.ST = float.Parse(GetXmlValueString(ecgdata, X_ST));
+                                    daily.ECGData.ST = float.Parse(GetXmlValueString(ecgdata, X_ST), CultureInfo.InvariantCulture);
                                     daily.ECGData.QRS = GetXmlValueInt(ecgdata, X_QRS);
                                     daily.ECGData.PVCs = GetXmlValueInt(ecgdata, X_PVCS);
                                     daily.ECGData.QTc = GetXmlValueInt(ecgdata, X_QTC);

@@ -331,6 +331,41 @@ namespace ZalsaNex.Tests
         }
 
         [Fact]
+        public void VitalsXmlKeepsFractionalValuesBetweenCommaAndPointCultures()
+        {
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                var rec = new VitalsRx_UserVitalsRec
+                {
+                    UserId = 4,
+                    VitalsTemp = new[] { new VitalsRx_TemperatureRec { TempValue_C = 36.5f, TempValue_F = 97.7f } },
+                    VitalsDaily = new[] { new VitalsRx_DailyCheckRec { PI = 1.5f, ECGData = new VitalsRx_ECGDataRec { ST = 0.25f } } }
+                };
+                var r = new VitalsRxGetDataForUserResp();
+                r.Init(ApplicationEndpoint.Unknown, ApplicationEndpoint.Unknown, CapSureRemoteCmdResult.Success,
+                    new System.Collections.Generic.List<VitalsRx_UserVitalsRec> { rec }, new System.Collections.Generic.List<VitalsRx_UserSleepRec>());
+                foreach (var cultures in new[] { new[] { "de-DE", "en-US" }, new[] { "en-US", "de-DE" } })
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultures[0]);
+                    byte[] bytes = r.GetXml();
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultures[1]);
+                    var back = new VitalsRxGetDataForUserResp();
+                    back.InitfromXml(bytes, Header(bytes));
+                    Assert.Equal(CapSureRemoteCmdResult.Success, back.GetStatusResult());
+                    Assert.Equal(36.5f, back.VitalsCollection[0].VitalsTemp[0].TempValue_C);
+                    Assert.Equal(97.7f, back.VitalsCollection[0].VitalsTemp[0].TempValue_F);
+                    Assert.Equal(1.5f, back.VitalsCollection[0].VitalsDaily[0].PI);
+                    Assert.Equal(0.25f, back.VitalsCollection[0].VitalsDaily[0].ECGData.ST);
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = old;
+            }
+        }
+
+        [Fact]
         public void LockDateInJsonReadsBackUnderACommaCulture()
         {
             var old = System.Threading.Thread.CurrentThread.CurrentCulture;
