@@ -480,8 +480,8 @@ namespace ZalsaNex
 
         #region XML Message
         /// <summary>
-        /// Temperature values are written with the current float ToString and read back with
-        /// float.Parse. Both sides must use the same number format.
+        /// Temperature values are written and read back in the invariant culture, so both sides
+        /// agree on the number format whatever their own cultures.
         /// </summary>
         private void AddXML_Temperature(
             ref XmlDocument doc,
@@ -491,15 +491,15 @@ namespace ZalsaNex
             commandNode.AppendChild(s);
 
             XmlNode kelvin = doc.CreateElement(X_KELVIN);
-            kelvin.AppendChild(doc.CreateTextNode(_temperature_Kelvin.ToString()));
+            kelvin.AppendChild(doc.CreateTextNode(_temperature_Kelvin.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(kelvin);
 
             XmlNode fahrenheit = doc.CreateElement(X_FAHRENHEIT);
-            fahrenheit.AppendChild(doc.CreateTextNode(_temperature_Fahrenheit.ToString()));
+            fahrenheit.AppendChild(doc.CreateTextNode(_temperature_Fahrenheit.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(fahrenheit);
 
             XmlNode celcius = doc.CreateElement(X_CELCIUS);
-            celcius.AppendChild(doc.CreateTextNode(_temperature_Celcius.ToString()));
+            celcius.AppendChild(doc.CreateTextNode(_temperature_Celcius.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(celcius);
         }
 
@@ -559,7 +559,7 @@ namespace ZalsaNex
             s.AppendChild(mm);
 
             XmlNode inches = doc.CreateElement(X_INCHES);
-            inches.AppendChild(doc.CreateTextNode(_height_Height_IN.ToString()));
+            inches.AppendChild(doc.CreateTextNode(_height_Height_IN.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(inches);
 
             XmlNode enabled = doc.CreateElement(X_ENABLED);
@@ -587,11 +587,11 @@ namespace ZalsaNex
             s.AppendChild(stab);
 
             XmlNode kg = doc.CreateElement(X_KILOGRAMS);
-            kg.AppendChild(doc.CreateTextNode(_weight_Weight_KG.ToString()));
+            kg.AppendChild(doc.CreateTextNode(_weight_Weight_KG.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(kg);
 
             XmlNode pounds = doc.CreateElement(X_POUNDS);
-            pounds.AppendChild(doc.CreateTextNode(_weight_Weight_LB.ToString()));
+            pounds.AppendChild(doc.CreateTextNode(_weight_Weight_LB.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(pounds);
 
             XmlNode enabled = doc.CreateElement(X_ENABLED);
@@ -599,7 +599,7 @@ namespace ZalsaNex
             s.AppendChild(enabled);
 
             XmlNode d = doc.CreateElement(X_DEFAULT);
-            d.AppendChild(doc.CreateTextNode(_weight_WeightDefault.ToString()));
+            d.AppendChild(doc.CreateTextNode(_weight_WeightDefault.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(d);
 
             XmlNode m = doc.CreateElement(X_MANUAL);
@@ -615,7 +615,7 @@ namespace ZalsaNex
             commandNode.AppendChild(s);
 
             XmlNode index = doc.CreateElement(X_INDEX);
-            index.AppendChild(doc.CreateTextNode(_bmi_BodyMassIndex.ToString()));
+            index.AppendChild(doc.CreateTextNode(_bmi_BodyMassIndex.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(index);
 
             // BMI reuses the X_HEIGHT and X_WEIGHT element names inside its own element.
@@ -660,7 +660,7 @@ namespace ZalsaNex
             commandNode.AppendChild(s);
 
             XmlNode level = doc.CreateElement(X_GLUCOSE_LEVEL);
-            level.AppendChild(doc.CreateTextNode(_glucose_Level.ToString()));
+            level.AppendChild(doc.CreateTextNode(_glucose_Level.ToString(CultureInfo.InvariantCulture)));
             s.AppendChild(level);
 
             XmlNode units = doc.CreateElement(X_GLUCOSE_UNITS);
@@ -694,9 +694,9 @@ namespace ZalsaNex
                 XElement fahrenheit = t.Element(X_FAHRENHEIT);
                 XElement celcius = t.Element(X_CELCIUS);
 
-                _temperature_Kelvin = float.Parse(kelvin.Value);
-                _temperature_Fahrenheit = float.Parse(fahrenheit.Value);
-                _temperature_Celcius = float.Parse(celcius.Value);
+                _temperature_Kelvin = float.Parse(kelvin.Value, CultureInfo.InvariantCulture);
+                _temperature_Fahrenheit = float.Parse(fahrenheit.Value, CultureInfo.InvariantCulture);
+                _temperature_Celcius = float.Parse(celcius.Value, CultureInfo.InvariantCulture);
                 _contains_Temperature = true;
             }
             catch
@@ -768,7 +768,7 @@ namespace ZalsaNex
                 XElement m = t.Element(X_MANUAL);
 
                 _height_Height_MM = int.Parse(mm.Value);
-                _height_Height_IN = float.Parse(inches.Value);
+                _height_Height_IN = float.Parse(inches.Value, CultureInfo.InvariantCulture);
                 _height_Enabled = bool.Parse(e.Value);
                 _height_HeightDefault = int.Parse(d.Value);
                 _height_ManualHeight = bool.Parse(m.Value);
@@ -798,10 +798,10 @@ namespace ZalsaNex
                 XElement m = t.Element(X_MANUAL);
 
                 _weight_Stabilization = bool.Parse(stab.Value);
-                _weight_Weight_KG = float.Parse(kg.Value);
-                _weight_Weight_LB = float.Parse(pounds.Value);
+                _weight_Weight_KG = float.Parse(kg.Value, CultureInfo.InvariantCulture);
+                _weight_Weight_LB = float.Parse(pounds.Value, CultureInfo.InvariantCulture);
                 _weight_Enabled = bool.Parse(e.Value);
-                _weight_WeightDefault = float.Parse(d.Value);
+                _weight_WeightDefault = float.Parse(d.Value, CultureInfo.InvariantCulture);
                 _weight_ManualWeight = bool.Parse(m.Value);
                 _contains_Weight = true;
             }
@@ -822,7 +822,7 @@ namespace ZalsaNex
                 XElement weight = t.Element(X_WEIGHT);
                 XElement enabled = t.Element(X_ENABLED);
 
-                _bmi_BodyMassIndex = float.Parse(index.Value);
+                _bmi_BodyMassIndex = float.Parse(index.Value, CultureInfo.InvariantCulture);
                 _bmi_Height = int.Parse(height.Value);
                 _bmi_Weight = int.Parse(weight.Value);
                 _bmi_Enabled = bool.Parse(enabled.Value);
@@ -868,7 +868,7 @@ namespace ZalsaNex
                 XElement results = t.Element(X_GLUCOSE_RESULTS);
                 XElement enabled = t.Element(X_ENABLED);
 
-                _glucose_Level = float.Parse(level.Value);
+                _glucose_Level = float.Parse(level.Value, CultureInfo.InvariantCulture);
                 // Units and Results are taken as raw text, with no parsing. An empty element gives
                 // an empty string here, and the section still counts as present.
                 _glucose_Units = units.Value;

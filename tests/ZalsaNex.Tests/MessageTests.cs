@@ -357,6 +357,16 @@ namespace ZalsaNex.Tests
                     Assert.Equal(97.7f, back.VitalsCollection[0].VitalsTemp[0].TempValue_F);
                     Assert.Equal(1.5f, back.VitalsCollection[0].VitalsDaily[0].PI);
                     Assert.Equal(0.25f, back.VitalsCollection[0].VitalsDaily[0].ECGData.ST);
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultures[0]);
+                    var n = new VitalsDataNotif();
+                    n.Init_Temperature(309.65f, 97.7f, 36.5f);
+                    n.Init_Weight(true, 70.5f, 155.4f, true, 0.5f, false);
+                    bytes = n.GetXml();
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultures[1]);
+                    var notif = new VitalsDataNotif();
+                    notif.InitfromXml(bytes, Header(bytes));
+                    Assert.Equal(36.5f, notif._temperature_Celcius);
+                    Assert.Equal(70.5f, notif._weight_Weight_KG);
                 }
             }
             finally
