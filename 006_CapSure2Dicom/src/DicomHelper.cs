@@ -50,8 +50,8 @@ namespace CapSure2.Dicom
                                                    sopClass);
                } 
             }
-            // Runs on the client's response path. It is the only place the failed list is
-            // replaced, so with no response the caller gets an empty list, not null.
+            // Runs on the client's response path. With no response the failed list is replaced
+            // only after a network error (below), else the caller gets an empty list, not null.
             client.OnStoreCommitResponse = (presentationID_,
                                             messageID_,
                                             status_) =>
@@ -98,6 +98,13 @@ namespace CapSure2.Dicom
             // Blocks until the association ends, so the response callback has already run, or
             // never ran, before the list is returned.
             client.Wait();
+            // A request that ended in a network error before any response (connection refused,
+            // association rejected or aborted, timeout) confirmed nothing, so every requested
+            // instance is returned as failed.
+            if (client.ClosedOnError && status == null && dataset.GetSQ(DicomTags.ReferencedSOPSequence) != null)
+            {
+               failedStorageCommitmentList = dataset.GetSQ(DicomTags.ReferencedSOPSequence).SequenceItems.ToList();
+            }
          }
          catch (Exception ex)
          {

@@ -330,14 +330,15 @@ namespace CapSure2.Dicom
                                 // The shared storage AET is probed with a single pair that uses
                                 // the Secondary Capture SOP class UID for both key and value.
                                 // Commitment counts as enabled when any affected instance comes
-                                // back.
+                                // back from the archive. A failed request returns the probe's own
+                                // reference, which the client never passes on from a report.
                                 Dictionary<DicomUID, DicomUID> sopPair = new Dictionary<DicomUID, DicomUID>();
                                 DicomUID transferSyntax = DicomUID.SecondaryCaptureImageStorage;
                                 DicomUID sopClass = DicomUID.SecondaryCaptureImageStorage;
                                 sopPair.Add(sopClass, transferSyntax);
                                 List<DcmItemSequenceItem> affectedInstances = new List<DcmItemSequenceItem>();
                                 affectedInstances = StorageCommitment.DoStoreCommit(this.StorageHost, this.StoragePort, this.LocalAET, this.StorageAET, sopPair, this.Logger, this);
-                                this.StorageCommitmentEnabled = affectedInstances.Count > 0;
+                                this.StorageCommitmentEnabled = affectedInstances.Count > 0 && !sopClass.Equals(affectedInstances[0].Dataset.GetUID(DicomTags.ReferencedSOPInstanceUID));
                             }
                             else
                             {
