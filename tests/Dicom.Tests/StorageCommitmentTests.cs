@@ -67,7 +67,8 @@ namespace Dicom.Tests
         public void EachEventReportIsAnsweredWithItsStatus()
         {
             var logger = new ListLogger();
-            new StorageCommitmentService { Logger = logger }.Start(new string[0]);
+            var service = new StorageCommitmentService { Logger = logger };
+            service.Start(new string[0]);
             var archive = new Archive();
             archive.Connect("127.0.0.1", 104, DcmSocketType.TCP);
             try
@@ -76,7 +77,17 @@ namespace Dicom.Tests
                 Assert.Equal(new[] { DcmStatus.Success, DcmStatus.NoSuchObjectInstance, DcmStatus.Success }, archive.Answers);
                 Assert.Contains("Store Commit Fails, because of these instances " + archive.Failed.UID + ", ", logger.Lines);
             }
-            finally { archive.ShutdownNetwork(); }
+            finally { archive.ShutdownNetwork(); service.Stop(); }
+        }
+
+        [Fact]
+        public void StoppedServiceCanBeStartedAgainOnItsPort()
+        {
+            var service = new StorageCommitmentService { Logger = new ListLogger() };
+            service.Start(new string[0]);
+            service.Stop();
+            service.Start(new string[0]);
+            service.Stop();
         }
     }
 }

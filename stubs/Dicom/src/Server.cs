@@ -1,5 +1,5 @@
 // Stand-in for the DICOM toolkit's server classes (Dicom.Network.Server: DcmServiceBase, DcmServer<T>), only the members
-// the DICOM module (006) calls. DcmServer<T> listens on its ports and gives each connection a new T, built by T's
+// the DICOM module (006) calls. DcmServer<T> listens on its ports (until Stop) and gives each connection a new T, built by T's
 // public constructor with as many parameters as the owner handed the server (006's storage-commitment SCP has no
 // parameterless one: it takes its logger).
 // Speaks the stand-in's own framing (see Network.cs), not DICOM.
@@ -49,6 +49,13 @@ namespace Dicom.Network.Server
                 var listener = l;
                 new Thread(() => Accept(listener)) { IsBackground = true, Name = typeof(T).Name }.Start();
             }
+        }
+
+        /// <summary>Stops listening on all ports; connections already accepted run on.</summary>
+        public void Stop()
+        {
+            foreach (var l in _listeners)
+                l.Stop();
         }
 
         void Accept(TcpListener listener)

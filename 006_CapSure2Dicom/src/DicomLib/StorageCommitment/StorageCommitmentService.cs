@@ -53,6 +53,14 @@ namespace CapSure2.Dicom.DicomLib.StorageCommitment
             server.Start();
         }
 
+        /// <summary>
+        /// Called by Stop and by the Windows Service Controller; closes the listening port.
+        /// </summary>
+        protected override void OnStop()
+        {
+            server.Stop();
+        }
+
         private void ConfigureServerToListenOnAllPorts()
         {
 
