@@ -186,15 +186,13 @@ namespace GMLocalizationLib
             {
                 if ((csvFilePath != null) && File.Exists(csvFilePath))
                 {
-                    char[] delimitingChars = { ',' };
-
                     string[] linesInFile = File.ReadAllLines(csvFilePath);
                     string[] tokens;
                     foreach (string line in linesInFile)
                     {
-                        tokens = line.Split(delimitingChars);
+                        tokens = SplitCSVLine(line);
                         // Only lines that split into exactly six fields are used. Others are
-                        // skipped silently, including any whose text contains a comma.
+                        // skipped silently.
                         if (tokens.Length == TOTAL_LANG_IDs)
                         {
                             // The result is true once any line is accepted, even if other lines
@@ -212,6 +210,43 @@ namespace GMLocalizationLib
             }
 
             return popoulatedOkay;
+        }
+
+        /// <summary>
+        /// Splits a row at its commas, except those inside a field that starts with a double quote
+        /// (as BuildCSVFile writes text holding a comma). The quotes stay in the fields; FormatStr
+        /// removes them.
+        /// </summary>
+        private string[] SplitCSVLine(string line)
+        {
+            List<string> fields = new List<string>();
+            int start = 0;
+            bool inQuotes = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                if ((line[i] == '"') && (line[start] == '"'))
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if ((line[i] == ',') && !inQuotes)
+                {
+                    fields.Add(line.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            fields.Add(line.Substring(start));
+
+            return fields.ToArray();
+        }
+
+        /// <summary>
+        /// A field holding a comma or a double quote is written in double quotes, its own quotes
+        /// doubled, so that the reader keeps it as one field.
+        /// </summary>
+        private string QuoteCSVField(string s)
+        {
+            return ((s.IndexOf(',') >= 0) || (s.IndexOf('"') >= 0)) ?
+                "\"" + s.Replace("\"", "\"\"") + "\"" : s;
         }
 
         private string InsureNotNull(string s)
@@ -250,12 +285,12 @@ namespace GMLocalizationLib
 
                          string combinedStr =
                              String.Format("{0},{1},{2},{3},{4},{5}\n",
-                                 val0Str,
-                                 val1Str,
-                                 val2Str,
-                                 val3Str,
-                                 val4Str,
-                                 val5Str);
+                                 QuoteCSVField(val0Str),
+                                 QuoteCSVField(val1Str),
+                                 QuoteCSVField(val2Str),
+                                 QuoteCSVField(val3Str),
+                                 QuoteCSVField(val4Str),
+                                 QuoteCSVField(val5Str));
 
                          sbStrings.Append(combinedStr);
                      }

@@ -21,6 +21,21 @@ namespace Tools.Tests
         }
 
         [Fact]
+        public void ExportedTranslationWithCommaLoadsBackUnchanged()
+        {
+            string csv = Path.GetTempFileName();
+            var loc = GMLocalization.Instance;
+            loc.ResetDictionary();
+            loc.AddLocalizedString("cs-Wait", "Aguarde, por favor", "Espere, por favor", "Attendez", "Attendere", "Bitte warten");
+            Assert.True(loc.BuildCSVFile(csv));
+            loc.ResetDictionary();
+            Assert.True(loc.PopulateFromCSVFile(csv));
+            Assert.Equal("Espere, por favor", loc.GetLocalizedString(GMLocalization.SPANISH_ID, "cs-wait", "Please wait"));
+            Assert.Equal("Bitte warten", loc.GetLocalizedString(GMLocalization.GERMAN_ID, "cs-wait", "Please wait"));
+            File.Delete(csv);
+        }
+
+        [Fact]
         public void SingleLanguageTranslationIsReturnedAsGiven()
         {
             var loc = GMLocalization.Instance;
